@@ -1,0 +1,34 @@
+using ColossalFramework.Globalization;
+using ColossalFramework.DataBinding;
+using UnityEngine;
+using ColossalFramework.UI;
+
+public sealed class HealthcarePanel : GeneratedScrollPanel
+{
+	public override ItemClass.Service service => ItemClass.Service.HealthCare;
+
+	public override void RefreshPanel()
+	{
+		base.RefreshPanel();
+		PopulateAssets(AssetFilter.Building);
+	}
+
+	/// <summary>
+	/// Only building entries pick a tool. The prefab is set as a new placement, because relocate is
+	/// 0.
+	/// </summary>
+	protected override void OnButtonClicked(UIComponent comp)
+	{
+		object objectUserData = comp.objectUserData;
+		BuildingInfo buildingInfo = objectUserData as BuildingInfo;
+		if ((Object)buildingInfo != (Object)null)
+		{
+			BuildingTool buildingTool = ToolsModifierControl.SetTool<BuildingTool>();
+			if ((Object)buildingTool != (Object)null)
+			{
+				buildingTool.m_prefab = buildingInfo;
+				buildingTool.m_relocate = 0;
+			}
+		}
+	}
+}

@@ -1,0 +1,25 @@
+using ColossalFramework;
+using ColossalFramework.UI;
+
+public sealed class PoliceGroupPanel : GeneratedGroupPanel
+{
+	public override ItemClass.Service service => ItemClass.Service.PoliceDepartment;
+
+	public override GroupFilter groupFilter => GroupFilter.Building;
+
+	/// <summary>
+	/// Unknown names get int.MaxValue and sort after the default and pack tabs.
+	/// </summary>
+	protected override int GetCategoryOrder(string name)
+	{
+		if (name == "PoliceDefault")
+		{
+			return 0;
+		}
+		if (name == "MonumentModderPack")
+		{
+			return 1;
+		}
+		return int.MaxValue;
+	}
+}

@@ -1,0 +1,76 @@
+/// <summary>
+/// Statistic kinds, numbered from 0 upward. Count must stay last, since its value equals the number
+/// of real kinds.
+/// </summary>
+public enum StatisticType
+{
+    /// <summary>
+    /// Means no statistic. It lies outside the range used for indexing.
+    /// </summary>
+    None = -1,
+    IncomingTourists,
+    Unemployed,
+    EligibleWorkers,
+    PlayerMoney,
+    ElectricityCapacity,
+    WaterCapacity,
+    SewageCapacity,
+    IncinerationCapacity,
+    GarbageAmount,
+    GarbageCapacity,
+    HealCapacity,
+    CremateCapacity,
+    DeadAmount,
+    DeadCapacity,
+    EducationCapacity,
+    GoodsProduced,
+    NaturalResourcesExtracted,
+    AveragePassengers,
+    GarbagePiles,
+    CitizenHealth,
+    CitizenHappiness,
+    ImmaterialResource,
+    PlayerDebt,
+    ServiceIncome,
+    ServiceExpenses,
+    StudentCount,
+    EducatedCount,
+    FullLifespans,
+    AbandonedBuildings,
+    BuildingArea,
+    GroundPollution,
+    WaterPollution,
+    CrimeRate,
+    WorkplaceCount,
+    TouristVisits,
+    CityValue,
+    MoveRate,
+    BirthRate,
+    DeathRate,
+    CityHappiness,
+    SpecializationArea,
+    PassengerCount,
+    PrisonerAmount,
+    CyclistAmount,
+    HeatingCapacity,
+    HeatingConsumption,
+    HeatingUsage,
+    SnowCollected,
+    SnowCover,
+    RoadBoosted,
+    DisasterCount,
+    CasualtyCount,
+    CollapsedCount,
+    DestroyedLength,
+    TrafficFlow,
+    ParkVisitCount,
+    RenewableElectricity,
+    PollutingElectricity,
+    WalkingTourLength,
+    MailDelivered,
+    LibraryVisitorCount,
+    /// <summary>
+    /// Equals the number of kinds listed above it, so new kinds must be inserted before it.
+    /// </summary>
+    Count
+}
