@@ -564,7 +564,7 @@ public class CampusWorldInfoPanel : WorldInfoPanel
                 var campusLevelInfoCurrent = districtManager.m_properties.m_parkProperties.m_campusLevelInfo[iCurrentCampusLevel];
                 var campusLevelInfoNext = districtManager.m_properties.m_parkProperties.m_campusLevelInfo[iCurrentCampusLevel + 1];
                 UpdateLevelProgressBar("CAMPUSPANEL_ACADEMICWORKS", this.m_progressLabelAcademicWorks, this.m_barAcademicWorks, districtManager.m_parks.m_buffer[m_InstanceID.Park].m_academicWorksData.m_worksCount, campusLevelInfoCurrent.m_academicWorksRequirement, campusLevelInfoNext.m_academicWorksRequirement, this.m_warningAcademicWorks);
-                UpdateLevelProgressBar("CAMPUSPANEL_PROGRESSSTUDENTCOUNT", this.m_progressLabelStudentCount, this.m_barStudentCount, districtManager.m_parks.m_buffer[m_InstanceID.Park].m_studentCount, campusLevelInfoCurrent.m_studentsRequirement, campusLevelInfoNext.m_studentsRequirement, this.m_warningStudentCount);
+                UpdateLevelProgressBar("CAMPUSPANEL_PROGRESSSTUDENTCOUNT", this.m_progressLabelStudentCount, this.m_barStudentCount, (int)districtManager.m_parks.m_buffer[m_InstanceID.Park].m_studentCount, campusLevelInfoCurrent.m_studentsRequirement, campusLevelInfoNext.m_studentsRequirement, this.m_warningStudentCount);
                 UpdateLevelProgressBar("CAMPUSPANEL_CAMPUSATTRACTIVENESS", this.m_progressLabelCampusAttractiveness, this.m_barCampusAttractiveness, districtManager.m_parks.m_buffer[m_InstanceID.Park].GetCampusAttractiveness(), campusLevelInfoCurrent.m_attractivenessRequirement, campusLevelInfoNext.m_attractivenessRequirement, this.m_warningCampusAttractiveness);
             }
             else
@@ -573,7 +573,7 @@ public class CampusWorldInfoPanel : WorldInfoPanel
                 // Passing max 0 marks the top level. UpdateLevelProgressBar then shows only the
                 // level-keeping requirement.
                 UpdateLevelProgressBar("CAMPUSPANEL_ACADEMICWORKS", this.m_progressLabelAcademicWorks, this.m_barAcademicWorks, districtManager.m_parks.m_buffer[m_InstanceID.Park].m_academicWorksData.m_worksCount, campusLevelInfo.m_academicWorksRequirement, 0, this.m_warningAcademicWorks);
-                UpdateLevelProgressBar("CAMPUSPANEL_PROGRESSSTUDENTCOUNT", this.m_progressLabelStudentCount, this.m_barStudentCount, districtManager.m_parks.m_buffer[m_InstanceID.Park].m_studentCount, campusLevelInfo.m_studentsRequirement, 0, this.m_warningStudentCount);
+                UpdateLevelProgressBar("CAMPUSPANEL_PROGRESSSTUDENTCOUNT", this.m_progressLabelStudentCount, this.m_barStudentCount, (int)districtManager.m_parks.m_buffer[m_InstanceID.Park].m_studentCount, campusLevelInfo.m_studentsRequirement, 0, this.m_warningStudentCount);
                 UpdateLevelProgressBar("CAMPUSPANEL_CAMPUSATTRACTIVENESS", this.m_progressLabelCampusAttractiveness, this.m_barCampusAttractiveness, districtManager.m_parks.m_buffer[m_InstanceID.Park].GetCampusAttractiveness(), campusLevelInfo.m_attractivenessRequirement, 0, this.m_warningCampusAttractiveness);
             }
 

@@ -16,7 +16,7 @@ using UnityEngine;
 
 public partial class DistrictManager : SimulationManagerBase<DistrictManager, DistrictProperties>, ISimulationManager, IRenderableManager
 {
-	private static void RenderHighlight(RenderManager.CameraInfo cameraInfo, Color color, Vector3 position, Vector2 size)
+	private void RenderHighlight(RenderManager.CameraInfo cameraInfo, Color color, Vector3 position, Vector2 size)
 	{
 		float num = Vector3.Distance(position, cameraInfo.m_position);
 		// Scale factor that grows with camera distance. At d = 1000 it is 0.45 + 0.05 = 0.5.
@@ -534,7 +534,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		ThreadHelper.dispatcher.Dispatch(delegate
 		{
 			AcademicYearReportPanel academicYearReportPanel = UIView.library.Get<AcademicYearReportPanel>("AcademicYearReportPanel");
-			academicYearReportPanel.PopupPanel(m_activeCampusAreas, 0, show: false);
+			academicYearReportPanel.PopupPanel(m_activeCampusAreas, 0, wasTriggeredByButton: false);
 			CampusWorldInfoPanel campusWorldInfoPanel = UIView.library.Get<CampusWorldInfoPanel>("CampusWorldInfoPanel");
 			if (campusWorldInfoPanel.component.isVisible)
 			{

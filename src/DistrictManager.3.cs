@@ -4,6 +4,7 @@ using ColossalFramework.Math;
 using ColossalFramework.PlatformServices;
 using ColossalFramework.Threading;
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public partial class DistrictManager : SimulationManagerBase<DistrictManager, DistrictProperties>, ISimulationManager, IRenderableManager
@@ -252,7 +253,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 			{
 				m_parks.m_buffer[i].SetPolicy(policy);
 			}
-			ParksAreaModified(0, 0, 511, 511, minimum: false);
+			ParksAreaModified(0, 0, 511, 511, fullUpdate: false);
 			ParkNamesModified();
 			return;
 		}
@@ -260,11 +261,11 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		{
 			m_districts.m_buffer[j].SetPolicy(policy);
 		}
-		AreaModified(0, 0, 511, 511, minimum: false);
+		AreaModified(0, 0, 511, 511, fullUpdate: false);
 		NamesModified();
 		// Policies in group 0 (values 0..31) and park policies skip the unique-policy check and
 		// the not-used flag.
-		if (policy >> 5 != 0)
+		if ((int)policy >> 5 != 0)
 		{
 			m_policiesNotUsed.Disable();
 			CheckUniquePolicies();
@@ -279,7 +280,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 			{
 				m_parks.m_buffer[i].UnsetPolicy(policy);
 			}
-			ParksAreaModified(0, 0, 511, 511, minimum: false);
+			ParksAreaModified(0, 0, 511, 511, fullUpdate: false);
 			ParkNamesModified();
 			return;
 		}
@@ -287,10 +288,10 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		{
 			m_districts.m_buffer[j].UnsetPolicy(policy);
 		}
-		AreaModified(0, 0, 511, 511, minimum: false);
+		AreaModified(0, 0, 511, 511, fullUpdate: false);
 		NamesModified();
 		// Clearing a policy does not re-enable m_policiesNotUsed.
-		if (policy >> 5 != 0)
+		if ((int)policy >> 5 != 0)
 		{
 			CheckUniquePolicies();
 		}
@@ -310,9 +311,9 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 	{
 		m_districts.m_buffer[district].SetPolicy(policy);
 		GetDistrictArea(district, out var minX, out var minZ, out var maxX, out var maxZ);
-		AreaModified(minX, minZ, maxX, maxZ, minimum: false);
+		AreaModified(minX, minZ, maxX, maxZ, fullUpdate: false);
 		NamesModified();
-		if (policy >> 5 != 0)
+		if ((int)policy >> 5 != 0)
 		{
 			m_policiesNotUsed.Disable();
 			// The counter only ever increases, so Lawmaker is attempted only on the first
@@ -336,7 +337,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 	{
 		m_parks.m_buffer[park].SetPolicy(policy);
 		GetParkArea(park, out var minX, out var minZ, out var maxX, out var maxZ);
-		ParksAreaModified(minX, minZ, maxX, maxZ, minimum: false);
+		ParksAreaModified(minX, minZ, maxX, maxZ, fullUpdate: false);
 		ParkNamesModified();
 	}
 
@@ -344,9 +345,9 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 	{
 		m_districts.m_buffer[district].UnsetPolicy(policy);
 		GetDistrictArea(district, out var minX, out var minZ, out var maxX, out var maxZ);
-		AreaModified(minX, minZ, maxX, maxZ, minimum: false);
+		AreaModified(minX, minZ, maxX, maxZ, fullUpdate: false);
 		NamesModified();
-		if (policy >> 5 != 0)
+		if ((int)policy >> 5 != 0)
 		{
 			CheckUniquePolicies();
 		}
@@ -356,8 +357,56 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 	{
 		m_parks.m_buffer[park].UnsetPolicy(policy);
 		GetParkArea(park, out var minX, out var minZ, out var maxX, out var maxZ);
-		ParksAreaModified(minX, minZ, maxX, maxZ, minimum: false);
+		ParksAreaModified(minX, minZ, maxX, maxZ, fullUpdate: false);
 		ParkNamesModified();
+	}
+
+	/// <summary>
+	/// Counts the policies of the Services, Taxation, CityPlanning, Special and Event groups that
+	/// are set in at least one district, the city included. Specialization and park policies are
+	/// left out, as the callers skip them.
+	/// </summary>
+	public int CheckUniquePolicies()
+	{
+		uint services = 0u;
+		uint taxation = 0u;
+		uint cityPlanning = 0u;
+		uint special = 0u;
+		uint events = 0u;
+		for (int i = 0; i < MAX_DISTRICT_COUNT; i++)
+		{
+			if (m_districts.m_buffer[i].m_flags != District.Flags.None)
+			{
+				services |= (uint)m_districts.m_buffer[i].m_servicePolicies;
+				taxation |= (uint)m_districts.m_buffer[i].m_taxationPolicies;
+				cityPlanning |= (uint)m_districts.m_buffer[i].m_cityPlanningPolicies;
+				special |= (uint)m_districts.m_buffer[i].m_specialPolicies;
+				events |= (uint)m_districts.m_buffer[i].m_eventPolicies;
+			}
+		}
+		return System.Numerics.BitOperations.PopCount(services & ((1u << DistrictPolicies.SERVICE_POLICY_COUNT) - 1u))
+			+ System.Numerics.BitOperations.PopCount(taxation & ((1u << DistrictPolicies.TAXATION_POLICY_COUNT) - 1u))
+			+ System.Numerics.BitOperations.PopCount(cityPlanning & ((1u << DistrictPolicies.CITYPLANNING_POLICY_COUNT) - 1u))
+			+ System.Numerics.BitOperations.PopCount(special & ((1u << DistrictPolicies.SPECIAL_POLICY_COUNT) - 1u))
+			+ System.Numerics.BitOperations.PopCount(events & ((1u << DistrictPolicies.EVENT_POLICY_COUNT) - 1u));
+	}
+
+	/// <summary>
+	/// The district of the grid cell under a world position (the cell's heaviest slot). The grid is
+	/// centred on the origin; positions off the map give the nearest edge cell.
+	/// </summary>
+	public byte GetDistrict(Vector3 worldPos)
+	{
+		int x = Mathf.Clamp((int)(worldPos.x / DISTRICTGRID_CELL_SIZE + 256f), 0, 511);
+		int z = Mathf.Clamp((int)(worldPos.z / DISTRICTGRID_CELL_SIZE + 256f), 0, 511);
+		return m_districtGrid[z * 512 + x].m_district1;
+	}
+
+	public byte GetPark(Vector3 worldPos)
+	{
+		int x = Mathf.Clamp((int)(worldPos.x / DISTRICTGRID_CELL_SIZE + 256f), 0, 511);
+		int z = Mathf.Clamp((int)(worldPos.z / DISTRICTGRID_CELL_SIZE + 256f), 0, 511);
+		return m_parkGrid[z * 512 + x].m_district1;
 	}
 
 	public void GetDistrictArea(byte district, out int minX, out int minZ, out int maxX, out int maxZ)
@@ -647,6 +696,34 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		}
 		// On failure the out value is reset to 0, which is never a created district.
 		district = 0;
+		return false;
+	}
+
+	public bool CreatePark(out byte park, DistrictPark.ParkType type, DistrictPark.ParkLevel level)
+	{
+		if (m_parks.CreateItem(out park))
+		{
+			// A released slot keeps its old values, so it is cleared first. As for districts, the
+			// park policies are copied from slot 0, the city-wide record.
+			m_parks.m_buffer[park] = default(DistrictPark);
+			m_parks.m_buffer[park].m_flags = DistrictPark.Flags.Created;
+			m_parks.m_buffer[park].m_parkPolicies = m_parks.m_buffer[0].m_parkPolicies;
+			m_parks.m_buffer[park].m_randomSeed = Singleton<SimulationManager>.instance.m_randomizer.ULong64();
+			// Ticket prices count in tenths of the level's default price; campus prices use the
+			// varsity scale of DistrictPark.ResetVarsity.
+			m_parks.m_buffer[park].m_ticketPrice = (ushort)(DistrictPark.IsCampusType(type) ? 3000 : 10);
+			m_parks.m_buffer[park].m_ledger = new DistrictYearReportLedger();
+			m_parks.m_buffer[park].m_coachHireTimes = new DateTime[25];
+			m_parks.m_buffer[park].m_awayMatchesDone = new bool[5];
+			m_parks.m_buffer[park].m_varsityColor = Color.white;
+			m_parks.m_buffer[park].m_arenas = new Dictionary<DistrictPark.SportIndex, FastList<ushort>>();
+			m_parks.m_buffer[park].m_activeArenas = new Dictionary<DistrictPark.SportIndex, FastList<ushort>>();
+			// The type and level are set through SetParkTypeLevel so the level milestone unlocks.
+			SetParkTypeLevel(park, type, level);
+			m_parkCount = (int)m_parks.ItemCount() - 1;
+			return true;
+		}
+		park = 0;
 		return false;
 	}
 }

@@ -242,6 +242,142 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		}
 	}
 
+	/// <summary>
+	/// Applies one brush stroke to the district grid, or to the park grid when parks is true: every
+	/// cell whose centre lies within radius of position (on the ground plane) is painted with area,
+	/// at full weight inside and fading out over one cell at the edge. Area 0 is the empty area, so
+	/// painting it erases. An area emptied by the stroke is released, and the overlay, the labels
+	/// and (for parks) the gates are refreshed.
+	/// </summary>
+	public void ApplyBrush(bool parks, Vector3 position, float radius, byte area)
+	{
+		if (area != 0 && (parks ? (this.m_parks.m_buffer[(int)area].m_flags == DistrictPark.Flags.None) : (this.m_districts.m_buffer[(int)area].m_flags == District.Flags.None)))
+		{
+			return;
+		}
+		int minX = Mathf.Max((int)((position.x - radius) / DISTRICTGRID_CELL_SIZE + 256f), 0);
+		int minZ = Mathf.Max((int)((position.z - radius) / DISTRICTGRID_CELL_SIZE + 256f), 0);
+		int maxX = Mathf.Min((int)((position.x + radius) / DISTRICTGRID_CELL_SIZE + 256f), 511);
+		int maxZ = Mathf.Min((int)((position.z + radius) / DISTRICTGRID_CELL_SIZE + 256f), 511);
+		bool modified = false;
+		for (int z = minZ; z <= maxZ; z++)
+		{
+			for (int x = minX; x <= maxX; x++)
+			{
+				float dx = ((float)x - 256f + 0.5f) * DISTRICTGRID_CELL_SIZE - position.x;
+				float dz = ((float)z - 256f + 0.5f) * DISTRICTGRID_CELL_SIZE - position.z;
+				float distance = Mathf.Sqrt(dx * dx + dz * dz);
+				int alpha = Mathf.Clamp(Mathf.RoundToInt((radius - distance) / DISTRICTGRID_CELL_SIZE * 255f + 127.5f), 0, 255);
+				if (alpha != 0 && this.ModifyCell(parks, x, z, area, alpha))
+				{
+					modified = true;
+				}
+			}
+		}
+		if (modified)
+		{
+			if (parks)
+			{
+				this.ParksAreaModified(minX, minZ, maxX, maxZ, true);
+				this.ParkNamesModified();
+				this.m_parkGateCheckNeeded = true;
+			}
+			else
+			{
+				this.AreaModified(minX, minZ, maxX, maxZ, true);
+				this.NamesModified();
+			}
+		}
+	}
+
+	/// <summary>
+	/// Raises the weight of area in one cell to at least alpha. The other slots give up weight in
+	/// proportion to what they hold, so the four weights still add up to 255; a slot retaken for the
+	/// area loses its old area's whole weight. The totals follow, and the heaviest slot is moved
+	/// first, since it is the cell's area. Returns false when the cell already had that weight.
+	/// </summary>
+	private bool ModifyCell(bool parks, int x, int z, byte area, int alpha)
+	{
+		ref DistrictManager.Cell cell = ref (parks ? ref this.m_parkGrid[z * 512 + x] : ref this.m_districtGrid[z * 512 + x]);
+		byte oldArea = cell.m_district1;
+		int index = DistrictManager.FindIndex(ref cell, area);
+		byte[] areas = new byte[] { cell.m_district1, cell.m_district2, cell.m_district3, cell.m_district4 };
+		int[] alphas = new int[] { cell.m_alpha1, cell.m_alpha2, cell.m_alpha3, cell.m_alpha4 };
+		int current = (areas[index - 1] == area) ? alphas[index - 1] : 0;
+		if (alpha <= current)
+		{
+			return false;
+		}
+		int rest = 0;
+		for (int i = 0; i < 4; i++)
+		{
+			if (i != index - 1)
+			{
+				rest += alphas[i];
+			}
+		}
+		int[] extra = new int[4];
+		if (rest > 255 - alpha)
+		{
+			int target = 255 - alpha;
+			int kept = 0;
+			for (int i = 0; i < 4; i++)
+			{
+				if (i != index - 1 && alphas[i] != 0)
+				{
+					int newAlpha = alphas[i] * target / rest;
+					DistrictManager.AddAlpha(ref cell, i + 1, areas[i], newAlpha, ref extra[0], ref extra[1], ref extra[2], ref extra[3]);
+					kept += newAlpha;
+				}
+			}
+			rest = kept;
+		}
+		DistrictManager.AddAlpha(ref cell, index, area, 255 - rest, ref extra[0], ref extra[1], ref extra[2], ref extra[3]);
+		if (parks)
+		{
+			this.m_parks.m_buffer[(int)area].m_totalAlpha += (uint)(255 - rest - current);
+		}
+		else
+		{
+			this.m_districts.m_buffer[(int)area].m_totalAlpha += (uint)(255 - rest - current);
+		}
+		for (int i = 0; i < 4; i++)
+		{
+			// The retaken slot's old area loses all it had there; the others lose what AddAlpha
+			// took from them.
+			int amount = (i == index - 1) ? ((areas[i] != area) ? alphas[i] : 0) : extra[i];
+			if (amount != 0)
+			{
+				if (parks)
+				{
+					this.ErasePark(areas[i], ref this.m_parks.m_buffer[(int)areas[i]], (uint)amount);
+				}
+				else
+				{
+					this.EraseDistrict(areas[i], ref this.m_districts.m_buffer[(int)areas[i]], (uint)amount);
+				}
+			}
+		}
+		if (cell.m_alpha2 > cell.m_alpha1)
+		{
+			DistrictManager.Exchange(ref cell.m_alpha1, ref cell.m_alpha2, ref cell.m_district1, ref cell.m_district2);
+		}
+		if (cell.m_alpha3 > cell.m_alpha1)
+		{
+			DistrictManager.Exchange(ref cell.m_alpha1, ref cell.m_alpha3, ref cell.m_district1, ref cell.m_district3);
+		}
+		if (cell.m_alpha4 > cell.m_alpha1)
+		{
+			DistrictManager.Exchange(ref cell.m_alpha1, ref cell.m_alpha4, ref cell.m_district1, ref cell.m_district4);
+		}
+		if (parks && cell.m_district1 != oldArea)
+		{
+			this.MoveParkProps(x, z, oldArea, cell.m_district1);
+			this.MoveParkTrees(x, z, oldArea, cell.m_district1);
+		}
+		return true;
+	}
+
 	private void ReleaseDistrictImplementation(byte district, ref District data)
 	{
 		// A None flag means the slot is already free, so releasing it twice is a no-op.
@@ -256,6 +392,39 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 			// The count excludes item 0, which is always held.
 			this.m_districtCount = (int)(this.m_districts.ItemCount() - 1u);
 		}
+	}
+
+	/// <summary>
+	/// Hands every cell weight of the park to park 0 and frees the slot. Park 0 is never released.
+	/// </summary>
+	public void ReleasePark(byte park)
+	{
+		if (park == 0 || this.m_parks.m_buffer[(int)park].m_flags == DistrictPark.Flags.None)
+		{
+			return;
+		}
+		int extra = 0;
+		for (int i = 0; i < this.m_parkGrid.Length; i++)
+		{
+			int index = DistrictManager.FindIndex(ref this.m_parkGrid[i], park);
+			DistrictManager.Cell cell = this.m_parkGrid[i];
+			byte alpha = (index == 1) ? cell.m_alpha1 : ((index == 2) ? cell.m_alpha2 : ((index == 3) ? cell.m_alpha3 : cell.m_alpha4));
+			byte area = (index == 1) ? cell.m_district1 : ((index == 2) ? cell.m_district2 : ((index == 3) ? cell.m_district3 : cell.m_district4));
+			if (area == park && alpha != 0)
+			{
+				DistrictManager.AddAlpha(ref this.m_parkGrid[i], index, 0, alpha, ref extra, ref extra, ref extra, ref extra);
+				this.m_parks.m_buffer[0].m_totalAlpha += alpha;
+				if (index == 1)
+				{
+					this.MoveParkProps(i & 511, i >> 9, park, 0);
+					this.MoveParkTrees(i & 511, i >> 9, park, 0);
+				}
+			}
+		}
+		this.ReleaseParkImplementation(park, ref this.m_parks.m_buffer[(int)park]);
+		this.ParksAreaModified(0, 0, 511, 511, true);
+		this.ParkNamesModified();
+		this.m_parkGateCheckNeeded = true;
 	}
 
 	private void ReleaseParkImplementation(byte park, ref DistrictPark data)

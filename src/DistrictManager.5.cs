@@ -290,7 +290,6 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
         data.Add(new Data());
     }
     public partial class Data : IDataContainer {
-        private Dictionary<int, string> m_TempStyleMap;
     }
 
     /// <summary>

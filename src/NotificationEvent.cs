@@ -5,9 +5,9 @@ using UnityEngine;
 
 public struct NotificationEvent {
 	/// <summary>
-	/// This must equal the number of Type values, which run from 0 to 26.
+	/// This must equal the number of Type values, which run from 0 to 27.
 	/// </summary>
-	public const Int32 TypeCount = 27;
+	public const Int32 TypeCount = 28;
 
 	private NotificationEvent.Type m_type;
 	private Notification.Problem m_problems;
@@ -179,6 +179,8 @@ public struct NotificationEvent {
 		[EnumPosition("IconJunctionNoStopSign", 0)]
 		YieldOff = 25,
 		[EnumPosition("NotificationParkLevelUp", 0)]
-		PlayerLevelUp = 26
+		PlayerLevelUp = 26,
+		[EnumPosition("NotificationParkLevelDown", 0)]
+		LevelDown = 27
 	}
 }

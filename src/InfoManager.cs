@@ -1,0 +1,91 @@
+using ColossalFramework;
+
+/// <summary>
+/// Which info view the player looks at. Panels and tools switch it; the views colour the city by
+/// the mode's colours in the properties.
+/// </summary>
+public class InfoManager : SimulationManagerBase<InfoManager, InfoProperties>
+{
+	public enum InfoMode
+	{
+		None = -1,
+		Water = 0,
+		Electricity = 1,
+		Health = 2,
+		CrimeRate = 3,
+		Garbage = 4,
+		NoisePollution = 5,
+		Transport = 6,
+		Tourism = 7,
+		Industry = 8,
+		FireSafety = 9,
+		Heating = 10,
+		Maintenance = 11,
+		Snow = 12,
+		Radio = 13,
+		Post = 14,
+		ParkMaintenance = 15,
+		Tours = 16,
+		Wind = 17,
+		Education = 19,
+		Entertainment = 20,
+		EscapeRoutes = 25,
+		Destruction = 27,
+		DisasterDetection = 28,
+		DisasterHazard = 29
+	}
+
+	/// <summary>
+	/// The sub modes are numbered as the tabs of the info view panels that select them.
+	/// </summary>
+	public enum SubInfoMode
+	{
+		Default = 0,
+		WaterPower = 1,
+		WindPower = 2,
+		PipeWater = 3,
+		LibraryEducation = 4
+	}
+
+	private InfoMode m_currentMode = InfoMode.None;
+
+	private SubInfoMode m_currentSubMode;
+
+	public InfoMode CurrentMode
+	{
+		get
+		{
+			return this.m_currentMode;
+		}
+	}
+
+	public SubInfoMode CurrentSubMode
+	{
+		get
+		{
+			return this.m_currentSubMode;
+		}
+	}
+
+	public InfoMode NextMode
+	{
+		get
+		{
+			return this.m_currentMode;
+		}
+	}
+
+	public SubInfoMode NextSubMode
+	{
+		get
+		{
+			return this.m_currentSubMode;
+		}
+	}
+
+	public void SetCurrentMode(InfoMode mode, SubInfoMode subMode)
+	{
+		this.m_currentMode = mode;
+		this.m_currentSubMode = subMode;
+	}
+}

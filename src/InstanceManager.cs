@@ -1,0 +1,95 @@
+using System.Collections.Generic;
+using ColossalFramework;
+using UnityEngine;
+
+/// <summary>
+/// What is known about an object by its InstanceID alone: the name the player gave it, and the
+/// group (e.g. a disaster) that it belongs to.
+/// </summary>
+public class InstanceManager : Singleton<InstanceManager>
+{
+	public class Group
+	{
+		public InstanceID m_ownerInstance;
+	}
+
+	private readonly Dictionary<InstanceID, string> m_names = new Dictionary<InstanceID, string>();
+
+	private readonly Dictionary<InstanceID, Group> m_groups = new Dictionary<InstanceID, Group>();
+
+	public void ResetData()
+	{
+		this.m_names.Clear();
+		this.m_groups.Clear();
+	}
+
+	public void SetName(InstanceID id, string name)
+	{
+		if (string.IsNullOrEmpty(name))
+		{
+			this.m_names.Remove(id);
+		}
+		else
+		{
+			this.m_names[id] = name;
+		}
+	}
+
+	public string GetName(InstanceID id)
+	{
+		string name;
+		return this.m_names.TryGetValue(id, out name) ? name : null;
+	}
+
+	public void ReleaseInstance(InstanceID id)
+	{
+		this.m_names.Remove(id);
+		this.m_groups.Remove(id);
+	}
+
+	public Group GetGroup(InstanceID id)
+	{
+		Group group;
+		return this.m_groups.TryGetValue(id, out group) ? group : null;
+	}
+
+	public void SetGroup(InstanceID id, Group group)
+	{
+		if (group == null)
+		{
+			this.m_groups.Remove(id);
+		}
+		else
+		{
+			this.m_groups[id] = group;
+		}
+	}
+
+	public void CopyGroup(InstanceID source, InstanceID target)
+	{
+		this.SetGroup(target, this.GetGroup(source));
+	}
+
+	/// <summary>
+	/// Where a building stands, how it is turned and how large it is.
+	/// </summary>
+	public static bool GetPosition(InstanceID id, out Vector3 position, out Quaternion rotation, out Vector3 size)
+	{
+		if (id.Type == InstanceType.Building && id.Building != 0)
+		{
+			Building building = Singleton<BuildingManager>.instance.m_buildings.m_buffer[id.Building];
+			BuildingInfo info = building.Info;
+			if ((building.m_flags & Building.Flags.Created) != Building.Flags.None && info != null)
+			{
+				position = building.m_position;
+				rotation = Quaternion.AngleAxis(building.m_angle * Mathf.Rad2Deg, Vector3.down);
+				size = info.m_size;
+				return true;
+			}
+		}
+		position = Vector3.zero;
+		rotation = Quaternion.identity;
+		size = Vector3.zero;
+		return false;
+	}
+}

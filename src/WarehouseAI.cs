@@ -1,0 +1,6 @@
+/// <summary>
+/// A store of an industry area's goods.
+/// </summary>
+public class WarehouseAI : PlayerBuildingAI
+{
+}

@@ -1,0 +1,62 @@
+// Stand-in for the UI toolkit's text component base: text and its colour; an auto-sized one is as wide as its text.
+using UnityEngine;
+
+namespace ColossalFramework.UI
+{
+	public abstract class UITextComponent : UIComponent
+	{
+		// Width of one character at text scale 1 (a 16 px font), used to size auto-sized text.
+		public const float kCharacterWidth = 8f;
+
+		private string m_Text = string.Empty;
+
+		private bool m_AutoSize;
+
+		private float m_TextScale = 1f;
+
+		public string text
+		{
+			get { return m_Text; }
+			set
+			{
+				m_Text = value ?? string.Empty;
+				OnTextChanged();
+			}
+		}
+
+		public Color32 textColor { get; set; } = new Color32(255, 255, 255, 255);
+
+		public float textScale
+		{
+			get { return m_TextScale; }
+			set
+			{
+				m_TextScale = value;
+				FitToText();
+			}
+		}
+
+		public bool autoSize
+		{
+			get { return m_AutoSize; }
+			set
+			{
+				m_AutoSize = value;
+				FitToText();
+			}
+		}
+
+		protected virtual void OnTextChanged()
+		{
+			FitToText();
+		}
+
+		private void FitToText()
+		{
+			if (m_AutoSize)
+			{
+				width = m_Text.Length * kCharacterWidth * m_TextScale;
+			}
+		}
+	}
+}

@@ -1,0 +1,11 @@
+// Stand-in for the game's draw call counters: each manager counts the draw calls it would make.
+public class DrawCallData
+{
+	public int m_defaultCalls;
+
+	public int m_lodCalls;
+
+	public int m_batchedCalls;
+
+	public int m_overlayCalls;
+}

@@ -1,0 +1,81 @@
+// Stand-in for the game's loading screen and level loader: runs the queued loading actions on its next frame; no scenes, no assets.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using ColossalFramework;
+using ICities;
+
+public class LoadingManager : Singleton<LoadingManager>
+{
+	public bool m_loadingComplete;
+
+	public string m_brokenAssets = string.Empty;
+
+	public LoadingProfiler m_loadingProfilerMain = new LoadingProfiler();
+
+	public LoadingProfiler m_loadingProfilerSimulation = new LoadingProfiler();
+
+	public AutoSaveTimer autoSaveTimer = new AutoSaveTimer();
+
+	public event Action<SimulationManager.UpdateMode> m_levelLoaded;
+
+	private readonly Queue<IEnumerator> m_loadingActions = new Queue<IEnumerator>();
+
+	public void QueueLoadingAction(IEnumerator action)
+	{
+		this.m_loadingActions.Enqueue(action);
+	}
+
+	/// <summary>
+	/// Runs every queued loading action to its end, in the order queued, as the loading screen does.
+	/// </summary>
+	private void Update()
+	{
+		while (this.m_loadingActions.Count != 0)
+		{
+			IEnumerator action = this.m_loadingActions.Dequeue();
+			while (action.MoveNext())
+			{
+			}
+		}
+	}
+
+	/// <summary>
+	/// Loads a level: the queued loading actions first, then the simulation's data for the mode
+	/// (a new city from a map, a saved city...); then the level counts as loaded.
+	/// </summary>
+	public void LoadLevel(SimulationManager.UpdateMode mode)
+	{
+		this.Update();
+		Singleton<SimulationManager>.instance.UpdateData(mode);
+		this.m_loadingComplete = true;
+		if (this.m_levelLoaded != null)
+		{
+			this.m_levelLoaded(mode);
+		}
+	}
+
+	public void WaitUntilEssentialScenesLoaded()
+	{
+	}
+
+	/// <summary>
+	/// An expansion's content is there only when its pack is owned.
+	/// </summary>
+	public bool SupportsExpansion(Expansion expansion)
+	{
+		switch (expansion)
+		{
+		case Expansion.NaturalDisasters:
+			return SteamHelper.IsDLCOwned(SteamHelper.DLC.NaturalDisastersDLC);
+		case Expansion.Parks:
+			return SteamHelper.IsDLCOwned(SteamHelper.DLC.ParksDLC);
+		case Expansion.Industry:
+			return SteamHelper.IsDLCOwned(SteamHelper.DLC.IndustryDLC);
+		case Expansion.Campuses:
+			return SteamHelper.IsDLCOwned(SteamHelper.DLC.CampusDLC);
+		default:
+			return false;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+// Stand-in for the engine's KeyCode: key and mouse button codes (characters keep their ASCII codes).
+namespace UnityEngine
+{
+	public enum KeyCode
+	{
+		None = 0,
+		Return = 13,
+		Escape = 27,
+		N = 110,
+		Y = 121,
+		Mouse1 = 324
+	}
+}

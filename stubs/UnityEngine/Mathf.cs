@@ -1,0 +1,61 @@
+// Stand-in for the engine's Mathf: single-precision math helpers.
+using System;
+
+namespace UnityEngine
+{
+	public static class Mathf
+	{
+		public const float PI = (float)Math.PI;
+
+		public const float Deg2Rad = PI / 180f;
+
+		public const float Rad2Deg = 180f / PI;
+
+		public static float Sin(float f) { return (float)Math.Sin(f); }
+
+		public static float Cos(float f) { return (float)Math.Cos(f); }
+
+		public static float Tan(float f) { return (float)Math.Tan(f); }
+
+		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
+
+		public static float Abs(float f) { return Math.Abs(f); }
+
+		public static int Abs(int value) { return Math.Abs(value); }
+
+		public static float Min(float a, float b) { return a < b ? a : b; }
+
+		public static int Min(int a, int b) { return a < b ? a : b; }
+
+		public static float Max(float a, float b) { return a > b ? a : b; }
+
+		public static int Max(int a, int b) { return a > b ? a : b; }
+
+		public static int Max(params int[] values)
+		{
+			int max = values.Length != 0 ? values[0] : 0;
+			foreach (int value in values)
+			{
+				max = Max(max, value);
+			}
+			return max;
+		}
+
+		public static float Clamp(float value, float min, float max) { return value < min ? min : (value > max ? max : value); }
+
+		public static int Clamp(int value, int min, int max) { return value < min ? min : (value > max ? max : value); }
+
+		// For the callers that clamp 64-bit values (saved tick counts), which a float clamp would round.
+		public static long Clamp(long value, long min, long max) { return value < min ? min : (value > max ? max : value); }
+
+		public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
+
+		public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
+
+		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
+
+		public static float Floor(float f) { return (float)Math.Floor(f); }
+
+		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
+	}
+}

@@ -1,0 +1,28 @@
+// Stand-in for the engine's Ray: an origin and a unit direction.
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public struct Ray
+	{
+		private Vector3 m_origin;
+
+		private Vector3 m_direction;
+
+		public Ray(Vector3 origin, Vector3 direction)
+		{
+			m_origin = origin;
+			m_direction = direction.normalized;
+		}
+
+		public Vector3 origin { get { return m_origin; } set { m_origin = value; } }
+
+		public Vector3 direction { get { return m_direction; } set { m_direction = value.normalized; } }
+
+		public override string ToString()
+		{
+			return "Origin: " + m_origin + ", Dir: " + m_direction;
+		}
+	}
+}
