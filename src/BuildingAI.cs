@@ -60,6 +60,9 @@ public class BuildingAI : PrefabAI
 		studentCount = 0;
 	}
 
+	/// <summary>
+	/// A new building stands at once (no construction time), at full budget; it turns active on its first step.
+	/// </summary>
 	public virtual void CreateBuilding(ushort buildingID, ref Building data)
 	{
 		data.m_productionRate = 100;

@@ -69,11 +69,6 @@ namespace ColossalFramework.UI
 			}
 		}
 
-		public string selectedValue
-		{
-			get { return m_SelectedIndex >= 0 ? items[m_SelectedIndex] : null; }
-		}
-
 		// Opens the list of items; choosing one in it selects it and closes the list.
 		public void OpenPopup()
 		{

@@ -42,13 +42,6 @@ namespace ColossalFramework.UI
 			}
 		}
 
-		public UIButton AddTab(string text)
-		{
-			UIButton tab = AddUIComponent<UIButton>();
-			tab.text = text;
-			return tab;
-		}
-
 		// A click on one of the tabs (or inside one) selects it.
 		public override void OnClick(UIMouseEventParameter p)
 		{

@@ -121,13 +121,6 @@ namespace ColossalFramework.UI
 			s_ModalStack.Add(component);
 		}
 
-		public static UIComponent PopModal()
-		{
-			UIComponent top = GetModalComponent();
-			s_ModalStack.Remove(top);
-			return top;
-		}
-
 		internal static void RemoveModal(UIComponent component)
 		{
 			s_ModalStack.Remove(component);
@@ -137,11 +130,6 @@ namespace ColossalFramework.UI
 		{
 			s_ModalStack.RemoveAll(c => c == null);
 			return s_ModalStack.Count != 0 ? s_ModalStack[s_ModalStack.Count - 1] : null;
-		}
-
-		public static bool HasModalInput()
-		{
-			return GetModalComponent() != null;
 		}
 	}
 }
