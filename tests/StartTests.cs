@@ -1,0 +1,37 @@
+using ColossalFramework;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// The start: a new city is loaded and the simulation runs through the engine's frames.
+/// </summary>
+public class StartTests
+{
+	[Fact]
+	public void NewCityRunsAndTheDateAdvances()
+	{
+		City.Load();
+		SimulationManager simulation = Singleton<SimulationManager>.instance;
+		Assert.True(Singleton<LoadingManager>.instance.m_loadingComplete);
+		Assert.NotNull(Singleton<DistrictManager>.instance.m_properties);
+		uint frame = simulation.m_currentFrameIndex;
+		System.DateTime date = simulation.m_currentGameTime;
+		City.Run(4096);
+		Assert.Equal(frame + 4096u, simulation.m_currentFrameIndex);
+		Assert.Equal(date.AddDays(1), simulation.m_currentGameTime);
+	}
+
+	[Fact]
+	public void QueuedActionRunsOnTheNextStep()
+	{
+		City.Load();
+		SimulationManager simulation = Singleton<SimulationManager>.instance;
+		bool ran = false;
+		ColossalFramework.Threading.AsyncAction action = simulation.AddAction(() => ran = true);
+		Assert.False(ran);
+		City.Run(1);
+		Assert.True(ran);
+		Assert.True(action.completed);
+	}
+}
