@@ -20,6 +20,10 @@ public static class Program
 		Console.WriteLine("Districts: " + districts.m_districtCount);
 		Console.WriteLine("Parks:     " + districts.m_parkCount);
 		Console.WriteLine("Buildings: " + Singleton<BuildingManager>.instance.m_buildingCount);
+		foreach (ISimulationManager manager in SimulationManager.GetManagers())
+		{
+			Console.WriteLine("Stepped:   " + manager.GetName() + " x" + manager.GetSimulationProfiler().m_stepCount);
+		}
 		return 0;
 	}
 }

@@ -154,10 +154,16 @@ public class ImmaterialResourceManager : Singleton<ImmaterialResourceManager>, I
 
 	public void SimulationStep(int subStep)
 	{
-		if (subStep == 0 || (Singleton<SimulationManager>.instance.m_currentFrameIndex & 255u) != 255u)
+		this.m_simulationProfiler.BeginStep();
+		if (subStep != 0 && (Singleton<SimulationManager>.instance.m_currentFrameIndex & 255u) == 255u)
 		{
-			return;
+			this.FinalizeResources();
 		}
+		this.m_simulationProfiler.EndStep();
+	}
+
+	private void FinalizeResources()
+	{
 		Array.Copy(this.m_localTempResources, this.m_localFinalResources, this.m_localTempResources.Length);
 		Array.Clear(this.m_localTempResources, 0, this.m_localTempResources.Length);
 		Array.Copy(this.m_globalTempResources, this.m_globalFinalResources, this.m_globalTempResources.Length);

@@ -17,9 +17,15 @@ public class StartTests
 		Assert.NotNull(Singleton<DistrictManager>.instance.m_properties);
 		uint frame = simulation.m_currentFrameIndex;
 		System.DateTime date = simulation.m_currentGameTime;
+		ISimulationManager district = Singleton<DistrictManager>.instance;
+		int steps = district.GetSimulationProfiler().m_stepCount;
 		City.Run(4096);
 		Assert.Equal(frame + 4096u, simulation.m_currentFrameIndex);
 		Assert.Equal(date.AddDays(1), simulation.m_currentGameTime);
+		Assert.Equal(steps + 4096, district.GetSimulationProfiler().m_stepCount);
+		Assert.Contains(Singleton<BuildingManager>.instance, SimulationManager.GetManagers());
+		Assert.Contains(Singleton<EventManager>.instance, SimulationManager.GetManagers());
+		Assert.Contains(Singleton<CoverageManager>.instance, SimulationManager.GetManagers());
 	}
 
 	[Fact]
