@@ -256,26 +256,26 @@ public class AcademicYearReportPanel : ToolsModifierControl
 	}
 
 	/// <summary>
-	/// Prev is disabled at year 1. Next is disabled once the oldest readable year is reached.
+	/// Next is disabled at year 1. Prev is disabled once the oldest readable year is reached.
 	/// </summary>
 	private void RefreshYearSelectionArrows()
 	{
 		if(m_yearIndex <= 1)
-		{
-			m_prevYear.isEnabled = false;
-		}
-		else
-		{
-			m_prevYear.isEnabled = true;
-		}
-
-		if(m_yearIndex >= GetOldestAvailableReportIndex())
 		{
 			m_nextYear.isEnabled = false;
 		}
 		else
 		{
 			m_nextYear.isEnabled = true;
+		}
+
+		if(m_yearIndex >= GetOldestAvailableReportIndex())
+		{
+			m_prevYear.isEnabled = false;
+		}
+		else
+		{
+			m_prevYear.isEnabled = true;
 		}
 
 		string monthYear = ((DistrictPark.AcademicYear)m_yearIndex).ToString();

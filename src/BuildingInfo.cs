@@ -57,11 +57,15 @@ public class BuildingInfo : PrefabInfo
 
 	public MilestoneInfo m_UnlockMilestone;
 
+	public string m_UICategory;
+
 	[NonSerialized]
 	public BuildingAI m_buildingAI;
 
 	[NonSerialized]
 	public BuildingInfoGen m_generatedInfo;
+
+	public override string category => this.m_UICategory;
 
 	public override void InitializePrefab()
 	{

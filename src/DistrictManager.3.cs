@@ -363,10 +363,11 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 
 	/// <summary>
 	/// Counts the policies of the Services, Taxation, CityPlanning, Special and Event groups that
-	/// are set in at least one district, the city included. Specialization and park policies are
-	/// left out, as the callers skip them.
+	/// are set in at least one district, the city included (specialization and park policies are
+	/// left out, as the callers skip them). When every one of them is in force at once, the
+	/// UniquePolicies achievement is unlocked, unless the city has achievements disabled.
 	/// </summary>
-	public int CheckUniquePolicies()
+	public void CheckUniquePolicies()
 	{
 		uint services = 0u;
 		uint taxation = 0u;
@@ -384,11 +385,21 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 				events |= (uint)m_districts.m_buffer[i].m_eventPolicies;
 			}
 		}
-		return System.Numerics.BitOperations.PopCount(services & ((1u << DistrictPolicies.SERVICE_POLICY_COUNT) - 1u))
+		int count = System.Numerics.BitOperations.PopCount(services & ((1u << DistrictPolicies.SERVICE_POLICY_COUNT) - 1u))
 			+ System.Numerics.BitOperations.PopCount(taxation & ((1u << DistrictPolicies.TAXATION_POLICY_COUNT) - 1u))
 			+ System.Numerics.BitOperations.PopCount(cityPlanning & ((1u << DistrictPolicies.CITYPLANNING_POLICY_COUNT) - 1u))
 			+ System.Numerics.BitOperations.PopCount(special & ((1u << DistrictPolicies.SPECIAL_POLICY_COUNT) - 1u))
 			+ System.Numerics.BitOperations.PopCount(events & ((1u << DistrictPolicies.EVENT_POLICY_COUNT) - 1u));
+		if (count == DistrictPolicies.SERVICE_POLICY_COUNT + DistrictPolicies.TAXATION_POLICY_COUNT + DistrictPolicies.CITYPLANNING_POLICY_COUNT + DistrictPolicies.SPECIAL_POLICY_COUNT + DistrictPolicies.EVENT_POLICY_COUNT && Singleton<SimulationManager>.instance.m_metaData.m_disableAchievements != SimulationMetaData.MetaBool.True)
+		{
+			ThreadHelper.dispatcher.Dispatch(delegate
+			{
+				if (!PlatformService.achievements["UniquePolicies"].achieved)
+				{
+					PlatformService.achievements["UniquePolicies"].Unlock();
+				}
+			});
+		}
 	}
 
 	/// <summary>

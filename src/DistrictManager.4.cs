@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using ColossalFramework;
 using ColossalFramework.Threading;
@@ -247,7 +248,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 	/// cell whose centre lies within radius of position (on the ground plane) is painted with area,
 	/// at full weight inside and fading out over one cell at the edge. Area 0 is the empty area, so
 	/// painting it erases. An area emptied by the stroke is released, and the overlay, the labels
-	/// and (for parks) the gates are refreshed.
+	/// and (for parks) the gates and the buildings whose park changed are refreshed.
 	/// </summary>
 	public void ApplyBrush(bool parks, Vector3 position, float radius, byte area)
 	{
@@ -259,6 +260,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		int minZ = Mathf.Max((int)((position.z - radius) / DISTRICTGRID_CELL_SIZE + 256f), 0);
 		int maxX = Mathf.Min((int)((position.x + radius) / DISTRICTGRID_CELL_SIZE + 256f), 511);
 		int maxZ = Mathf.Min((int)((position.z + radius) / DISTRICTGRID_CELL_SIZE + 256f), 511);
+		List<KeyValuePair<ushort, byte>> buildings = parks ? this.FindParkBuildings(minX, minZ, maxX, maxZ) : null;
 		bool modified = false;
 		for (int z = minZ; z <= maxZ; z++)
 		{
@@ -281,11 +283,48 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 				this.ParksAreaModified(minX, minZ, maxX, maxZ, true);
 				this.ParkNamesModified();
 				this.m_parkGateCheckNeeded = true;
+				this.ParkAreaChanged(buildings);
 			}
 			else
 			{
 				this.AreaModified(minX, minZ, maxX, maxZ, true);
 				this.NamesModified();
+			}
+		}
+	}
+
+	/// <summary>
+	/// The buildings standing on the cells of the rectangle, each with the park it is in.
+	/// </summary>
+	private List<KeyValuePair<ushort, byte>> FindParkBuildings(int minX, int minZ, int maxX, int maxZ)
+	{
+		List<KeyValuePair<ushort, byte>> result = new List<KeyValuePair<ushort, byte>>();
+		Building[] buildings = Singleton<BuildingManager>.instance.m_buildings.m_buffer;
+		for (int i = 1; i < buildings.Length; i++)
+		{
+			Vector3 position = buildings[i].m_position;
+			int x = Mathf.Clamp((int)(position.x / DISTRICTGRID_CELL_SIZE + 256f), 0, 511);
+			int z = Mathf.Clamp((int)(position.z / DISTRICTGRID_CELL_SIZE + 256f), 0, 511);
+			if ((buildings[i].m_flags & (Building.Flags.Created | Building.Flags.Deleted)) == Building.Flags.Created && x >= minX && x <= maxX && z >= minZ && z <= maxZ)
+			{
+				result.Add(new KeyValuePair<ushort, byte>((ushort)i, this.GetPark(position)));
+			}
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Tells each of the buildings found before a change of the park grid whose park changed.
+	/// </summary>
+	private void ParkAreaChanged(List<KeyValuePair<ushort, byte>> found)
+	{
+		Building[] buildings = Singleton<BuildingManager>.instance.m_buildings.m_buffer;
+		foreach (KeyValuePair<ushort, byte> item in found)
+		{
+			byte park = this.GetPark(buildings[item.Key].m_position);
+			if (park != item.Value)
+			{
+				buildings[item.Key].Info.m_buildingAI.ParkAreaChanged(item.Key, ref buildings[item.Key], item.Value, park);
 			}
 		}
 	}
@@ -404,6 +443,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 			return;
 		}
 		int extra = 0;
+		List<KeyValuePair<ushort, byte>> buildings = this.FindParkBuildings(0, 0, 511, 511);
 		for (int i = 0; i < this.m_parkGrid.Length; i++)
 		{
 			int index = DistrictManager.FindIndex(ref this.m_parkGrid[i], park);
@@ -421,6 +461,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 				}
 			}
 		}
+		this.ParkAreaChanged(buildings);
 		this.ReleaseParkImplementation(park, ref this.m_parks.m_buffer[(int)park]);
 		this.ParksAreaModified(0, 0, 511, 511, true);
 		this.ParkNamesModified();

@@ -348,12 +348,12 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
     }
 
     /// <summary>
-    /// Marks only the first campus with a main gate. Other marks are not cleared, and nothing
-    /// changes when no campus qualifies.
+    /// Marks only the first campus with a main gate that stays (not the one being removed). Other
+    /// marks are not cleared, and nothing changes when no campus qualifies.
     /// </summary>
     public void AssignNewMainCampus() {
         for(int i = 0; i < m_parks.m_buffer.Length; i++) {
-            if (m_parks.m_buffer[i].m_flags != DistrictPark.Flags.None && m_parks.m_buffer[i].IsCampus && m_parks.m_buffer[i].m_mainGate != 0) {
+            if (m_parks.m_buffer[i].m_flags != DistrictPark.Flags.None && m_parks.m_buffer[i].IsCampus && m_parks.m_buffer[i].m_mainGate != 0 && (Singleton<BuildingManager>.instance.m_buildings.m_buffer[m_parks.m_buffer[i].m_mainGate].m_flags & (Building.Flags.Created | Building.Flags.Deleted)) == Building.Flags.Created) {
                 m_parks.m_buffer[i].m_isMainCampus = true;
                 return;
             }

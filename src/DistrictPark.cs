@@ -1196,6 +1196,11 @@ public struct DistrictPark
         // Assumes the main gate's event is an academic year. The cast throws if the event's AI is
         // of another type.
         ushort evetNum = bm.m_buildings.m_buffer[m_mainGate].m_eventIndex;
+        // Between two years (none made yet, or the last one ended) no year runs.
+        if ((Singleton<EventManager>.instance.m_events.m_buffer[evetNum].m_flags & (EventData.Flags.Created | EventData.Flags.Completed)) != EventData.Flags.Created)
+        {
+            return 0f;
+        }
 
         // Get the year
         AcademicYearAI eventAI = (AcademicYearAI)Singleton<EventManager>.instance.m_events.m_buffer[evetNum].Info.m_eventAI;

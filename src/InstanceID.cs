@@ -11,6 +11,18 @@ public struct InstanceID
 
 	private uint m_id;
 
+	public uint RawData
+	{
+		get
+		{
+			return this.m_id;
+		}
+		set
+		{
+			this.m_id = value;
+		}
+	}
+
 	public bool IsEmpty
 	{
 		get

@@ -1,21 +1,93 @@
 using System.Collections.Generic;
 using ColossalFramework;
+using ColossalFramework.IO;
 using UnityEngine;
 
 /// <summary>
 /// What is known about an object by its InstanceID alone: the name the player gave it, and the
-/// group (e.g. a disaster) that it belongs to.
+/// group (e.g. a disaster) that it belongs to. The names are saved with the city.
 /// </summary>
-public class InstanceManager : Singleton<InstanceManager>
+public class InstanceManager : Singleton<InstanceManager>, ISimulationManager
 {
 	public class Group
 	{
 		public InstanceID m_ownerInstance;
 	}
 
+	public class Data : IDataContainer
+	{
+		public void Serialize(DataSerializer s)
+		{
+			Dictionary<InstanceID, string> names = Singleton<InstanceManager>.instance.m_names;
+			s.WriteUInt32((uint)names.Count);
+			foreach (KeyValuePair<InstanceID, string> name in names)
+			{
+				s.WriteUInt32(name.Key.RawData);
+				s.WriteUniqueString(name.Value);
+			}
+		}
+
+		public void Deserialize(DataSerializer s)
+		{
+			InstanceManager instance = Singleton<InstanceManager>.instance;
+			instance.m_names.Clear();
+			uint count = s.ReadUInt32();
+			for (uint i = 0u; i < count; i++)
+			{
+				InstanceID id = default(InstanceID);
+				id.RawData = s.ReadUInt32();
+				instance.SetName(id, s.ReadUniqueString());
+			}
+		}
+
+		public void AfterDeserialize(DataSerializer s)
+		{
+		}
+	}
+
+	private readonly ThreadProfiler m_simulationProfiler = new ThreadProfiler();
+
 	private readonly Dictionary<InstanceID, string> m_names = new Dictionary<InstanceID, string>();
 
 	private readonly Dictionary<InstanceID, Group> m_groups = new Dictionary<InstanceID, Group>();
+
+	private void Awake()
+	{
+		SimulationManager.RegisterManager(this);
+	}
+
+	public string GetName()
+	{
+		return base.gameObject.name;
+	}
+
+	public ThreadProfiler GetSimulationProfiler()
+	{
+		return this.m_simulationProfiler;
+	}
+
+	public void SimulationStep(int subStep)
+	{
+		this.m_simulationProfiler.BeginStep();
+		this.m_simulationProfiler.EndStep();
+	}
+
+	public void EarlyUpdateData()
+	{
+	}
+
+	public void UpdateData(SimulationManager.UpdateMode mode)
+	{
+	}
+
+	public void LateUpdateData(SimulationManager.UpdateMode mode)
+	{
+	}
+
+	public void GetData(FastList<IDataContainer> data)
+	{
+		data.Add(new Data());
+	}
 
 	public void ResetData()
 	{

@@ -186,6 +186,7 @@ public class PlayerBuildingAI : CommonBuildingAI
 				this.ManualDeactivation(buildingID, ref buildingData);
 			}
 			Singleton<BuildingManager>.instance.UpdateBuildingColors(buildingID);
+			Singleton<CoverageManager>.instance.CoverageUpdated(this.m_info.m_class.m_service, this.m_info.m_class.m_subService, this.m_info.m_class.m_level);
 		}
 		buildingData.SetFrameData(Singleton<SimulationManager>.instance.m_currentFrameIndex, frameData);
 	}

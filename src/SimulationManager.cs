@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using ColossalFramework;
+using ColossalFramework.IO;
 using ColossalFramework.Math;
 using ColossalFramework.Threading;
 using UnityEngine;
@@ -143,6 +145,59 @@ public class SimulationManager : Singleton<SimulationManager>
 			this.m_actions.Enqueue(task);
 		}
 		return task;
+	}
+
+	/// <summary>
+	/// The registered managers' save data, in the managers' order: what GetData hands over is
+	/// written and read back one container after another.
+	/// </summary>
+	public class Data : IDataContainer
+	{
+		private readonly FastList<IDataContainer> m_containers = new FastList<IDataContainer>();
+
+		public Data()
+		{
+			ISimulationManager[] managers = GetManagers();
+			for (int i = 0; i < managers.Length; i++)
+			{
+				managers[i].GetData(this.m_containers);
+			}
+		}
+
+		public void Serialize(DataSerializer s)
+		{
+			for (int i = 0; i < this.m_containers.m_size; i++)
+			{
+				this.m_containers.m_buffer[i].Serialize(s);
+			}
+		}
+
+		public void Deserialize(DataSerializer s)
+		{
+			Singleton<SimulationManager>.instance.m_metaData.m_dataFormatVersion = s.version;
+			for (int i = 0; i < this.m_containers.m_size; i++)
+			{
+				this.m_containers.m_buffer[i].Deserialize(s);
+			}
+		}
+
+		public void AfterDeserialize(DataSerializer s)
+		{
+			for (int i = 0; i < this.m_containers.m_size; i++)
+			{
+				this.m_containers.m_buffer[i].AfterDeserialize(s);
+			}
+		}
+	}
+
+	public void SaveData(Stream stream)
+	{
+		DataSerializer.Serialize(stream, DataSerializer.Mode.Memory, SimulationMetaData.DataFormatVersion, new Data());
+	}
+
+	public void LoadData(Stream stream)
+	{
+		DataSerializer.Deserialize<Data>(stream, DataSerializer.Mode.Memory);
 	}
 
 	/// <summary>

@@ -21,7 +21,8 @@ public class SimulationMetaData
 	public uint m_dataFormatVersion = DataFormatVersion;
 
 	/// <summary>
-	/// The save data version this build writes; DistrictManager reads older versions differently.
+	/// The save data version this build writes: the highest version that the readers check for, so
+	/// that they read every field written.
 	/// </summary>
-	public const uint DataFormatVersion = 110013u;
+	public const uint DataFormatVersion = 112031u;
 }

@@ -380,6 +380,21 @@ public class VarsitySportsArenaAI : MonumentAI
 		{
 			CreateMascot(buildingID, ref data);
 		}
+		// An active arena of a campus hosts a match of its sport whenever it has none.
+		if (data.m_eventIndex == 0 && (data.m_flags & Building.Flags.Active) != Building.Flags.None && park != 0 && instance.m_parks.m_buffer[park].IsCampus && instance.m_parks.m_buffer[park].m_parkType != DistrictPark.ParkType.GenericCampus)
+		{
+			for (uint i = 0u; i < PrefabCollection<EventInfo>.LoadedCount(); i++)
+			{
+				EventInfo info = PrefabCollection<EventInfo>.GetLoaded(i);
+				VarsitySportsMatchAI match = (info != null) ? info.m_eventAI as VarsitySportsMatchAI : null;
+				if (match != null && SupportEvents(info.m_type, info.m_group) && match.m_sport == DistrictPark.SportsToSportsIndex(m_sports))
+				{
+					ushort eventIndex;
+					Singleton<EventManager>.instance.CreateEvent(out eventIndex, buildingID, info);
+					break;
+				}
+			}
+		}
 	}
 
 	private void UpdateMascotColors(ushort buildingID, ref Building data, Color color)

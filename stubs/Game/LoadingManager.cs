@@ -1,7 +1,8 @@
-// Stand-in for the game's loading screen and level loader: runs the queued loading actions on its next frame; no scenes, no assets.
+// Stand-in for the game's loading screen and level loader: runs the queued loading actions on its next frame and loads a saved city from a stream; no scenes, no assets.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using ColossalFramework;
 using ICities;
 
@@ -41,12 +42,28 @@ public class LoadingManager : Singleton<LoadingManager>
 	}
 
 	/// <summary>
-	/// Loads a level: the queued loading actions first, then the simulation's data for the mode
+	/// Loads a level: the prefabs' references are checked and the render data made (queued), the
+	/// queued loading actions run, the saved city's data is read when one is given, then the
+	/// simulation's data for the mode
 	/// (a new city from a map, a saved city...); then the level counts as loaded.
 	/// </summary>
-	public void LoadLevel(SimulationManager.UpdateMode mode)
+	public void LoadLevel(SimulationManager.UpdateMode mode, Stream savedCity = null)
 	{
+		foreach (ISimulationManager manager in SimulationManager.GetManagers())
+		{
+			IRenderableManager renderable = manager as IRenderableManager;
+			if (renderable != null)
+			{
+				renderable.CheckReferences();
+				renderable.InitRenderData();
+			}
+		}
+		Singleton<PropManager>.instance.CheckReferences();
 		this.Update();
+		if (savedCity != null)
+		{
+			Singleton<SimulationManager>.instance.LoadData(savedCity);
+		}
 		Singleton<SimulationManager>.instance.UpdateData(mode);
 		this.m_loadingComplete = true;
 		if (this.m_levelLoaded != null)

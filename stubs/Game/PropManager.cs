@@ -1,4 +1,4 @@
-// Stand-in for the game's props: the prop buffer and its 270x270 grid of 64-unit cells, the shader ids of the prop atlas, and the placement effects; a new map has no props and nothing is drawn.
+// Stand-in for the game's props: the prop buffer and its 270x270 grid of 64-unit cells, the shader ids of the prop atlas, the placement effects and the prefabs' reference check; a new map has no props and nothing is drawn.
 using System.Collections;
 using ColossalFramework;
 using UnityEngine;
@@ -35,6 +35,34 @@ public class PropManager : SimulationManagerBase<PropManager, PropProperties>
 		ID_XYSMap = Shader.PropertyToID("_XYSMap");
 		ID_ACIMap = Shader.PropertyToID("_ACIMap");
 		ID_AtlasRect = Shader.PropertyToID("_AtlasRect");
+	}
+
+	/// <summary>
+	/// The prop prefabs find their variations, as a loading action.
+	/// </summary>
+	public override void CheckReferences()
+	{
+		Singleton<LoadingManager>.instance.QueueLoadingAction(CheckReferencesImpl());
+	}
+
+	private IEnumerator CheckReferencesImpl()
+	{
+		for (uint i = 0; i < PrefabCollection<PropInfo>.LoadedCount(); i++)
+		{
+			PropInfo info = PrefabCollection<PropInfo>.GetLoaded(i);
+			try
+			{
+				if ((object)info != null)
+				{
+					info.CheckReferences();
+				}
+			}
+			catch (PrefabException ex)
+			{
+				CODebugBase<LogChannel>.Error(LogChannel.Core, info.gameObject.name + ": " + ex.Message);
+			}
+		}
+		yield return 0;
 	}
 }
 

@@ -1,4 +1,4 @@
-// Stand-in for the game's renderer: camera data and overlay draw calls that draw nothing (no graphics device).
+// Stand-in for the game's renderer: camera data and each frame's overlay pass, whose draw calls draw nothing (no graphics device).
 using ColossalFramework;
 using ColossalFramework.Math;
 using UnityEngine;
@@ -27,6 +27,37 @@ public class RenderManager : Singleton<RenderManager>
 		get
 		{
 			return m_overlayEffect;
+		}
+	}
+
+	/// <summary>
+	/// The render and overlay passes of each frame, seen from the main camera: the notification
+	/// icons are buffered and each drawing manager updates its render data and makes its draw
+	/// calls (which draw nothing).
+	/// </summary>
+	private void LateUpdate()
+	{
+		CameraInfo cameraInfo = new CameraInfo();
+		Camera camera = Camera.main;
+		if (camera != null)
+		{
+			cameraInfo.m_position = camera.transform.position;
+			cameraInfo.m_right = camera.transform.rotation * Vector3.right;
+		}
+		if (Singleton<NotificationManager>.exists)
+		{
+			Singleton<NotificationManager>.instance.BeginRendering(cameraInfo);
+		}
+		foreach (ISimulationManager manager in SimulationManager.GetManagers())
+		{
+			IRenderableManager renderable = manager as IRenderableManager;
+			if (renderable != null)
+			{
+				renderable.BeginRendering(cameraInfo);
+				renderable.EndRendering(cameraInfo);
+				renderable.BeginOverlay(cameraInfo);
+				renderable.EndOverlay(cameraInfo);
+			}
 		}
 	}
 

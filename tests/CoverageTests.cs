@@ -1,0 +1,136 @@
+using ColossalFramework;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Coverage over a road laid in the square around (500, -500), and the info views' building highlights.
+/// </summary>
+public class CoverageTests
+{
+	internal static ushort Place(string prefab, Vector3 position)
+	{
+		ushort building;
+		Assert.True(Singleton<BuildingManager>.instance.CreateBuilding(out building, ref Singleton<SimulationManager>.instance.m_randomizer, PrefabCollection<BuildingInfo>.FindLoaded(prefab), position, 0f, 0, 0u));
+		return building;
+	}
+
+	// A straight road from x 320 to 680: 7 nodes, 6 segments.
+	private static ushort[] Road(float z, ushort[] segments)
+	{
+		NetManager net = Singleton<NetManager>.instance;
+		NetInfo road = PrefabCollection<NetInfo>.FindLoaded("Basic Road");
+		ushort[] nodes = new ushort[7];
+		for (int i = 0; i < 7; i++)
+		{
+			Assert.True(net.CreateNode(out nodes[i], road, new Vector3(320f + 60f * i, 0f, z)));
+			Assert.True(i == 0 || net.CreateSegment(out segments[i - 1], road, nodes[i - 1], nodes[i]));
+		}
+		return nodes;
+	}
+
+	[Fact]
+	public void CoverageSpreadsFromTheStationsOverTheRoad()
+	{
+		City.Load();
+		NetManager net = Singleton<NetManager>.instance;
+		ushort[] segments = new ushort[6];
+		ushort[] nodes = Road(-500f, segments);
+		// The lots' fronts lie on the road: the police station at its west end, the fire station at its east end.
+		ushort police = Place("Police Station", new Vector3(330f, 0f, -512f));
+		ushort fire = Place("Fire Station", new Vector3(670f, 0f, -512f));
+		CoverageManager coverage = Singleton<CoverageManager>.instance;
+		coverage.SetMode(ItemClass.Service.PoliceDepartment, ItemClass.SubService.None, ItemClass.Level.None, 200f, false);
+		Assert.True(coverage.WaitingForIt());
+		City.Run(257);
+		Assert.False(coverage.WaitingForIt());
+		NetNode[] node = net.m_nodes.m_buffer;
+		Assert.Equal(0, node[nodes[0]].m_coverage);
+		Assert.True(node[nodes[1]].m_coverage < node[nodes[3]].m_coverage && node[nodes[3]].m_coverage < node[nodes[5]].m_coverage);
+		Assert.Equal(255, node[nodes[6]].m_coverage);
+
+		coverage.SetMode(ItemClass.Service.FireDepartment, ItemClass.SubService.None, ItemClass.Level.None, 200f, false);
+		City.Run(1);
+		NetSegment[] segment = net.m_segments.m_buffer;
+		Assert.True(node[nodes[6]].m_coverage < node[nodes[1]].m_coverage);
+		Assert.True(segment[segments[5]].m_fireCoverage > segment[segments[2]].m_fireCoverage && segment[segments[2]].m_fireCoverage > 0);
+		Assert.Equal(0, segment[segments[0]].m_fireCoverage);
+		Assert.Equal(segment[segments[5]].m_fireCoverage, coverage.FindFireCoverage(new Vector3(640f, 0f, -520f)));
+		Assert.Equal(0, coverage.FindFireCoverage(new Vector3(500f, 0f, -650f)));
+
+		// A closed station reaches nothing once its own service's coverage is brought up to date.
+		Singleton<BuildingManager>.instance.ReleaseBuilding(fire);
+		coverage.CoverageUpdated(ItemClass.Service.PoliceDepartment, ItemClass.SubService.None, ItemClass.Level.None);
+		City.Run(1);
+		Assert.Equal(0, node[nodes[6]].m_coverage);
+		coverage.CoverageUpdated(ItemClass.Service.FireDepartment, ItemClass.SubService.None, ItemClass.Level.None);
+		City.Run(1);
+		Assert.Equal(255, node[nodes[6]].m_coverage);
+		Assert.Equal(0, segment[segments[5]].m_fireCoverage);
+		Singleton<BuildingManager>.instance.ReleaseBuilding(police);
+		coverage.SetMode(ItemClass.Service.None, ItemClass.SubService.None, ItemClass.Level.None, 0f, false);
+	}
+
+	[Fact]
+	public void PreviewedStationCoversTheRoadButLeavesTheFireRatings()
+	{
+		City.Load();
+		ushort[] segments = new ushort[6];
+		ushort[] nodes = Road(-580f, segments);
+		CoverageManager coverage = Singleton<CoverageManager>.instance;
+		coverage.SetMode(ItemClass.Service.FireDepartment, ItemClass.SubService.None, ItemClass.Level.None, 200f, false);
+		City.Run(1);
+		NetNode[] node = Singleton<NetManager>.instance.m_nodes.m_buffer;
+		Assert.Equal(255, node[nodes[0]].m_coverage);
+		coverage.SetBuilding(PrefabCollection<BuildingInfo>.FindLoaded("Fire Station"), new Vector3(330f, 0f, -592f), 0f, 0);
+		City.Run(1);
+		Assert.Equal(0, node[nodes[0]].m_coverage);
+		Assert.Equal(255, node[nodes[6]].m_coverage);
+		Assert.Equal(0, Singleton<NetManager>.instance.m_segments.m_buffer[segments[0]].m_fireCoverage);
+		coverage.SetBuilding(null, new Vector3(-1000000f, -1000000f, -1000000f), 0f, 0);
+		coverage.SetMode(ItemClass.Service.None, ItemClass.SubService.None, ItemClass.Level.None, 0f, false);
+	}
+
+	private static int OverlayCalls()
+	{
+		BuildingManager buildings = Singleton<BuildingManager>.instance;
+		int calls = buildings.m_drawCallData.m_overlayCalls;
+		City.Run(1);
+		return buildings.m_drawCallData.m_overlayCalls - calls;
+	}
+
+	[Fact]
+	public void CrimeViewHighlightsThePoliceBuildings()
+	{
+		City.Load();
+		InfoManager info = Singleton<InfoManager>.instance;
+		ushort police = Place("Police Station", new Vector3(400f, 0f, -650f));
+		ushort fire = Place("Fire Station", new Vector3(600f, 0f, -650f));
+		Assert.Equal(0, OverlayCalls());
+		info.SetCurrentMode(InfoManager.InfoMode.CrimeRate, InfoManager.SubInfoMode.Default);
+		int calls = OverlayCalls();
+		Assert.Equal(Singleton<BuildingManager>.instance.GetServiceBuildings(ItemClass.Service.PoliceDepartment).m_size, calls);
+		Singleton<BuildingManager>.instance.ReleaseBuilding(police);
+		Assert.Equal(calls - 1, OverlayCalls());
+		Singleton<BuildingManager>.instance.ReleaseBuilding(fire);
+		info.SetCurrentMode(InfoManager.InfoMode.None, InfoManager.SubInfoMode.Default);
+	}
+
+	[Fact]
+	public void EducationSubModesPickTheLevels()
+	{
+		City.Load();
+		InfoManager info = Singleton<InfoManager>.instance;
+		info.SetCurrentMode(InfoManager.InfoMode.Education, InfoManager.SubInfoMode.Default);
+		int calls = OverlayCalls();
+		ushort school = Place("Elementary School", new Vector3(500f, 0f, -350f));
+		Assert.Equal(calls + 1, OverlayCalls());
+		Material material = Singleton<BuildingManager>.instance.m_highlightMaterial;
+		Assert.Equal(new Vector4(24f, 0f, 24f, 0f), material.GetVector(Singleton<BuildingManager>.instance.ID_BuildingSize));
+		// The elementary level is not among the sub mode's levels.
+		info.SetCurrentMode(InfoManager.InfoMode.Education, InfoManager.SubInfoMode.WaterPower);
+		calls = OverlayCalls();
+		Singleton<BuildingManager>.instance.ReleaseBuilding(school);
+		Assert.Equal(calls, OverlayCalls());
+		info.SetCurrentMode(InfoManager.InfoMode.None, InfoManager.SubInfoMode.Default);
+	}
+}
