@@ -1,7 +1,6 @@
 // Stand-in for the framework's LocaleManager: finds the locale data files, loads the current language and tells listeners when it changes.
 //
-// The folder is $GAME_LOCALE_DIR, else the first "src/Locale" found walking up from the program's folder, then
-// from the working directory. Each "<id>.locale" file there is a supported language (ids sorted); "en" (or the
+// The folder is $GAME_LOCALE_DIR, else "Locale" in the program's folder, where the build copies src/Locale. Each "<id>.locale" file there is a supported language (ids sorted); "en" (or the
 // first one) is loaded on first use. See Locale.cs for the file format.
 using System;
 using System.Collections.Generic;
@@ -64,18 +63,8 @@ namespace ColossalFramework.Globalization
 			{
 				return folder;
 			}
-			foreach (string start in new string[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
-			{
-				for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
-				{
-					string candidate = Path.Combine(dir.FullName, "src", "Locale");
-					if (Directory.Exists(candidate))
-					{
-						return candidate;
-					}
-				}
-			}
-			return null;
+			folder = Path.Combine(AppContext.BaseDirectory, "Locale");
+			return Directory.Exists(folder) ? folder : null;
 		}
 
 		private static CultureInfo Culture(string id)
