@@ -44,7 +44,7 @@ public class DistrictTests
 		FastList<ushort> buildings = Singleton<BuildingManager>.instance.GetServiceBuildings(tool.m_prefab.m_class.m_service);
 		int count = buildings.m_size;
 		Click(tool, position);
-		Assert.True(count + 1 == buildings.m_size, tool.GetErrors().ToString() + " " + Singleton<SimulationManager>.instance.SimulationPaused + " " + Singleton<EconomyManager>.instance.m_cashAmount);
+		Assert.True(count + 1 == buildings.m_size, tool.GetErrors().ToString());
 		return buildings.m_buffer[count];
 	}
 
@@ -182,6 +182,7 @@ public class DistrictTests
 	public void CityFiguresComeFromTheBuildings()
 	{
 		City.Load();
+		long cash = Singleton<EconomyManager>.instance.m_cashAmount;
 		DistrictManager manager = Singleton<DistrictManager>.instance;
 		byte district;
 		Assert.True(manager.CreateDistrict(out district));
@@ -207,5 +208,6 @@ public class DistrictTests
 		Click(Tool(DistrictTool.Layer.Districts, DistrictTool.Mode.Erase, 0), new Vector3(-600f, 0f, -600f));
 		UIView.Find<UITabstrip>("DistrictOptionPanel").selectedIndex = 1;
 		ToolsModifierControl.SetTool<DefaultTool>();
+		Singleton<EconomyManager>.instance.m_cashAmount = cash;
 	}
 }

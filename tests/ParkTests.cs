@@ -45,6 +45,7 @@ public class ParkTests
 	public void ParkIsTypedByItsGateAndLevelsUp()
 	{
 		City.Load();
+		long cash = Singleton<EconomyManager>.instance.m_cashAmount;
 		DistrictManager manager = Singleton<DistrictManager>.instance;
 		BuildingManager buildingManager = Singleton<BuildingManager>.instance;
 		ManualMilestone[] milestones = manager.m_properties.m_parkProperties.m_parkLevelMilestones;
@@ -99,12 +100,14 @@ public class ParkTests
 		buildingManager.ReleaseBuilding(gate);
 		buildingManager.ReleaseBuilding(outside);
 		ToolsModifierControl.SetTool<DefaultTool>();
+		Singleton<EconomyManager>.instance.m_cashAmount = cash;
 	}
 
 	[Fact]
 	public void IndustryAreaProducesAndLevelsUp()
 	{
 		City.Load();
+		long cash = Singleton<EconomyManager>.instance.m_cashAmount;
 		DistrictManager manager = Singleton<DistrictManager>.instance;
 		BuildingManager buildingManager = Singleton<BuildingManager>.instance;
 		byte park;
@@ -140,5 +143,6 @@ public class ParkTests
 		Assert.Equal(DistrictPark.Flags.None, area.m_flags);
 		UIView.Find<UITabstrip>("DistrictOptionPanel").selectedIndex = 1;
 		ToolsModifierControl.SetTool<DefaultTool>();
+		Singleton<EconomyManager>.instance.m_cashAmount = cash;
 	}
 }
