@@ -9,6 +9,12 @@ public class MainCampusBuildingAI : PlayerBuildingAI
 {
 	public DistrictPark.ParkType m_campusType;
 
+	public override void CreateBuilding(ushort buildingID, ref Building data)
+	{
+		base.CreateBuilding(buildingID, ref data);
+		Singleton<SimulationManager>.instance.AddAction(Singleton<DistrictManager>.instance.CheckParkGates);
+	}
+
 	public override void SimulationStep(ushort buildingID, ref Building data)
 	{
 		base.SimulationStep(buildingID, ref data);
@@ -53,5 +59,6 @@ public class MainCampusBuildingAI : PlayerBuildingAI
 			eventManager.m_events.m_buffer[eventIndex].Info.m_eventAI.SimulationStep(eventIndex, ref eventManager.m_events.m_buffer[eventIndex]);
 		}
 		base.ReleaseBuilding(buildingID, ref data);
+		Singleton<SimulationManager>.instance.AddAction(Singleton<DistrictManager>.instance.CheckParkGates);
 	}
 }
