@@ -39,7 +39,7 @@ public class MilestoneInfo
 	{
 		ProgressInfo progress = default(ProgressInfo);
 		progress.m_passed = this.IsPassed();
-		progress.m_description = Locale.Get("MILESTONE_DESC", this.m_name);
+		progress.m_description = StringUtils.SafeFormat(Locale.Get("MILESTONE_DESC"), this.m_name);
 		progress.m_current = progress.m_passed ? 1 : 0;
 		progress.m_target = 1;
 		progress.m_progress = progress.m_passed ? 1f : 0f;
