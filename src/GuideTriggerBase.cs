@@ -12,14 +12,6 @@ public abstract class GuideTriggerBase : IDataContainer
 
 	public int m_displayCount;
 
-	public bool IsActive
-	{
-		get
-		{
-			return this.m_guideInfo != null;
-		}
-	}
-
 	protected bool Activate(GuideInfo guideInfo)
 	{
 		if (this.m_disabled || guideInfo == null)

@@ -3,8 +3,6 @@
 /// </summary>
 public struct InstanceID
 {
-	private const uint OBJECT_TYPE = 0xFF000000u;
-
 	private const uint OBJECT_INDEX = 0x00FFFFFFu;
 
 	public static InstanceID Empty = default(InstanceID);

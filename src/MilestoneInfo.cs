@@ -12,8 +12,6 @@ public class MilestoneInfo
 	{
 		public string m_description;
 
-		public string m_prefix;
-
 		public long m_current;
 
 		public long m_target;

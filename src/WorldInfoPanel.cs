@@ -15,11 +15,6 @@ public abstract class WorldInfoPanel : ToolsModifierControl
 
 	protected Vector3 m_WorldMousePosition;
 
-	public InstanceID GetCurrentInstanceID()
-	{
-		return m_InstanceID;
-	}
-
 	protected virtual void Start()
 	{
 		if (!m_Panels.Contains(this))

@@ -8,11 +8,6 @@ public class ThreadProfiler
 
 	public int m_stepCount;
 
-	public System.TimeSpan totalTime
-	{
-		get { return m_watch.Elapsed; }
-	}
-
 	public void BeginStep()
 	{
 		m_watch.Start();

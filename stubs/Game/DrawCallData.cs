@@ -3,9 +3,5 @@ public class DrawCallData
 {
 	public int m_defaultCalls;
 
-	public int m_lodCalls;
-
-	public int m_batchedCalls;
-
 	public int m_overlayCalls;
 }

@@ -1,5 +1,4 @@
-// Stand-in for the game's chirper message prefab: a message id only.
+// Stand-in for the game's chirper message prefab: the chirper stand-in sends no prefab messages.
 public class MessageInfo
 {
-	public string m_messageID;
 }

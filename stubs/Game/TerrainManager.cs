@@ -64,15 +64,8 @@ public class TerrainProperties : MonoBehaviour
 }
 
 /// <summary>
-/// A changed rectangle of the terrain, in terrain cells.
+/// A changed rectangle of the terrain; the flat map never changes, so none is ever made.
 /// </summary>
 public class TerrainArea
 {
-	public int m_minX;
-
-	public int m_minZ;
-
-	public int m_maxX;
-
-	public int m_maxZ;
 }

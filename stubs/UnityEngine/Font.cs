@@ -1,6 +1,5 @@
-// Stand-in for the engine's Font: a font asset whose glyph texture "rebuilds" (raising textureRebuilt) when new characters are requested.
+// Stand-in for the engine's Font: a font asset; with no renderer its glyph texture is never rebuilt.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -14,21 +13,8 @@ namespace UnityEngine
 
 	public sealed class Font : Object
 	{
-		private readonly HashSet<char> m_characters = new HashSet<char>();
-
+#pragma warning disable 67
 		public static event Action<Font> textureRebuilt;
-
-		public void RequestCharactersInTexture(string characters, int size, FontStyle style)
-		{
-			bool added = false;
-			foreach (char c in characters)
-			{
-				added |= m_characters.Add(c);
-			}
-			if (added && textureRebuilt != null)
-			{
-				textureRebuilt(this);
-			}
-		}
+#pragma warning restore 67
 	}
 }

@@ -13,8 +13,6 @@ namespace UnityEngine
 
 		private Dictionary<int, Texture> m_textures = new Dictionary<int, Texture>();
 
-		private Dictionary<string, string> m_tags = new Dictionary<string, string>();
-
 		private List<string> m_keywords = new List<string>();
 
 		private int m_renderQueue = -1;
@@ -64,7 +62,6 @@ namespace UnityEngine
 			m_floats = new Dictionary<int, float>(source.m_floats);
 			m_vectors = new Dictionary<int, Vector4>(source.m_vectors);
 			m_textures = new Dictionary<int, Texture>(source.m_textures);
-			m_tags = new Dictionary<string, string>(source.m_tags);
 			m_keywords = new List<string>(source.m_keywords);
 		}
 
@@ -111,20 +108,10 @@ namespace UnityEngine
 
 		public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
 
-		public void SetOverrideTag(string tag, string value)
-		{
-			m_tags[tag] = value;
-		}
-
+		// The tags come from the shader's code, and no shader is compiled here.
 		public string GetTag(string tag, bool searchFallbacks)
 		{
-			return GetTag(tag, searchFallbacks, string.Empty);
-		}
-
-		public string GetTag(string tag, bool searchFallbacks, string defaultValue)
-		{
-			string value;
-			return m_tags.TryGetValue(tag, out value) ? value : defaultValue;
+			return string.Empty;
 		}
 
 		public void EnableKeyword(string keyword)

@@ -33,16 +33,6 @@ namespace UnityEngine
 			return (Color[])m_pixels.Clone();
 		}
 
-		public Color32[] GetPixels32()
-		{
-			Color32[] colors = new Color32[m_pixels.Length];
-			for (int i = 0; i < colors.Length; i++)
-			{
-				colors[i] = m_pixels[i];
-			}
-			return colors;
-		}
-
 		public void SetPixels32(Color32[] colors)
 		{
 			CheckLength(colors.Length);

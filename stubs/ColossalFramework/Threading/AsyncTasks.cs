@@ -15,11 +15,6 @@ namespace ColossalFramework.Threading
 
 		public bool failed { get; private set; }
 
-		public bool completedOrFailed
-		{
-			get { return completed || failed; }
-		}
-
 		public void Execute()
 		{
 			if (isExecuted)

@@ -49,16 +49,6 @@ namespace ColossalFramework.UI
 
 		public string disabledFgSprite { get; set; }
 
-		public string normalBgSprite { get; set; }
-
-		public string focusedBgSprite { get; set; }
-
-		public string hoveredBgSprite { get; set; }
-
-		public string pressedBgSprite { get; set; }
-
-		public string disabledBgSprite { get; set; }
-
 		public Color32 focusedColor { get; set; } = new Color32(255, 255, 255, 255);
 
 		public Color32 hoveredColor { get; set; } = new Color32(255, 255, 255, 255);

@@ -132,8 +132,6 @@ namespace ColossalFramework.UI
 
 		public UIPivotPoint pivot { get; set; }
 
-		public UIAnchorStyle anchor { get; set; } = UIAnchorStyle.Top | UIAnchorStyle.Left;
-
 		public Vector2 arbitraryPivotOffset { get; set; }
 
 		// Index among the siblings; setting it moves the component to that place.
@@ -185,8 +183,6 @@ namespace ColossalFramework.UI
 		public UITooltipAnchor tooltipAnchor { get; set; }
 
 		public object objectUserData { get; set; }
-
-		public string stringUserData { get; set; }
 
 		public T AddUIComponent<T>() where T : UIComponent
 		{
@@ -347,10 +343,6 @@ namespace ColossalFramework.UI
 
 		// Nothing is drawn, so there is nothing to rebuild.
 		public void Invalidate()
-		{
-		}
-
-		public void RefreshTooltip()
 		{
 		}
 

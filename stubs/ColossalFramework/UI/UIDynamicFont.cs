@@ -33,20 +33,9 @@ namespace ColossalFramework.UI
 			}
 		}
 
-		private readonly HashSet<char> m_RequestedCharacters = new HashSet<char>();
-
-		// Glyphs asked for so far (the engine font would render them into its texture).
-		public int requestedCharacterCount
-		{
-			get { return m_RequestedCharacters.Count; }
-		}
-
+		// The glyphs would be rendered into the font's texture; there is no renderer.
 		public void AddCharacterRequest(string characters, int fontSize, FontStyle style)
 		{
-			if (characters != null)
-			{
-				m_RequestedCharacters.UnionWith(characters);
-			}
 		}
 
 		public override UIFontRenderer ObtainRenderer()

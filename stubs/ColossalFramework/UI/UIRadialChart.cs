@@ -19,11 +19,6 @@ namespace ColossalFramework.UI
 
 		private readonly List<SliceSettings> m_Slices = new List<SliceSettings>();
 
-		public int sliceCount
-		{
-			get { return m_Slices.Count; }
-		}
-
 		// The layout's slices are not written: a slice asked for is made and kept.
 		public SliceSettings GetSlice(int index)
 		{
