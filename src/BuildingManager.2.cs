@@ -208,10 +208,17 @@ public partial class BuildingManager
 	}
 
 	/// <summary>
-	/// The problem icons are drawn from m_problems by the renderer; nothing is kept here.
+	/// The problem icons are drawn from m_problems by the renderer; the problems that went away pop off the building's icon.
 	/// </summary>
 	public void UpdateNotifications(ushort building, Notification.Problem oldProblems, Notification.Problem newProblems)
 	{
+		Notification.Problem removed = Notification.RemoveProblems(oldProblems, newProblems);
+		if (removed != Notification.Problem.None)
+		{
+			Vector3 position = this.m_buildings.m_buffer[(int)building].m_position;
+			position.y += this.m_buildings.m_buffer[(int)building].Info.m_size.y;
+			Singleton<NotificationManager>.instance.AddEvent(NotificationEvent.Type.NotificationRemoval, removed, position, 1f);
+		}
 	}
 
 	public void UpdateBuildingColors(ushort building)

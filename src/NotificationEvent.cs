@@ -78,10 +78,11 @@ public struct NotificationEvent {
 						bufferedItem.m_regionIndex = 51;
 					}
 					NotificationManager instance = Singleton<NotificationManager>.instance;
+					Int32 regionBase = bufferedItem.m_regionIndex;
 					// Queues one item for each set bit among the low 51 problem flags.
 					for (Int32 i = 0; i < 51; i++) {
 						if ((this.m_problems & (Notification.Problem)(1L << i)) != Notification.Problem.None) {
-							bufferedItem.m_regionIndex += i;
+							bufferedItem.m_regionIndex = regionBase + i;
 							instance.m_bufferedItems.Add(bufferedItem);
 						}
 					}

@@ -44,6 +44,14 @@ public class NotificationManager : Singleton<NotificationManager>
 		}
 	}
 
+	public void AddEvent(NotificationEvent.Type type, Notification.Problem problems, Vector3 position, float scale)
+	{
+		lock (this.m_events)
+		{
+			this.m_events.Add(new NotificationEvent(type, problems, position, scale));
+		}
+	}
+
 	/// <summary>
 	/// Advances every event by the frame's time and drops those whose time is over.
 	/// </summary>

@@ -64,14 +64,34 @@ public class PrefabTests
 		NotificationManager notifications = Singleton<NotificationManager>.instance;
 		ushort building = CoverageTests.Place("Museum", new Vector3(350f, 0f, -350f));
 		Vector3 position = Singleton<BuildingManager>.instance.m_buildings.m_buffer[building].m_position;
-		int count = notifications.m_events.m_size;
 		notifications.AddEvent(NotificationEvent.Type.LevelUp, position, 1f);
 		City.Run(1);
 		float y = Icon(position).m_position.y;
 		City.Run(30);
 		Assert.True(Icon(position).m_position.y > y);
 		City.Run(90);
-		Assert.Equal(count, notifications.m_events.m_size);
+		Assert.Throws<Xunit.Sdk.XunitException>(() => Icon(position));
+		Singleton<BuildingManager>.instance.ReleaseBuilding(building);
+	}
+
+	[Fact]
+	public void RemovedProblemsPopOffEachInItsOwnIcon()
+	{
+		City.Load();
+		ushort building = CoverageTests.Place("Museum", new Vector3(350f, 0f, -300f));
+		Vector3 position = Singleton<BuildingManager>.instance.m_buildings.m_buffer[building].m_position;
+		Singleton<BuildingManager>.instance.UpdateNotifications(building, Notification.Problem.Water | Notification.Problem.Sewage, Notification.Problem.None);
+		City.Run(1);
+		System.Collections.Generic.List<int> regions = new System.Collections.Generic.List<int>();
+		FastList<NotificationManager.BufferedItem> items = Singleton<NotificationManager>.instance.m_bufferedItems;
+		for (int i = 0; i < items.m_size; i++)
+		{
+			if (items.m_buffer[i].m_position.x == position.x && items.m_buffer[i].m_position.z == position.z)
+			{
+				regions.Add(items.m_buffer[i].m_regionIndex);
+			}
+		}
+		Assert.Equal(new int[] { 1, 2 }, regions);
 		Singleton<BuildingManager>.instance.ReleaseBuilding(building);
 	}
 
