@@ -194,7 +194,7 @@ public class VarsitySportsArenaAI : MonumentAI
 		// move into a qualifying campus re-adds the arena.
 		if (park != m_previousArea)
 		{
-			instance.RemoveParkBuilding(park, m_info, instance.m_parks.m_buffer[park].m_parkType);
+			instance.RemoveParkBuilding(m_previousArea, m_info, instance.m_parks.m_buffer[m_previousArea].m_parkType);
 			RemoveArenaFromArea(m_previousArea, buildingID);
 			if (park != 0 && instance.m_parks.m_buffer[park].IsCampus && instance.m_parks.m_buffer[park].m_parkType != DistrictPark.ParkType.GenericCampus)
 			{

@@ -49,6 +49,28 @@ public class VarsityTests
 	}
 
 	[Fact]
+	public void MovedArenaLeavesItsOldCampusForItsNewOne()
+	{
+		City.Load();
+		DistrictManager dm = Singleton<DistrictManager>.instance;
+		ushort adminA;
+		ushort adminB;
+		byte parkA = CampusTests.Campus(380f, 620f, out adminA);
+		byte parkB = CampusTests.Campus(620f, 380f, out adminB);
+		City.Run(2);
+		ushort arena = CampusTests.Build("Basketball Arena", 400f, 640f);
+		BuildingInfo info = Singleton<BuildingManager>.instance.m_buildings.m_buffer[arena].Info;
+		Assert.Equal(1, dm.GetParkBuildingCount(parkA, info));
+		Singleton<BuildingManager>.instance.RelocateBuilding(arena, new Vector3(640f, 0f, 400f), 0f);
+		Assert.Equal(0, dm.GetParkBuildingCount(parkA, info));
+		Assert.Equal(1, dm.GetParkBuildingCount(parkB, info));
+		Assert.Equal(0, dm.m_parks.m_buffer[parkA].GetArenasCount());
+		Assert.Equal(1, dm.m_parks.m_buffer[parkB].GetArenasCount());
+		CampusTests.Remove(parkA, adminA);
+		CampusTests.Remove(parkB, adminB, arena);
+	}
+
+	[Fact]
 	public void ArenaHostsMatchesWrittenToTheLedgerAndThePanel()
 	{
 		City.Load();
