@@ -13,7 +13,7 @@ public class CampusTests
 	{
 		ushort building;
 		Randomizer r = new Randomizer(1);
-		Singleton<BuildingManager>.instance.CreateBuilding(out building, ref r, PrefabCollection<BuildingInfo>.FindLoaded(name), new Vector3(x, 0f, z), 0f, 0, 0u);
+		Assert.True(Singleton<BuildingManager>.instance.CreateBuilding(out building, ref r, PrefabCollection<BuildingInfo>.FindLoaded(name), new Vector3(x, 0f, z), 0f, 0, 0u));
 		return building;
 	}
 

@@ -7,13 +7,6 @@ using Xunit;
 /// </summary>
 public class CoverageTests
 {
-	internal static ushort Place(string prefab, Vector3 position)
-	{
-		ushort building;
-		Assert.True(Singleton<BuildingManager>.instance.CreateBuilding(out building, ref Singleton<SimulationManager>.instance.m_randomizer, PrefabCollection<BuildingInfo>.FindLoaded(prefab), position, 0f, 0, 0u));
-		return building;
-	}
-
 	// A straight road from x 320 to 680: 7 nodes, 6 segments.
 	private static ushort[] Road(float z, ushort[] segments)
 	{
@@ -36,8 +29,8 @@ public class CoverageTests
 		ushort[] segments = new ushort[6];
 		ushort[] nodes = Road(-500f, segments);
 		// The lots' fronts lie on the road: the police station at its west end, the fire station at its east end.
-		ushort police = Place("Police Station", new Vector3(330f, 0f, -512f));
-		ushort fire = Place("Fire Station", new Vector3(670f, 0f, -512f));
+		ushort police = CampusTests.Build("Police Station", 330f, -512f);
+		ushort fire = CampusTests.Build("Fire Station", 670f, -512f);
 		CoverageManager coverage = Singleton<CoverageManager>.instance;
 		coverage.SetMode(ItemClass.Service.PoliceDepartment, ItemClass.SubService.None, ItemClass.Level.None, 200f, false);
 		Assert.True(coverage.WaitingForIt());
@@ -103,8 +96,8 @@ public class CoverageTests
 	{
 		City.Load();
 		InfoManager info = Singleton<InfoManager>.instance;
-		ushort police = Place("Police Station", new Vector3(400f, 0f, -650f));
-		ushort fire = Place("Fire Station", new Vector3(600f, 0f, -650f));
+		ushort police = CampusTests.Build("Police Station", 400f, -650f);
+		ushort fire = CampusTests.Build("Fire Station", 600f, -650f);
 		Assert.Equal(0, OverlayCalls());
 		info.SetCurrentMode(InfoManager.InfoMode.CrimeRate, InfoManager.SubInfoMode.Default);
 		int calls = OverlayCalls();
@@ -122,7 +115,7 @@ public class CoverageTests
 		InfoManager info = Singleton<InfoManager>.instance;
 		info.SetCurrentMode(InfoManager.InfoMode.Education, InfoManager.SubInfoMode.Default);
 		int calls = OverlayCalls();
-		ushort school = Place("Elementary School", new Vector3(500f, 0f, -350f));
+		ushort school = CampusTests.Build("Elementary School", 500f, -350f);
 		Assert.Equal(calls + 1, OverlayCalls());
 		Material material = Singleton<BuildingManager>.instance.m_highlightMaterial;
 		Assert.Equal(new Vector4(24f, 0f, 24f, 0f), material.GetVector(Singleton<BuildingManager>.instance.ID_BuildingSize));

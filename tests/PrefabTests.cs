@@ -23,7 +23,7 @@ public class PrefabTests
 	{
 		City.Load();
 		EventManager events = Singleton<EventManager>.instance;
-		ushort building = CoverageTests.Place("Stadium", new Vector3(650f, 0f, -350f));
+		ushort building = CampusTests.Build("Stadium", 650f, -350f);
 		ushort first;
 		ushort second;
 		Assert.True(events.CreateEvent(out first, building, PrefabCollection<EventInfo>.FindLoaded("Basketball Match")));
@@ -62,7 +62,7 @@ public class PrefabTests
 	{
 		City.Load();
 		NotificationManager notifications = Singleton<NotificationManager>.instance;
-		ushort building = CoverageTests.Place("Museum", new Vector3(350f, 0f, -350f));
+		ushort building = CampusTests.Build("Museum", 350f, -350f);
 		Vector3 position = Singleton<BuildingManager>.instance.m_buildings.m_buffer[building].m_position;
 		notifications.AddEvent(NotificationEvent.Type.LevelUp, position, 1f);
 		City.Run(1);
@@ -78,7 +78,7 @@ public class PrefabTests
 	public void RemovedProblemsPopOffEachInItsOwnIcon()
 	{
 		City.Load();
-		ushort building = CoverageTests.Place("Museum", new Vector3(350f, 0f, -300f));
+		ushort building = CampusTests.Build("Museum", 350f, -300f);
 		Vector3 position = Singleton<BuildingManager>.instance.m_buildings.m_buffer[building].m_position;
 		Singleton<BuildingManager>.instance.UpdateNotifications(building, Notification.Problem.Water | Notification.Problem.Sewage, Notification.Problem.None);
 		City.Run(1);

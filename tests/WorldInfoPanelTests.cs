@@ -10,21 +10,13 @@ using Xunit;
 /// </summary>
 public class WorldInfoPanelTests
 {
-	private static ushort Build(string prefab, float x, float z)
-	{
-		SimulationManager simulation = Singleton<SimulationManager>.instance;
-		ushort building;
-		Assert.True(Singleton<BuildingManager>.instance.CreateBuilding(out building, ref simulation.m_randomizer, PrefabCollection<BuildingInfo>.FindLoaded(prefab), new Vector3(x, 0f, z), 0f, 0, simulation.m_currentBuildIndex++));
-		return building;
-	}
-
 	[Fact]
 	public void VenuePanelSwitchesTogglesPolicyRebuildsAndRelocates()
 	{
 		City.Load();
 		BuildingManager buildings = Singleton<BuildingManager>.instance;
 		EconomyManager economy = Singleton<EconomyManager>.instance;
-		ushort stadium = Build("Stadium", 0f, 500f);
+		ushort stadium = CampusTests.Build("Stadium", 0f, 500f);
 		InstanceID id = default(InstanceID);
 		id.Building = stadium;
 		WorldInfoPanel.Show<VenueWorldInfoPanel>(Vector3.zero, id);
@@ -93,8 +85,8 @@ public class WorldInfoPanelTests
 	{
 		City.Load();
 		CitizenManager citizens = Singleton<CitizenManager>.instance;
-		ushort school = Build("Elementary School", 100f, 500f);
-		ushort station = Build("Police Station", -100f, 500f);
+		ushort school = CampusTests.Build("Elementary School", 100f, 500f);
+		ushort station = CampusTests.Build("Police Station", -100f, 500f);
 		Randomizer r = new Randomizer(7);
 		uint citizen;
 		Assert.True(citizens.CreateCitizen(out citizen, 120, 0, ref r));
