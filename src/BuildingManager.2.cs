@@ -104,7 +104,8 @@ public partial class BuildingManager
 	}
 
 	/// <summary>
-	/// Releases the building and the sub-buildings chained under it.
+	/// Releases the building and the sub-buildings chained under it. Its events are called off
+	/// first, while the building's place is still known to them.
 	/// </summary>
 	public void ReleaseBuilding(ushort building)
 	{
@@ -113,6 +114,15 @@ public partial class BuildingManager
 			return;
 		}
 		this.m_buildings.m_buffer[(int)building].m_flags |= Building.Flags.Deleted;
+		EventManager eventManager = Singleton<EventManager>.instance;
+		for (ushort eventIndex = this.m_buildings.m_buffer[(int)building].m_eventIndex; eventIndex != 0; eventIndex = this.m_buildings.m_buffer[(int)building].m_eventIndex)
+		{
+			eventManager.m_events.m_buffer[eventIndex].Info.m_eventAI.SimulationStep(eventIndex, ref eventManager.m_events.m_buffer[eventIndex]);
+			if (this.m_buildings.m_buffer[(int)building].m_eventIndex == eventIndex)
+			{
+				break;
+			}
+		}
 		BuildingInfo info = this.m_buildings.m_buffer[(int)building].Info;
 		info.m_buildingAI.ReleaseBuilding(building, ref this.m_buildings.m_buffer[(int)building]);
 		this.GetServiceBuildings(info.m_class.m_service).Remove(building);

@@ -46,18 +46,8 @@ public class MainCampusBuildingAI : PlayerBuildingAI
 		}
 	}
 
-	/// <summary>
-	/// The building's year is called off while its place is still known, so that its campus hands
-	/// the main campus on.
-	/// </summary>
 	public override void ReleaseBuilding(ushort buildingID, ref Building data)
 	{
-		EventManager eventManager = Singleton<EventManager>.instance;
-		ushort eventIndex = data.m_eventIndex;
-		if (eventIndex != 0)
-		{
-			eventManager.m_events.m_buffer[eventIndex].Info.m_eventAI.SimulationStep(eventIndex, ref eventManager.m_events.m_buffer[eventIndex]);
-		}
 		base.ReleaseBuilding(buildingID, ref data);
 		Singleton<SimulationManager>.instance.AddAction(Singleton<DistrictManager>.instance.CheckParkGates);
 	}
