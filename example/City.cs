@@ -50,6 +50,7 @@ public static class City
 		_ = Singleton<NotificationManager>.instance;
 		_ = Singleton<RenderManager>.instance;
 		_ = Singleton<TerrainManager>.instance;
+		_ = Singleton<WeatherManager>.instance;
 		_ = Singleton<NetManager>.instance;
 		_ = Singleton<PropManager>.instance;
 		_ = Singleton<GuideManager>.instance;

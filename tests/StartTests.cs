@@ -1,7 +1,22 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
 using ColossalFramework;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// The tests keep their settings in a fresh folder of their own, so no earlier run's saved values decide a result.
+/// </summary>
+internal static class FreshSettings
+{
+	[ModuleInitializer]
+	internal static void Use()
+	{
+		Environment.SetEnvironmentVariable("GAME_SETTINGS_DIR", Directory.CreateTempSubdirectory("GameSettings").FullName);
+	}
+}
 
 /// <summary>
 /// The start: a new city is loaded and the simulation runs through the engine's frames.
