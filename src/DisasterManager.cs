@@ -35,6 +35,17 @@ public class DisasterManager : SimulationManagerBase<DisasterManager, DisasterPr
 	}
 
 	/// <summary>
+	/// Takes the saved gameplay options: the random disasters' probability while they are on (zero
+	/// while off), and fire spread.
+	/// </summary>
+	public override void UpdateData(SimulationManager.UpdateMode mode)
+	{
+		base.UpdateData(mode);
+		m_randomDisastersProbability = new SavedBool(Settings.randomDisastersEnabled, Settings.gameSettingsFile, DefaultSettings.randomDisastersEnabled) ? new SavedFloat(Settings.randomDisastersProbability, Settings.gameSettingsFile, DefaultSettings.randomDisastersProbability) : 0f;
+		m_disableFireSpread = new SavedBool(Settings.disableFireSpread, Settings.gameSettingsFile, DefaultSettings.disableFireSpread);
+	}
+
+	/// <summary>
 	/// Whether another disaster can be created.
 	/// </summary>
 	public bool CheckLimits()

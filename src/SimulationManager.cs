@@ -95,7 +95,6 @@ public class SimulationManager : Singleton<SimulationManager>
 		this.m_metaData = new SimulationMetaData();
 		this.m_timeOffset = DateTime.Now.Date;
 		this.m_currentGameTime = this.m_timeOffset;
-		this.m_enableDayNight = true;
 	}
 
 	public static void RegisterManager(object manager)
@@ -205,6 +204,7 @@ public class SimulationManager : Singleton<SimulationManager>
 	/// </summary>
 	public void UpdateData(UpdateMode mode)
 	{
+		this.m_enableDayNight = new SavedBool(Settings.enableDayNight, Settings.gameSettingsFile, DefaultSettings.enableDayNight);
 		ISimulationManager[] managers = GetManagers();
 		for (int i = 0; i < managers.Length; i++)
 		{

@@ -80,6 +80,33 @@ public class OptionsTests
 	}
 
 	[Fact]
+	public void SavedOptionsAreTakenWhenACityLoads()
+	{
+		City.Load();
+		LoadingManager loading = Singleton<LoadingManager>.instance;
+		SavedBool dayNight = new SavedBool(Settings.enableDayNight, Settings.gameSettingsFile, DefaultSettings.enableDayNight, true);
+		SavedBool weather = new SavedBool(Settings.enableWeather, Settings.gameSettingsFile, DefaultSettings.enableWeather, true);
+		SavedBool autoSave = new SavedBool(Settings.autoSave, Settings.gameSettingsFile, DefaultSettings.autoSave, true);
+		SavedInt interval = new SavedInt(Settings.autoSaveInterval, Settings.gameSettingsFile, DefaultSettings.autoSaveInterval, true);
+		dayNight.value = false;
+		weather.value = false;
+		autoSave.value = true;
+		interval.value = 7;
+		loading.LoadLevel(SimulationManager.UpdateMode.NewGameFromMap);
+		Assert.False(Singleton<SimulationManager>.instance.m_enableDayNight);
+		Assert.False(Singleton<WeatherManager>.instance.m_enableWeather);
+		Assert.True(loading.autoSaveTimer.isRunning);
+		Assert.Equal(7, loading.autoSaveTimer.interval);
+
+		dayNight.value = weather.value = true;
+		autoSave.value = false;
+		interval.value = DefaultSettings.autoSaveInterval;
+		loading.LoadLevel(SimulationManager.UpdateMode.NewGameFromMap);
+		Assert.True(Singleton<SimulationManager>.instance.m_enableDayNight);
+		Assert.False(loading.autoSaveTimer.isRunning);
+	}
+
+	[Fact]
 	public void AutosaveIntervalIsAppliedOrRefused()
 	{
 		OptionsGameplayPanel options = Open();

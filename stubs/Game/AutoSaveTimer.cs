@@ -1,4 +1,5 @@
-// Stand-in for the loader's autosave timer: it is started and stopped, and the loader stand-in saves nothing.
+// Stand-in for the loader's autosave timer: it is started (with the saved interval) and stopped, and the loader stand-in saves nothing.
+using ColossalFramework;
 using System.Diagnostics;
 
 public class AutoSaveTimer
@@ -13,8 +14,14 @@ public class AutoSaveTimer
 		}
 	}
 
+	/// <summary>
+	/// The minutes between two autosaves: the saved interval when the timer was last started.
+	/// </summary>
+	public int interval { get; private set; }
+
 	public void Start()
 	{
+		this.interval = new SavedInt(Settings.autoSaveInterval, Settings.gameSettingsFile, DefaultSettings.autoSaveInterval);
 		this.m_stopwatch.Restart();
 	}
 

@@ -65,6 +65,19 @@ public class LoadingManager : Singleton<LoadingManager>
 			Singleton<SimulationManager>.instance.LoadData(savedCity);
 		}
 		Singleton<SimulationManager>.instance.UpdateData(mode);
+		// The saved gameplay options, for the managers that have no load pass of their own; the
+		// autosave timer runs in a game only.
+		Singleton<WeatherManager>.instance.m_enableWeather = new SavedBool(Settings.enableWeather, Settings.gameSettingsFile, DefaultSettings.enableWeather);
+		Singleton<NetManager>.instance.m_roadNamesVisibleSetting = new SavedBool(Settings.roadNamesVisible, Settings.gameSettingsFile, DefaultSettings.roadNamesVisible);
+		Singleton<NotificationManager>.instance.FadeAwayNotifications = new SavedBool(Settings.fadeAwayNotifications, Settings.gameSettingsFile, DefaultSettings.fadeAwayNotifications);
+		if (new SavedBool(Settings.autoSave, Settings.gameSettingsFile, DefaultSettings.autoSave) && Singleton<ToolManager>.instance.m_properties.m_mode == ItemClass.Availability.Game)
+		{
+			this.autoSaveTimer.Start();
+		}
+		else
+		{
+			this.autoSaveTimer.Stop();
+		}
 		this.m_loadingComplete = true;
 		if (this.m_levelLoaded != null)
 		{
