@@ -296,7 +296,16 @@ public static class City
 		citizens.Add(CitizenPrefab<TogaPartygoerAI>("Toga Partygoer Male", ItemClass.Service.PlayerEducation, Citizen.Gender.Male, Citizen.SubCulture.Hippie, Citizen.AgePhase.Adult0));
 		citizens.Add(CitizenPrefab<TogaPartygoerAI>("Toga Partygoer Female", ItemClass.Service.PlayerEducation, Citizen.Gender.Female, Citizen.SubCulture.Hippie, Citizen.AgePhase.Adult0));
 		citizens.Add(CitizenPrefab<ServicePersonAI>("Mascot", ItemClass.Service.VarsitySports, Citizen.Gender.Male, Citizen.SubCulture.Generic, Citizen.AgePhase.Young0));
-		citizens.Add(CitizenPrefab<HumanAI>("Resident", ItemClass.Service.Residential, Citizen.Gender.Female, Citizen.SubCulture.Generic, Citizen.AgePhase.Adult0));
+		foreach (ItemClass.Service service in new ItemClass.Service[] { ItemClass.Service.Residential, ItemClass.Service.Tourism })
+		{
+			foreach (Citizen.Gender gender in System.Enum.GetValues(typeof(Citizen.Gender)))
+			{
+				foreach (Citizen.AgePhase agePhase in System.Enum.GetValues(typeof(Citizen.AgePhase)))
+				{
+					citizens.Add(CitizenPrefab<HumanAI>(service + " " + gender + " " + agePhase, service, gender, Citizen.SubCulture.Generic, agePhase));
+				}
+			}
+		}
 		PrefabCollection<CitizenInfo>.InitializePrefabs("Citizens", citizens.ToArray(), null);
 
 		GameObject events = new GameObject("Events");

@@ -24,7 +24,7 @@ public class VarsityTests
 	private static void Visit(ushort source, ushort target, int count)
 	{
 		CitizenManager cm = Singleton<CitizenManager>.instance;
-		CitizenInfo info = PrefabCollection<CitizenInfo>.FindLoaded("Resident");
+		CitizenInfo info = PrefabCollection<CitizenInfo>.FindLoaded("Residential Female Adult0");
 		Randomizer r = new Randomizer(target);
 		for (int i = 0; i < count; i++)
 		{

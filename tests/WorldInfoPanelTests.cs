@@ -91,7 +91,7 @@ public class WorldInfoPanelTests
 		uint citizen;
 		Assert.True(citizens.CreateCitizen(out citizen, 120, 0, ref r));
 		ushort instance;
-		Assert.True(citizens.CreateCitizenInstance(out instance, ref r, PrefabCollection<CitizenInfo>.FindLoaded("Resident"), citizen));
+		Assert.True(citizens.CreateCitizenInstance(out instance, ref r, PrefabCollection<CitizenInfo>.FindLoaded("Residential Female Adult0"), citizen));
 		citizens.m_citizens.m_buffer[citizen].m_workBuilding = station;
 		citizens.m_citizens.m_buffer[citizen].m_flags |= Citizen.Flags.Education1;
 		InstanceID id = default(InstanceID);
@@ -122,6 +122,20 @@ public class WorldInfoPanelTests
 		data.m_flags |= Citizen.Flags.Tourist;
 		City.Run(1);
 		Assert.Equal(Locale.Get("CITIZEN_OCCUPATION_TOURIST"), panel.Find<UILabel>("Occupation").text);
+
+		// At home, with no instance: a teen pupil and a tourist take their look from their group.
+		uint pupil;
+		Assert.True(citizens.CreateCitizen(out pupil, 30, 0, ref r));
+		citizens.m_citizens.m_buffer[pupil].m_workBuilding = school;
+		citizens.m_citizens.m_buffer[pupil].m_flags |= Citizen.Flags.Student;
+		id.Citizen = pupil;
+		WorldInfoPanel.Show<CitizenWorldInfoPanel>(Vector3.zero, id);
+		City.Run(1);
+		Assert.Equal(Locale.Get("CITIZEN_SCHOOL_LEVEL", ItemClass.Level.Level1.ToString()), panel.Find<UILabel>("Occupation").text);
+		citizens.m_citizens.m_buffer[pupil].m_flags |= Citizen.Flags.Tourist;
+		City.Run(1);
+		Assert.Equal(Locale.Get("CITIZEN_OCCUPATION_TOURIST"), panel.Find<UILabel>("Occupation").text);
+		citizens.ReleaseCitizen(pupil);
 		panel.Hide();
 		citizens.ReleaseCitizen(citizen);
 		Singleton<BuildingManager>.instance.ReleaseBuilding(school);
