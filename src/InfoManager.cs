@@ -1,4 +1,5 @@
 using ColossalFramework;
+using ColossalFramework.UI;
 
 /// <summary>
 /// Which info view the player looks at. Panels and tools switch it; the views colour the city by
@@ -83,9 +84,49 @@ public class InfoManager : SimulationManagerBase<InfoManager, InfoProperties>
 		}
 	}
 
+	/// <summary>
+	/// Switches the view: the previous mode's info view panel hides and the new mode's shows, and
+	/// the coverage is the one that the view asks for (police coverage in the Crime view).
+	/// </summary>
 	public void SetCurrentMode(InfoMode mode, SubInfoMode subMode)
 	{
+		InfoMode previous = this.m_currentMode;
 		this.m_currentMode = mode;
 		this.m_currentSubMode = subMode;
+		Singleton<CoverageManager>.instance.SetMode((mode == InfoMode.CrimeRate) ? ItemClass.Service.PoliceDepartment : ItemClass.Service.None, ItemClass.SubService.None, ItemClass.Level.None, 100f, false);
+		if (mode != previous)
+		{
+			if (GetPanelName(previous) != null)
+			{
+				UIView.library.Hide(GetPanelName(previous));
+			}
+			if (GetPanelName(mode) != null)
+			{
+				UIView.library.Show(GetPanelName(mode));
+			}
+		}
+	}
+
+	/// <summary>
+	/// The name of the mode's info view panel, or null for a mode with none.
+	/// </summary>
+	private static string GetPanelName(InfoMode mode)
+	{
+		switch (mode)
+		{
+		case InfoMode.CrimeRate:
+			return "CrimeInfoViewPanel";
+		case InfoMode.DisasterHazard:
+			return "DisasterRiskInfoViewPanel";
+		case InfoMode.Electricity:
+		case InfoMode.Education:
+		case InfoMode.Entertainment:
+		case InfoMode.EscapeRoutes:
+		case InfoMode.Destruction:
+		case InfoMode.DisasterDetection:
+			return mode + "InfoViewPanel";
+		default:
+			return null;
+		}
 	}
 }

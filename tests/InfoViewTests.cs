@@ -5,17 +5,31 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The info views: each legend panel opened through the UI view shows the city's figures (district
+/// The info views: each legend panel opened through the info views bar shows the city's figures (district
 /// 0, where the service buildings add theirs) and its mode's colours; the bar sets the info mode.
 /// </summary>
 public class InfoViewTests
 {
-	private static T Open<T>() where T : InfoViewPanel
+	/// <summary>
+	/// The mode's button in the info views bar is clicked: its panel shows.
+	/// </summary>
+	private static T Open<T>(InfoManager.InfoMode mode) where T : InfoViewPanel
 	{
 		City.Load();
-		T panel = UIView.library.Show<T>(typeof(T).Name);
+		UIView.library.Show("InfoViewsPanel").Find<UIButton>(mode.ToString()).SimulateClick();
 		City.Run(1);
+		T panel = UIView.library.Get<T>(typeof(T).Name);
+		Assert.True(panel.component.isVisible);
 		return panel;
+	}
+
+	/// <summary>
+	/// Closing the bar shows no mode: the panel hides.
+	/// </summary>
+	private static void Close(InfoViewPanel panel)
+	{
+		UIView.library.Hide("InfoViewsPanel");
+		Assert.False(panel.component.isVisible);
 	}
 
 	private static ref District CityData()
@@ -31,7 +45,7 @@ public class InfoViewTests
 	[Fact]
 	public void ElectricityPanelShowsCapacityAndConsumptionInMW()
 	{
-		ElectricityInfoViewPanel panel = Open<ElectricityInfoViewPanel>();
+		ElectricityInfoViewPanel panel = Open<ElectricityInfoViewPanel>(InfoManager.InfoMode.Electricity);
 		// What a power plant and its consumers outside any district add during a step.
 		CityData().m_productionData.m_tempElectricityCapacity += 12999u;
 		CityData().m_playerConsumption.m_tempElectricityConsumption += 4000u;
@@ -43,13 +57,13 @@ public class InfoViewTests
 		Assert.Equal("Consumption: " + (consumption / 1000) + " MW", panel.Find<UILabel>("Consumption").text);
 		Assert.Equal(InfoViewPanel.GetPercentage(capacity, consumption), panel.Find<UISlider>("ElectricityMeter").value);
 		Assert.Equal((Color32)Mode(1).m_negativeColor, panel.Find<UISprite>("ColorDisconnected").color);
-		UIView.library.Hide("ElectricityInfoViewPanel");
+		Close(panel);
 	}
 
 	[Fact]
 	public void CrimePanelShowsPrisonersJailCapacityAndCrimeRate()
 	{
-		CrimeInfoViewPanel panel = Open<CrimeInfoViewPanel>();
+		CrimeInfoViewPanel panel = Open<CrimeInfoViewPanel>(InfoManager.InfoMode.CrimeRate);
 		// What a police station's jail outside any district adds during a step.
 		CityData().m_productionData.m_tempCriminalCapacity += 50u;
 		CityData().m_productionData.m_tempCriminalAmount += 30u;
@@ -62,13 +76,13 @@ public class InfoViewTests
 		Assert.Equal(InfoViewPanel.GetPercentage(city.GetCriminalCapacity(), city.GetCriminalAmount() + city.GetExtraCriminals()), panel.Find<UISlider>("JailMeter").value);
 		Assert.Equal("Crime rate - " + city.m_finalCrimeRate + "%", panel.Find<UILabel>("SafetyLabel").text);
 		Assert.Equal(Mode(3).m_negativeColor, panel.Find<UITextureSprite>("SafetyGradient").renderMaterial.GetColor("_ColorB"));
-		UIView.library.Hide("CrimeInfoViewPanel");
+		Close(panel);
 	}
 
 	[Fact]
 	public void EducationPanelShowsSchoolFiguresAndItsTabsSwitchTheSubMode()
 	{
-		EducationInfoViewPanel panel = Open<EducationInfoViewPanel>();
+		EducationInfoViewPanel panel = Open<EducationInfoViewPanel>(InfoManager.InfoMode.Education);
 		ushort school;
 		Randomizer randomizer = new Randomizer(1);
 		Singleton<BuildingManager>.instance.CreateBuilding(out school, ref randomizer, PrefabCollection<BuildingInfo>.FindLoaded("Elementary School"), new Vector3(0f, 0f, -500f), 0f, 0, 0u);
@@ -87,7 +101,6 @@ public class InfoViewTests
 		Assert.Equal(InfoViewPanel.GetPercentage(city.GetEducation1Capacity(), city.GetEducation1Need()), panel.Find<UISlider>("ElementaryMeter").value);
 		uint educated = city.m_educated0Data.m_finalCount + city.m_educated1Data.m_finalCount + city.m_educated2Data.m_finalCount + city.m_educated3Data.m_finalCount;
 		Assert.Equal((float)city.m_educated1Data.m_finalCount / educated, panel.Find<UIRadialChart>("EducationChart").GetSlice(1).endValue - panel.Find<UIRadialChart>("EducationChart").GetSlice(1).startValue, 4);
-		Singleton<InfoManager>.instance.SetCurrentMode(InfoManager.InfoMode.Education, InfoManager.SubInfoMode.Default);
 		panel.Find<UIButton>("Library").SimulateClick();
 		City.Run(1);
 		Assert.Equal(InfoManager.InfoMode.Education, Singleton<InfoManager>.instance.CurrentMode);
@@ -97,67 +110,64 @@ public class InfoViewTests
 		panel.Find<UIButton>("Elementary").SimulateClick();
 		Assert.Equal(InfoManager.SubInfoMode.Default, Singleton<InfoManager>.instance.CurrentSubMode);
 		Assert.Equal("Graduated", panel.Find<UILabel>("Grad").text);
-		Singleton<InfoManager>.instance.SetCurrentMode(InfoManager.InfoMode.None, InfoManager.SubInfoMode.Default);
-		UIView.library.Hide("EducationInfoViewPanel");
+		Close(panel);
 		Singleton<BuildingManager>.instance.ReleaseBuilding(school);
 	}
 
 	[Fact]
 	public void EntertainmentPanelTabsSwitchTheSubModeAndLegend()
 	{
-		EntertainmentInfoViewPanel panel = Open<EntertainmentInfoViewPanel>();
+		EntertainmentInfoViewPanel panel = Open<EntertainmentInfoViewPanel>(InfoManager.InfoMode.Entertainment);
 		Assert.False(panel.Find<UIButton>("Parks").isVisible);
 		Assert.Equal(200f, panel.Find<UIButton>("Libraries").width);
-		Singleton<InfoManager>.instance.SetCurrentMode(InfoManager.InfoMode.Entertainment, InfoManager.SubInfoMode.Default);
 		panel.Find<UIButton>("Libraries").SimulateClick();
 		City.Run(1);
 		Assert.Equal((InfoManager.SubInfoMode)3, Singleton<InfoManager>.instance.CurrentSubMode);
 		Assert.Equal("Libraries", panel.Find<UILabel>("BuildingLabel").text);
 		Assert.False(panel.Find<UIPanel>("LegendParks").isVisible);
 		Assert.Equal((Color32)Mode(20).m_activeColor, panel.Find<UISprite>("ColorActive").color);
-		Singleton<InfoManager>.instance.SetCurrentMode(InfoManager.InfoMode.None, InfoManager.SubInfoMode.Default);
-		UIView.library.Hide("EntertainmentInfoViewPanel");
+		Close(panel);
 	}
 
 	[Fact]
 	public void DestructionPanelShowsItsTitlesAndColours()
 	{
-		DestructionInfoViewPanel panel = Open<DestructionInfoViewPanel>();
+		DestructionInfoViewPanel panel = Open<DestructionInfoViewPanel>(InfoManager.InfoMode.Destruction);
 		Assert.Equal("Destruction", panel.Find<UILabel>("DestructionLabel").text);
 		Assert.Equal("Disaster Response Unit", panel.Find<UILabel>("Building").text);
 		Assert.Equal(Mode(27).m_negativeColor, panel.Find<UITextureSprite>("CoverageGradient").renderMaterial.GetColor("_ColorB"));
-		UIView.library.Hide("DestructionInfoViewPanel");
+		Close(panel);
 	}
 
 	[Fact]
 	public void DisasterDetectionPanelShowsItsTitleAndGradient()
 	{
-		DisasterDetectionInfoViewPanel panel = Open<DisasterDetectionInfoViewPanel>();
+		DisasterDetectionInfoViewPanel panel = Open<DisasterDetectionInfoViewPanel>(InfoManager.InfoMode.DisasterDetection);
 		Material gradient = panel.Find<UITextureSprite>("Gradient").renderMaterial;
 		Assert.Equal("Disaster detection", panel.Find<UILabel>("Label").text);
 		Assert.Equal(Singleton<InfoManager>.instance.m_properties.m_neutralColor, gradient.GetColor("_ColorA"));
 		Assert.Equal(Mode(28).m_activeColorB, gradient.GetColor("_ColorB"));
 		Assert.Equal(1f / 4.5f, gradient.GetFloat("_Step"));
-		UIView.library.Hide("DisasterDetectionInfoViewPanel");
+		Close(panel);
 	}
 
 	[Fact]
 	public void DisasterRiskPanelShowsItsColours()
 	{
-		DisasterRiskInfoViewPanel panel = Open<DisasterRiskInfoViewPanel>();
+		DisasterRiskInfoViewPanel panel = Open<DisasterRiskInfoViewPanel>(InfoManager.InfoMode.DisasterHazard);
 		Assert.Equal((Color32)Mode(29).m_negativeColor, panel.Find<UISprite>("ColorEvacuated").color);
 		Assert.Equal(Mode(29).m_targetColor, panel.Find<UITextureSprite>("Gradient").renderMaterial.GetColor("_ColorB"));
-		UIView.library.Hide("DisasterRiskInfoViewPanel");
+		Close(panel);
 	}
 
 	[Fact]
 	public void EscapeRoutesPanelShowsItsTitleAndCoverageColours()
 	{
-		EscapeRoutesInfoViewPanel panel = Open<EscapeRoutesInfoViewPanel>();
+		EscapeRoutesInfoViewPanel panel = Open<EscapeRoutesInfoViewPanel>(InfoManager.InfoMode.EscapeRoutes);
 		Assert.Equal("Escape routes", panel.Find<UILabel>("Label").text);
 		Assert.Equal((Color32)Mode(25).m_negativeColor, panel.Find<UISprite>("ColorEvacuated").color);
 		Assert.Equal(Singleton<CoverageManager>.instance.m_properties.m_goodCoverage, panel.Find<UITextureSprite>("CoverageGradient").renderMaterial.GetColor("_ColorB"));
-		UIView.library.Hide("EscapeRoutesInfoViewPanel");
+		Close(panel);
 	}
 
 	[Fact]
@@ -166,13 +176,19 @@ public class InfoViewTests
 		City.Load();
 		InfoViewsPanel bar = UIView.library.Show<InfoViewsPanel>("InfoViewsPanel");
 		InfoManager info = Singleton<InfoManager>.instance;
+		UIComponent electricity = UIView.library.Get<ElectricityInfoViewPanel>("ElectricityInfoViewPanel").component;
+		UIComponent education = UIView.library.Get<EducationInfoViewPanel>("EducationInfoViewPanel").component;
 		bar.component.Find<UIButton>("Electricity").SimulateClick();
 		Assert.Equal(InfoManager.InfoMode.Electricity, info.CurrentMode);
+		Assert.True(electricity.isVisible);
 		bar.component.Find<UIButton>("Education").SimulateClick();
 		Assert.Equal(InfoManager.InfoMode.Education, info.CurrentMode);
 		Assert.Equal(bar.component.Find<UIButton>("Education").zOrder, bar.selectedIndex);
+		Assert.False(electricity.isVisible);
+		Assert.True(education.isVisible);
 		bar.component.Find<UIButton>("Education").SimulateClick();
 		Assert.Equal(InfoManager.InfoMode.None, info.CurrentMode);
+		Assert.False(education.isVisible);
 		bar.component.Find<UIButton>("DisasterHazard").SimulateClick();
 		Assert.Equal(InfoManager.InfoMode.DisasterHazard, info.CurrentMode);
 		UIView.library.Hide("InfoViewsPanel");
