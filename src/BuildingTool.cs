@@ -45,11 +45,17 @@ public class BuildingTool : ToolBase
 		m_placementErrors = ToolErrors.Pending;
 	}
 
+	/// <summary>
+	/// Leaving the tool takes the previewed station out of the coverage, which goes back to what the
+	/// info view asks for.
+	/// </summary>
 	protected override void OnDisable()
 	{
 		base.OnDisable();
 		m_placementErrors = ToolErrors.Pending;
 		m_mouseRayValid = false;
+		Singleton<CoverageManager>.instance.SetBuilding(null, new Vector3(-1000000f, -1000000f, -1000000f), 0f, 0);
+		Singleton<InfoManager>.instance.SetCurrentMode(Singleton<InfoManager>.instance.CurrentMode, Singleton<InfoManager>.instance.CurrentSubMode);
 	}
 
 	protected override void OnToolLateUpdate()
@@ -111,6 +117,13 @@ public class BuildingTool : ToolBase
 		m_mouseAngle = angle;
 		m_constructionCost = constructionCost;
 		m_placementErrors = errors;
+		// A police or fire station shows its service's coverage with the station where it would stand.
+		ItemClass.Service service = info.m_class.m_service;
+		if (service == ItemClass.Service.PoliceDepartment || service == ItemClass.Service.FireDepartment)
+		{
+			Singleton<CoverageManager>.instance.SetMode(service, ItemClass.SubService.None, ItemClass.Level.None, 100f, false);
+			Singleton<CoverageManager>.instance.SetBuilding(info, position, angle, (ushort)m_relocate);
+		}
 	}
 
 	private IEnumerator CreateBuilding()

@@ -32,7 +32,8 @@ public class CoverageTests
 		ushort police = CampusTests.Build("Police Station", 330f, -512f);
 		ushort fire = CampusTests.Build("Fire Station", 670f, -512f);
 		CoverageManager coverage = Singleton<CoverageManager>.instance;
-		coverage.SetMode(ItemClass.Service.PoliceDepartment, ItemClass.SubService.None, ItemClass.Level.None, 200f, false);
+		InfoManager info = Singleton<InfoManager>.instance;
+		info.SetCurrentMode(InfoManager.InfoMode.CrimeRate, InfoManager.SubInfoMode.Default);
 		Assert.True(coverage.WaitingForIt());
 		City.Run(257);
 		Assert.False(coverage.WaitingForIt());
@@ -41,8 +42,10 @@ public class CoverageTests
 		Assert.True(node[nodes[1]].m_coverage < node[nodes[3]].m_coverage && node[nodes[3]].m_coverage < node[nodes[5]].m_coverage);
 		Assert.Equal(255, node[nodes[6]].m_coverage);
 
-		coverage.SetMode(ItemClass.Service.FireDepartment, ItemClass.SubService.None, ItemClass.Level.None, 200f, false);
-		City.Run(1);
+		// Placing another fire station, with the mouse away from the roads, shows the fire coverage.
+		BuildingTool tool = ToolsModifierControl.SetTool<BuildingTool>();
+		tool.m_prefab = PrefabCollection<BuildingInfo>.FindLoaded("Fire Station");
+		DistrictTests.Hover(new Vector3(500f, 0f, -900f));
 		NetSegment[] segment = net.m_segments.m_buffer;
 		Assert.True(node[nodes[6]].m_coverage < node[nodes[1]].m_coverage);
 		Assert.True(segment[segments[5]].m_fireCoverage > segment[segments[2]].m_fireCoverage && segment[segments[2]].m_fireCoverage > 0);
@@ -59,8 +62,15 @@ public class CoverageTests
 		City.Run(1);
 		Assert.Equal(255, node[nodes[6]].m_coverage);
 		Assert.Equal(0, segment[segments[5]].m_fireCoverage);
+		// Leaving the tool gives the coverage back to the Crime view; other views ask for none.
+		ToolsModifierControl.SetTool<DefaultTool>();
+		City.Run(1);
+		Assert.True(node[nodes[1]].m_coverage < node[nodes[5]].m_coverage);
+		info.SetCurrentMode(InfoManager.InfoMode.Education, InfoManager.SubInfoMode.Default);
+		Assert.False(coverage.WaitingForIt());
+		Assert.Equal(255, node[nodes[1]].m_coverage);
+		info.SetCurrentMode(InfoManager.InfoMode.None, InfoManager.SubInfoMode.Default);
 		Singleton<BuildingManager>.instance.ReleaseBuilding(police);
-		coverage.SetMode(ItemClass.Service.None, ItemClass.SubService.None, ItemClass.Level.None, 0f, false);
 	}
 
 	[Fact]
@@ -69,18 +79,15 @@ public class CoverageTests
 		City.Load();
 		ushort[] segments = new ushort[6];
 		ushort[] nodes = Road(-580f, segments);
-		CoverageManager coverage = Singleton<CoverageManager>.instance;
-		coverage.SetMode(ItemClass.Service.FireDepartment, ItemClass.SubService.None, ItemClass.Level.None, 200f, false);
-		City.Run(1);
+		BuildingTool tool = ToolsModifierControl.SetTool<BuildingTool>();
+		tool.m_prefab = PrefabCollection<BuildingInfo>.FindLoaded("Fire Station");
+		DistrictTests.Hover(new Vector3(330f, 0f, -592f));
 		NetNode[] node = Singleton<NetManager>.instance.m_nodes.m_buffer;
-		Assert.Equal(255, node[nodes[0]].m_coverage);
-		coverage.SetBuilding(PrefabCollection<BuildingInfo>.FindLoaded("Fire Station"), new Vector3(330f, 0f, -592f), 0f, 0);
-		City.Run(1);
 		Assert.Equal(0, node[nodes[0]].m_coverage);
 		Assert.Equal(255, node[nodes[6]].m_coverage);
 		Assert.Equal(0, Singleton<NetManager>.instance.m_segments.m_buffer[segments[0]].m_fireCoverage);
-		coverage.SetBuilding(null, new Vector3(-1000000f, -1000000f, -1000000f), 0f, 0);
-		coverage.SetMode(ItemClass.Service.None, ItemClass.SubService.None, ItemClass.Level.None, 0f, false);
+		ToolsModifierControl.SetTool<DefaultTool>();
+		Assert.Equal(255, node[nodes[0]].m_coverage);
 	}
 
 	private static int OverlayCalls()
@@ -119,10 +126,14 @@ public class CoverageTests
 		Assert.Equal(calls + 1, OverlayCalls());
 		Material material = Singleton<BuildingManager>.instance.m_highlightMaterial;
 		Assert.Equal(new Vector4(24f, 0f, 24f, 0f), material.GetVector(Singleton<BuildingManager>.instance.ID_BuildingSize));
-		// The elementary level is not among the sub mode's levels.
+		// The elementary level is not among the levels of Education's High tab, nor of Entertainment's Libraries tab.
 		info.SetCurrentMode(InfoManager.InfoMode.Education, InfoManager.SubInfoMode.WaterPower);
 		calls = OverlayCalls();
+		info.SetCurrentMode(InfoManager.InfoMode.Entertainment, InfoManager.SubInfoMode.PipeWater);
+		int libraries = OverlayCalls();
 		Singleton<BuildingManager>.instance.ReleaseBuilding(school);
+		Assert.Equal(libraries, OverlayCalls());
+		info.SetCurrentMode(InfoManager.InfoMode.Education, InfoManager.SubInfoMode.WaterPower);
 		Assert.Equal(calls, OverlayCalls());
 		info.SetCurrentMode(InfoManager.InfoMode.None, InfoManager.SubInfoMode.Default);
 	}

@@ -11,15 +11,23 @@ using Xunit;
 public class DistrictTests
 {
 	/// <summary>
-	/// A click of the current tool at a point, as the mouse gives it: the mouse moves over the
-	/// point (the camera looks straight down at it), the button goes down for a frame, then up.
+	/// The mouse moves over a point (the camera looks straight down at it) for two frames.
 	/// </summary>
-	internal static void Click(ToolBase tool, Vector3 position)
+	internal static void Hover(Vector3 position)
 	{
 		Camera.main.transform.position = position + new Vector3(0f, 500f, 0f);
 		Camera.main.transform.rotation = Quaternion.LookRotation(Vector3.down, Vector3.forward);
 		Input.mousePosition = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f);
 		City.Run(2);
+	}
+
+	/// <summary>
+	/// A click of the current tool at a point, as the mouse gives it: the mouse moves over the
+	/// point, the button goes down for a frame, then up.
+	/// </summary>
+	internal static void Click(ToolBase tool, Vector3 position)
+	{
+		Hover(position);
 		Event.current = new Event { type = EventType.MouseDown, button = 0 };
 		tool.OnGUI();
 		City.Run(1);
