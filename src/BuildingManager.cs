@@ -128,9 +128,6 @@ public partial class BuildingManager : SimulationManagerBase<BuildingManager, Bu
 				levels = 24;
 				break;
 			}
-			// This runs after the sub-mode switch, so every Entertainment view, PipeWater
-			// included, ends with levels at zero and no level filter.
-			levels = 0;
 			break;
 		case InfoManager.InfoMode.Maintenance:
 			service = ItemClass.Service.Road;
