@@ -46,10 +46,11 @@ public class VenueWorldInfoPanel : EventBuildingWorldInfoPanel
 	}
 
 	/// <summary>
-	/// Shows the panel again on the moved building, fading it back in.
+	/// Shows the panel again on the moved building, fading it back in, and hides the moving panel.
 	/// </summary>
 	public override void TempShow(Vector3 worldPosition, InstanceID instanceID)
 	{
+		movingPanel.Hide();
 		Show<VenueWorldInfoPanel>(worldPosition, instanceID);
 		ValueAnimator.Animate("Relocating", (val) => component.opacity = val, new AnimatedFloat(0f, 1f, 0.33f));
 	}

@@ -21,20 +21,11 @@ public abstract class WorldInfoPanel : ToolsModifierControl
 		{
 			m_Panels.Add(this);
 		}
-		component.eventVisibilityChanged += OnVisibilityChanged;
 	}
 
 	private void OnDestroy()
 	{
 		m_Panels.Remove(this);
-	}
-
-	private void OnVisibilityChanged(UIComponent comp, bool visible)
-	{
-		if (!visible)
-		{
-			OnHide();
-		}
 	}
 
 	public void SetTarget(Vector3 worldMousePosition, InstanceID id)
@@ -82,9 +73,13 @@ public abstract class WorldInfoPanel : ToolsModifierControl
 		component.Show();
 	}
 
+	/// <summary>
+	/// Closes the panel; a panel only hidden for a while (through the library) is not closed.
+	/// </summary>
 	public void Hide()
 	{
 		component.Hide();
+		OnHide();
 	}
 
 	/// <summary>

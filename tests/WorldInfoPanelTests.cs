@@ -69,14 +69,25 @@ public class WorldInfoPanelTests
 			SteamHelper.SetDLCOwned(SteamHelper.DLC.NaturalDisastersDLC, false);
 		}
 
+		// Moved: the panel comes back at the new place, the moving panel goes.
 		panel.Find<UIButton>("RelocateAction").SimulateClick();
 		BuildingTool tool = ToolsModifierControl.GetCurrentTool<BuildingTool>();
 		Assert.NotNull(tool);
 		Assert.Equal(stadium, tool.m_relocate);
 		Assert.False(panel.component.isVisible);
-		tool.CancelRelocate();
+		Assert.True(UIView.Find("MovingPanel").isVisible);
+		DistrictTests.Click(tool, new Vector3(0f, 0f, 700f));
 		City.Run(1);
+		Assert.Equal(700f, buildings.m_buildings.m_buffer[stadium].m_position.z, 0);
+		Assert.True(panel.component.isVisible);
+		Assert.False(UIView.Find("MovingPanel").isVisible);
 		Assert.IsType<DefaultTool>(ToolsModifierControl.toolController.CurrentTool);
+		panel.Find<UIButton>("RelocateAction").SimulateClick();
+		ToolsModifierControl.GetCurrentTool<BuildingTool>().CancelRelocate();
+		City.Run(1);
+		Assert.True(panel.component.isVisible);
+		Assert.IsType<DefaultTool>(ToolsModifierControl.toolController.CurrentTool);
+		panel.Hide();
 		buildings.ReleaseBuilding(stadium);
 	}
 
