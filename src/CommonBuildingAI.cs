@@ -39,14 +39,6 @@ public class CommonBuildingAI : BuildingAI
 		return string.Empty;
 	}
 
-	public override bool GetFireParameters(ushort buildingID, ref Building buildingData, out int fireHazard, out int fireSize, out int fireTolerance)
-	{
-		fireHazard = ((buildingData.m_flags & Building.Flags.Active) == Building.Flags.None) ? 0 : (int)buildingData.m_fireHazard;
-		fireSize = 127;
-		fireTolerance = this.m_fireTolerance;
-		return this.m_fireHazard != 0;
-	}
-
 	protected virtual bool CanStockpileElectricity(ushort buildingID, ref Building data, out int stockpileRate, out int stockpileAmount)
 	{
 		stockpileAmount = 0;

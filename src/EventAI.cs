@@ -55,17 +55,11 @@ public class EventAI : PrefabAI
 
 	public virtual void GetAnimationState(ushort eventID, ref EventData data, ref float active, ref int state, ref bool playActiveState, ref Color color1, ref Color color2)
 	{
-		if ((data.m_flags & EventData.Flags.Active) == EventData.Flags.None)
-		{
-			active = 0f;
-			state = 0;
-			playActiveState = false;
-		}
 	}
 
 	public virtual bool GetAudioState(ushort eventID, ref EventData data, ref float volume, ref float maxDistance, ref AudioInfo clip)
 	{
-		return (data.m_flags & EventData.Flags.Active) != EventData.Flags.None;
+		return false;
 	}
 
 	public virtual void CreateEvent(ushort eventID, ref EventData data)
@@ -186,13 +180,8 @@ public class EventAI : PrefabAI
 		data.m_color = newColor;
 	}
 
-	/// <summary>
-	/// The price is kept as an offset from the prefab's price, shared by the events of the prefab.
-	/// </summary>
 	public virtual void SetTicketPrice(ushort eventID, ref EventData data, int newPrice)
 	{
-		this.m_info.m_ticketPriceOffset = newPrice - this.m_ticketPrice;
-		data.m_ticketPrice = (ushort)Mathf.Clamp(newPrice, 0, 65535);
 	}
 
 	/// <summary>

@@ -2,7 +2,7 @@ using ColossalFramework;
 using UnityEngine;
 
 /// <summary>
-/// A unique landmark: one a city, it draws visitors (attractiveness and entertainment around it)
+/// A landmark: it draws visitors (attractiveness and entertainment around it)
 /// and makes noise, at its production rate.
 /// </summary>
 public class MonumentAI : PlayerBuildingAI
@@ -18,31 +18,6 @@ public class MonumentAI : PlayerBuildingAI
 	public int GetAttractivenessAccumulation()
 	{
 		return this.m_attractivenessAccumulation;
-	}
-
-	public override void GetImmaterialResourceRadius(ushort buildingID, ref Building data, out ImmaterialResourceManager.Resource resource1, out float radius1, out ImmaterialResourceManager.Resource resource2, out float radius2)
-	{
-		resource1 = ImmaterialResourceManager.Resource.Entertainment;
-		radius1 = this.m_entertainmentRadius;
-		resource2 = ImmaterialResourceManager.Resource.None;
-		radius2 = 0f;
-	}
-
-	/// <summary>
-	/// Only one of each monument can stand in the city.
-	/// </summary>
-	public override bool CanBeBuilt()
-	{
-		BuildingManager buildingManager = Singleton<BuildingManager>.instance;
-		FastList<ushort> buildings = buildingManager.GetServiceBuildings(this.m_info.m_class.m_service);
-		for (int i = 0; i < buildings.m_size; i++)
-		{
-			if (buildingManager.m_buildings.m_buffer[(int)buildings.m_buffer[i]].Info == this.m_info)
-			{
-				return false;
-			}
-		}
-		return true;
 	}
 
 	protected override void ProduceGoods(ushort buildingID, ref Building buildingData, ref Building.Frame frameData, int productionRate, int finalProductionRate, ref Citizen.BehaviourData behaviour, int aliveWorkerCount, int totalWorkerCount, int workPlaceCount, int aliveVisitorCount, int totalVisitorCount, int visitPlaceCount)

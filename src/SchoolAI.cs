@@ -100,17 +100,4 @@ public class SchoolAI : PlayerBuildingAI
 			break;
 		}
 	}
-
-	public override string GetLocalizedStats(ushort buildingID, ref Building data)
-	{
-		int count;
-		int capacity;
-		int global;
-		this.GetStudentCount(buildingID, ref data, out count, out capacity, out global);
-		return LocaleFormatter.FormatGeneric("AIINFO_STUDENTS", new object[]
-		{
-			count,
-			capacity
-		});
-	}
 }

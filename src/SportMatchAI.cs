@@ -59,11 +59,7 @@ public class SportMatchAI : EventAI
 
 	public virtual Color GetOpponentColor(ushort eventID, ref EventData data)
 	{
-		if (this.m_opponentColors == null || this.m_opponentColors.Length == 0)
-		{
-			return Color.white;
-		}
-		return this.m_opponentColors[new Randomizer(data.m_customSeed).Int32((uint)this.m_opponentColors.Length)];
+		return Color.white;
 	}
 
 	/// <summary>
