@@ -1,4 +1,4 @@
-// Stand-in for the UI toolkit's UIDropDown: items (plain or locale keys), the selected one, and its popup list.
+// Stand-in for the UI toolkit's UIDropDown: items (plain or locale keys) and the selected one.
 using ColossalFramework.Globalization;
 using UnityEngine;
 
@@ -14,13 +14,13 @@ namespace ColossalFramework.UI
 
 		private int m_SelectedIndex = -1;
 
-		private UIListBox m_Popup;
-
 		public event PropertyChangedEventHandler<int> eventSelectedIndexChanged;
 
+#pragma warning disable 67
 		public event PopupEventHandler eventDropdownOpen;
 
 		public event PopupEventHandler eventDropdownClose;
+#pragma warning restore 67
 
 		public string[] items
 		{
@@ -67,38 +67,6 @@ namespace ColossalFramework.UI
 					eventSelectedIndexChanged?.Invoke(this, value);
 				}
 			}
-		}
-
-		// Opens the list of items; choosing one in it selects it and closes the list.
-		public void OpenPopup()
-		{
-			if (m_Popup != null)
-			{
-				return;
-			}
-			m_Popup = UIView.GetAView().AddUIComponent(typeof(UIListBox)) as UIListBox;
-			m_Popup.items = items;
-			m_Popup.selectedIndex = m_SelectedIndex;
-			m_Popup.eventSelectedIndexChanged += delegate(UIComponent c, int index)
-			{
-				selectedIndex = index;
-				ClosePopup();
-			};
-			bool overridden = false;
-			eventDropdownOpen?.Invoke(this, m_Popup, ref overridden);
-		}
-
-		public void ClosePopup()
-		{
-			if (m_Popup == null)
-			{
-				return;
-			}
-			UIListBox popup = m_Popup;
-			m_Popup = null;
-			bool overridden = false;
-			eventDropdownClose?.Invoke(this, popup, ref overridden);
-			Object.Destroy(popup.gameObject);
 		}
 	}
 }

@@ -1,5 +1,4 @@
 // Stand-in for the UI toolkit's UIView: the root of the UI tree, global lookup by name, focus, modal stack and the panel library.
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -73,11 +72,6 @@ namespace ColossalFramework.UI
 				s_View = new GameObject("UIView").AddComponent<UIView>();
 			}
 			return s_View;
-		}
-
-		public UIComponent AddUIComponent(Type type)
-		{
-			return AttachUIComponent(new GameObject(type.Name, type));
 		}
 
 		public UIComponent AttachUIComponent(GameObject go)
