@@ -147,16 +147,6 @@ public struct InstanceID
 		this.m_id = ((uint)type << 24) | (index & OBJECT_INDEX);
 	}
 
-	public static bool operator ==(InstanceID x, InstanceID y)
-	{
-		return x.m_id == y.m_id;
-	}
-
-	public static bool operator !=(InstanceID x, InstanceID y)
-	{
-		return x.m_id != y.m_id;
-	}
-
 	public override bool Equals(object obj)
 	{
 		return obj is InstanceID && ((InstanceID)obj).m_id == this.m_id;
