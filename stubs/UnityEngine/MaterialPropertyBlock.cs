@@ -16,11 +16,5 @@ namespace UnityEngine
 		{
 			m_colors[nameID] = value;
 		}
-
-		public Color GetColor(int nameID)
-		{
-			Color value;
-			return m_colors.TryGetValue(nameID, out value) ? value : default(Color);
-		}
 	}
 }

@@ -99,19 +99,6 @@ namespace ColossalFramework.UI
 			set { m_RelativePosition = value; }
 		}
 
-		// Parent-relative with the y axis pointing up, as the layout stores it.
-		public Vector3 position
-		{
-			get { return new Vector3(m_RelativePosition.x, -m_RelativePosition.y, m_RelativePosition.z); }
-			set { m_RelativePosition = new Vector3(value.x, -value.y, value.z); }
-		}
-
-		public Vector3 absolutePosition
-		{
-			get { return m_Parent == null ? m_RelativePosition : m_Parent.absolutePosition + m_RelativePosition; }
-			set { m_RelativePosition = m_Parent == null ? value : value - m_Parent.absolutePosition; }
-		}
-
 		public Vector2 size
 		{
 			get { return m_Size; }
@@ -247,11 +234,6 @@ namespace ColossalFramework.UI
 			return found;
 		}
 
-		public UIComponent Find(string searchName)
-		{
-			return Find<UIComponent>(searchName);
-		}
-
 		internal static T FindInTree<T>(List<UIComponent> roots, string searchName) where T : UIComponent
 		{
 			foreach (UIComponent child in roots)
@@ -339,11 +321,6 @@ namespace ColossalFramework.UI
 		public void BringToFront()
 		{
 			zOrder = int.MaxValue;
-		}
-
-		// Nothing is drawn, so there is nothing to rebuild.
-		public void Invalidate()
-		{
 		}
 
 		// A click made by code, as the engine's input would make one.

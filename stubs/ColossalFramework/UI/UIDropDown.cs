@@ -47,7 +47,6 @@ namespace ColossalFramework.UI
 		// Locale keys: the items shown are their texts in the current language.
 		public string[] localizedItems
 		{
-			get { return m_Localized ? m_Items : null; }
 			set
 			{
 				m_Items = value ?? new string[0];

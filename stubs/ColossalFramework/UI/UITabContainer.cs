@@ -3,14 +3,10 @@ namespace ColossalFramework.UI
 {
 	public class UITabContainer : UIPanel
 	{
-		private int m_SelectedIndex = -1;
-
 		public int selectedIndex
 		{
-			get { return m_SelectedIndex; }
 			set
 			{
-				m_SelectedIndex = value;
 				for (int i = 0; i < childCount; i++)
 				{
 					components[i].isVisible = i == value;

@@ -5,14 +5,12 @@ namespace ColossalFramework.UI
 {
 	public abstract class UITextComponent : UIComponent
 	{
-		// Width of one character at text scale 1 (a 16 px font), used to size auto-sized text.
+		// Width of one character (a 16 px font), used to size auto-sized text.
 		public const float kCharacterWidth = 8f;
 
 		private string m_Text = string.Empty;
 
 		private bool m_AutoSize;
-
-		private float m_TextScale = 1f;
 
 		public string text
 		{
@@ -25,16 +23,6 @@ namespace ColossalFramework.UI
 		}
 
 		public Color32 textColor { get; set; } = new Color32(255, 255, 255, 255);
-
-		public float textScale
-		{
-			get { return m_TextScale; }
-			set
-			{
-				m_TextScale = value;
-				FitToText();
-			}
-		}
 
 		public bool autoSize
 		{
@@ -55,7 +43,7 @@ namespace ColossalFramework.UI
 		{
 			if (m_AutoSize)
 			{
-				width = m_Text.Length * kCharacterWidth * m_TextScale;
+				width = m_Text.Length * kCharacterWidth;
 			}
 		}
 	}

@@ -38,12 +38,5 @@ namespace ColossalFramework.UI
 				return null;
 			}
 		}
-
-		// A sprite replaces the one of the same name.
-		public void AddSprite(SpriteInfo sprite)
-		{
-			m_Sprites.RemoveAll(s => s.name == sprite.name);
-			m_Sprites.Add(sprite);
-		}
 	}
 }
