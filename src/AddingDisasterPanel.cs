@@ -10,8 +10,6 @@ public class AddingDisasterPanel : ToolsModifierControl
 	/// </summary>
 	public UIComponent m_currentEffectItem;
 
-	public ushort m_selectedDisaster;
-
 	public static AddingDisasterPanel instance
 	{
 		get { return UIView.library.Get<AddingDisasterPanel>("AddingDisasterPanel"); }
@@ -19,6 +17,5 @@ public class AddingDisasterPanel : ToolsModifierControl
 
 	public void SelectDisaster(ushort disaster)
 	{
-		m_selectedDisaster = disaster;
 	}
 }

@@ -21,11 +21,7 @@ public class CitizenManager : SimulationManagerBase<CitizenManager, CitizenPrope
 
 	public Array16<CitizenInstance> m_instances;
 
-	public int m_citizenCount;
-
 	public int m_unitCount;
-
-	public int m_instanceCount;
 
 	protected override void Awake()
 	{
@@ -58,7 +54,6 @@ public class CitizenManager : SimulationManagerBase<CitizenManager, CitizenPrope
 		data.m_health = (byte)r.Int32(50, 100);
 		data.m_wellbeing = (byte)r.Int32(50, 100);
 		this.m_citizens.m_buffer[citizen] = data;
-		this.m_citizenCount = (int)this.m_citizens.ItemCount() - 1;
 		return true;
 	}
 
@@ -97,7 +92,6 @@ public class CitizenManager : SimulationManagerBase<CitizenManager, CitizenPrope
 		Singleton<InstanceManager>.instance.ReleaseInstance(id);
 		data = default(Citizen);
 		this.m_citizens.ReleaseItem(citizen);
-		this.m_citizenCount = (int)this.m_citizens.ItemCount() - 1;
 	}
 
 	/// <summary>
@@ -120,7 +114,6 @@ public class CitizenManager : SimulationManagerBase<CitizenManager, CitizenPrope
 			this.m_citizens.m_buffer[citizen].m_instance = instance;
 		}
 		info.m_citizenAI.CreateInstance(instance, ref this.m_instances.m_buffer[instance]);
-		this.m_instanceCount = (int)this.m_instances.ItemCount() - 1;
 		return true;
 	}
 
@@ -146,7 +139,6 @@ public class CitizenManager : SimulationManagerBase<CitizenManager, CitizenPrope
 		Singleton<InstanceManager>.instance.ReleaseInstance(id);
 		data = default(CitizenInstance);
 		this.m_instances.ReleaseItem(instance);
-		this.m_instanceCount = (int)this.m_instances.ItemCount() - 1;
 	}
 
 	/// <summary>

@@ -105,13 +105,6 @@ public class ImmaterialResourceManager : Singleton<ImmaterialResourceManager>, I
 		this.m_globalTempResources[(int)resource] += amount;
 	}
 
-	public void CheckLocalResource(Resource resource, Vector3 position, out int local)
-	{
-		int x = Mathf.Clamp((int)(position.x / RESOURCEGRID_CELL_SIZE + RESOURCEGRID_RESOLUTION * 0.5f), 0, RESOURCEGRID_RESOLUTION - 1);
-		int z = Mathf.Clamp((int)(position.z / RESOURCEGRID_CELL_SIZE + RESOURCEGRID_RESOLUTION * 0.5f), 0, RESOURCEGRID_RESOLUTION - 1);
-		local = this.m_localFinalResources[CellIndex(x, z, resource)];
-	}
-
 	/// <summary>
 	/// The city's attractiveness at the end of the last cycle, which draws the tourists.
 	/// </summary>

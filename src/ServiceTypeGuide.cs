@@ -3,13 +3,8 @@
 /// </summary>
 public class ServiceTypeGuide : GuideTriggerBase
 {
-	public ItemClass.Service m_service;
-
 	public void Activate(GuideInfo guideInfo, ItemClass.Service service)
 	{
-		if (base.Activate(guideInfo))
-		{
-			this.m_service = service;
-		}
+		base.Activate(guideInfo);
 	}
 }

@@ -3,12 +3,6 @@
 /// </summary>
 public class TutorialAdvisorPanel : ToolsModifierControl
 {
-	public string m_CurrentTopic;
-
-	public string m_IconSprite;
-
-	public string m_DescriptionSprite;
-
 	public static string GetSpriteName(string panelName)
 	{
 		return "Advisor" + panelName;
@@ -24,12 +18,9 @@ public class TutorialAdvisorPanel : ToolsModifierControl
 	}
 
 	/// <summary>
-	/// Changes the topic; a null topic leaves the advisor without one.
+	/// Changes the topic; nothing is drawn, so nothing of it is kept.
 	/// </summary>
 	public void Refresh(string topic, string iconSprite = null, string descriptionSprite = null)
 	{
-		m_CurrentTopic = topic;
-		m_IconSprite = iconSprite;
-		m_DescriptionSprite = descriptionSprite;
 	}
 }
