@@ -169,8 +169,8 @@ public class HumanAI : CitizenAI
 	}
 
 	/// <summary>
-	/// At its target building: a citizen takes its place there (a visitor in a visit unit, and as
-	/// a visitor of the building's event). True releases the instance.
+	/// At its target building: a citizen takes its place there (a visitor in a visit unit, a
+	/// park's visitor at its gate, and a visitor of the building's event). True releases the instance.
 	/// </summary>
 	protected virtual bool ArriveAtTarget(ushort instanceID, ref CitizenInstance data)
 	{
@@ -205,6 +205,21 @@ public class HumanAI : CitizenAI
 				while (unit != 0u && !((citizenManager.m_units.m_buffer[unit].m_flags & CitizenUnit.Flags.Visit) != CitizenUnit.Flags.None && citizenData.AddToUnit(citizen, ref citizenManager.m_units.m_buffer[unit])))
 				{
 					unit = citizenManager.m_units.m_buffer[unit].m_nextUnit;
+				}
+				DistrictManager districtManager = Singleton<DistrictManager>.instance;
+				byte park = districtManager.GetPark(instance.m_buildings.m_buffer[building].m_position);
+				if (instance.m_buildings.m_buffer[building].Info.m_buildingAI is ParkGateAI && park != 0 && districtManager.m_parks.m_buffer[park].IsPark)
+				{
+					// The park's visitor of this week, resident or tourist, counted once as it comes in.
+					ref DistrictPark area = ref districtManager.m_parks.m_buffer[park];
+					if ((citizenData.m_flags & Citizen.Flags.Tourist) != Citizen.Flags.None)
+					{
+						area.m_tempTouristCount = (ushort)Mathf.Min(65535, area.m_tempTouristCount + 1);
+					}
+					else
+					{
+						area.m_tempResidentCount = (ushort)Mathf.Min(65535, area.m_tempResidentCount + 1);
+					}
 				}
 			}
 		}

@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// The entrance of a park area; a main gate claims the area and sets its type (DistrictManager.CheckParkGates).
-/// Each step it counts itself, its visitor places and the visitors at it into its park.
+/// Each step it counts itself and its visitor places into its park; its visitors are counted as
+/// they arrive (HumanAI.ArriveAtTarget).
 /// </summary>
 public class ParkGateAI : PlayerBuildingAI
 {
@@ -45,26 +46,6 @@ public class ParkGateAI : PlayerBuildingAI
 		if (area.m_mainGate == buildingID)
 		{
 			area.m_tempMainCapacity = (ushort)Mathf.Min(65535, area.m_tempMainCapacity + capacity);
-		}
-		// The citizens at the gate are the park's visitors of this step, residents or tourists.
-		CitizenManager citizenManager = Singleton<CitizenManager>.instance;
-		for (uint unit = buildingData.m_citizenUnits; unit != 0u; unit = citizenManager.m_units.m_buffer[unit].m_nextUnit)
-		{
-			for (int i = 0; i < 5 && (citizenManager.m_units.m_buffer[unit].m_flags & CitizenUnit.Flags.Visit) != CitizenUnit.Flags.None; i++)
-			{
-				ref Citizen citizen = ref citizenManager.m_citizens.m_buffer[citizenManager.m_units.m_buffer[unit].GetCitizen(i)];
-				if (citizen.m_flags != Citizen.Flags.None && !citizen.Dead && citizen.GetBuildingByLocation() == buildingID)
-				{
-					if ((citizen.m_flags & Citizen.Flags.Tourist) != Citizen.Flags.None)
-					{
-						area.m_tempTouristCount = (ushort)Mathf.Min(65535, area.m_tempTouristCount + 1);
-					}
-					else
-					{
-						area.m_tempResidentCount = (ushort)Mathf.Min(65535, area.m_tempResidentCount + 1);
-					}
-				}
-			}
 		}
 	}
 }

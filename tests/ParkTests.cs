@@ -77,11 +77,14 @@ public class ParkTests
 		Assert.Equal(1, manager.GetParkBuildingCount(park, pavilionInfo));
 		Assert.Equal(Notification.Problem.NoPark, buildingManager.m_buildings.m_buffer[outside].m_problems & (Notification.Problem.NoPark | Notification.Problem.NoMainGate));
 		Assert.Equal(Notification.Problem.None, buildingManager.m_buildings.m_buffer[gate].m_problems & (Notification.Problem.NoPark | Notification.Problem.NoMainGate));
-		// Visitors at the gate and the pavilion's entertainment take the park past its level info.
-		Occupy(gate, CitizenUnit.Flags.Visit, 10);
+		// Visitors coming in at the gate and the pavilion's entertainment take the park past its
+		// level info; each is counted once, so staying on does not take it to level 3 (20 visitors).
+		VarsityTests.Visit(pavilion, gate, 10);
 		RunUntilLevel(ref area, DistrictPark.ParkLevel.Level2);
 		Assert.Equal(DistrictPark.ParkLevel.Level2, area.m_parkLevel);
-		Assert.True(area.m_totalVisitorCount >= 10u);
+		City.Run(1024);
+		Assert.Equal(DistrictPark.ParkLevel.Level2, area.m_parkLevel);
+		Assert.Equal(10u, area.m_totalVisitorCount);
 		Assert.True(area.m_finalEntertainmentAccumulation > 0);
 		Assert.True(area.m_finalAttractivenessAccumulation > 0);
 		Assert.Equal(1, area.m_finalGateCount);

@@ -21,7 +21,7 @@ public class VarsityTests
 	/// <summary>
 	/// Residents walking from one building to a visit at another.
 	/// </summary>
-	private static void Visit(ushort source, ushort target, int count)
+	internal static void Visit(ushort source, ushort target, int count)
 	{
 		CitizenManager cm = Singleton<CitizenManager>.instance;
 		CitizenInfo info = PrefabCollection<CitizenInfo>.FindLoaded("Residential Female Adult0");
