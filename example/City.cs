@@ -253,6 +253,8 @@ public static class City
 		pavilion.m_entertainmentAccumulation = 100;
 		pavilion.m_attractivenessAccumulation = 500;
 		pavilion.m_visitPlaceCount = 50;
+		pavilion.m_parkType = DistrictPark.ParkType.Zoo;
+		BuildingPrefab<ParkBuildingAI>(buildings, "Zoo Enclosure", Class(ItemClass.Service.Beautification, ItemClass.SubService.BeautificationParks, ItemClass.Level.Level1), 3, 3).m_parkType = DistrictPark.ParkType.Zoo;
 		MainIndustryBuildingAI farm = BuildingPrefab<MainIndustryBuildingAI>(buildings, "Farm Main Building", Class(ItemClass.Service.PlayerIndustry, ItemClass.SubService.PlayerIndustryFarming, ItemClass.Level.Level1), 3, 3);
 		farm.m_industryType = DistrictPark.ParkType.Farming;
 		farm.m_workPlaceCount = 10;

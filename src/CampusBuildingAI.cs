@@ -125,6 +125,13 @@ public class CampusBuildingAI : SchoolAI
         return area != 0 && (this.m_bonusEffect & CampusBuildingAI.BonusEffects.Graduation) != CampusBuildingAI.BonusEffects.None && instance.m_parks.m_buffer[(int)area].GraduationInProgress();
     }
 
+    public override void InitializePrefab()
+    {
+        base.InitializePrefab();
+        // The count for this campus type is raised when the prefab is loaded.
+        Singleton<DistrictManager>.instance.m_parkBuildingTypeCount[(int)((byte)this.m_campusType)] += 1;
+    }
+
     public override void DestroyPrefab()
     {
         // The count for this campus type is lowered when the prefab is unloaded.

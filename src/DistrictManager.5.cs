@@ -119,10 +119,10 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
                     count = 1;
                     m_parkBuildingCount.Add(key, count);
                 }
-                // The achievement fires only when the distinct-type count reaches the type total
-                // plus one, so it triggers once as that count rises to exactly that value. It is
-                // skipped when the save has achievements disabled.
-                if ((count == m_parkBuildingTypeCount[(byte)type] + 1) && (Singleton<SimulationManager>.instance.m_metaData.m_disableAchievements != SimulationMetaData.MetaBool.True)) {
+                // The achievement fires only when the distinct-type count reaches the number of
+                // the type's building prefabs, so it triggers once as that count rises to exactly
+                // that value. It is skipped when the save has achievements disabled.
+                if ((count == m_parkBuildingTypeCount[(byte)type]) && (Singleton<SimulationManager>.instance.m_metaData.m_disableAchievements != SimulationMetaData.MetaBool.True)) {
                     string achievement = null;
                     switch (type) {
                         case DistrictPark.ParkType.Zoo:

@@ -8,6 +8,8 @@ using UnityEngine;
 /// </summary>
 public class ParkBuildingAI : PlayerBuildingAI
 {
+	public DistrictPark.ParkType m_parkType;
+
 	public int m_entertainmentAccumulation;
 
 	public int m_attractivenessAccumulation;
@@ -15,6 +17,21 @@ public class ParkBuildingAI : PlayerBuildingAI
 	private static byte GetArea(byte park)
 	{
 		return Singleton<DistrictManager>.instance.m_parks.m_buffer[park].IsPark ? park : (byte)0;
+	}
+
+	/// <summary>
+	/// The prefab counts among its park type's building types while it is loaded.
+	/// </summary>
+	public override void InitializePrefab()
+	{
+		base.InitializePrefab();
+		Singleton<DistrictManager>.instance.m_parkBuildingTypeCount[(int)this.m_parkType] += 1;
+	}
+
+	public override void DestroyPrefab()
+	{
+		Singleton<DistrictManager>.instance.m_parkBuildingTypeCount[(int)this.m_parkType] -= 1;
+		base.DestroyPrefab();
 	}
 
 	public override void CreateBuilding(ushort buildingID, ref Building data)

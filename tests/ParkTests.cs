@@ -1,5 +1,6 @@
 using ColossalFramework;
 using ColossalFramework.Math;
+using ColossalFramework.PlatformServices;
 using ColossalFramework.UI;
 using UnityEngine;
 using Xunit;
@@ -104,6 +105,21 @@ public class ParkTests
 		buildingManager.ReleaseBuilding(outside);
 		ToolsModifierControl.SetTool<DefaultTool>();
 		Singleton<EconomyManager>.instance.m_cashAmount = cash;
+	}
+
+	[Fact]
+	public void ZooAchievementComesWhenTheZooHoldsEachOfItsBuildingTypes()
+	{
+		City.Load();
+		DistrictManager manager = Singleton<DistrictManager>.instance;
+		byte park;
+		Assert.True(manager.CreatePark(out park, DistrictPark.ParkType.Zoo, DistrictPark.ParkLevel.Level1));
+		manager.ApplyBrush(true, new Vector3(-400f, 0f, -600f), 90f, park);
+		ushort pavilion = CampusTests.Build("Park Pavilion", -420f, -620f);
+		Assert.False(PlatformService.achievements["Z00"].achieved);
+		ushort enclosure = CampusTests.Build("Zoo Enclosure", -400f, -570f);
+		Assert.True(PlatformService.achievements["Z00"].achieved);
+		CampusTests.Remove(park, pavilion, enclosure);
 	}
 
 	[Fact]
