@@ -2779,8 +2779,9 @@ public struct DistrictPark
             }
         }
 
-        // The summed building cost is scaled by 16/100 in integer arithmetic, rounding down.
-        return upkeep * 16 / 100;
+        // The summed building cost is scaled by 16/10000 in integer arithmetic, rounding down, as
+        // the campus panel scales the campus buildings' upkeep (0.0016).
+        return upkeep * 16 / 10000;
     }
 
     /// <summary>

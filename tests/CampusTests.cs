@@ -229,6 +229,28 @@ public class CampusTests
 	}
 
 	[Fact]
+	public void CampusPanelShowsArenaUpkeepOnTheScaleOfTheCampusBuildings()
+	{
+		City.Load();
+		ushort admin;
+		byte park = Campus(400f, 400f, out admin);
+		City.Run(2);
+		ushort arena = Build("Basketball Arena", 430f, 390f);
+		City.Run(300);
+		InstanceID id = default(InstanceID);
+		id.Park = park;
+		WorldInfoPanel.Show<CampusWorldInfoPanel>(Vector3.zero, id);
+		CampusWorldInfoPanel panel = UIView.library.Get<CampusWorldInfoPanel>("CampusWorldInfoPanel");
+		panel.SetTabstripSelectedIndex(panel.Find<UIButton>("TabVarsitySports").zOrder);
+		City.Run(1);
+		// The administration and the arena have the same maintenance cost.
+		Assert.Equal("16", panel.Find<UILabel>("ExpensesBuildingUpkeep").text);
+		Assert.Equal("16", panel.Find<UILabel>("UpkeepExpenses").text);
+		panel.Hide();
+		Remove(park, admin, arena);
+	}
+
+	[Fact]
 	public void YearReportShowsEachYearOfTheCampus()
 	{
 		City.Load();
