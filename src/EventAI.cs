@@ -85,6 +85,12 @@ public class EventAI : PrefabAI
 		if (data.m_building != 0)
 		{
 			Building.Flags flags = Singleton<BuildingManager>.instance.m_buildings.m_buffer[data.m_building].m_flags;
+			if ((flags & (Building.Flags.Created | Building.Flags.Deleted)) != Building.Flags.Created && (data.m_flags & EventData.Flags.Completed) != EventData.Flags.None)
+			{
+				// Its building gone, a completed event is only cleared up: it goes without being called off.
+				instance.ReleaseEvent(eventID);
+				return;
+			}
 			if ((flags & (Building.Flags.Created | Building.Flags.Deleted)) != Building.Flags.Created && (data.m_flags & EventData.Flags.Cancelled) == EventData.Flags.None)
 			{
 				this.Cancel(eventID, ref data);

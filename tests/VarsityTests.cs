@@ -146,6 +146,34 @@ public class VarsityTests
 	}
 
 	[Fact]
+	public void ArenaReleasedAfterItsMatchEndedCancelsNoMatch()
+	{
+		City.Load();
+		DistrictManager dm = Singleton<DistrictManager>.instance;
+		BuildingManager bm = Singleton<BuildingManager>.instance;
+		EventManager em = Singleton<EventManager>.instance;
+		ushort admin;
+		byte park = CampusTests.Campus(500f, 500f, out admin);
+		City.Run(2);
+		ushort arena = CampusTests.Build("Basketball Arena", 530f, 530f);
+		for (int i = 0; i < 10000 && (em.m_events.m_buffer[bm.m_buildings.m_buffer[arena].m_eventIndex].m_flags & EventData.Flags.Completed) == EventData.Flags.None; i++)
+		{
+			City.Run(1);
+		}
+		ushort match = bm.m_buildings.m_buffer[arena].m_eventIndex;
+		Assert.NotEqual(EventData.Flags.None, em.m_events.m_buffer[match].m_flags & EventData.Flags.Disorganizing);
+		byte won = 0, lost = 0, cancelled = 0;
+		ulong winnings = 0, tickets = 0;
+		dm.m_parks.m_buffer[park].m_ledger.ReadVarsitySportsData(DistrictPark.AcademicYear.Current, DistrictPark.SportIndex.Basketball, ref won, ref lost, ref cancelled, ref winnings, ref tickets);
+		byte before = cancelled;
+		bm.ReleaseBuilding(arena);
+		Assert.Equal(EventData.Flags.None, em.m_events.m_buffer[match].m_flags);
+		dm.m_parks.m_buffer[park].m_ledger.ReadVarsitySportsData(DistrictPark.AcademicYear.Current, DistrictPark.SportIndex.Basketball, ref won, ref lost, ref cancelled, ref winnings, ref tickets);
+		Assert.Equal(before, cancelled);
+		CampusTests.Remove(park, admin);
+	}
+
+	[Fact]
 	public void WinProbabilityFollowsAttendancePriceCoachesCheerleadingAndPolicy()
 	{
 		City.Load();
