@@ -55,7 +55,7 @@ public class BuildingTool : ToolBase
 		m_placementErrors = ToolErrors.Pending;
 		m_mouseRayValid = false;
 		Singleton<CoverageManager>.instance.SetBuilding(null, new Vector3(-1000000f, -1000000f, -1000000f), 0f, 0);
-		Singleton<InfoManager>.instance.SetCurrentMode(Singleton<InfoManager>.instance.CurrentMode, Singleton<InfoManager>.instance.CurrentSubMode);
+		Singleton<InfoManager>.instance.RefreshCoverage();
 	}
 
 	protected override void OnToolLateUpdate()

@@ -86,25 +86,36 @@ public class InfoManager : SimulationManagerBase<InfoManager, InfoProperties>
 
 	/// <summary>
 	/// Switches the view: the previous mode's info view panel hides and the new mode's shows, and
-	/// the coverage is the one that the view asks for (police coverage in the Crime view).
+	/// the coverage becomes the one that the new view asks for.
 	/// </summary>
 	public void SetCurrentMode(InfoMode mode, SubInfoMode subMode)
 	{
-		InfoMode previous = this.m_currentMode;
+		string previousPanel = GetPanelName(this.m_currentMode);
+		string panel = GetPanelName(mode);
+		bool changed = mode != this.m_currentMode;
 		this.m_currentMode = mode;
 		this.m_currentSubMode = subMode;
-		Singleton<CoverageManager>.instance.SetMode((mode == InfoMode.CrimeRate) ? ItemClass.Service.PoliceDepartment : ItemClass.Service.None, ItemClass.SubService.None, ItemClass.Level.None, 100f, false);
-		if (mode != previous)
+		if (changed)
 		{
-			if (GetPanelName(previous) != null)
+			this.RefreshCoverage();
+			if (previousPanel != null)
 			{
-				UIView.library.Hide(GetPanelName(previous));
+				UIView.library.Hide(previousPanel);
 			}
-			if (GetPanelName(mode) != null)
+			if (panel != null)
 			{
-				UIView.library.Show(GetPanelName(mode));
+				UIView.library.Show(panel);
 			}
 		}
+	}
+
+	/// <summary>
+	/// Asks for the coverage that the current view shows: police coverage in the Crime view, none in
+	/// the others.
+	/// </summary>
+	public void RefreshCoverage()
+	{
+		Singleton<CoverageManager>.instance.SetMode((this.m_currentMode == InfoMode.CrimeRate) ? ItemClass.Service.PoliceDepartment : ItemClass.Service.None, ItemClass.SubService.None, ItemClass.Level.None, 100f, false);
 	}
 
 	/// <summary>
