@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using ColossalFramework;
+using ColossalFramework.IO;
 using ColossalFramework.Math;
 using UnityEngine;
 
@@ -385,6 +386,39 @@ public partial class BuildingManager
 
 	public void AfterTerrainUpdate(TerrainArea heightArea, TerrainArea surfaceArea, TerrainArea zoneArea)
 	{
+	}
+
+	public override void GetData(FastList<IDataContainer> data)
+	{
+		base.GetData(data);
+		data.Add(new Data());
+	}
+
+	/// <summary>
+	/// The buildings' load pass: the buildings stay in memory, and once the saved areas are read
+	/// (the district data comes first), each building's AI is told that it was loaded.
+	/// </summary>
+	public class Data : IDataContainer
+	{
+		public void Serialize(DataSerializer s)
+		{
+		}
+
+		public void Deserialize(DataSerializer s)
+		{
+		}
+
+		public void AfterDeserialize(DataSerializer s)
+		{
+			Building[] buildings = Singleton<BuildingManager>.instance.m_buildings.m_buffer;
+			for (int i = 1; i < MAX_BUILDING_COUNT; i++)
+			{
+				if ((buildings[i].m_flags & (Building.Flags.Created | Building.Flags.Deleted)) == Building.Flags.Created)
+				{
+					buildings[i].Info.m_buildingAI.BuildingLoaded((ushort)i, ref buildings[i], s.version);
+				}
+			}
+		}
 	}
 
 	void IAudibleManager.PlayAudio(AudioManager.ListenerInfo listenerInfo)

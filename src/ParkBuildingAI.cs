@@ -42,6 +42,14 @@ public class ParkBuildingAI : PlayerBuildingAI
 		districtManager.AddParkBuilding(park, this.m_info, districtManager.m_parks.m_buffer[park].m_parkType);
 	}
 
+	public override void BuildingLoaded(ushort buildingID, ref Building data, uint version)
+	{
+		base.BuildingLoaded(buildingID, ref data, version);
+		DistrictManager districtManager = Singleton<DistrictManager>.instance;
+		byte park = GetArea(districtManager.GetPark(data.m_position));
+		districtManager.AddParkBuilding(park, this.m_info, districtManager.m_parks.m_buffer[park].m_parkType);
+	}
+
 	public override void ReleaseBuilding(ushort buildingID, ref Building data)
 	{
 		DistrictManager districtManager = Singleton<DistrictManager>.instance;

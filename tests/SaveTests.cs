@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using ColossalFramework;
 using UnityEngine;
@@ -48,9 +47,8 @@ public class SaveTests
 		MemoryStream stream = new MemoryStream();
 		simulation.SaveData(stream);
 
-		// What the loader does not read from the stream (the buildings, props and trees counted
-		// into the parks) is kept aside for the other tests of the shared city.
-		Dictionary<uint, int> buildingCount = new Dictionary<uint, int>(manager.m_parkBuildingCount);
+		// What the loader does not read from the stream (the props and trees counted into the
+		// parks) is kept aside for the other tests of the shared city.
 		DistrictPark[] parks = (DistrictPark[])manager.m_parks.m_buffer.Clone();
 		manager.ApplyBrush(false, new Vector3(-600f, 0f, 450f), 120f, 0);
 		manager.ApplyBrush(false, new Vector3(-400f, 0f, 550f), 120f, 0);
@@ -61,16 +59,10 @@ public class SaveTests
 		Singleton<LoadingManager>.instance.LoadLevel(SimulationManager.UpdateMode.LoadGame, stream);
 		for (int i = 0; i < parks.Length; i++)
 		{
-			manager.m_parks.m_buffer[i].m_arenas = parks[i].m_arenas;
-			manager.m_parks.m_buffer[i].m_activeArenas = parks[i].m_activeArenas;
 			manager.m_parks.m_buffer[i].m_propCount = parks[i].m_propCount;
 			manager.m_parks.m_buffer[i].m_treeCount = parks[i].m_treeCount;
 			manager.m_parks.m_buffer[i].m_decorationCount = parks[i].m_decorationCount;
 			manager.m_parks.m_buffer[i].m_decorationCount2 = parks[i].m_decorationCount2;
-		}
-		foreach (KeyValuePair<uint, int> count in buildingCount)
-		{
-			manager.m_parkBuildingCount[count.Key] = count.Value;
 		}
 
 		Assert.Equal("Old Town", manager.GetDistrictName(a));
@@ -100,6 +92,49 @@ public class SaveTests
 		manager.ReleasePark(campus);
 		SteamHelper.SetDLCOwned(SteamHelper.DLC.ParksDLC, false);
 		SteamHelper.SetDLCOwned(SteamHelper.DLC.IndustryDLC, false);
+		SteamHelper.SetDLCOwned(SteamHelper.DLC.CampusDLC, false);
+	}
+
+	[Fact]
+	public void LoadedBuildingsAreCountedInTheirAreasAgain()
+	{
+		City.Load();
+		DistrictManager manager = Singleton<DistrictManager>.instance;
+		SimulationManager simulation = Singleton<SimulationManager>.instance;
+		SteamHelper.SetDLCOwned(SteamHelper.DLC.ParksDLC, true);
+		SteamHelper.SetDLCOwned(SteamHelper.DLC.CampusDLC, true);
+		byte campus;
+		byte park;
+		ushort admin;
+		Assert.True(manager.CreatePark(out campus, DistrictPark.ParkType.University, DistrictPark.ParkLevel.Level1));
+		Assert.True(manager.CreatePark(out park, DistrictPark.ParkType.Generic, DistrictPark.ParkLevel.Level1));
+		CampusTests.Campus(500f, 500f, out admin, campus);
+		manager.ApplyBrush(true, new Vector3(-400f, 0f, -600f), 90f, park);
+		ushort faculty = CampusTests.Build("University Faculty", 470f, 530f);
+		ushort arena = CampusTests.Build("Basketball Arena", 530f, 530f);
+		ushort gate = CampusTests.Build("City Park Main Gate", -400f, -600f);
+		ushort pavilion = CampusTests.Build("Park Pavilion", -350f, -560f);
+		City.Run(300);
+		MemoryStream stream = new MemoryStream();
+		simulation.SaveData(stream);
+		stream.Position = 0L;
+		Singleton<LoadingManager>.instance.LoadLevel(SimulationManager.UpdateMode.LoadGame, stream);
+		City.Run(300);
+
+		BuildingManager buildings = Singleton<BuildingManager>.instance;
+		ref DistrictPark area = ref manager.m_parks.m_buffer[campus];
+		Assert.Equal(1, manager.GetParkBuildingCount(campus, buildings.m_buildings.m_buffer[faculty].Info));
+		Assert.Equal(1, manager.GetParkBuildingCount(campus, buildings.m_buildings.m_buffer[arena].Info));
+		Assert.Equal(1, manager.GetParkBuildingCount(park, buildings.m_buildings.m_buffer[pavilion].Info));
+		Assert.Equal(1, area.GetArenasCount());
+		Assert.Equal(1, area.GetActiveArenasCount());
+		buildings.ReleaseBuilding(arena);
+		Assert.Equal(0, manager.GetParkBuildingCount(campus, PrefabCollection<BuildingInfo>.FindLoaded("Basketball Arena")));
+		Assert.Equal(0, area.GetArenasCount());
+		Assert.Equal(0, area.GetActiveArenasCount());
+		CampusTests.Remove(campus, admin, faculty);
+		CampusTests.Remove(park, gate, pavilion);
+		SteamHelper.SetDLCOwned(SteamHelper.DLC.ParksDLC, false);
 		SteamHelper.SetDLCOwned(SteamHelper.DLC.CampusDLC, false);
 	}
 }
