@@ -39,6 +39,7 @@ public static class City
 
 	private static void CreateManagers()
 	{
+		_ = SingletonLite<ColossalFramework.Globalization.LocaleManager>.instance;
 		_ = Singleton<SimulationManager>.instance;
 		_ = Singleton<LoadingManager>.instance;
 		_ = Singleton<EconomyManager>.instance;

@@ -116,6 +116,8 @@ public class CampusWorldInfoPanel : WorldInfoPanel
     private UILabel m_labelVarsityCheerleaders;
     private UISlider m_sliderVarsityCheerleaders;
     private UIDropDown m_dropDownVarsityIdentity;
+    // The VARSITY_IDENTITIES index of each dropdown position.
+    private int[] m_identityOrder;
     private UIColorField m_colorFieldTeamColor;
     private UITabstrip m_tabstripVarsityMatchStats;
     private UIButton[] m_tabsVarsitySports;
@@ -470,14 +472,14 @@ public class CampusWorldInfoPanel : WorldInfoPanel
             m_labelVarsityCheerleaders.tooltip = LocaleFormatter.FormatGeneric("CAMPUSPANEL_VARSITYSPORTS_CHEERLEADINGTOOLTIP", new object[] { FormatMoney(m_sliderVarsityCheerleaders.value) });
             // Setting the index raises OnVarsityIdentityChanged, which queues SetVarsityIdentity
             // for the new index.
-            m_dropDownVarsityIdentity.selectedIndex = districtManager.m_parks.m_buffer[m_InstanceID.Park].m_varsityIdentityIndex;
+            m_dropDownVarsityIdentity.selectedIndex = Array.IndexOf(m_identityOrder, districtManager.m_parks.m_buffer[m_InstanceID.Park].m_varsityIdentityIndex);
             m_colorFieldTeamColor.selectedColor = districtManager.m_parks.m_buffer[m_InstanceID.Park].m_varsityColor;
             UpdateVarsityName(districtManager.m_parks.m_buffer[m_InstanceID.Park].m_varsityIdentityIndex);
             // No change event fires when the index stays at 0. SetVarsityIdentity is then called
             // directly so the logo sprites still get set.
             if (m_dropDownVarsityIdentity.selectedIndex == 0)
             {
-                SetVarsityIdentity(0); //Hack to restore main campus logo
+                SetVarsityIdentity(m_identityOrder[0]); //Hack to restore main campus logo
             }
 
             // The varsity tab is disabled without arenas. Its page is left for tab 0, so a
@@ -757,7 +759,7 @@ public class CampusWorldInfoPanel : WorldInfoPanel
 
     /// <summary>
     /// Rebuilds every text that comes from the locale. GenerateIdentityList re-sorts the names, so
-    /// dropdown order may change.
+    /// the campus's identity is selected again at its new position, without being set again.
     /// </summary>
     private void OnLocaleChanged()
     {
@@ -773,6 +775,9 @@ public class CampusWorldInfoPanel : WorldInfoPanel
         this.m_progressTooltip.arbitraryPivotOffset = new Vector2(m_academicYearLabel.width + 10, 0);
 
         GenerateIdentityList();
+        m_dropDownVarsityIdentity.eventSelectedIndexChanged -= OnVarsityIdentityChanged;
+        m_dropDownVarsityIdentity.selectedIndex = Array.IndexOf(m_identityOrder, Singleton<DistrictManager>.instance.m_parks.m_buffer[m_InstanceID.Park].m_varsityIdentityIndex);
+        m_dropDownVarsityIdentity.eventSelectedIndexChanged += OnVarsityIdentityChanged;
         InitPolicies();
         RefreshAllPolicyTooltips();
     }
@@ -830,6 +835,7 @@ public class CampusWorldInfoPanel : WorldInfoPanel
         // templateList.SetItemCount matches the row count to the policy array, so the index i
         // below stays within both.
         PositionData<DistrictPolicies.Policies>[] policies = Utils.GetOrderedEnumData<DistrictPolicies.Policies>(policyIndetifier);
+        int rowsWithHandlers = templateList.items.Count;
         templateList.SetItemCount(policies.Length);
         for (int i = 0; i < templateList.items.Count; i++)
         {
@@ -844,8 +850,11 @@ public class CampusWorldInfoPanel : WorldInfoPanel
             spriteButton.pressedFgSprite = "IconPolicy" + enumName + "Pressed";
             spriteButton.objectUserData = policies[i].enumValue;
             textButton.objectUserData = policies[i].enumValue;
-            // Handlers are added each time this runs. InitPolicies runs again on every locale
-            // change, so earlier handlers remain attached.
+            // InitPolicies runs again on every locale change: only the rows added now get handlers.
+            if (i < rowsWithHandlers)
+            {
+                continue;
+            }
             spriteButton.eventClick += delegate (UIComponent c, UIMouseEventParameter e)
             {
                 OnPolicyClicked(c, policyIndetifier);
@@ -1133,7 +1142,7 @@ public class CampusWorldInfoPanel : WorldInfoPanel
     #region Varsity Methods
     /// <summary>
     /// The names are sorted after translation, so dropdown positions may not match
-    /// VARSITY_IDENTITIES order, while the selected index is used as an index into that array.
+    /// VARSITY_IDENTITIES order; m_identityOrder maps each position back to its identity.
     /// </summary>
     private void GenerateIdentityList()
     {
@@ -1152,7 +1161,13 @@ public class CampusWorldInfoPanel : WorldInfoPanel
             }
             identites.Add(teamName);
         }
+        List<string> unsortedIdentities = new List<string>(identites);
         identites.Sort();
+        m_identityOrder = new int[identites.Count];
+        for (int i = 0; i < identites.Count; i++)
+        {
+            m_identityOrder[i] = unsortedIdentities.IndexOf(identites[i]);
+        }
         m_dropDownVarsityIdentity.items = identites.ToArray();
     }
 
@@ -1464,7 +1479,7 @@ public class CampusWorldInfoPanel : WorldInfoPanel
 
     private void OnVarsityIdentityChanged(UIComponent component, int value)
     {
-        this.SetVarsityIdentity(value);
+        this.SetVarsityIdentity(m_identityOrder[value]);
     }
 
     private void OnVarsityColorChanged(UIComponent component, Color value)

@@ -1,4 +1,5 @@
 using ColossalFramework;
+using ColossalFramework.Globalization;
 using ColossalFramework.Math;
 using ColossalFramework.UI;
 using UnityEngine;
@@ -202,9 +203,17 @@ public class CampusTests
 		name.text = "North Campus";
 		name.OnKeyDown(new UIKeyEventParameter(name, KeyCode.Return, false, false, false));
 		panel.Find<UISlider>("SliderAcademicStaff").value = 12f;
+		// In German the sorted team names are out of the identities' order; the policy rows are filled again.
+		UIDropDown identities = panel.Find<UIDropDown>("DropDownVarsityIdentity");
+		identities.selectedIndex = 0;
+		LocaleManager locales = SingletonLite<LocaleManager>.instance;
+		locales.LoadLocaleByIndex(locales.GetLocaleIndex("de"));
+		identities.selectedIndex = System.Array.IndexOf(identities.items, Locale.Get("CAMPUSPANEL_VARSITYSPORTS_TEAMSUFFIX", "Eagles"));
 		UIButton policy = panel.Find<UIPanel>("PoliciesPanel").components[0].Find<UIButton>("PolicyButton");
 		policy.SimulateClick();
 		City.Run(2);
+		locales.LoadLocaleByIndex(locales.GetLocaleIndex("en"));
+		Assert.Equal(System.Array.IndexOf(DistrictPark.VARSITY_IDENTITIES, "Eagles"), dm.m_parks.m_buffer[park].m_varsityIdentityIndex);
 		Assert.Equal("North Campus", dm.GetParkName(park));
 		Assert.Equal(12, dm.m_parks.m_buffer[park].m_academicStaffCount);
 		Assert.True(dm.IsParkPolicySet((DistrictPolicies.Policies)policy.objectUserData, park));
