@@ -184,9 +184,9 @@ public class AcademicYearReportPanel : ToolsModifierControl
 			return;
 		}
 
-		// Automatic pop-ups pause the simulation. The pause is queued as a simulation action
-		// rather than set from the UI thread.
-		if(!wasTriggeredByButton)
+		// Automatic pop-ups pause the simulation when the panel opens. The pause is queued as a
+		// simulation action rather than set from the UI thread.
+		if(!wasTriggeredByButton && activeCampi.Count > 0)
 		{
 			Singleton<SimulationManager>.instance.AddAction(()=>{Singleton<SimulationManager>.instance.SimulationPaused = true;});
 		}

@@ -994,10 +994,14 @@ public class CampusWorldInfoPanel : WorldInfoPanel
                 foregroundSpriteButton.isEnabled = enabled;
                 normalSpriteButton.isEnabled = enabled;
                 textButton.isEnabled = enabled;
-                // With no arenas, each varsity policy is unset directly from this UI-side refresh.
+                // With no arenas, each varsity policy is unset, on the simulation thread.
                 if (!hasSportsArenas)
                 {
-                    Singleton<DistrictManager>.instance.UnsetParkPolicy(policy, m_InstanceID.Park);
+                    byte park = m_InstanceID.Park;
+                    Singleton<SimulationManager>.instance.AddAction(delegate
+                    {
+                        Singleton<DistrictManager>.instance.UnsetParkPolicy(policy, park);
+                    });
                 }
             }
 

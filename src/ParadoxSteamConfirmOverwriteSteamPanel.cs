@@ -54,7 +54,8 @@ public class ParadoxSteamConfirmOverwriteSteamPanel : ParadoxAccountModalPanelBa
 
 	protected override void OnKeyDown(UIComponent comp, UIKeyEventParameter p)
 	{
-		if (!p.used)
+		// Keys are ignored while LockUI holds the buttons, as clicks are.
+		if (!p.used && this.m_YesButton.isEnabled)
 		{
 			// Escape and N both decline; Return and Y both confirm.
 			if (p.keycode == KeyCode.Escape || p.keycode == KeyCode.N)

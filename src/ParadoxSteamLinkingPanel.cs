@@ -94,7 +94,8 @@ public class ParadoxSteamLinkingPanel : ParadoxAccountModalPanelBase
 
 	protected override void OnKeyDown(UIComponent comp, UIKeyEventParameter p)
 	{
-		if (!p.used)
+		// Keys are ignored while LockUI holds the buttons, as clicks are.
+		if (!p.used && this.m_LinkButton.isEnabled)
 		{
 			// Return starts the full link flow, including any confirmation prompt.
 			if (p.keycode == KeyCode.Escape)
