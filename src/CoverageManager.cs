@@ -472,14 +472,15 @@ public class CoverageManager : SimulationManagerBase<CoverageManager, CoveragePr
 
 	/// <summary>
 	/// Queues a node or lowers its distance while keeping the queue sorted ascending. 1000000 means
-	/// unreached. A node is appended at most once, so the 32768-slot queue cannot overflow. A node
+	/// unreached, and 999999 a node beside a building that no lane from it reaches; neither is
+	/// queued yet. A node is appended at most once, so the 32768-slot queue cannot overflow. A node
 	/// already popped is not found in the live range and is not reinserted, which is correct
 	/// because popped distances are final.
 	/// </summary>
 	private void AddNode(ushort nodeID, float distance)
 	{
 		float oldDistance = m_distances[(int)nodeID];
-		if (oldDistance == 1000000f)
+		if (oldDistance >= 999999f)
 		{
 			m_distances[(int)nodeID] = distance;
 			int index = m_lastNode++;

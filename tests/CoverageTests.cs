@@ -74,6 +74,38 @@ public class CoverageTests
 	}
 
 	[Fact]
+	public void CoverageSpreadsPastTheNodeBehindTheStationsOneWayLane()
+	{
+		City.Load();
+		NetManager net = Singleton<NetManager>.instance;
+		NetInfo road = PrefabCollection<NetInfo>.FindLoaded("Basic Road");
+		NetInfo oneWay = new GameObject("One-way Road").AddComponent<NetInfo>();
+		oneWay.gameObject.AddComponent<NetAI>();
+		oneWay.m_class = road.m_class;
+		oneWay.m_hasForwardVehicleLanes = true;
+		oneWay.m_averageVehicleLaneSpeed = 1f;
+		oneWay.m_vehicleTypes = VehicleInfo.VehicleType.Car;
+		PrefabCollection<NetInfo>.InitializePrefabs("Roads", new NetInfo[] { oneWay }, null);
+		// The station lies on the one-way road a -> b; the cars come back to a round b, c, and go on to d.
+		ushort a, b, c, d, segment;
+		net.CreateNode(out a, road, new Vector3(400f, 0f, -1200f));
+		net.CreateNode(out b, road, new Vector3(460f, 0f, -1200f));
+		net.CreateNode(out c, road, new Vector3(460f, 0f, -1260f));
+		net.CreateNode(out d, road, new Vector3(340f, 0f, -1200f));
+		net.CreateSegment(out segment, oneWay, a, b);
+		net.CreateSegment(out segment, road, b, c);
+		net.CreateSegment(out segment, road, c, a);
+		net.CreateSegment(out segment, road, a, d);
+		ushort police = CampusTests.Build("Police Station", 430f, -1212f);
+		Singleton<InfoManager>.instance.SetCurrentMode(InfoManager.InfoMode.CrimeRate, InfoManager.SubInfoMode.Default);
+		City.Run(257);
+		NetNode[] node = net.m_nodes.m_buffer;
+		Assert.True(node[a].m_coverage < node[d].m_coverage && node[d].m_coverage < 255);
+		Singleton<InfoManager>.instance.SetCurrentMode(InfoManager.InfoMode.None, InfoManager.SubInfoMode.Default);
+		Singleton<BuildingManager>.instance.ReleaseBuilding(police);
+	}
+
+	[Fact]
 	public void PreviewedStationCoversTheRoadButLeavesTheFireRatings()
 	{
 		City.Load();
