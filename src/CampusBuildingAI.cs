@@ -1140,6 +1140,7 @@ public class CampusBuildingAI : SchoolAI
     /// </summary>
     public void HandleDead2(ushort buildingID, ref Building buildingData, ref Citizen.BehaviourData behaviour, int citizenCount)
     {
+        bool deadLeft = false;
         if (behaviour.m_deadCount != 0 && Singleton<UnlockManager>.instance.Unlocked(UnlockManager.Feature.DeathCare))
         {
             DistrictManager instance = Singleton<DistrictManager>.instance;
@@ -1210,6 +1211,10 @@ public class CampusBuildingAI : SchoolAI
                             }
                             citizenManager.m_citizens.m_buffer[citizen].m_visitBuilding = entrance;
                         }
+                        else
+                        {
+                            deadLeft = true;
+                        }
                     }
                 }
                 unit = nextUnit;
@@ -1220,7 +1225,12 @@ public class CampusBuildingAI : SchoolAI
                 }
             }
         }
-        // The death problem is always cleared here, including when the dead stay on this building.
+        // Dead that found no place at the gate wait here, with the death problem, as in any building.
+        if (deadLeft)
+        {
+            this.HandleDead(buildingID, ref buildingData, ref behaviour, citizenCount);
+            return;
+        }
         buildingData.m_deathProblemTimer = 0;
         buildingData.m_problems = Notification.RemoveProblems(buildingData.m_problems, Notification.Problem.Death);
     }

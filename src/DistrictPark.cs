@@ -2607,7 +2607,7 @@ public struct DistrictPark
         else
         {
             // Increase for every 1000 students above 8000
-            return minPrizePerTrophy + prizeStep * 9 + (totalStudents - 8000) / 1000 * prizeStep;
+            return minPrizePerTrophy + prizeStep * 8 + (totalStudents - 8000) / 1000 * prizeStep;
         }
     }
 

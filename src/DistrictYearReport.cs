@@ -225,8 +225,8 @@ public struct DistrictYearReportData {
 	}
 
 	/// <summary>
-	/// Needs won to be at least 75% of finished matches, rounded down; e.g. 3 won, 1 lost gives
-	/// quota 3, so a trophy is given. Cancelled matches do not count, and a trophy once set is
+	/// Needs won to be at least 75% of finished matches, rounded up; e.g. 3 won, 1 lost gives
+	/// quota 3, so a trophy is given, and 0 won, 1 lost gives quota 1, so none is. Cancelled matches do not count, and a trophy once set is
 	/// never cleared here.
 	/// </summary>
 	public void CalculateTrophies() {
@@ -234,7 +234,7 @@ public struct DistrictYearReportData {
 			int won = this.matchesWon[iSport];
 			int lost = this.matchesLost[iSport];
 			int campaignFinished = won + lost;
-			int quota = (campaignFinished * 75) / 100;
+			int quota = (campaignFinished * 75 + 99) / 100;
 
 			// The campaignFinished check stops a sport with no matches from getting a trophy,
 			// since its quota of 0 would otherwise always be met.

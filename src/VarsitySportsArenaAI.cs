@@ -176,10 +176,10 @@ public class VarsitySportsArenaAI : MonumentAI
 	{
 		DistrictManager instance = Singleton<DistrictManager>.instance;
 		byte park = instance.GetPark(data.m_position);
+		// m_previousArea is the campus that the arena leaves, 0 outside a qualifying campus.
+		m_previousArea = 0;
 		if (park != 0 && instance.m_parks.m_buffer[park].IsCampus && instance.m_parks.m_buffer[park].m_parkType != DistrictPark.ParkType.GenericCampus)
 		{
-			// m_previousArea is set only for a qualifying campus. Otherwise it keeps the value
-			// from an earlier relocation, which EndRelocating then compares against.
 			m_previousArea = park;
 		}
 		base.BeginRelocating(buildingID, ref data);
@@ -189,9 +189,9 @@ public class VarsitySportsArenaAI : MonumentAI
 	{
 		DistrictManager instance = Singleton<DistrictManager>.instance;
 		byte park = instance.GetPark(data.m_position);
-		// The old and new areas are compared raw, not filtered to campuses. A move between two
-		// non-campus spots, or from one into a campus, still reaches the removals below. Only a
-		// move into a qualifying campus re-adds the arena.
+		// The new area is compared raw, not filtered to campuses. A move between two non-campus
+		// spots, or from one into a campus, still reaches the removals below, which find nothing
+		// in area 0. Only a move into a qualifying campus re-adds the arena.
 		if (park != m_previousArea)
 		{
 			instance.RemoveParkBuilding(m_previousArea, m_info, instance.m_parks.m_buffer[m_previousArea].m_parkType);

@@ -66,7 +66,12 @@ public class VarsityTests
 		Assert.Equal(1, dm.GetParkBuildingCount(parkB, info));
 		Assert.Equal(0, dm.m_parks.m_buffer[parkA].GetArenasCount());
 		Assert.Equal(1, dm.m_parks.m_buffer[parkB].GetArenasCount());
-		CampusTests.Remove(parkA, adminA);
+		// An arena from outside any campus joins the campus that the first one left.
+		ushort outside = CampusTests.Build("Basketball Arena", 900f, 900f);
+		Singleton<BuildingManager>.instance.RelocateBuilding(outside, new Vector3(400f, 0f, 640f), 0f);
+		Assert.Equal(1, dm.GetParkBuildingCount(parkA, info));
+		Assert.Equal(1, dm.m_parks.m_buffer[parkA].GetArenasCount());
+		CampusTests.Remove(parkA, adminA, outside);
 		CampusTests.Remove(parkB, adminB, arena);
 	}
 
@@ -224,10 +229,12 @@ public class VarsityTests
 			campus.m_ledger.WriteMatchWon(park, i < 2 ? DistrictPark.SportIndex.Football : DistrictPark.SportIndex.Basketball);
 			campus.m_ledger.WriteMatchLost(park, i < 2 ? DistrictPark.SportIndex.Football : DistrictPark.SportIndex.Basketball);
 		}
+		campus.m_ledger.WriteMatchLost(park, DistrictPark.SportIndex.Baseball);
 		long cash = economy.m_cashAmount;
 		campus.OnAcademicYearEnded(park);
 		Assert.True(campus.m_ledger.CheckIfTrophyWasWon(DistrictPark.AcademicYear.Last, DistrictPark.SportIndex.Basketball));
 		Assert.False(campus.m_ledger.CheckIfTrophyWasWon(DistrictPark.AcademicYear.Last, DistrictPark.SportIndex.Football));
+		Assert.False(campus.m_ledger.CheckIfTrophyWasWon(DistrictPark.AcademicYear.Last, DistrictPark.SportIndex.Baseball));
 		Assert.Equal(1, campus.m_lifetimeTrophies);
 		// 1500 students: the minimum prize and one step, rounded down to the thousand.
 		ulong winnings, tickets, income;
