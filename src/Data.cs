@@ -636,7 +636,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
                                 long ticks = hireTimes.Read();
                                 // The ticks are clamped to the range DateTime accepts, so
                                 // out-of-range saved values don't make the constructor throw.
-                                ticks = (long)Mathf.Clamp(ticks, DateTime.MinValue.Ticks, DateTime.MaxValue.Ticks);
+                                ticks = Math.Max(DateTime.MinValue.Ticks, Math.Min(ticks, DateTime.MaxValue.Ticks));
                                 parks[i].m_coachHireTimes[k] = new DateTime(ticks);
                             }
                             hireTimes.EndRead();

@@ -22,8 +22,8 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 
         for (int index = 0; index < MAX_DISTRICT_COUNT; ++index) {
             if ((this.m_parks.m_buffer[index].m_flags & DistrictPark.Flags.Created) != DistrictPark.Flags.None) {
-                // Identity indices 0-6 map to Team01Ad-Team07Ad. For any other index, lhs keeps
-                // the value it had for the previous park, because it is declared outside the loop.
+                // Identity indices 0-6 map to Team01Ad-Team07Ad. Any other index has no team ad.
+                lhs = DistrictPolicies.Event.None;
                 switch (this.m_parks.m_buffer[index].m_varsityIdentityIndex) {
                 case 0:
                     lhs = DistrictPolicies.Event.Team01Ad;

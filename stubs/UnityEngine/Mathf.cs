@@ -45,9 +45,6 @@ namespace UnityEngine
 
 		public static int Clamp(int value, int min, int max) { return value < min ? min : (value > max ? max : value); }
 
-		// For the callers that clamp 64-bit values (saved tick counts), which a float clamp would round.
-		public static long Clamp(long value, long min, long max) { return value < min ? min : (value > max ? max : value); }
-
 		public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
 
 		public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
