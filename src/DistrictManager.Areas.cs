@@ -13,78 +13,78 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 	{
 		// The label box is aligned to the camera's right vector flattened onto the ground, and to
 		// its horizontal perpendicular.
-		Vector3 normalized = new Vector3(rayRight.x, 0f, rayRight.z).normalized;
-		Vector3 normalized2 = new Vector3(0f - normalized.z, 0f, normalized.x);
-		float num = ray.Length();
+		Vector3 right = new Vector3(rayRight.x, 0f, rayRight.z).normalized;
+		Vector3 forward = new Vector3(0f - right.z, 0f, right.x);
+		float rayLength = ray.Length();
 		district = 0;
 		park = 0;
 		hit = Vector3.zero;
-		float num2 = 1f;
+		float bestT = 1f;
 		// Slot 0 is never picked; it holds the city-wide settings.
-		for (int i = 1; i < 128; i++)
+		for (int i = 1; i < MAX_DISTRICT_COUNT; i++)
 		{
 			if (m_districts.m_buffer[i].m_flags != 0)
 			{
 				Vector3 nameLocation = m_districts.m_buffer[i].m_nameLocation;
 				// t is where the ray crosses the label's height. Only crossings nearer than the
 				// best hit so far are kept, so the closest label wins.
-				if (!Segment1.Intersect(ray.a.y, ray.b.y, nameLocation.y, out var t) || !(t < num2))
+				if (!Segment1.Intersect(ray.a.y, ray.b.y, nameLocation.y, out var t) || !(t < bestT))
 				{
 					continue;
 				}
-				Vector3 vector = ray.Position(t) - nameLocation;
+				Vector3 offset = ray.Position(t) - nameLocation;
 				// 122500 is 350 squared, a cheap reject before the oriented box test.
-				if (vector.sqrMagnitude < 122500f)
+				if (offset.sqrMagnitude < 122500f)
 				{
 					Vector2 nameSize = m_districts.m_buffer[i].m_nameSize;
 					nameSize.x += 10f;
 					nameSize.y += 10f;
-					float num3 = t * num;
+					float distance = t * rayLength;
 					// Label scale grows with distance along the ray, so labels are picked by their
 					// apparent on-screen size. At 1000 units: 1000*0.00045 + 0.1/(1+1) = 0.5, so a
 					// 100-wide label (110 padded) is hit within 27.5 units of its centre.
-					float num4 = num3 * 0.00045f + 0.1f / (1f + num3 * 0.001f);
-					float num5 = Mathf.Abs(Vector3.Dot(normalized, vector));
-					float num6 = Mathf.Abs(Vector3.Dot(normalized2, vector));
-					if (num5 < nameSize.x * num4 * 0.5f && num6 < nameSize.y * num4 * 0.5f)
+					float scale = distance * 0.00045f + 0.1f / (1f + distance * 0.001f);
+					float rightDistance = Mathf.Abs(Vector3.Dot(right, offset));
+					float forwardDistance = Mathf.Abs(Vector3.Dot(forward, offset));
+					if (rightDistance < nameSize.x * scale * 0.5f && forwardDistance < nameSize.y * scale * 0.5f)
 					{
 						district = (byte)i;
 						park = 0;
 						hit = nameLocation;
-						num2 = t;
+						bestT = t;
 					}
 				}
 			}
 		}
-		// num2 carries over from the district pass, so a park label replaces a district hit only
+		// bestT carries over from the district pass, so a park label replaces a district hit only
 		// when strictly nearer. The outputs never name both.
-		for (int j = 1; j < 128; j++)
+		for (int j = 1; j < MAX_DISTRICT_COUNT; j++)
 		{
-			if (m_parks.m_buffer[j].m_flags == (DistrictPark.Flags)0)
+			if (m_parks.m_buffer[j].m_flags == DistrictPark.Flags.None)
 			{
 				continue;
 			}
 			Vector3 nameLocation2 = m_parks.m_buffer[j].m_nameLocation;
-			if (!Segment1.Intersect(ray.a.y, ray.b.y, nameLocation2.y, out var t2) || !(t2 < num2))
+			if (!Segment1.Intersect(ray.a.y, ray.b.y, nameLocation2.y, out var t2) || !(t2 < bestT))
 			{
 				continue;
 			}
-			Vector3 vector2 = ray.Position(t2) - nameLocation2;
-			if (vector2.sqrMagnitude < 122500f)
+			Vector3 offset2 = ray.Position(t2) - nameLocation2;
+			if (offset2.sqrMagnitude < 122500f)
 			{
 				Vector2 nameSize2 = m_parks.m_buffer[j].m_nameSize;
 				nameSize2.x += 10f;
 				nameSize2.y += 10f;
-				float num7 = t2 * num;
-				float num8 = num7 * 0.00045f + 0.1f / (1f + num7 * 0.001f);
-				float num9 = Mathf.Abs(Vector3.Dot(normalized, vector2));
-				float num10 = Mathf.Abs(Vector3.Dot(normalized2, vector2));
-				if (num9 < nameSize2.x * num8 * 0.5f && num10 < nameSize2.y * num8 * 0.5f)
+				float distance2 = t2 * rayLength;
+				float scale2 = distance2 * 0.00045f + 0.1f / (1f + distance2 * 0.001f);
+				float rightDistance2 = Mathf.Abs(Vector3.Dot(right, offset2));
+				float forwardDistance2 = Mathf.Abs(Vector3.Dot(forward, offset2));
+				if (rightDistance2 < nameSize2.x * scale2 * 0.5f && forwardDistance2 < nameSize2.y * scale2 * 0.5f)
 				{
 					district = 0;
 					park = (byte)j;
 					hit = nameLocation2;
-					num2 = t2;
+					bestT = t2;
 				}
 			}
 		}
@@ -94,20 +94,20 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 	public void NamesModified()
 	{
 		NamesModified(m_districtGrid);
-		for (int i = 0; i < 128; i++)
+		for (int i = 0; i < MAX_DISTRICT_COUNT; i++)
 		{
 			ushort bestLocation = m_tempData[i].m_bestLocation;
-			Vector3 vector = default(Vector3);
+			Vector3 location = default(Vector3);
 			// bestLocation packs the sampled column in the low byte and the row in the high byte.
 			// Each step is 38.4 world units centred on 0: column 0 gives -4915.2, 128 gives 0, 255
 			// gives 4876.8. Slot 0 and areas with no cells keep location 0 and land on the corner.
-			vector.x = 19.2f * (float)(bestLocation & 0xFF) * 2f - 4915.2f;
-			vector.y = 0f;
-			vector.z = 19.2f * (float)(bestLocation >> 8) * 2f - 4915.2f;
+			location.x = 19.2f * (float)(bestLocation & 0xFF) * 2f - 4915.2f;
+			location.y = 0f;
+			location.z = 19.2f * (float)(bestLocation >> 8) * 2f - 4915.2f;
 			// Height is sampled after x and z are set, so the label sits on the terrain or water
 			// surface.
-			vector.y = Singleton<TerrainManager>.instance.SampleRawHeightSmoothWithWater(vector, timeLerp: false, 0f);
-			m_districts.m_buffer[i].m_nameLocation = vector;
+			location.y = Singleton<TerrainManager>.instance.SampleRawHeightSmoothWithWater(location, timeLerp: false, 0f);
+			m_districts.m_buffer[i].m_nameLocation = location;
 		}
 		m_namesModified = true;
 	}
@@ -115,58 +115,57 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 	public void ParkNamesModified()
 	{
 		NamesModified(m_parkGrid);
-		for (int i = 0; i < 128; i++)
+		for (int i = 0; i < MAX_DISTRICT_COUNT; i++)
 		{
 			ushort bestLocation = m_tempData[i].m_bestLocation;
-			Vector3 vector = default(Vector3);
-			vector.x = 19.2f * (float)(bestLocation & 0xFF) * 2f - 4915.2f;
-			vector.y = 0f;
-			vector.z = 19.2f * (float)(bestLocation >> 8) * 2f - 4915.2f;
-			vector.y = Singleton<TerrainManager>.instance.SampleRawHeightSmoothWithWater(vector, timeLerp: false, 0f);
-			m_parks.m_buffer[i].m_nameLocation = vector;
+			Vector3 location = default(Vector3);
+			location.x = 19.2f * (float)(bestLocation & 0xFF) * 2f - 4915.2f;
+			location.y = 0f;
+			location.z = 19.2f * (float)(bestLocation >> 8) * 2f - 4915.2f;
+			location.y = Singleton<TerrainManager>.instance.SampleRawHeightSmoothWithWater(location, timeLerp: false, 0f);
+			m_parks.m_buffer[i].m_nameLocation = location;
 		}
 		m_namesModified = true;
 	}
 
 	private void NamesModified(Cell[] grid)
 	{
-		int num = m_distanceBuffer.Length;
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < m_distanceBuffer.Length; i++)
 		{
 			m_distanceBuffer[i] = 0;
 		}
-		for (int j = 0; j < 128; j++)
+		for (int j = 0; j < MAX_DISTRICT_COUNT; j++)
 		{
 			m_tempData[j] = default(TempDistrictData);
 		}
-		// The 512x512 grid is sampled every second cell in both axes (256x256). num3 = 1024 steps
+		// The 512x512 grid is sampled every second cell in both axes (256x256). rowStep = 1024 steps
 		// one sampled row.
-		int num2 = 2;
-		int num3 = 512 * num2;
-		int num4 = 0;
-		int num5 = 0;
+		int step = 2;
+		int rowStep = 512 * step;
+		int readIndex = 0;
+		int writeIndex = 0;
 		for (int k = 0; k < 256; k++)
 		{
 			for (int l = 0; l < 256; l++)
 			{
-				int num6 = k * num3 + l * num2;
-				byte district = grid[num6].m_district1;
+				int cellIndex = k * rowStep + l * step;
+				byte district = grid[cellIndex].m_district1;
 				// Boundary cells seed the flood with distance 1. The edge tests come first so the
 				// neighbour reads never leave the grid. Only the m_district1 slot of each cell is
 				// considered.
-				if (district != 0 && (l == 0 || k == 0 || l == 255 || k == 255 || grid[num6 - num3].m_district1 != district || grid[num6 - num2].m_district1 != district || grid[num6 + num2].m_district1 != district || grid[num6 + num3].m_district1 != district))
+				if (district != 0 && (l == 0 || k == 0 || l == 255 || k == 255 || grid[cellIndex - rowStep].m_district1 != district || grid[cellIndex - step].m_district1 != district || grid[cellIndex + step].m_district1 != district || grid[cellIndex + rowStep].m_district1 != district))
 				{
-					int num7 = (k << 8) + l;
-					m_distanceBuffer[num7] = 1;
-					m_indexBuffer[num5] = (ushort)num7;
-					num5 = (num5 + 1) & 0xFFFF;
-					m_tempData[(uint)district].m_averageX += l;
-					m_tempData[(uint)district].m_averageZ += k;
-					m_tempData[(uint)district].m_divider++;
+					int sampleIndex = (k << 8) + l;
+					m_distanceBuffer[sampleIndex] = 1;
+					m_indexBuffer[writeIndex] = (ushort)sampleIndex;
+					writeIndex = (writeIndex + 1) & 0xFFFF;
+					m_tempData[district].m_averageX += l;
+					m_tempData[district].m_averageZ += k;
+					m_tempData[district].m_divider++;
 				}
 			}
 		}
-		for (int m = 0; m < 128; m++)
+		for (int m = 0; m < MAX_DISTRICT_COUNT; m++)
 		{
 			int divider = m_tempData[m].m_divider;
 			if (divider != 0)
@@ -181,53 +180,53 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		// same area. A nonzero m_distanceBuffer marks a cell as visited, so each of the 256*256
 		// cells is queued at most once. The 0xFFFF ring wrap therefore never overtakes the read
 		// index.
-		while (num4 != num5)
+		while (readIndex != writeIndex)
 		{
-			int num8 = m_indexBuffer[num4];
-			num4 = (num4 + 1) & 0xFFFF;
-			int num9 = num8 & 0xFF;
-			int num10 = num8 >> 8;
-			int num11 = num10 * num3 + num9 * num2;
-			byte b = grid[num11].m_district1;
-			int num12 = num9 - m_tempData[b].m_averageX;
-			int num13 = num10 - m_tempData[b].m_averageZ;
+			int sample = m_indexBuffer[readIndex];
+			readIndex = (readIndex + 1) & 0xFFFF;
+			int sampleX = sample & 0xFF;
+			int sampleZ = sample >> 8;
+			int cellIndex = sampleZ * rowStep + sampleX * step;
+			byte district = grid[cellIndex].m_district1;
+			int dx = sampleX - m_tempData[district].m_averageX;
+			int dz = sampleZ - m_tempData[district].m_averageZ;
 			// Score favours cells deep inside the area (large BFS distance) and near the boundary
 			// centroid. 131072/d is 131072 at d=1 and 32768 at d=4. Since the centroid lies in
 			// 0..255, dx²+dz² is at most 130050, so the score is always at least 1022. The first
 			// cell seen for an area therefore always beats the default bestScore of 0.
-			int num14 = 262144 - 131072 / m_distanceBuffer[num8] - num12 * num12 - num13 * num13;
-			if (num14 > m_tempData[b].m_bestScore)
+			int score = 262144 - 131072 / m_distanceBuffer[sample] - dx * dx - dz * dz;
+			if (score > m_tempData[district].m_bestScore)
 			{
-				m_tempData[b].m_bestScore = num14;
-				m_tempData[b].m_bestLocation = (ushort)num8;
+				m_tempData[district].m_bestScore = score;
+				m_tempData[district].m_bestLocation = (ushort)sample;
 			}
-			int num15 = num8 - 1;
-			if (num9 > 0 && m_distanceBuffer[num15] == 0 && grid[num11 - num2].m_district1 == b)
+			int neighbour = sample - 1;
+			if (sampleX > 0 && m_distanceBuffer[neighbour] == 0 && grid[cellIndex - step].m_district1 == district)
 			{
-				m_distanceBuffer[num15] = (ushort)(m_distanceBuffer[num8] + 1);
-				m_indexBuffer[num5] = (ushort)num15;
-				num5 = (num5 + 1) & 0xFFFF;
+				m_distanceBuffer[neighbour] = (ushort)(m_distanceBuffer[sample] + 1);
+				m_indexBuffer[writeIndex] = (ushort)neighbour;
+				writeIndex = (writeIndex + 1) & 0xFFFF;
 			}
-			num15 = num8 + 1;
-			if (num9 < 255 && m_distanceBuffer[num15] == 0 && grid[num11 + num2].m_district1 == b)
+			neighbour = sample + 1;
+			if (sampleX < 255 && m_distanceBuffer[neighbour] == 0 && grid[cellIndex + step].m_district1 == district)
 			{
-				m_distanceBuffer[num15] = (ushort)(m_distanceBuffer[num8] + 1);
-				m_indexBuffer[num5] = (ushort)num15;
-				num5 = (num5 + 1) & 0xFFFF;
+				m_distanceBuffer[neighbour] = (ushort)(m_distanceBuffer[sample] + 1);
+				m_indexBuffer[writeIndex] = (ushort)neighbour;
+				writeIndex = (writeIndex + 1) & 0xFFFF;
 			}
-			num15 = num8 - 256;
-			if (num10 > 0 && m_distanceBuffer[num15] == 0 && grid[num11 - num3].m_district1 == b)
+			neighbour = sample - 256;
+			if (sampleZ > 0 && m_distanceBuffer[neighbour] == 0 && grid[cellIndex - rowStep].m_district1 == district)
 			{
-				m_distanceBuffer[num15] = (ushort)(m_distanceBuffer[num8] + 1);
-				m_indexBuffer[num5] = (ushort)num15;
-				num5 = (num5 + 1) & 0xFFFF;
+				m_distanceBuffer[neighbour] = (ushort)(m_distanceBuffer[sample] + 1);
+				m_indexBuffer[writeIndex] = (ushort)neighbour;
+				writeIndex = (writeIndex + 1) & 0xFFFF;
 			}
-			num15 = num8 + 256;
-			if (num10 < 255 && m_distanceBuffer[num15] == 0 && grid[num11 + num3].m_district1 == b)
+			neighbour = sample + 256;
+			if (sampleZ < 255 && m_distanceBuffer[neighbour] == 0 && grid[cellIndex + rowStep].m_district1 == district)
 			{
-				m_distanceBuffer[num15] = (ushort)(m_distanceBuffer[num8] + 1);
-				m_indexBuffer[num5] = (ushort)num15;
-				num5 = (num5 + 1) & 0xFFFF;
+				m_distanceBuffer[neighbour] = (ushort)(m_distanceBuffer[sample] + 1);
+				m_indexBuffer[writeIndex] = (ushort)neighbour;
+				writeIndex = (writeIndex + 1) & 0xFFFF;
 			}
 		}
 	}
@@ -249,7 +248,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		{
 			// The loop covers slot 0 too, so the city-wide record and every area change together.
 			// The whole 512x512 grid is then marked modified.
-			for (int i = 0; i < 128; i++)
+			for (int i = 0; i < MAX_DISTRICT_COUNT; i++)
 			{
 				m_parks.m_buffer[i].SetPolicy(policy);
 			}
@@ -257,7 +256,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 			ParkNamesModified();
 			return;
 		}
-		for (int j = 0; j < 128; j++)
+		for (int j = 0; j < MAX_DISTRICT_COUNT; j++)
 		{
 			m_districts.m_buffer[j].SetPolicy(policy);
 		}
@@ -276,7 +275,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 	{
 		if ((int)policy >> 5 == 6)
 		{
-			for (int i = 0; i < 128; i++)
+			for (int i = 0; i < MAX_DISTRICT_COUNT; i++)
 			{
 				m_parks.m_buffer[i].UnsetPolicy(policy);
 			}
@@ -284,7 +283,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 			ParkNamesModified();
 			return;
 		}
-		for (int j = 0; j < 128; j++)
+		for (int j = 0; j < MAX_DISTRICT_COUNT; j++)
 		{
 			m_districts.m_buffer[j].UnsetPolicy(policy);
 		}
@@ -432,8 +431,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		{
 			for (int j = 0; j < 512; j++)
 			{
-				int num = i * 512 + j;
-				Cell cell = m_districtGrid[num];
+				Cell cell = m_districtGrid[i * 512 + j];
 				// A cell can hold up to four area/alpha pairs. Any slot with nonzero alpha and a
 				// matching id counts, and the first match is enough.
 				if (cell.m_alpha1 != 0 && cell.m_district1 == district)
@@ -527,8 +525,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		{
 			for (int j = 0; j < 512; j++)
 			{
-				int num = i * 512 + j;
-				Cell cell = m_parkGrid[num];
+				Cell cell = m_parkGrid[i * 512 + j];
 				if (cell.m_alpha1 != 0 && cell.m_district1 == park)
 				{
 					if (j < minX)
