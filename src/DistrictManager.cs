@@ -238,14 +238,14 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		}
 		// This requests glyphs at size 2 for the names of every district and park in use (slots 1
 		// to 127), so the dynamic font has them before the label meshes are built.
-		for (int i = 1; i < 128; i++)
+		for (int i = 1; i < MAX_DISTRICT_COUNT; i++)
 		{
 			if (this.m_districts.m_buffer[i].m_flags != District.Flags.None)
 			{
 				uidynamicFont.AddCharacterRequest(this.GetDistrictName(i), 2, FontStyle.Normal);
 			}
 		}
-		for (int j = 1; j < 128; j++)
+		for (int j = 1; j < MAX_DISTRICT_COUNT; j++)
 		{
 			if (this.m_parks.m_buffer[j].m_flags != DistrictPark.Flags.None)
 			{
@@ -301,7 +301,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		this.m_colorBuffer = new Color32[262144];
 		this.m_distanceBuffer = new ushort[65536];
 		this.m_indexBuffer = new ushort[65536];
-		this.m_tempData = new DistrictManager.TempDistrictData[128];
+		this.m_tempData = new DistrictManager.TempDistrictData[MAX_DISTRICT_COUNT];
 		this.m_parkBuildingCount = new Dictionary<uint, int>();
 		this.m_parkBuildingTypeCount = new int[14];
 		// These are ARGB32 textures without mipmaps and in linear colour space. Clamp keeps
@@ -512,7 +512,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 			PoolList<Vector2> uvs2 = uirenderData.uvs;
 			PoolList<int> triangles2 = uirenderData.triangles;
 			PositionData<DistrictPolicies.Policies>[] orderedEnumData = Utils.GetOrderedEnumData<DistrictPolicies.Policies>();
-			for (int i = 1; i < 128; i++)
+			for (int i = 1; i < MAX_DISTRICT_COUNT; i++)
 			{
 				if (this.m_districts.m_buffer[i].m_flags != District.Flags.None)
 				{
@@ -531,8 +531,8 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 					}
 					if (text != null)
 					{
-						int count = normals2.Count;
-						int count2 = normals.Count;
+						int nameNormalStart = normals2.Count;
+						int iconNormalStart = normals.Count;
 						using (UIFontRenderer uifontRenderer = this.m_properties.m_areaNameFont.ObtainRenderer())
 						{
 							UIDynamicFont.DynamicFontRenderer dynamicFontRenderer = uifontRenderer as UIDynamicFont.DynamicFontRenderer;
@@ -541,7 +541,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 								dynamicFontRenderer.spriteAtlas = this.m_properties.m_areaIconAtlas;
 								dynamicFontRenderer.spriteBuffer = uirenderData2;
 							}
-							float x = 450f;
+							float wrapWidth = 450f;
 							// The colour channel marks the label kind. District text is pure blue,
 							// and park labels use red and green.
 							uifontRenderer.defaultColor = new Color32(0, 0, byte.MaxValue, byte.MaxValue);
@@ -551,31 +551,31 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 							uifontRenderer.multiLine = true;
 							uifontRenderer.wordWrap = true;
 							uifontRenderer.textAlign = UIHorizontalAlignment.Center;
-							uifontRenderer.maxSize = new Vector2(x, 900f);
+							uifontRenderer.maxSize = new Vector2(wrapWidth, 900f);
 							uifontRenderer.shadow = false;
 							uifontRenderer.shadowColor = new Color32(byte.MaxValue, 0, 0, byte.MaxValue);
 							uifontRenderer.shadowOffset = Vector2.one;
-							Vector2 vector = uifontRenderer.MeasureString(text);
+							Vector2 size = uifontRenderer.MeasureString(text);
 							// The wrap width starts at 450. A wider measurement widens the wrap to
 							// that width and remeasures, and the quad half-width grows by only
 							// half the excess. For example, a measured 650 gives a half-width of
 							// 450 + 200 × 0.5 = 550 and a wrap width of 650.
-							float num = vector.x;
-							if (vector.x > x)
+							float halfWidth = size.x;
+							if (size.x > wrapWidth)
 							{
-								num = x + (vector.x - x) * 0.5f;
-								x = vector.x;
-								uifontRenderer.maxSize = new Vector2(x, 900f);
-								vector = uifontRenderer.MeasureString(text);
+								halfWidth = wrapWidth + (size.x - wrapWidth) * 0.5f;
+								wrapWidth = size.x;
+								uifontRenderer.maxSize = new Vector2(wrapWidth, 900f);
+								size = uifontRenderer.MeasureString(text);
 							}
-							this.m_districts.m_buffer[i].m_nameSize = vector;
-							// This is a background quad spanning ±num by ±height, with UVs from -1
+							this.m_districts.m_buffer[i].m_nameSize = size;
+							// This is a background quad spanning ±halfWidth by ±height, with UVs from -1
 							// to 1. It is added before the glyphs, so it sits first in the name
 							// mesh for each label.
-							vertices2.Add(new Vector3(-num, -vector.y, 1f));
-							vertices2.Add(new Vector3(-num, vector.y, 1f));
-							vertices2.Add(new Vector3(num, vector.y, 1f));
-							vertices2.Add(new Vector3(num, -vector.y, 1f));
+							vertices2.Add(new Vector3(-halfWidth, -size.y, 1f));
+							vertices2.Add(new Vector3(-halfWidth, size.y, 1f));
+							vertices2.Add(new Vector3(halfWidth, size.y, 1f));
+							vertices2.Add(new Vector3(halfWidth, -size.y, 1f));
 							colors2.Add(new Color32(0, 0, 0, byte.MaxValue));
 							colors2.Add(new Color32(0, 0, 0, byte.MaxValue));
 							colors2.Add(new Color32(0, 0, 0, byte.MaxValue));
@@ -592,67 +592,67 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 							triangles2.Add(vertices2.Count - 2);
 							// This shifts the text block left by half the wrap width and up by
 							// half its height, so it is centred on the label origin.
-							uifontRenderer.vectorOffset = new Vector3(x * -0.5f, vector.y * 0.5f, 0f);
+							uifontRenderer.vectorOffset = new Vector3(wrapWidth * -0.5f, size.y * 0.5f, 0f);
 							uifontRenderer.Render(text, uirenderData);
 						}
-						int count3 = vertices2.Count;
-						int count4 = normals2.Count;
+						int vertexCount = vertices2.Count;
+						int normalCount = normals2.Count;
 						// Every vertex of this label, whether glyph, sprite or background quad,
 						// carries the label's world location in its normal. The first loop
 						// overwrites normals the renderer added since the count was taken. The
 						// second appends any that are missing, so the normal and vertex arrays
 						// stay the same length when they are assigned to the mesh.
-						Vector3 vector2 = this.m_districts.m_buffer[i].m_nameLocation;
-						for (int k = count; k < count4; k++)
+						Vector3 location = this.m_districts.m_buffer[i].m_nameLocation;
+						for (int k = nameNormalStart; k < normalCount; k++)
 						{
-							normals2[k] = vector2;
+							normals2[k] = location;
 						}
-						for (int l = count4; l < count3; l++)
+						for (int l = normalCount; l < vertexCount; l++)
 						{
-							normals2.Add(vector2);
+							normals2.Add(location);
 						}
-						count3 = vertices.Count;
-						count4 = normals.Count;
-						for (int m = count2; m < count4; m++)
+						vertexCount = vertices.Count;
+						normalCount = normals.Count;
+						for (int m = iconNormalStart; m < normalCount; m++)
 						{
-							normals[m] = vector2;
+							normals[m] = location;
 						}
-						for (int n = count4; n < count3; n++)
+						for (int n = normalCount; n < vertexCount; n++)
 						{
-							normals.Add(vector2);
+							normals.Add(location);
 						}
 					}
 				}
 			}
-			for (int num2 = 1; num2 < 128; num2++)
+			for (int park = 1; park < MAX_DISTRICT_COUNT; park++)
 			{
-				if (this.m_parks.m_buffer[num2].m_flags != DistrictPark.Flags.None)
+				if (this.m_parks.m_buffer[park].m_flags != DistrictPark.Flags.None)
 				{
-					string text2 = string.Empty;
-					if (this.m_parks.m_buffer[num2].m_mainGate != 0)
+					string text = string.Empty;
+					if (this.m_parks.m_buffer[park].m_mainGate != 0)
 					{
 						// One star sprite is added per (int)m_parkLevel, and only for areas that
 						// have a main gate.
-						for (int num3 = 1; num3 <= (int)this.m_parks.m_buffer[num2].m_parkLevel; num3++)
+						for (int level = 1; level <= (int)this.m_parks.m_buffer[park].m_parkLevel; level++)
 						{
-							text2 += "<sprite ParkLevelStar>";
+							text += "<sprite ParkLevelStar>";
 						}
-						text2 += "\n";
+						text += "\n";
 					}
-					text2 += this.GetParkName(num2);
-					text2 += "\n";
-					for (int num4 = 0; num4 < orderedEnumData.Length; num4++)
+					text += this.GetParkName(park);
+					text += "\n";
+					for (int j = 0; j < orderedEnumData.Length; j++)
 					{
-						if (this.IsParkPolicySet(orderedEnumData[num4].enumValue, (byte)num2))
+						if (this.IsParkPolicySet(orderedEnumData[j].enumValue, (byte)park))
 						{
-							string str2 = "Icon" + "Policy" + orderedEnumData[num4].enumName;
-							text2 = text2 + "<sprite " + str2 + "> ";
+							string str = "Icon" + "Policy" + orderedEnumData[j].enumName;
+							text = text + "<sprite " + str + "> ";
 						}
 					}
-					if (text2 != null)
+					if (text != null)
 					{
-						int count5 = normals2.Count;
-						int count6 = normals.Count;
+						int nameNormalStart = normals2.Count;
+						int iconNormalStart = normals.Count;
 						using (UIFontRenderer uifontRenderer2 = this.m_properties.m_areaNameFont.ObtainRenderer())
 						{
 							UIDynamicFont.DynamicFontRenderer dynamicFontRenderer2 = uifontRenderer2 as UIDynamicFont.DynamicFontRenderer;
@@ -661,35 +661,35 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 								dynamicFontRenderer2.spriteAtlas = this.m_properties.m_areaIconAtlas;
 								dynamicFontRenderer2.spriteBuffer = uirenderData2;
 							}
-							float x2 = 450f;
+							float wrapWidth = 450f;
 							// Red marks industry and campus, and green marks park and campus. A
 							// campus therefore gets red plus green, and a plain park gets green
 							// only.
-							uifontRenderer2.defaultColor = new Color32((byte)((this.m_parks.m_buffer[num2].IsIndustry || this.m_parks.m_buffer[num2].IsCampus) ? 255 : 0), (byte)((this.m_parks.m_buffer[num2].IsPark || this.m_parks.m_buffer[num2].IsCampus) ? 255 : 0), 0, byte.MaxValue);
+							uifontRenderer2.defaultColor = new Color32((byte)((this.m_parks.m_buffer[park].IsIndustry || this.m_parks.m_buffer[park].IsCampus) ? 255 : 0), (byte)((this.m_parks.m_buffer[park].IsPark || this.m_parks.m_buffer[park].IsCampus) ? 255 : 0), 0, byte.MaxValue);
 							uifontRenderer2.textScale = 1.6f;
 							uifontRenderer2.pixelRatio = 1f;
 							uifontRenderer2.processMarkup = true;
 							uifontRenderer2.multiLine = true;
 							uifontRenderer2.wordWrap = true;
 							uifontRenderer2.textAlign = UIHorizontalAlignment.Center;
-							uifontRenderer2.maxSize = new Vector2(x2, 900f);
+							uifontRenderer2.maxSize = new Vector2(wrapWidth, 900f);
 							uifontRenderer2.shadow = false;
 							uifontRenderer2.shadowColor = new Color32(byte.MaxValue, 0, 0, byte.MaxValue);
 							uifontRenderer2.shadowOffset = Vector2.one;
-							Vector2 vector3 = uifontRenderer2.MeasureString(text2);
-							float num5 = vector3.x;
-							if (vector3.x > x2)
+							Vector2 size = uifontRenderer2.MeasureString(text);
+							float halfWidth = size.x;
+							if (size.x > wrapWidth)
 							{
-								num5 = x2 + (vector3.x - x2) * 0.5f;
-								x2 = vector3.x;
-								uifontRenderer2.maxSize = new Vector2(x2, 900f);
-								vector3 = uifontRenderer2.MeasureString(text2);
+								halfWidth = wrapWidth + (size.x - wrapWidth) * 0.5f;
+								wrapWidth = size.x;
+								uifontRenderer2.maxSize = new Vector2(wrapWidth, 900f);
+								size = uifontRenderer2.MeasureString(text);
 							}
-							this.m_parks.m_buffer[num2].m_nameSize = vector3;
-							vertices2.Add(new Vector3(-num5, -vector3.y, 1f));
-							vertices2.Add(new Vector3(-num5, vector3.y, 1f));
-							vertices2.Add(new Vector3(num5, vector3.y, 1f));
-							vertices2.Add(new Vector3(num5, -vector3.y, 1f));
+							this.m_parks.m_buffer[park].m_nameSize = size;
+							vertices2.Add(new Vector3(-halfWidth, -size.y, 1f));
+							vertices2.Add(new Vector3(-halfWidth, size.y, 1f));
+							vertices2.Add(new Vector3(halfWidth, size.y, 1f));
+							vertices2.Add(new Vector3(halfWidth, -size.y, 1f));
 							colors2.Add(new Color32(0, 0, 0, byte.MaxValue));
 							colors2.Add(new Color32(0, 0, 0, byte.MaxValue));
 							colors2.Add(new Color32(0, 0, 0, byte.MaxValue));
@@ -704,29 +704,29 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 							triangles2.Add(vertices2.Count - 1);
 							triangles2.Add(vertices2.Count - 3);
 							triangles2.Add(vertices2.Count - 2);
-							uifontRenderer2.vectorOffset = new Vector3(x2 * -0.5f, vector3.y * 0.5f, 0f);
-							uifontRenderer2.Render(text2, uirenderData);
+							uifontRenderer2.vectorOffset = new Vector3(wrapWidth * -0.5f, size.y * 0.5f, 0f);
+							uifontRenderer2.Render(text, uirenderData);
 						}
-						int count7 = vertices2.Count;
-						int count8 = normals2.Count;
-						Vector3 vector4 = this.m_parks.m_buffer[num2].m_nameLocation;
-						for (int num6 = count5; num6 < count8; num6++)
+						int vertexCount = vertices2.Count;
+						int normalCount = normals2.Count;
+						Vector3 location = this.m_parks.m_buffer[park].m_nameLocation;
+						for (int k = nameNormalStart; k < normalCount; k++)
 						{
-							normals2[num6] = vector4;
+							normals2[k] = location;
 						}
-						for (int num7 = count8; num7 < count7; num7++)
+						for (int l = normalCount; l < vertexCount; l++)
 						{
-							normals2.Add(vector4);
+							normals2.Add(location);
 						}
-						count7 = vertices.Count;
-						count8 = normals.Count;
-						for (int num8 = count6; num8 < count8; num8++)
+						vertexCount = vertices.Count;
+						normalCount = normals.Count;
+						for (int m = iconNormalStart; m < normalCount; m++)
 						{
-							normals[num8] = vector4;
+							normals[m] = location;
 						}
-						for (int num9 = count8; num9 < count7; num9++)
+						for (int n = normalCount; n < vertexCount; n++)
 						{
-							normals.Add(vector4);
+							normals.Add(location);
 						}
 					}
 				}
