@@ -16,72 +16,72 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
     /// of active team ads onto the city-wide event policies in district slot 0.
     /// </summary>
     public void RefreshHiddenCampusPolicies() {
-        DistrictPolicies.Event rhs = DistrictPolicies.Event.None;
+        DistrictPolicies.Event activeTeamAds = DistrictPolicies.Event.None;
 
-        DistrictPolicies.Event lhs = DistrictPolicies.Event.None;
+        DistrictPolicies.Event teamAd = DistrictPolicies.Event.None;
 
         for (int index = 0; index < MAX_DISTRICT_COUNT; ++index) {
             if ((this.m_parks.m_buffer[index].m_flags & DistrictPark.Flags.Created) != DistrictPark.Flags.None) {
                 // Identity indices 0-6 map to Team01Ad-Team07Ad. Any other index has no team ad.
-                lhs = DistrictPolicies.Event.None;
+                teamAd = DistrictPolicies.Event.None;
                 switch (this.m_parks.m_buffer[index].m_varsityIdentityIndex) {
                 case 0:
-                    lhs = DistrictPolicies.Event.Team01Ad;
+                    teamAd = DistrictPolicies.Event.Team01Ad;
                     break;
                 case 1:
-                    lhs = DistrictPolicies.Event.Team02Ad;
+                    teamAd = DistrictPolicies.Event.Team02Ad;
                     break;
                 case 2:
-                    lhs = DistrictPolicies.Event.Team03Ad;
+                    teamAd = DistrictPolicies.Event.Team03Ad;
                     break;
                 case 3:
-                    lhs = DistrictPolicies.Event.Team04Ad;
+                    teamAd = DistrictPolicies.Event.Team04Ad;
                     break;
                 case 4:
-                    lhs = DistrictPolicies.Event.Team05Ad;
+                    teamAd = DistrictPolicies.Event.Team05Ad;
                     break;
                 case 5:
-                    lhs = DistrictPolicies.Event.Team06Ad;
+                    teamAd = DistrictPolicies.Event.Team06Ad;
                     break;
                 case 6:
-                    lhs = DistrictPolicies.Event.Team07Ad;
+                    teamAd = DistrictPolicies.Event.Team07Ad;
                     break;
                 }
 
                 if ((this.m_parks.m_buffer[index].m_parkPolicies & DistrictPolicies.Park.VarsitySportsAds) != DistrictPolicies.Park.None) {
-                    rhs |= lhs;
+                    activeTeamAds |= teamAd;
                 }
 
                 // A sponsorship deal takes the place of the team ad on the campus, so the two
                 // never both stay set here.
                 if ((this.m_parks.m_buffer[index].m_parkPolicies & DistrictPolicies.Park.SponsorshipDeal) != DistrictPolicies.Park.None) {
                     this.m_parks.m_buffer[index].m_eventPolicies |= DistrictPolicies.Event.SponsorAd;
-                    this.m_parks.m_buffer[index].m_eventPolicies &= ~lhs;
+                    this.m_parks.m_buffer[index].m_eventPolicies &= ~teamAd;
                 }
                 else {
                     this.m_parks.m_buffer[index].m_eventPolicies &= ~DistrictPolicies.Event.SponsorAd;
 
-                    this.m_parks.m_buffer[index].m_eventPolicies |= lhs;
+                    this.m_parks.m_buffer[index].m_eventPolicies |= teamAd;
                 }
             }
         }
 
         // The per-bit walk runs only when the team-ad bits differ between the collected set and
         // slot 0, which keeps unchanged frames free of policy calls.
-        if (rhs != (this.m_districts.m_buffer[0].m_eventPolicies & (DistrictPolicies.Event.Team01Ad | DistrictPolicies.Event.Team02Ad | DistrictPolicies.Event.Team03Ad | DistrictPolicies.Event.Team04Ad | DistrictPolicies.Event.Team05Ad | DistrictPolicies.Event.Team06Ad | DistrictPolicies.Event.Team07Ad))) {
-            for (int index = 0; index < 17; ++index) {
+        if (activeTeamAds != (this.m_districts.m_buffer[0].m_eventPolicies & DistrictPolicies.HiddenVarsityEventPolicies)) {
+            for (int index = 0; index < DistrictPolicies.EVENT_POLICY_COUNT; ++index) {
                 // Tests bits 0-16 of the event flags. Only those that are team-ad bits are acted
                 // on.
                 DistrictPolicies.Event policy = (DistrictPolicies.Event)(1 << index);
 
-                if ((policy & (DistrictPolicies.Event.Team01Ad | DistrictPolicies.Event.Team02Ad | DistrictPolicies.Event.Team03Ad | DistrictPolicies.Event.Team04Ad | DistrictPolicies.Event.Team05Ad | DistrictPolicies.Event.Team06Ad | DistrictPolicies.Event.Team07Ad)) != DistrictPolicies.Event.None) {
-                    if (((rhs & policy) != DistrictPolicies.Event.None) && ((this.m_districts.m_buffer[0].m_eventPolicies & policy) == DistrictPolicies.Event.None)) {
+                if ((policy & DistrictPolicies.HiddenVarsityEventPolicies) != DistrictPolicies.Event.None) {
+                    if (((activeTeamAds & policy) != DistrictPolicies.Event.None) && ((this.m_districts.m_buffer[0].m_eventPolicies & policy) == DistrictPolicies.Event.None)) {
                         // Builds a policy id as the type in the bits above 5 and the bit index in
                         // the low 5 bits. Event type 5 with bit 3 gives (5<<5)|3 = 163.
                         // IsPolicyLoaded decodes ids the same way.
                         this.SetCityPolicy((DistrictPolicies.Policies)((int)DistrictPolicies.Types.Event << 5 | index));
                     }
-                    else if (((rhs & policy) == DistrictPolicies.Event.None) && ((this.m_districts.m_buffer[0].m_eventPolicies & policy) != DistrictPolicies.Event.None)) {
+                    else if (((activeTeamAds & policy) == DistrictPolicies.Event.None) && ((this.m_districts.m_buffer[0].m_eventPolicies & policy) != DistrictPolicies.Event.None)) {
                         this.UnsetCityPolicy((DistrictPolicies.Policies)((int)DistrictPolicies.Types.Event << 5 | index));
                     }
                 }
@@ -414,27 +414,27 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
     /// area. The rates are returned as a magnitude, because their sign is dropped by Mathf.Abs.
     /// </summary>
     public int GetParkExpenses(int park) {
-        BuildingManager instance = Singleton<BuildingManager>.instance;
+        BuildingManager buildingManager = Singleton<BuildingManager>.instance;
         int sum = 0;
-        FastList<ushort> serviceBuildings = instance.GetServiceBuildings(ItemClass.Service.Beautification);
-        ushort[] array = serviceBuildings.m_buffer;
-        int num = serviceBuildings.m_size;
-        if (array == null) {
-            num = 0;
+        FastList<ushort> serviceBuildings = buildingManager.GetServiceBuildings(ItemClass.Service.Beautification);
+        ushort[] buildingIDs = serviceBuildings.m_buffer;
+        int count = serviceBuildings.m_size;
+        if (buildingIDs == null) {
+            count = 0;
         }
         else {
             // The walk is clamped to the buffer length in case the list size is larger than its
             // buffer.
-            num = Mathf.Min(num, array.Length);
+            count = Mathf.Min(count, buildingIDs.Length);
         }
-        for (int i = 0; i < num; i++) {
-            ushort num2 = array[i];
-            BuildingInfo info = instance.m_buildings.m_buffer[num2].Info;
+        for (int i = 0; i < count; i++) {
+            ushort buildingID = buildingIDs[i];
+            BuildingInfo info = buildingManager.m_buildings.m_buffer[buildingID].Info;
             if (info == null || !(info.m_buildingAI is ParkGateAI || info.m_buildingAI is ParkBuildingAI)) {
                 continue;
             }
-            if(this.GetPark(instance.m_buildings.m_buffer[num2].m_position)== park) {
-                sum += info.m_buildingAI.GetResourceRate(num2, ref instance.m_buildings.m_buffer[num2], EconomyManager.Resource.Maintenance);
+            if(this.GetPark(buildingManager.m_buildings.m_buffer[buildingID].m_position)== park) {
+                sum += info.m_buildingAI.GetResourceRate(buildingID, ref buildingManager.m_buildings.m_buffer[buildingID], EconomyManager.Resource.Maintenance);
             }
         }
         return Mathf.Abs(sum);
@@ -444,25 +444,25 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
     /// Same as GetParkExpenses, but for campus buildings among the player-education services.
     /// </summary>
     public int GetCampusExpenses(int park) {
-        BuildingManager instance = Singleton<BuildingManager>.instance;
+        BuildingManager buildingManager = Singleton<BuildingManager>.instance;
         int sum = 0;
-        FastList<ushort> serviceBuildings = instance.GetServiceBuildings(ItemClass.Service.PlayerEducation);
-        ushort[] array = serviceBuildings.m_buffer;
-        int num = serviceBuildings.m_size;
-        if (array == null) {
-            num = 0;
+        FastList<ushort> serviceBuildings = buildingManager.GetServiceBuildings(ItemClass.Service.PlayerEducation);
+        ushort[] buildingIDs = serviceBuildings.m_buffer;
+        int count = serviceBuildings.m_size;
+        if (buildingIDs == null) {
+            count = 0;
         }
         else {
-            num = Mathf.Min(num, array.Length);
+            count = Mathf.Min(count, buildingIDs.Length);
         }
-        for (int i = 0; i < num; i++) {
-            ushort num2 = array[i];
-            BuildingInfo info = instance.m_buildings.m_buffer[num2].Info;
+        for (int i = 0; i < count; i++) {
+            ushort buildingID = buildingIDs[i];
+            BuildingInfo info = buildingManager.m_buildings.m_buffer[buildingID].Info;
             if (info == null || !(info.m_buildingAI is MainCampusBuildingAI || info.m_buildingAI is CampusBuildingAI)) {
                 continue;
             }
-            if (this.GetPark(instance.m_buildings.m_buffer[num2].m_position) == park) {
-                sum += info.m_buildingAI.GetResourceRate(num2, ref instance.m_buildings.m_buffer[num2], EconomyManager.Resource.Maintenance);
+            if (this.GetPark(buildingManager.m_buildings.m_buffer[buildingID].m_position) == park) {
+                sum += info.m_buildingAI.GetResourceRate(buildingID, ref buildingManager.m_buildings.m_buffer[buildingID], EconomyManager.Resource.Maintenance);
             }
         }
         return Mathf.Abs(sum);
