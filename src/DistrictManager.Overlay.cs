@@ -18,15 +18,15 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 {
 	private void RenderHighlight(RenderManager.CameraInfo cameraInfo, Color color, Vector3 position, Vector2 size)
 	{
-		float num = Vector3.Distance(position, cameraInfo.m_position);
+		float distance = Vector3.Distance(position, cameraInfo.m_position);
 		// Scale factor that grows with camera distance. At d = 1000 it is 0.45 + 0.05 = 0.5.
-		float num2 = (num * 0.00045f) + (0.1f / (1f + (num * 0.001f)));
+		float scale = (distance * 0.00045f) + (0.1f / (1f + (distance * 0.001f)));
 		// The quad follows camera yaw only: a is camera-right flattened onto XZ, and b is
 		// perpendicular to it in XZ.
 		Vector3 a = Vector3.Normalize(new Vector3(cameraInfo.m_right.x, 0f, cameraInfo.m_right.z));
 		Vector3 b = new Vector3(-a.z, 0f, a.x);
-		a *= (size.x + 10f) * 0.5f * num2;
-		b *= (size.y + 10f) * 0.5f * num2;
+		a *= (size.x + 10f) * 0.5f * scale;
+		b *= (size.y + 10f) * 0.5f * scale;
 		Quad3 quad;
 		quad.a = position - a - b;
 		quad.b = position + a - b;
@@ -61,13 +61,13 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 
 	private static void CheckOverlayAlpha(RenderManager.CameraInfo cameraInfo, ref float alpha, Vector3 position, Vector2 size)
 	{
-		float num = Vector3.Distance(position, cameraInfo.m_position);
-		float num2 = (num * 0.00045f) + (0.1f / (1f + (num * 0.001f)));
+		float distance = Vector3.Distance(position, cameraInfo.m_position);
+		float scale = (distance * 0.00045f) + (0.1f / (1f + (distance * 0.001f)));
 		// Same distance scale as RenderHighlight, applied to half the smaller padded side.
-		float num3 = Mathf.Min(size.x + 10f, size.y + 10f) * num2 * 0.5f;
-		// Only ever lowers alpha. The cap is 2 / sqrt(num3), so num3 = 16 caps it at 0.5, and num3
-		// <= 4 leaves any alpha up to 1 unchanged.
-		alpha = Mathf.Min(alpha, 2f / Mathf.Max(1f, Mathf.Sqrt(num3)));
+		float halfSize = Mathf.Min(size.x + 10f, size.y + 10f) * scale * 0.5f;
+		// Only ever lowers alpha. The cap is 2 / sqrt(halfSize), so halfSize = 16 caps it at 0.5,
+		// and halfSize <= 4 leaves any alpha up to 1 unchanged.
+		alpha = Mathf.Min(alpha, 2f / Mathf.Max(1f, Mathf.Sqrt(halfSize)));
 	}
 
 	protected override void BeginOverlayImpl(RenderManager.CameraInfo cameraInfo)
@@ -82,11 +82,11 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 				m_areaMaterial.SetTexture(ID_DistrictsA2, m_districtTexture2);
 				m_areaMaterial.SetTexture(ID_DistrictsB1, m_parkTexture1);
 				m_areaMaterial.SetTexture(ID_DistrictsB2, m_parkTexture2);
-				bool flag = Singleton<InfoManager>.instance.CurrentMode != InfoManager.InfoMode.None;
-				m_areaMaterial.SetColor(ID_EdgeColorA, (!flag) ? m_properties.m_districtEdgeColor : m_properties.m_districtEdgeColorInfo);
-				m_areaMaterial.SetColor(ID_AreaColorA, (!flag) ? m_properties.m_districtAreaColor : m_properties.m_districtAreaColorInfo);
-				m_areaMaterial.SetColor(ID_EdgeColorB, (!flag) ? m_properties.m_parkEdgeColor : m_properties.m_parkEdgeColorInfo);
-				m_areaMaterial.SetColor(ID_AreaColorB, (!flag) ? m_properties.m_parkAreaColor : m_properties.m_parkAreaColorInfo);
+				bool infoViewActive = Singleton<InfoManager>.instance.CurrentMode != InfoManager.InfoMode.None;
+				m_areaMaterial.SetColor(ID_EdgeColorA, (!infoViewActive) ? m_properties.m_districtEdgeColor : m_properties.m_districtEdgeColorInfo);
+				m_areaMaterial.SetColor(ID_AreaColorA, (!infoViewActive) ? m_properties.m_districtAreaColor : m_properties.m_districtAreaColorInfo);
+				m_areaMaterial.SetColor(ID_EdgeColorB, (!infoViewActive) ? m_properties.m_parkEdgeColor : m_properties.m_parkEdgeColorInfo);
+				m_areaMaterial.SetColor(ID_AreaColorB, (!infoViewActive) ? m_properties.m_parkAreaColor : m_properties.m_parkAreaColorInfo);
 				Vector4 value = default(Vector4);
 				value.z = 0.00010172526f;
 				value.x = 0.5f;
@@ -124,11 +124,11 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 			m_areaMaterial.SetTexture(ID_DistrictsA2, m_parkTexture2);
 			m_areaMaterial.SetTexture(ID_DistrictsB1, m_districtTexture1);
 			m_areaMaterial.SetTexture(ID_DistrictsB2, m_districtTexture2);
-			bool flag2 = Singleton<InfoManager>.instance.CurrentMode != InfoManager.InfoMode.None;
-			m_areaMaterial.SetColor(ID_EdgeColorA, (!flag2) ? m_properties.m_parkEdgeColor : m_properties.m_parkEdgeColorInfo);
-			m_areaMaterial.SetColor(ID_AreaColorA, (!flag2) ? m_properties.m_parkAreaColor : m_properties.m_parkAreaColorInfo);
-			m_areaMaterial.SetColor(ID_EdgeColorB, (!flag2) ? m_properties.m_districtEdgeColor : m_properties.m_districtEdgeColorInfo);
-			m_areaMaterial.SetColor(ID_AreaColorB, (!flag2) ? m_properties.m_districtAreaColor : m_properties.m_districtAreaColorInfo);
+			bool infoViewActive = Singleton<InfoManager>.instance.CurrentMode != InfoManager.InfoMode.None;
+			m_areaMaterial.SetColor(ID_EdgeColorA, (!infoViewActive) ? m_properties.m_parkEdgeColor : m_properties.m_parkEdgeColorInfo);
+			m_areaMaterial.SetColor(ID_AreaColorA, (!infoViewActive) ? m_properties.m_parkAreaColor : m_properties.m_parkAreaColorInfo);
+			m_areaMaterial.SetColor(ID_EdgeColorB, (!infoViewActive) ? m_properties.m_districtEdgeColor : m_properties.m_districtEdgeColorInfo);
+			m_areaMaterial.SetColor(ID_AreaColorB, (!infoViewActive) ? m_properties.m_districtAreaColor : m_properties.m_districtAreaColorInfo);
 			Vector4 value2 = default(Vector4);
 			value2.z = 0.00010172526f;
 			value2.x = 0.5f;
@@ -259,11 +259,11 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 	private void UpdateTexture(int minX, int minZ, int maxX, int maxZ, bool fullUpdate, Cell[] cells, DistrictPolicies.Policies highlightPolicy, Texture2D texture1, Texture2D texture2)
 	{
 		int[] areaGrid = Singleton<GameAreaManager>.instance.m_areaGrid;
-		int num = Mathf.RoundToInt(99.99999f);
-		// num is 100 and num2 is -6, so a cell maps to tile (x - 6) / 100 of the 5x5 game-area
-		// grid. For example, x = 256 gives tile 2, the middle one, and x = 506 gives 5, which is
-		// outside the grid, so inArea stays false.
-		int num2 = (5 * num >> 1) - 256;
+		int tileSize = Mathf.RoundToInt(99.99999f);
+		// tileSize is 100 and tileOffset is -6, so a cell maps to tile (x - 6) / 100 of the 5x5
+		// game-area grid. For example, x = 256 gives tile 2, the middle one, and x = 506 gives 5,
+		// which is outside the grid, so inArea stays false.
+		int tileOffset = (5 * tileSize >> 1) - 256;
 		// Past 65536 dirty cells (a 256x256 rectangle), the whole 510x510 interior is rebuilt
 		// through m_colorBuffer and one SetPixels32. Smaller rectangles are written pixel by
 		// pixel.
@@ -279,14 +279,14 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 				{
 					for (int j = minX; j <= maxX; j++)
 					{
-						int num3 = i * 512 + j;
-						Cell cell = cells[num3];
-						Color32 @default = new Color32(128, 128, 128, 128);
-						AddDistrictColor1(cell.m_district1, cell.m_alpha1, ref @default);
-						AddDistrictColor1(cell.m_district2, cell.m_alpha2, ref @default);
-						AddDistrictColor1(cell.m_district3, cell.m_alpha3, ref @default);
-						AddDistrictColor1(cell.m_district4, cell.m_alpha4, ref @default);
-						m_colorBuffer[num3] = @default;
+						int cellIndex = i * 512 + j;
+						Cell cell = cells[cellIndex];
+						Color32 color1 = new Color32(128, 128, 128, 128);
+						AddDistrictColor1(cell.m_district1, cell.m_alpha1, ref color1);
+						AddDistrictColor1(cell.m_district2, cell.m_alpha2, ref color1);
+						AddDistrictColor1(cell.m_district3, cell.m_alpha3, ref color1);
+						AddDistrictColor1(cell.m_district4, cell.m_alpha4, ref color1);
+						m_colorBuffer[cellIndex] = color1;
 					}
 				}
 				// texture1 must be uploaded before the loop below reuses m_colorBuffer for
@@ -298,21 +298,21 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 			{
 				for (int l = minX; l <= maxX; l++)
 				{
-					int num4 = k * 512 + l;
-					Cell cell2 = cells[num4];
+					int cellIndex = k * 512 + l;
+					Cell cell2 = cells[cellIndex];
 					bool inArea = false;
-					int num5 = (l + num2) / num;
-					int num6 = (k + num2) / num;
-					if (num5 >= 0 && num5 < 5 && num6 >= 0 && num6 < 5)
+					int tileX = (l + tileOffset) / tileSize;
+					int tileZ = (k + tileOffset) / tileSize;
+					if (tileX >= 0 && tileX < 5 && tileZ >= 0 && tileZ < 5)
 					{
-						inArea = areaGrid[num6 * 5 + num5] != 0;
+						inArea = areaGrid[tileZ * 5 + tileX] != 0;
 					}
-					Color32 default2 = new Color32(128, 128, 128, 128);
-					AddDistrictColor2(cell2.m_district1, highlightPolicy, cell2.m_alpha1, inArea, ref default2);
-					AddDistrictColor2(cell2.m_district2, highlightPolicy, cell2.m_alpha2, inArea, ref default2);
-					AddDistrictColor2(cell2.m_district3, highlightPolicy, cell2.m_alpha3, inArea, ref default2);
-					AddDistrictColor2(cell2.m_district4, highlightPolicy, cell2.m_alpha4, inArea, ref default2);
-					m_colorBuffer[num4] = default2;
+					Color32 color2 = new Color32(128, 128, 128, 128);
+					AddDistrictColor2(cell2.m_district1, highlightPolicy, cell2.m_alpha1, inArea, ref color2);
+					AddDistrictColor2(cell2.m_district2, highlightPolicy, cell2.m_alpha2, inArea, ref color2);
+					AddDistrictColor2(cell2.m_district3, highlightPolicy, cell2.m_alpha3, inArea, ref color2);
+					AddDistrictColor2(cell2.m_district4, highlightPolicy, cell2.m_alpha4, inArea, ref color2);
+					m_colorBuffer[cellIndex] = color2;
 				}
 			}
 			texture2.SetPixels32(m_colorBuffer);
@@ -330,8 +330,8 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 			{
 				for (int n = minX; n <= maxX; n++)
 				{
-					int num7 = m * 512 + n;
-					Cell cell3 = cells[num7];
+					int cellIndex = m * 512 + n;
+					Cell cell3 = cells[cellIndex];
 					// texture1 holds only id bits 0-3 and does not depend on policy or game area.
 					// A non-full update therefore refreshes texture2 alone.
 					if (fullUpdate)
@@ -344,11 +344,11 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 						texture1.SetPixel(n, m, color);
 					}
 					bool inArea2 = false;
-					int num8 = (n + num2) / num;
-					int num9 = (m + num2) / num;
-					if (num8 >= 0 && num8 < 5 && num9 >= 0 && num9 < 5)
+					int tileX = (n + tileOffset) / tileSize;
+					int tileZ = (m + tileOffset) / tileSize;
+					if (tileX >= 0 && tileX < 5 && tileZ >= 0 && tileZ < 5)
 					{
-						inArea2 = areaGrid[num9 * 5 + num8] != 0;
+						inArea2 = areaGrid[tileZ * 5 + tileX] != 0;
 					}
 					Color32 color2 = new Color32(128, 128, 128, 128);
 					AddDistrictColor2(cell3.m_district1, highlightPolicy, cell3.m_alpha1, inArea2, ref color2);
