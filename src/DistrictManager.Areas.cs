@@ -138,8 +138,8 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		{
 			m_tempData[j] = default(TempDistrictData);
 		}
-		// The 512x512 grid is sampled every second cell in both axes (256x256). rowStep = 1024 steps
-		// one sampled row.
+		// The 512x512 grid is sampled every second cell in both axes (256x256). rowStep = 1024
+		// steps one sampled row.
 		int step = 2;
 		int rowStep = 512 * step;
 		int readIndex = 0;

@@ -569,9 +569,9 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 								size = uifontRenderer.MeasureString(text);
 							}
 							this.m_districts.m_buffer[i].m_nameSize = size;
-							// This is a background quad spanning ±halfWidth by ±height, with UVs from -1
-							// to 1. It is added before the glyphs, so it sits first in the name
-							// mesh for each label.
+							// This is a background quad spanning ±halfWidth by ±height, with UVs
+							// from -1 to 1. It is added before the glyphs, so it sits first in the
+							// name mesh for each label.
 							vertices2.Add(new Vector3(-halfWidth, -size.y, 1f));
 							vertices2.Add(new Vector3(-halfWidth, size.y, 1f));
 							vertices2.Add(new Vector3(halfWidth, size.y, 1f));
