@@ -18,16 +18,16 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 
 		private ushort FindStyleByName(string name)
 		{
-			DistrictManager instance = Singleton<DistrictManager>.instance;
-			if (instance.m_Styles != null)
+			DistrictManager districtManager = Singleton<DistrictManager>.instance;
+			if (districtManager.m_Styles != null)
 			{
-				for (ushort num = 0; num < instance.m_Styles.Length; num++)
+				for (ushort index = 0; index < districtManager.m_Styles.Length; index++)
 				{
-					if (instance.m_Styles[(int)num].FullName.Equals(name))
+					if (districtManager.m_Styles[index].FullName.Equals(name))
 					{
 						// Styles are stored one-based, so 0 stays free to mean no style. An
 						// unknown name falls through to that 0.
-						return (ushort)(num + 1);
+						return (ushort)(index + 1);
 					}
 				}
 			}
@@ -39,30 +39,30 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		{
 			Singleton<LoadingManager>.instance.m_loadingProfilerSimulation.BeginAfterDeserialize(s, "DistrictManager");
 			Singleton<LoadingManager>.instance.WaitUntilEssentialScenesLoaded();
-			DistrictManager instance = Singleton<DistrictManager>.instance;
-			District[] buffer = instance.m_districts.m_buffer;
-			DistrictPark[] buffer2 = instance.m_parks.m_buffer;
-			DistrictManager.Cell[] districtGrid = instance.m_districtGrid;
-			DistrictManager.Cell[] parkGrid = instance.m_parkGrid;
-			int num = districtGrid.Length;
-			int num2 = parkGrid.Length;
-			for (int i = 0; i < num; i++)
+			DistrictManager districtManager = Singleton<DistrictManager>.instance;
+			District[] districts = districtManager.m_districts.m_buffer;
+			DistrictPark[] parks = districtManager.m_parks.m_buffer;
+			DistrictManager.Cell[] districtGrid = districtManager.m_districtGrid;
+			DistrictManager.Cell[] parkGrid = districtManager.m_parkGrid;
+			int districtGridLength = districtGrid.Length;
+			int parkGridLength = parkGrid.Length;
+			for (int i = 0; i < districtGridLength; i++)
 			{
 				DistrictManager.Cell cell = districtGrid[i];
 				// Every slot is added, including district 0, so slot 0's total also gathers
 				// unassigned area.
-				buffer[(int)cell.m_district1].m_totalAlpha += cell.m_alpha1;
-				buffer[(int)cell.m_district2].m_totalAlpha += cell.m_alpha2;
-				buffer[(int)cell.m_district3].m_totalAlpha += cell.m_alpha3;
-				buffer[(int)cell.m_district4].m_totalAlpha += cell.m_alpha4;
+				districts[cell.m_district1].m_totalAlpha += cell.m_alpha1;
+				districts[cell.m_district2].m_totalAlpha += cell.m_alpha2;
+				districts[cell.m_district3].m_totalAlpha += cell.m_alpha3;
+				districts[cell.m_district4].m_totalAlpha += cell.m_alpha4;
 			}
 			// Slot 0 is skipped. Only created parks are checked. Park types not listed below are
 			// never marked invalid.
 			for (int j = 1; j < MAX_DISTRICT_COUNT; j++)
 			{
-				if ((buffer2[j].m_flags & DistrictPark.Flags.Created) != DistrictPark.Flags.None)
+				if ((parks[j].m_flags & DistrictPark.Flags.Created) != DistrictPark.Flags.None)
 				{
-					switch (buffer2[j].m_parkType)
+					switch (parks[j].m_parkType)
 					{
 						case DistrictPark.ParkType.Generic:
 						case DistrictPark.ParkType.AmusementPark:
@@ -71,7 +71,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 						{
 							if (!Singleton<LoadingManager>.instance.SupportsExpansion(Expansion.Parks))
 							{
-								buffer2[j].m_flags |= DistrictPark.Flags.Invalid;
+								parks[j].m_flags |= DistrictPark.Flags.Invalid;
 							}
 							break;
 						}
@@ -83,7 +83,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 						{
 							if (!Singleton<LoadingManager>.instance.SupportsExpansion(Expansion.Industry))
 							{
-								buffer2[j].m_flags |= DistrictPark.Flags.Invalid;
+								parks[j].m_flags |= DistrictPark.Flags.Invalid;
 							}
 							break;
 						}
@@ -94,52 +94,52 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 						{
 							if (!Singleton<LoadingManager>.instance.SupportsExpansion(Expansion.Campuses))
 							{
-								buffer2[j].m_flags |= DistrictPark.Flags.Invalid;
+								parks[j].m_flags |= DistrictPark.Flags.Invalid;
 							}
 							break;
 						}
 					}
 				}
 			}
-			for (int k = 0; k < num2; k++)
+			for (int k = 0; k < parkGridLength; k++)
 			{
-				bool flag = false;
+				bool cleared = false;
 				DistrictManager.Cell value = parkGrid[k];
 				// A cell slot pointing at an invalid park is reset to park 0. The slot's weight is
 				// kept and merged further down.
-				if ((buffer2[(int)value.m_district1].m_flags & DistrictPark.Flags.Invalid) != DistrictPark.Flags.None)
+				if ((parks[value.m_district1].m_flags & DistrictPark.Flags.Invalid) != DistrictPark.Flags.None)
 				{
 					value.m_district1 = 0;
-					flag = true;
+					cleared = true;
 				}
-				if ((buffer2[(int)value.m_district2].m_flags & DistrictPark.Flags.Invalid) != DistrictPark.Flags.None)
+				if ((parks[value.m_district2].m_flags & DistrictPark.Flags.Invalid) != DistrictPark.Flags.None)
 				{
 					value.m_district2 = 0;
-					flag = true;
+					cleared = true;
 				}
-				if ((buffer2[(int)value.m_district3].m_flags & DistrictPark.Flags.Invalid) != DistrictPark.Flags.None)
+				if ((parks[value.m_district3].m_flags & DistrictPark.Flags.Invalid) != DistrictPark.Flags.None)
 				{
 					value.m_district3 = 0;
-					flag = true;
+					cleared = true;
 				}
-				if ((buffer2[(int)value.m_district4].m_flags & DistrictPark.Flags.Invalid) != DistrictPark.Flags.None)
+				if ((parks[value.m_district4].m_flags & DistrictPark.Flags.Invalid) != DistrictPark.Flags.None)
 				{
 					value.m_district4 = 0;
-					flag = true;
+					cleared = true;
 				}
-				if (flag)
+				if (cleared)
 				{
-					// num3 records which slot (1 to 4) first holds park 0. It stays 0 while no
+					// zeroSlot records which slot (1 to 4) first holds park 0. It stays 0 while no
 					// such slot has been seen. Slots that were already 0 before this pass are
 					// merged the same way.
-					int num3 = 0;
+					int zeroSlot = 0;
 					if (value.m_district1 == 0)
 					{
-						num3 = 1;
+						zeroSlot = 1;
 					}
 					if (value.m_district2 == 0)
 					{
-						if (num3 == 1)
+						if (zeroSlot == 1)
 						{
 							// Weight from a cleared slot is pooled into the first slot that holds
 							// park 0, capped at 255 so the byte cannot wrap. For example, 200 +
@@ -149,39 +149,39 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 						}
 						else
 						{
-							num3 = 2;
+							zeroSlot = 2;
 						}
 					}
 					if (value.m_district3 == 0)
 					{
-						if (num3 == 1)
+						if (zeroSlot == 1)
 						{
 							value.m_alpha1 = (byte)Mathf.Min(255, value.m_alpha1 + value.m_alpha3);
 							value.m_alpha3 = 0;
 						}
-						else if (num3 == 2)
+						else if (zeroSlot == 2)
 						{
 							value.m_alpha2 = (byte)Mathf.Min(255, value.m_alpha2 + value.m_alpha3);
 							value.m_alpha3 = 0;
 						}
 						else
 						{
-							num3 = 3;
+							zeroSlot = 3;
 						}
 					}
 					if (value.m_district4 == 0)
 					{
-						if (num3 == 1)
+						if (zeroSlot == 1)
 						{
 							value.m_alpha1 = (byte)Mathf.Min(255, value.m_alpha1 + value.m_alpha4);
 							value.m_alpha4 = 0;
 						}
-						else if (num3 == 2)
+						else if (zeroSlot == 2)
 						{
 							value.m_alpha2 = (byte)Mathf.Min(255, value.m_alpha2 + value.m_alpha4);
 							value.m_alpha4 = 0;
 						}
-						else if (num3 == 3)
+						else if (zeroSlot == 3)
 						{
 							value.m_alpha3 = (byte)Mathf.Min(255, value.m_alpha3 + value.m_alpha4);
 							value.m_alpha4 = 0;
@@ -205,26 +205,26 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 				}
 				// Totals are added after the cleanup, so area taken from invalid parks counts
 				// toward park 0.
-				buffer2[(int)value.m_district1].m_totalAlpha += value.m_alpha1;
-				buffer2[(int)value.m_district2].m_totalAlpha += value.m_alpha2;
-				buffer2[(int)value.m_district3].m_totalAlpha += value.m_alpha3;
-				buffer2[(int)value.m_district4].m_totalAlpha += value.m_alpha4;
+				parks[value.m_district1].m_totalAlpha += value.m_alpha1;
+				parks[value.m_district2].m_totalAlpha += value.m_alpha2;
+				parks[value.m_district3].m_totalAlpha += value.m_alpha3;
+				parks[value.m_district4].m_totalAlpha += value.m_alpha4;
 			}
 			// Saves older than this format version get their park gates checked again later.
 			if (s.version < 110011u)
 			{
-				instance.m_parkGateCheckNeeded = true;
+				districtManager.m_parkGateCheckNeeded = true;
 			}
 			foreach (int current in m_TempStyleMap.Keys)
 			{
-				instance.m_districts.m_buffer[current].m_Style = FindStyleByName(m_TempStyleMap[current]);
+				districtManager.m_districts.m_buffer[current].m_Style = FindStyleByName(m_TempStyleMap[current]);
 			}
 			// ItemCount includes the reserved slot 0, which is left out of the count.
-			instance.m_districtCount = (int)instance.m_districts.ItemCount() - 1;
-			instance.m_parkCount = (int)instance.m_parks.ItemCount() - 1;
+			districtManager.m_districtCount = (int)districtManager.m_districts.ItemCount() - 1;
+			districtManager.m_parkCount = (int)districtManager.m_parks.ItemCount() - 1;
 			// Refresh the whole 512 by 512 grid, so every cell is rebuilt from the restored data.
-			instance.AreaModified(0, 0, 511, 511, true);
-			instance.ParksAreaModified(0, 0, 511, 511, true);
+			districtManager.AreaModified(0, 0, 511, 511, true);
+			districtManager.ParksAreaModified(0, 0, 511, 511, true);
 			Singleton<LoadingManager>.instance.m_loadingProfilerSimulation.EndAfterDeserialize(s, "DistrictManager");
 		}
 	}
