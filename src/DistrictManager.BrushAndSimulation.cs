@@ -17,9 +17,9 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		int maxX = Mathf.Min((int)(((float)(cellX - 256 + 1) * 19.2f) / 64f + 135f), 269);
 		int maxZ = Mathf.Min((int)(((float)(cellZ - 256 + 1) * 19.2f) / 64f + 135f), 269);
 
-		PropManager instance = Singleton<PropManager>.instance;
-		Array16<PropInstance> props = instance.m_props;
-		ushort[] propGrid = instance.m_propGrid;
+		PropManager propManager = Singleton<PropManager>.instance;
+		Array16<PropInstance> props = propManager.m_props;
+		ushort[] propGrid = propManager.m_propGrid;
 		for (int i = minZ; i <= maxZ; i++)
 		{
 			for (int j = minX; j <= maxX; j++)
@@ -31,9 +31,9 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 				{
 					// Blocked props are not counted toward any park, so they are skipped here as
 					// well.
-					if (!props.m_buffer[(int)propID].Blocked)
+					if (!props.m_buffer[propID].Blocked)
 					{
-						Vector3 position = props.m_buffer[(int)propID].Position;
+						Vector3 position = props.m_buffer[propID].Position;
 						// Re-derive the district cell from the prop position, because a prop grid
 						// cell spans several district cells; only props inside exactly this cell
 						// move between parks.
@@ -44,11 +44,11 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 							// Counts only shift from src to dest; nothing checks that src had a
 							// prop counted, so callers must pass the park that really owned the
 							// cell.
-							m_parks.m_buffer[(int)src].m_propCount -= 1;
-							m_parks.m_buffer[(int)dest].m_propCount += 1;
+							m_parks.m_buffer[src].m_propCount -= 1;
+							m_parks.m_buffer[dest].m_propCount += 1;
 						}
 					}
-					propID = props.m_buffer[(int)propID].m_nextGridProp;
+					propID = props.m_buffer[propID].m_nextGridProp;
 					// Guards against a corrupt or cyclic linked list; the bound matches the prop
 					// buffer size, so a longer chain must repeat an entry.
 					if (++count >= 65536)
@@ -70,9 +70,9 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		int maxX = Mathf.Min((int)(((float)(cellX - 256 + 1) * 19.2f) / 32f + 270f), 539);
 		int maxZ = Mathf.Min((int)(((float)(cellZ - 256 + 1) * 19.2f) / 32f + 270f), 539);
 
-		TreeManager instance = Singleton<TreeManager>.instance;
-		Array32<TreeInstance> trees = instance.m_trees;
-		uint[] treeGrid = instance.m_treeGrid;
+		TreeManager treeManager = Singleton<TreeManager>.instance;
+		Array32<TreeInstance> trees = treeManager.m_trees;
+		uint[] treeGrid = treeManager.m_treeGrid;
 		for (int i = minZ; i <= maxZ; i++)
 		{
 			for (int j = minX; j <= maxX; j++)
@@ -89,8 +89,8 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 						int treeCellZ = Mathf.Clamp((int)(position.z / 19.2f + 256f), 0, 511);
 						if (treeCellX == cellX && treeCellZ == cellZ)
 						{
-							m_parks.m_buffer[(int)src].m_treeCount -= 1;
-							m_parks.m_buffer[(int)dest].m_treeCount += 1;
+							m_parks.m_buffer[src].m_treeCount -= 1;
+							m_parks.m_buffer[dest].m_treeCount += 1;
 						}
 					}
 					treeID = trees.m_buffer[treeID].m_nextGridTree;
@@ -622,7 +622,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 	/// </summary>
 	public void CheckParkGates()
 	{
-		BuildingManager instance = Singleton<BuildingManager>.instance;
+		BuildingManager buildingManager = Singleton<BuildingManager>.instance;
 
 		bool namesUpdated = false;
 
@@ -633,7 +633,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 				ushort mainGate = this.m_parks.m_buffer[i].m_mainGate;
 				if (mainGate != 0)
 				{
-					if ((instance.m_buildings.m_buffer[(int)mainGate].m_flags & (Building.Flags.Created | Building.Flags.Deleted)) != Building.Flags.Created)
+					if ((buildingManager.m_buildings.m_buffer[mainGate].m_flags & (Building.Flags.Created | Building.Flags.Deleted)) != Building.Flags.Created)
 					{
 						this.m_parks.m_buffer[i].m_mainGate = 0;
 						namesUpdated = true;
@@ -651,7 +651,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 					}
 					else
 					{
-						byte park = this.GetPark(instance.m_buildings.m_buffer[(int)mainGate].m_position);
+						byte park = this.GetPark(buildingManager.m_buildings.m_buffer[mainGate].m_position);
 						if (park != i)
 						{
 							this.m_parks.m_buffer[i].m_mainGate = 0;
@@ -673,13 +673,13 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 				ushort randomGate = this.m_parks.m_buffer[i].m_randomGate;
 				if (randomGate != 0)
 				{
-					if ((instance.m_buildings.m_buffer[(int)randomGate].m_flags & (Building.Flags.Created | Building.Flags.Deleted)) != Building.Flags.Created)
+					if ((buildingManager.m_buildings.m_buffer[randomGate].m_flags & (Building.Flags.Created | Building.Flags.Deleted)) != Building.Flags.Created)
 					{
 						this.m_parks.m_buffer[i].m_randomGate = 0;
 					}
 					else
 					{
-						byte randomGatePark = this.GetPark(instance.m_buildings.m_buffer[(int)randomGate].m_position);
+						byte randomGatePark = this.GetPark(buildingManager.m_buildings.m_buffer[randomGate].m_position);
 						if (randomGatePark != i)
 						{
 							this.m_parks.m_buffer[i].m_randomGate = 0;
@@ -689,125 +689,125 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 			}
 		}
 
-		FastList<ushort> beautificationBuildings = instance.GetServiceBuildings(ItemClass.Service.Beautification);
+		FastList<ushort> beautificationBuildings = buildingManager.GetServiceBuildings(ItemClass.Service.Beautification);
 		for (int i = 0; i < beautificationBuildings.m_size; i++)
 		{
 			ushort buildingID = beautificationBuildings.m_buffer[i];
-			BuildingInfo info = instance.m_buildings.m_buffer[(int)buildingID].Info;
+			BuildingInfo info = buildingManager.m_buildings.m_buffer[buildingID].Info;
 			if (info != null)
 			{
 				ParkGateAI parkGateAI = info.m_buildingAI as ParkGateAI;
 				if (parkGateAI != null && parkGateAI.m_mainGate)
 				{
-					this.CheckParkGate(buildingID, ref instance.m_buildings.m_buffer[(int)buildingID], parkGateAI.m_parkType, parkGateAI.m_mainGate, ref namesUpdated);
+					this.CheckParkGate(buildingID, ref buildingManager.m_buildings.m_buffer[buildingID], parkGateAI.m_parkType, parkGateAI.m_mainGate, ref namesUpdated);
 				}
 			}
 		}
 		for (int j = 0; j < beautificationBuildings.m_size; j++)
 		{
 			ushort buildingID = beautificationBuildings.m_buffer[j];
-			BuildingInfo info = instance.m_buildings.m_buffer[(int)buildingID].Info;
+			BuildingInfo info = buildingManager.m_buildings.m_buffer[buildingID].Info;
 			if (info != null)
 			{
 				ParkGateAI parkGateAI = info.m_buildingAI as ParkGateAI;
 				if (parkGateAI != null && !parkGateAI.m_mainGate)
 				{
-					this.CheckParkGate(buildingID, ref instance.m_buildings.m_buffer[(int)buildingID], parkGateAI.m_parkType, parkGateAI.m_mainGate, ref namesUpdated);
+					this.CheckParkGate(buildingID, ref buildingManager.m_buildings.m_buffer[buildingID], parkGateAI.m_parkType, parkGateAI.m_mainGate, ref namesUpdated);
 				}
 				ParkBuildingAI parkBuildingAI = info.m_buildingAI as ParkBuildingAI;
 				if (parkBuildingAI != null)
 				{
-					this.CheckParkBuilding(buildingID, ref instance.m_buildings.m_buffer[(int)buildingID]);
+					this.CheckParkBuilding(buildingID, ref buildingManager.m_buildings.m_buffer[buildingID]);
 				}
 			}
 		}
 
-		FastList<ushort> industryBuildings = instance.GetServiceBuildings(ItemClass.Service.PlayerIndustry);
+		FastList<ushort> industryBuildings = buildingManager.GetServiceBuildings(ItemClass.Service.PlayerIndustry);
 		for (int k = 0; k < industryBuildings.m_size; k++)
 		{
 			ushort buildingID = industryBuildings.m_buffer[k];
-			BuildingInfo info = instance.m_buildings.m_buffer[(int)buildingID].Info;
+			BuildingInfo info = buildingManager.m_buildings.m_buffer[buildingID].Info;
 			if (info != null)
 			{
 				MainIndustryBuildingAI mainIndustryBuildingAI = info.m_buildingAI as MainIndustryBuildingAI;
 				if (mainIndustryBuildingAI != null)
 				{
-					this.CheckParkGate(buildingID, ref instance.m_buildings.m_buffer[(int)buildingID], mainIndustryBuildingAI.m_industryType, true, ref namesUpdated);
+					this.CheckParkGate(buildingID, ref buildingManager.m_buildings.m_buffer[buildingID], mainIndustryBuildingAI.m_industryType, true, ref namesUpdated);
 				}
 			}
 		}
 		for (int l = 0; l < industryBuildings.m_size; l++)
 		{
 			ushort buildingID = industryBuildings.m_buffer[l];
-			BuildingInfo info = instance.m_buildings.m_buffer[(int)buildingID].Info;
+			BuildingInfo info = buildingManager.m_buildings.m_buffer[buildingID].Info;
 			if (info != null)
 			{
 				IndustryBuildingAI industryBuildingAI = info.m_buildingAI as IndustryBuildingAI;
 				if (industryBuildingAI != null)
 				{
-					this.CheckIndustryBuilding(buildingID, ref instance.m_buildings.m_buffer[(int)buildingID], industryBuildingAI.m_industryType);
+					this.CheckIndustryBuilding(buildingID, ref buildingManager.m_buildings.m_buffer[buildingID], industryBuildingAI.m_industryType);
 				}
 			}
 		}
 
-		FastList<ushort> educationBuildings = instance.GetServiceBuildings(ItemClass.Service.PlayerEducation);
+		FastList<ushort> educationBuildings = buildingManager.GetServiceBuildings(ItemClass.Service.PlayerEducation);
 		for (int m = 0; m < educationBuildings.m_size; m++)
 		{
 			ushort buildingID = educationBuildings.m_buffer[m];
-			BuildingInfo info = instance.m_buildings.m_buffer[(int)buildingID].Info;
+			BuildingInfo info = buildingManager.m_buildings.m_buffer[buildingID].Info;
 			if (info != null)
 			{
 				MainCampusBuildingAI mainCampusBuildingAI = info.m_buildingAI as MainCampusBuildingAI;
 				if (mainCampusBuildingAI != null)
 				{
-					this.CheckParkGate(buildingID, ref instance.m_buildings.m_buffer[(int)buildingID], mainCampusBuildingAI.m_campusType, true, ref namesUpdated);
+					this.CheckParkGate(buildingID, ref buildingManager.m_buildings.m_buffer[buildingID], mainCampusBuildingAI.m_campusType, true, ref namesUpdated);
 				}
 			}
 		}
 		for (int n = 0; n < educationBuildings.m_size; n++)
 		{
 			ushort buildingID = educationBuildings.m_buffer[n];
-			BuildingInfo info = instance.m_buildings.m_buffer[(int)buildingID].Info;
+			BuildingInfo info = buildingManager.m_buildings.m_buffer[buildingID].Info;
 			if (info != null)
 			{
 				CampusBuildingAI campusBuildingAI = info.m_buildingAI as CampusBuildingAI;
 				if (campusBuildingAI != null)
 				{
-					this.CheckCampusBuilding(buildingID, ref instance.m_buildings.m_buffer[(int)buildingID], campusBuildingAI.m_campusType);
+					this.CheckCampusBuilding(buildingID, ref buildingManager.m_buildings.m_buffer[buildingID], campusBuildingAI.m_campusType);
 				}
 			}
 		}
 
-		FastList<ushort> monumentBuildings = instance.GetServiceBuildings(ItemClass.Service.Monument);
+		FastList<ushort> monumentBuildings = buildingManager.GetServiceBuildings(ItemClass.Service.Monument);
 		for (int index = 0; index < monumentBuildings.m_size; index++)
 		{
 			ushort buildingID = monumentBuildings.m_buffer[index];
-			BuildingInfo info = instance.m_buildings.m_buffer[(int)buildingID].Info;
+			BuildingInfo info = buildingManager.m_buildings.m_buffer[buildingID].Info;
 			if (info != null)
 			{
 				MuseumAI museumAI = info.m_buildingAI as MuseumAI;
 				if (museumAI != null)
 				{
-					museumAI.CheckRoadAccess(buildingID, ref instance.m_buildings.m_buffer[(int)buildingID]);
+					museumAI.CheckRoadAccess(buildingID, ref buildingManager.m_buildings.m_buffer[buildingID]);
 				}
 			}
 		}
 
-		FastList<ushort> varsityBuildings = instance.GetServiceBuildings(ItemClass.Service.VarsitySports);
+		FastList<ushort> varsityBuildings = buildingManager.GetServiceBuildings(ItemClass.Service.VarsitySports);
 		for (int index = 0; index < varsityBuildings.m_size; index++)
 		{
 			ushort buildingID = varsityBuildings.m_buffer[index];
-			BuildingInfo info = instance.m_buildings.m_buffer[(int)buildingID].Info;
-			Vector3 position = instance.m_buildings.m_buffer[(int)buildingID].m_position;
+			BuildingInfo info = buildingManager.m_buildings.m_buffer[buildingID].Info;
+			Vector3 position = buildingManager.m_buildings.m_buffer[buildingID].m_position;
 			byte arenaPark = this.GetPark(position);
 			// An arena is only updated when it lies inside a campus area; otherwise it is left as
 			// it was.
-			if (info != null && this.m_parks.m_buffer[(int)arenaPark].IsCampus)
+			if (info != null && this.m_parks.m_buffer[arenaPark].IsCampus)
 			{
 				VarsitySportsArenaAI varsitySportsArenaAI = info.m_buildingAI as VarsitySportsArenaAI;
 				if (varsitySportsArenaAI != null)
 				{
-					varsitySportsArenaAI.AreaUpdated(arenaPark, buildingID, ref instance.m_buildings.m_buffer[(int)buildingID]);
+					varsitySportsArenaAI.AreaUpdated(arenaPark, buildingID, ref buildingManager.m_buildings.m_buffer[buildingID]);
 				}
 			}
 		}
@@ -1059,8 +1059,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 
 	public void RefreshHiddenParkPolicies()
 	{
-		DistrictPolicies.Event parkAdEvents = DistrictPolicies.Event.CityParkAd | DistrictPolicies.Event.AmusementParkAd | DistrictPolicies.Event.NatureReserveAd | DistrictPolicies.Event.ZooAd;
-		DistrictPolicies.Event @event = DistrictPolicies.Event.None;
+		DistrictPolicies.Event activeParkAds = DistrictPolicies.Event.None;
 		for (int i = 0; i < MAX_DISTRICT_COUNT; i++)
 		{
 			if ((this.m_parks.m_buffer[i].m_flags & DistrictPark.Flags.Created) != DistrictPark.Flags.None && (this.m_parks.m_buffer[i].m_parkPolicies & DistrictPolicies.Park.ParkAdvertisement) != DistrictPolicies.Park.None)
@@ -1068,36 +1067,36 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 				switch (this.m_parks.m_buffer[i].m_parkType)
 				{
 					case DistrictPark.ParkType.Generic:
-						@event |= DistrictPolicies.Event.CityParkAd;
+						activeParkAds |= DistrictPolicies.Event.CityParkAd;
 						break;
 					case DistrictPark.ParkType.AmusementPark:
-						@event |= DistrictPolicies.Event.AmusementParkAd;
+						activeParkAds |= DistrictPolicies.Event.AmusementParkAd;
 						break;
 					case DistrictPark.ParkType.NatureReserve:
-						@event |= DistrictPolicies.Event.NatureReserveAd;
+						activeParkAds |= DistrictPolicies.Event.NatureReserveAd;
 						break;
 					case DistrictPark.ParkType.Zoo:
-						@event |= DistrictPolicies.Event.ZooAd;
+						activeParkAds |= DistrictPolicies.Event.ZooAd;
 						break;
 				}
 			}
 		}
 		// Adverts are city-wide events on district 0: an event stays on while at least one created
 		// park of that type has the advertisement policy.
-		if (@event != (m_districts.m_buffer[0].m_eventPolicies & parkAdEvents))
+		if (activeParkAds != (m_districts.m_buffer[0].m_eventPolicies & DistrictPolicies.HiddenEventPolicies))
 		{
-			for (int i = 0; i < 17; i++)
+			for (int i = 0; i < DistrictPolicies.EVENT_POLICY_COUNT; i++)
 			{
 				DistrictPolicies.Event singleEvent = (DistrictPolicies.Event)(1 << i);
-				if ((singleEvent & parkAdEvents) != DistrictPolicies.Event.None)
+				if ((singleEvent & DistrictPolicies.HiddenEventPolicies) != DistrictPolicies.Event.None)
 				{
-					if ((@event & singleEvent) != DistrictPolicies.Event.None && (m_districts.m_buffer[0].m_eventPolicies & singleEvent) == DistrictPolicies.Event.None)
+					if ((activeParkAds & singleEvent) != DistrictPolicies.Event.None && (m_districts.m_buffer[0].m_eventPolicies & singleEvent) == DistrictPolicies.Event.None)
 					{
 						// Policy ids 160 | bit map to the event bit with the same index; 17 event
 						// bits are scanned.
 						this.SetCityPolicy((DistrictPolicies.Policies)(160 | i));
 					}
-					else if ((@event & singleEvent) == DistrictPolicies.Event.None && (m_districts.m_buffer[0].m_eventPolicies & singleEvent) != DistrictPolicies.Event.None)
+					else if ((activeParkAds & singleEvent) == DistrictPolicies.Event.None && (m_districts.m_buffer[0].m_eventPolicies & singleEvent) != DistrictPolicies.Event.None)
 					{
 						this.UnsetCityPolicy((DistrictPolicies.Policies)(160 | i));
 					}
