@@ -15,11 +15,11 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
         /// </summary>
         public void Deserialize(DataSerializer s) {
             Singleton<LoadingManager>.instance.m_loadingProfilerSimulation.BeginDeserialize(s, "DistrictManager");
-            DistrictManager instance = Singleton<DistrictManager>.instance;
-            District[] districts = instance.m_districts.m_buffer;
-            DistrictPark[] parks = instance.m_parks.m_buffer;
-            DistrictManager.Cell[] districtGrid = instance.m_districtGrid;
-            DistrictManager.Cell[] parkGrid = instance.m_parkGrid;
+            DistrictManager districtManager = Singleton<DistrictManager>.instance;
+            District[] districts = districtManager.m_districts.m_buffer;
+            DistrictPark[] parks = districtManager.m_parks.m_buffer;
+            DistrictManager.Cell[] districtGrid = districtManager.m_districtGrid;
+            DistrictManager.Cell[] parkGrid = districtManager.m_parkGrid;
             // The counts and grid sizes come from the live buffers, not from the stream. A save
             // only loads correctly if it was written with the same buffer and grid sizes.
             int districtCount = districts.Length;
@@ -28,8 +28,8 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
             int parkGridSize = parkGrid.Length;
             // Unused slots are cleared first. Slots that turn out empty are released further down,
             // once their flags are known.
-            instance.m_districts.ClearUnused();
-            instance.m_parks.ClearUnused();
+            districtManager.m_districts.ClearUnused();
+            districtManager.m_parks.ClearUnused();
             m_TempStyleMap = new Dictionary<int, string>();
             // Saves older than 120 store district names inline, and they are applied through
             // InstanceManager.SetName below. The reset must come before those names are set, or it
@@ -37,7 +37,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
             if (s.version < 120u) {
                 Singleton<InstanceManager>.instance.ResetData();
             }
-            instance.m_parkBuildingCount.Clear();
+            districtManager.m_parkBuildingCount.Clear();
             EncodedArray.UInt districtFlags = EncodedArray.UInt.BeginRead(s);
             for (int i = 0; i < districtCount; i++) {
                 // All policy sets and their effect sets are cleared here. The policy block below
@@ -440,7 +440,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
                 } else if (i == 0) {
                     districts[i].m_flags |= District.Flags.Created;
                 } else {
-                    instance.m_districts.ReleaseItem((byte)i);
+                    districtManager.m_districts.ReleaseItem((byte)i);
                 }
             }
             for (int i = 0; i < parkCount; i++) {
@@ -790,7 +790,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
                     if (i == 0) {
                         parks[i].m_flags |= DistrictPark.Flags.Created;
                     } else {
-                        instance.m_parks.ReleaseItem((byte)i);
+                        districtManager.m_parks.ReleaseItem((byte)i);
                     }
                 }
             }
@@ -867,77 +867,77 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
             if (s.version >= 156u) {
                 // These tutorial guides are objects in the stream. Saves without them leave the
                 // guides null.
-                instance.m_districtsNotUsed = s.ReadObject<GenericGuide>();
-                instance.m_policiesNotUsed = s.ReadObject<GenericGuide>();
+                districtManager.m_districtsNotUsed = s.ReadObject<GenericGuide>();
+                districtManager.m_policiesNotUsed = s.ReadObject<GenericGuide>();
             } else {
-                instance.m_districtsNotUsed = null;
-                instance.m_policiesNotUsed = null;
+                districtManager.m_districtsNotUsed = null;
+                districtManager.m_policiesNotUsed = null;
             }
             if (s.version >= 110022u) {
-                instance.m_parkAreasNotUsed = s.ReadObject<GenericGuide>();
-                instance.m_parkAreaCreated = s.ReadObject<GenericGuide>();
+                districtManager.m_parkAreasNotUsed = s.ReadObject<GenericGuide>();
+                districtManager.m_parkAreaCreated = s.ReadObject<GenericGuide>();
             } else {
-                instance.m_parkAreasNotUsed = null;
-                instance.m_parkAreaCreated = null;
+                districtManager.m_parkAreasNotUsed = null;
+                districtManager.m_parkAreaCreated = null;
             }
             if (s.version >= 111008u) {
-                instance.m_industryAreasNotUsed = s.ReadObject<GenericGuide>();
-                instance.m_industryAreaCreated = s.ReadObject<GenericGuide>();
+                districtManager.m_industryAreasNotUsed = s.ReadObject<GenericGuide>();
+                districtManager.m_industryAreaCreated = s.ReadObject<GenericGuide>();
             } else {
-                instance.m_industryAreasNotUsed = null;
-                instance.m_industryAreaCreated = null;
+                districtManager.m_industryAreasNotUsed = null;
+                districtManager.m_industryAreaCreated = null;
             }
             if (s.version >= 112016u) {
-                instance.m_campusAreasNotUsed = s.ReadObject<GenericGuide>();
-                instance.m_campusAreaCreated = s.ReadObject<GenericGuide>();
-                instance.m_academicWorksTabOpened = s.ReadObject<GenericGuide>();
+                districtManager.m_campusAreasNotUsed = s.ReadObject<GenericGuide>();
+                districtManager.m_campusAreaCreated = s.ReadObject<GenericGuide>();
+                districtManager.m_academicWorksTabOpened = s.ReadObject<GenericGuide>();
                 if (s.version >= 112027u) {
-                    instance.m_academicYearMidterm = s.ReadObject<BuildingInstanceGuide>();
+                    districtManager.m_academicYearMidterm = s.ReadObject<BuildingInstanceGuide>();
                 } else {
                     // Before 112027 this slot held a plain GenericGuide. It is read and thrown
                     // away to keep the stream aligned, and a new typed guide replaces it.
-                    instance.m_academicYearMidterm = new BuildingInstanceGuide();
+                    districtManager.m_academicYearMidterm = new BuildingInstanceGuide();
                     s.ReadObject<GenericGuide>();
                 }
                 if (s.version >= 112028u) {
-                    instance.m_museumUnlocked = s.ReadObject<BuildingTypeGuide>();
+                    districtManager.m_museumUnlocked = s.ReadObject<BuildingTypeGuide>();
                 } else {
                     // Before 112028 this slot held a GenericGuide. It is read and dropped to keep
                     // the stream aligned, and a new guide of the current type is used.
-                    instance.m_museumUnlocked = new BuildingTypeGuide();
+                    districtManager.m_museumUnlocked = new BuildingTypeGuide();
                     s.ReadObject<GenericGuide>();
                 }
                 if (s.version >= 112027u) {
-                    instance.m_academicYearReportClosed = s.ReadObject<BuildingInstanceGuide>();
+                    districtManager.m_academicYearReportClosed = s.ReadObject<BuildingInstanceGuide>();
                 } else {
-                    instance.m_academicYearReportClosed = new BuildingInstanceGuide();
+                    districtManager.m_academicYearReportClosed = new BuildingInstanceGuide();
                     s.ReadObject<GenericGuide>();
                 }
-                instance.m_varsityTabSelected = s.ReadObject<GenericGuide>();
-                instance.m_vsTrophyEarned = s.ReadObject<GenericGuide>();
+                districtManager.m_varsityTabSelected = s.ReadObject<GenericGuide>();
+                districtManager.m_vsTrophyEarned = s.ReadObject<GenericGuide>();
             } else {
-                instance.m_campusAreasNotUsed = null;
-                instance.m_campusAreaCreated = null;
-                instance.m_academicWorksTabOpened = null;
-                instance.m_academicYearMidterm = null;
-                instance.m_museumUnlocked = null;
-                instance.m_academicYearReportClosed = null;
-                instance.m_varsityTabSelected = null;
-                instance.m_vsTrophyEarned = null;
+                districtManager.m_campusAreasNotUsed = null;
+                districtManager.m_campusAreaCreated = null;
+                districtManager.m_academicWorksTabOpened = null;
+                districtManager.m_academicYearMidterm = null;
+                districtManager.m_museumUnlocked = null;
+                districtManager.m_academicYearReportClosed = null;
+                districtManager.m_varsityTabSelected = null;
+                districtManager.m_vsTrophyEarned = null;
             }
             if (s.version >= 148u) {
                 // These are policy message timers read as frame numbers. For old saves, 0 means no
                 // delay.
-                instance.m_nextPolicyMessageFrame1 = s.ReadUInt32();
-                instance.m_nextPolicyMessageFrame2 = s.ReadUInt32();
+                districtManager.m_nextPolicyMessageFrame1 = s.ReadUInt32();
+                districtManager.m_nextPolicyMessageFrame2 = s.ReadUInt32();
             } else {
-                instance.m_nextPolicyMessageFrame1 = 0u;
-                instance.m_nextPolicyMessageFrame2 = 0u;
+                districtManager.m_nextPolicyMessageFrame1 = 0u;
+                districtManager.m_nextPolicyMessageFrame2 = 0u;
             }
             if (s.version >= 178u) {
-                instance.m_districtPoliciesSet = s.ReadUInt32();
+                districtManager.m_districtPoliciesSet = s.ReadUInt32();
             } else {
-                instance.m_districtPoliciesSet = 0u;
+                districtManager.m_districtPoliciesSet = 0u;
             }
             // This must pair with BeginDeserialize at the top, using the same name.
             Singleton<LoadingManager>.instance.m_loadingProfilerSimulation.EndDeserialize(s, "DistrictManager");

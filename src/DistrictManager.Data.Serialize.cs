@@ -21,11 +21,11 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 				// The profiler Begin/End pair brackets the whole write. An early return between
 				// them would leave the profile section open.
 				Singleton<LoadingManager>.instance.m_loadingProfilerSimulation.BeginSerialize(s, "DistrictManager");
-				DistrictManager instance = Singleton<DistrictManager>.instance;
-				District[] districts = instance.m_districts.m_buffer;
-				DistrictPark[] parks = instance.m_parks.m_buffer;
-				DistrictManager.Cell[] districtGrid = instance.m_districtGrid;
-				DistrictManager.Cell[] parkGrid = instance.m_parkGrid;
+				DistrictManager districtManager = Singleton<DistrictManager>.instance;
+				District[] districts = districtManager.m_districts.m_buffer;
+				DistrictPark[] parks = districtManager.m_parks.m_buffer;
+				DistrictManager.Cell[] districtGrid = districtManager.m_districtGrid;
+				DistrictManager.Cell[] parkGrid = districtManager.m_parkGrid;
 				// Counts come from the full buffer lengths, not from the number of districts in
 				// use. Every slot, used or empty, gets a flag value, policy bits and
 				// grid-independent entries.
@@ -240,9 +240,9 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 						{
 							// An index past the end of m_Styles still writes a name, so the loader
 							// always finds a string after a true flag.
-							if (styleValue <= instance.m_Styles.Length)
+							if (styleValue <= districtManager.m_Styles.Length)
 							{
-								s.WriteUniqueString(instance.m_Styles[styleValue - 1].FullName);
+								s.WriteUniqueString(districtManager.m_Styles[styleValue - 1].FullName);
 							}
 							else
 							{
@@ -339,7 +339,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 							s.WriteUInt8(parks[parkIndex].m_academicStaffCount);
 							s.WriteFloat(parks[parkIndex].m_academicStaffAccumulation);
 
-							EncodedArray.Long long3 = EncodedArray.Long.BeginWrite(s);
+							EncodedArray.Long coachHireTimes = EncodedArray.Long.BeginWrite(s);
 							// A null or empty hire-time array is replaced on the live park with 25
 							// default entries. Any other length is written as it stands.
 							if (parks[parkIndex].m_coachHireTimes == null || parks[parkIndex].m_coachHireTimes.Length == 0)
@@ -350,9 +350,9 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 							{
 								// Hire times are saved as DateTime ticks. A default entry writes
 								// 0.
-								long3.Write(parks[parkIndex].m_coachHireTimes[i].Ticks);
+								coachHireTimes.Write(parks[parkIndex].m_coachHireTimes[i].Ticks);
 							}
-							long3.EndWrite();
+							coachHireTimes.EndWrite();
 
 							s.WriteUInt8((uint)parks[parkIndex].m_winProbability);
 
@@ -467,25 +467,25 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 				parkCells.EndWrite();
 				// Tutorial guides are written in a fixed order that the loader must match,
 				// including the three guides of other types mixed in among the GenericGuides.
-				s.WriteObject<GenericGuide>(instance.m_districtsNotUsed);
-				s.WriteObject<GenericGuide>(instance.m_policiesNotUsed);
-				s.WriteObject<GenericGuide>(instance.m_parkAreasNotUsed);
-				s.WriteObject<GenericGuide>(instance.m_parkAreaCreated);
-				s.WriteObject<GenericGuide>(instance.m_industryAreasNotUsed);
-				s.WriteObject<GenericGuide>(instance.m_industryAreaCreated);
-				s.WriteObject<GenericGuide>(instance.m_campusAreasNotUsed);
-				s.WriteObject<GenericGuide>(instance.m_campusAreaCreated);
-				s.WriteObject<GenericGuide>(instance.m_academicWorksTabOpened);
-				s.WriteObject<BuildingInstanceGuide>(instance.m_academicYearMidterm);
-				s.WriteObject<BuildingTypeGuide>(instance.m_museumUnlocked);
-				s.WriteObject<BuildingInstanceGuide>(instance.m_academicYearReportClosed);
-				s.WriteObject<GenericGuide>(instance.m_varsityTabSelected);
-				s.WriteObject<GenericGuide>(instance.m_vsTrophyEarned);
+				s.WriteObject<GenericGuide>(districtManager.m_districtsNotUsed);
+				s.WriteObject<GenericGuide>(districtManager.m_policiesNotUsed);
+				s.WriteObject<GenericGuide>(districtManager.m_parkAreasNotUsed);
+				s.WriteObject<GenericGuide>(districtManager.m_parkAreaCreated);
+				s.WriteObject<GenericGuide>(districtManager.m_industryAreasNotUsed);
+				s.WriteObject<GenericGuide>(districtManager.m_industryAreaCreated);
+				s.WriteObject<GenericGuide>(districtManager.m_campusAreasNotUsed);
+				s.WriteObject<GenericGuide>(districtManager.m_campusAreaCreated);
+				s.WriteObject<GenericGuide>(districtManager.m_academicWorksTabOpened);
+				s.WriteObject<BuildingInstanceGuide>(districtManager.m_academicYearMidterm);
+				s.WriteObject<BuildingTypeGuide>(districtManager.m_museumUnlocked);
+				s.WriteObject<BuildingInstanceGuide>(districtManager.m_academicYearReportClosed);
+				s.WriteObject<GenericGuide>(districtManager.m_varsityTabSelected);
+				s.WriteObject<GenericGuide>(districtManager.m_vsTrophyEarned);
 				// The policy message frames and the district policy counter are written last,
 				// after all guide objects.
-				s.WriteUInt32(instance.m_nextPolicyMessageFrame1);
-				s.WriteUInt32(instance.m_nextPolicyMessageFrame2);
-				s.WriteUInt32(instance.m_districtPoliciesSet);
+				s.WriteUInt32(districtManager.m_nextPolicyMessageFrame1);
+				s.WriteUInt32(districtManager.m_nextPolicyMessageFrame2);
+				s.WriteUInt32(districtManager.m_districtPoliciesSet);
 				Singleton<LoadingManager>.instance.m_loadingProfilerSimulation.EndSerialize(s, "DistrictManager");
 			}
     }
