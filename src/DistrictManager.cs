@@ -492,25 +492,25 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		// This is cleared before the rebuild, not after. A change flagged while the rebuild runs
 		// therefore triggers another rebuild on the next EndRenderingImpl.
 		this.m_namesModified = false;
-		// uirenderData collects glyphs and background quads for m_nameMesh. uirenderData2 gets the
+		// nameData collects glyphs and background quads for m_nameMesh. iconData gets the
 		// markup sprites through spriteBuffer and becomes m_iconMesh. Both are pooled and returned
 		// in the finally block, even if a render throws.
-		UIRenderData uirenderData = UIRenderData.Obtain();
-		UIRenderData uirenderData2 = UIRenderData.Obtain();
+		UIRenderData nameData = UIRenderData.Obtain();
+		UIRenderData iconData = UIRenderData.Obtain();
 		try
 		{
-			uirenderData.Clear();
-			uirenderData2.Clear();
-			PoolList<Vector3> vertices = uirenderData2.vertices;
-			PoolList<Vector3> normals = uirenderData2.normals;
-			PoolList<Color32> colors = uirenderData2.colors;
-			PoolList<Vector2> uvs = uirenderData2.uvs;
-			PoolList<int> triangles = uirenderData2.triangles;
-			PoolList<Vector3> vertices2 = uirenderData.vertices;
-			PoolList<Vector3> normals2 = uirenderData.normals;
-			PoolList<Color32> colors2 = uirenderData.colors;
-			PoolList<Vector2> uvs2 = uirenderData.uvs;
-			PoolList<int> triangles2 = uirenderData.triangles;
+			nameData.Clear();
+			iconData.Clear();
+			PoolList<Vector3> vertices = iconData.vertices;
+			PoolList<Vector3> normals = iconData.normals;
+			PoolList<Color32> colors = iconData.colors;
+			PoolList<Vector2> uvs = iconData.uvs;
+			PoolList<int> triangles = iconData.triangles;
+			PoolList<Vector3> vertices2 = nameData.vertices;
+			PoolList<Vector3> normals2 = nameData.normals;
+			PoolList<Color32> colors2 = nameData.colors;
+			PoolList<Vector2> uvs2 = nameData.uvs;
+			PoolList<int> triangles2 = nameData.triangles;
 			PositionData<DistrictPolicies.Policies>[] orderedEnumData = Utils.GetOrderedEnumData<DistrictPolicies.Policies>();
 			for (int i = 1; i < MAX_DISTRICT_COUNT; i++)
 			{
@@ -539,7 +539,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 							if (dynamicFontRenderer != null)
 							{
 								dynamicFontRenderer.spriteAtlas = this.m_properties.m_areaIconAtlas;
-								dynamicFontRenderer.spriteBuffer = uirenderData2;
+								dynamicFontRenderer.spriteBuffer = iconData;
 							}
 							float wrapWidth = 450f;
 							// The colour channel marks the label kind. District text is pure blue,
@@ -593,7 +593,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 							// This shifts the text block left by half the wrap width and up by
 							// half its height, so it is centred on the label origin.
 							uifontRenderer.vectorOffset = new Vector3(wrapWidth * -0.5f, size.y * 0.5f, 0f);
-							uifontRenderer.Render(text, uirenderData);
+							uifontRenderer.Render(text, nameData);
 						}
 						int vertexCount = vertices2.Count;
 						int normalCount = normals2.Count;
@@ -659,7 +659,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 							if (dynamicFontRenderer2 != null)
 							{
 								dynamicFontRenderer2.spriteAtlas = this.m_properties.m_areaIconAtlas;
-								dynamicFontRenderer2.spriteBuffer = uirenderData2;
+								dynamicFontRenderer2.spriteBuffer = iconData;
 							}
 							float wrapWidth = 450f;
 							// Red marks industry and campus, and green marks park and campus. A
@@ -705,7 +705,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 							triangles2.Add(vertices2.Count - 3);
 							triangles2.Add(vertices2.Count - 2);
 							uifontRenderer2.vectorOffset = new Vector3(wrapWidth * -0.5f, size.y * 0.5f, 0f);
-							uifontRenderer2.Render(text, uirenderData);
+							uifontRenderer2.Render(text, nameData);
 						}
 						int vertexCount = vertices2.Count;
 						int normalCount = normals2.Count;
@@ -759,8 +759,8 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		}
 		finally
 		{
-			uirenderData.Release();
-			uirenderData2.Release();
+			nameData.Release();
+			iconData.Release();
 		}
 	}
 
