@@ -520,13 +520,13 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 	{
 		// Cleared first so the list holds only the campuses closed this year.
 		m_activeCampusAreas.Clear();
-		for (byte b = 0; b < m_parks.m_buffer.Length; b++)
+		for (byte park = 0; park < m_parks.m_buffer.Length; park++)
 		{
 			// Only live campus areas with a main gate take part.
-			if (m_parks.m_buffer[(int)b].m_flags != DistrictPark.Flags.None && m_parks.m_buffer[(int)b].IsCampus && m_parks.m_buffer[(int)b].m_mainGate != 0)
+			if (m_parks.m_buffer[park].m_flags != DistrictPark.Flags.None && m_parks.m_buffer[park].IsCampus && m_parks.m_buffer[park].m_mainGate != 0)
 			{
-				m_parks.m_buffer[(int)b].OnAcademicYearEnded(b);
-				m_activeCampusAreas.Add(b);
+				m_parks.m_buffer[park].OnAcademicYearEnded(park);
+				m_activeCampusAreas.Add(park);
 			}
 		}
 		// Panel work is dispatched rather than run here. The delegate reads m_activeCampusAreas
