@@ -43,8 +43,8 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		{
 			return;
 		}
-		Vector3 nameLocation = m_districts.m_buffer[(int)district].m_nameLocation;
-		Vector2 nameSize = m_districts.m_buffer[(int)district].m_nameSize;
+		Vector3 nameLocation = m_districts.m_buffer[district].m_nameLocation;
+		Vector2 nameSize = m_districts.m_buffer[district].m_nameSize;
 		CheckOverlayAlpha(cameraInfo, ref alpha, nameLocation, nameSize);
 	}
 
@@ -54,8 +54,8 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		{
 			return;
 		}
-		Vector3 nameLocation = m_parks.m_buffer[(int)park].m_nameLocation;
-		Vector2 nameSize = m_parks.m_buffer[(int)park].m_nameSize;
+		Vector3 nameLocation = m_parks.m_buffer[park].m_nameLocation;
+		Vector2 nameSize = m_parks.m_buffer[park].m_nameSize;
 		CheckOverlayAlpha(cameraInfo, ref alpha, nameLocation, nameSize);
 	}
 
@@ -442,7 +442,7 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		{
 			// The park texture always passes Policies.None, so this lookup into m_districts is
 			// reached only for district ids.
-			if (m_districts.m_buffer[(int)district].IsPolicySet(policy) && (inArea || district != 0))
+			if (m_districts.m_buffer[district].IsPolicySet(policy) && (inArea || district != 0))
 			{
 				color2.a = (byte)Mathf.Max(color2.a, alpha);
 			}

@@ -653,37 +653,37 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 					{
 						int nameNormalStart = normals2.Count;
 						int iconNormalStart = normals.Count;
-						using (UIFontRenderer uifontRenderer2 = this.m_properties.m_areaNameFont.ObtainRenderer())
+						using (UIFontRenderer uifontRenderer = this.m_properties.m_areaNameFont.ObtainRenderer())
 						{
-							UIDynamicFont.DynamicFontRenderer dynamicFontRenderer2 = uifontRenderer2 as UIDynamicFont.DynamicFontRenderer;
-							if (dynamicFontRenderer2 != null)
+							UIDynamicFont.DynamicFontRenderer dynamicFontRenderer = uifontRenderer as UIDynamicFont.DynamicFontRenderer;
+							if (dynamicFontRenderer != null)
 							{
-								dynamicFontRenderer2.spriteAtlas = this.m_properties.m_areaIconAtlas;
-								dynamicFontRenderer2.spriteBuffer = iconData;
+								dynamicFontRenderer.spriteAtlas = this.m_properties.m_areaIconAtlas;
+								dynamicFontRenderer.spriteBuffer = iconData;
 							}
 							float wrapWidth = 450f;
 							// Red marks industry and campus, and green marks park and campus. A
 							// campus therefore gets red plus green, and a plain park gets green
 							// only.
-							uifontRenderer2.defaultColor = new Color32((byte)((this.m_parks.m_buffer[park].IsIndustry || this.m_parks.m_buffer[park].IsCampus) ? 255 : 0), (byte)((this.m_parks.m_buffer[park].IsPark || this.m_parks.m_buffer[park].IsCampus) ? 255 : 0), 0, byte.MaxValue);
-							uifontRenderer2.textScale = 1.6f;
-							uifontRenderer2.pixelRatio = 1f;
-							uifontRenderer2.processMarkup = true;
-							uifontRenderer2.multiLine = true;
-							uifontRenderer2.wordWrap = true;
-							uifontRenderer2.textAlign = UIHorizontalAlignment.Center;
-							uifontRenderer2.maxSize = new Vector2(wrapWidth, 900f);
-							uifontRenderer2.shadow = false;
-							uifontRenderer2.shadowColor = new Color32(byte.MaxValue, 0, 0, byte.MaxValue);
-							uifontRenderer2.shadowOffset = Vector2.one;
-							Vector2 size = uifontRenderer2.MeasureString(text);
+							uifontRenderer.defaultColor = new Color32((byte)((this.m_parks.m_buffer[park].IsIndustry || this.m_parks.m_buffer[park].IsCampus) ? 255 : 0), (byte)((this.m_parks.m_buffer[park].IsPark || this.m_parks.m_buffer[park].IsCampus) ? 255 : 0), 0, byte.MaxValue);
+							uifontRenderer.textScale = 1.6f;
+							uifontRenderer.pixelRatio = 1f;
+							uifontRenderer.processMarkup = true;
+							uifontRenderer.multiLine = true;
+							uifontRenderer.wordWrap = true;
+							uifontRenderer.textAlign = UIHorizontalAlignment.Center;
+							uifontRenderer.maxSize = new Vector2(wrapWidth, 900f);
+							uifontRenderer.shadow = false;
+							uifontRenderer.shadowColor = new Color32(byte.MaxValue, 0, 0, byte.MaxValue);
+							uifontRenderer.shadowOffset = Vector2.one;
+							Vector2 size = uifontRenderer.MeasureString(text);
 							float halfWidth = size.x;
 							if (size.x > wrapWidth)
 							{
 								halfWidth = wrapWidth + (size.x - wrapWidth) * 0.5f;
 								wrapWidth = size.x;
-								uifontRenderer2.maxSize = new Vector2(wrapWidth, 900f);
-								size = uifontRenderer2.MeasureString(text);
+								uifontRenderer.maxSize = new Vector2(wrapWidth, 900f);
+								size = uifontRenderer.MeasureString(text);
 							}
 							this.m_parks.m_buffer[park].m_nameSize = size;
 							vertices2.Add(new Vector3(-halfWidth, -size.y, 1f));
@@ -704,8 +704,8 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 							triangles2.Add(vertices2.Count - 1);
 							triangles2.Add(vertices2.Count - 3);
 							triangles2.Add(vertices2.Count - 2);
-							uifontRenderer2.vectorOffset = new Vector3(wrapWidth * -0.5f, size.y * 0.5f, 0f);
-							uifontRenderer2.Render(text, nameData);
+							uifontRenderer.vectorOffset = new Vector3(wrapWidth * -0.5f, size.y * 0.5f, 0f);
+							uifontRenderer.Render(text, nameData);
 						}
 						int vertexCount = vertices2.Count;
 						int normalCount = normals2.Count;
@@ -793,8 +793,8 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		{
 			return;
 		}
-		Vector3 nameLocation = this.m_districts.m_buffer[(int)district].m_nameLocation;
-		Vector2 nameSize = this.m_districts.m_buffer[(int)district].m_nameSize;
+		Vector3 nameLocation = this.m_districts.m_buffer[district].m_nameLocation;
+		Vector2 nameSize = this.m_districts.m_buffer[district].m_nameSize;
 		this.RenderHighlight(cameraInfo, color, nameLocation, nameSize);
 	}
 
@@ -804,8 +804,8 @@ public partial class DistrictManager : SimulationManagerBase<DistrictManager, Di
 		{
 			return;
 		}
-		Vector3 nameLocation = this.m_parks.m_buffer[(int)park].m_nameLocation;
-		Vector2 nameSize = this.m_parks.m_buffer[(int)park].m_nameSize;
+		Vector3 nameLocation = this.m_parks.m_buffer[park].m_nameLocation;
+		Vector2 nameSize = this.m_parks.m_buffer[park].m_nameSize;
 		this.RenderHighlight(cameraInfo, color, nameLocation, nameSize);
 	}
 
