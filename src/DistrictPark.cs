@@ -2625,13 +2625,13 @@ public struct DistrictPark
         for (int m = 0; m < (int)SportIndex.Count; m++)
         {
             byte wins = 0;
-            byte draws = 0;
-            byte loses = 0;
+            byte losses = 0;
+            byte cancelled = 0;
             ulong matchIncome = 0;
             ulong ticketIncome = 0;
 
             m_ledger.ReadVarsitySportsData(AcademicYear.Current, (SportIndex)m,
-                ref wins, ref draws, ref loses, ref matchIncome, ref ticketIncome);
+                ref wins, ref losses, ref cancelled, ref matchIncome, ref ticketIncome);
 
             totalWinnings += matchIncome;
             totalTicketIncome += ticketIncome;
@@ -2662,8 +2662,8 @@ public struct DistrictPark
     public void CalculateVarsityAttractiveness(out int wins, out int losses, out int cheerleading, out int trophies, out int sports, out int total)
     {
         byte winsTally = 0;
-        byte drawsTally = 0;
         byte lossesTally = 0;
+        byte cancelledTally = 0;
         ulong income = 0;
         ulong tickets = 0;
 
@@ -2672,7 +2672,7 @@ public struct DistrictPark
         {
             // The same tallies are passed to every call, so the values after the loop depend on
             // how the ledger writes into them.
-            m_ledger.ReadVarsitySportsData(AcademicYear.Current, (SportIndex)m, ref winsTally, ref drawsTally, ref lossesTally, ref income, ref tickets);
+            m_ledger.ReadVarsitySportsData(AcademicYear.Current, (SportIndex)m, ref winsTally, ref lossesTally, ref cancelledTally, ref income, ref tickets);
         }
 
         DistrictParkProperties.CampusProperties campusProperties = Singleton<DistrictManager>.instance.m_properties.m_parkProperties.m_campusProperties;
@@ -2680,7 +2680,7 @@ public struct DistrictPark
         // Calculate scores
         wins = winsTally * campusProperties.m_attractivenessBonusPerMatchWon;
         // Subtracted in the total below.
-        losses = drawsTally * campusProperties.m_attractivenessBonusPerMatchWon;
+        losses = lossesTally * campusProperties.m_attractivenessBonusPerMatchWon;
 
         cheerleading = CalculateCheerleadingAttractivenessBonus();
 
