@@ -576,7 +576,7 @@ public struct DistrictPark
     /// </summary>
     private void BaseSimulationStep(byte parkID)
     {
-        SimulationManager instance = Singleton<SimulationManager>.instance;
+        SimulationManager simulationManager = Singleton<SimulationManager>.instance;
 
         m_finalVisitorCapacity = m_tempVisitorCapacity;
         m_finalMainCapacity = m_tempMainCapacity;
@@ -588,7 +588,7 @@ public struct DistrictPark
 
         // True only in the last 256 of every 4096 frames. Weekly totals are closed and the temp
         // counters restarted only then, while the step runs every time.
-        if ((instance.m_currentFrameIndex & 0xFFF) >= 0xF00)
+        if ((simulationManager.m_currentFrameIndex & 0xFFF) >= 0xF00)
         {
             m_finalResidentCount = m_tempResidentCount;
             m_finalTouristCount = m_tempTouristCount;
@@ -671,7 +671,7 @@ public struct DistrictPark
     /// </summary>
     private void ParkSimulationStep(byte parkID)
     {
-        SimulationManager instance = Singleton<SimulationManager>.instance;
+        SimulationManager simulationManager = Singleton<SimulationManager>.instance;
         DistrictManager districtManager = Singleton<DistrictManager>.instance;
 
         int entertainmentFactor;
@@ -717,7 +717,7 @@ public struct DistrictPark
 
         m_totalVisitorCount = m_lastVisitorCount + m_tempResidentCount + m_tempTouristCount;
 
-        if ((instance.m_currentFrameIndex & 0xFFF) >= 0xF00)
+        if ((simulationManager.m_currentFrameIndex & 0xFFF) >= 0xF00)
         {
             m_finalResidentCount = m_tempResidentCount;
             m_finalTouristCount = m_tempTouristCount;
@@ -754,7 +754,7 @@ public struct DistrictPark
 
         SetMaintenanceLevel(current);
 
-        if (instance.m_isNightTime)
+        if (simulationManager.m_isNightTime)
         {
             if ((m_flags & Flags.NightMode) == Flags.None)
             {
@@ -808,7 +808,7 @@ public struct DistrictPark
             if ((m_parkPolicies & DistrictPolicies.Park.NightTours) != DistrictPolicies.Park.None)
             {
                 // Alternate the price of night tours to average it out
-                if ((instance.m_currentFrameIndex & 0x100) != 0)
+                if ((simulationManager.m_currentFrameIndex & 0x100) != 0)
                 {
                     Singleton<EconomyManager>.instance.FetchResource(EconomyManager.Resource.PolicyCost, 313, ItemClass.Service.Beautification, ItemClass.SubService.BeautificationParks, ItemClass.Level.None);
                 }
@@ -886,7 +886,7 @@ public struct DistrictPark
 
     private void CampusSimulationStep(byte parkID)
     {
-        SimulationManager instance = Singleton<SimulationManager>.instance;
+        SimulationManager simulationManager = Singleton<SimulationManager>.instance;
         DistrictManager districtManager = Singleton<DistrictManager>.instance;
 
         m_finalGateCount = m_tempGateCount;
@@ -1038,14 +1038,14 @@ public struct DistrictPark
             // Calculate the coaches wages
             if (m_coachCount != 0)
             {
-                int staffWagesWeekly2 = (int)(CalculateCoachingStaffCost() / 0.16f) / 100;
+                int coachWagesWeekly = (int)(CalculateCoachingStaffCost() / 0.16f) / 100;
                 Singleton<EconomyManager>.instance.FetchResource(EconomyManager.Resource.Maintenance,
-                    staffWagesWeekly2,
+                    coachWagesWeekly,
                     ItemClass.Service.PlayerEducation,
                     this.CampusTypeToSubservice(),
                     ItemClass.Level.None);
 
-                balance -= staffWagesWeekly2;
+                balance -= coachWagesWeekly;
             }
 
             int activeVarsityArenasCount = GetActiveArenasCount();
@@ -1195,16 +1195,16 @@ public struct DistrictPark
         BuildingManager bm = Singleton<BuildingManager>.instance;
         // Assumes the main gate's event is an academic year. The cast throws if the event's AI is
         // of another type.
-        ushort evetNum = bm.m_buildings.m_buffer[m_mainGate].m_eventIndex;
+        ushort eventIndex = bm.m_buildings.m_buffer[m_mainGate].m_eventIndex;
         // Between two years (none made yet, or the last one ended) no year runs.
-        if ((Singleton<EventManager>.instance.m_events.m_buffer[evetNum].m_flags & (EventData.Flags.Created | EventData.Flags.Completed)) != EventData.Flags.Created)
+        if ((Singleton<EventManager>.instance.m_events.m_buffer[eventIndex].m_flags & (EventData.Flags.Created | EventData.Flags.Completed)) != EventData.Flags.Created)
         {
             return 0f;
         }
 
         // Get the year
-        AcademicYearAI eventAI = (AcademicYearAI)Singleton<EventManager>.instance.m_events.m_buffer[evetNum].Info.m_eventAI;
-        float yearProgress = eventAI.GetYearProgress(evetNum, ref Singleton<EventManager>.instance.m_events.m_buffer[evetNum]);
+        AcademicYearAI eventAI = (AcademicYearAI)Singleton<EventManager>.instance.m_events.m_buffer[eventIndex].Info.m_eventAI;
+        float yearProgress = eventAI.GetYearProgress(eventIndex, ref Singleton<EventManager>.instance.m_events.m_buffer[eventIndex]);
 
         return yearProgress;
     }
@@ -1416,9 +1416,9 @@ public struct DistrictPark
         if (m_grantType != 0)
         {
             AcademicWorksData.AcademicWorkGenericType workType = (AcademicWorksData.AcademicWorkGenericType)m_grantType;
-            int grantProgressAmount;
-            AcademicWorksData.AddRandomWorkToType(ref m_academicWorksData, m_parkType, workType, out grantProgressAmount);
-            m_ledger.WriteGrant(m_grantType, grantProgressAmount);
+            int grantWorkIndex;
+            AcademicWorksData.AddRandomWorkToType(ref m_academicWorksData, m_parkType, workType, out grantWorkIndex);
+            m_ledger.WriteGrant(m_grantType, grantWorkIndex);
 
             m_grantType = 0;
         }
@@ -1535,9 +1535,9 @@ public struct DistrictPark
     public void AddAcademicWork()
     {
         AcademicWorksData.AcademicWorkGenericType workType;
-        int grantAmount;
-        AcademicWorksData.AddRandomWork(ref m_academicWorksData, m_parkType, out workType, out grantAmount);
-        m_ledger.WriteAcademicWork(workType, grantAmount);
+        int workIndex;
+        AcademicWorksData.AddRandomWork(ref m_academicWorksData, m_parkType, out workType, out workIndex);
+        m_ledger.WriteAcademicWork(workType, workIndex);
     }
 
     public FastList<ushort> m_campusBuildings;
@@ -2418,13 +2418,13 @@ public struct DistrictPark
     {
         for (int m = 0; m < (int)SportIndex.Count; ++m)
         {
-            SportIndex i = (SportIndex)m;
+            SportIndex sport = (SportIndex)m;
             // Sports with no registered arena, active or not, play no match and leave no ledger
             // entry.
-            bool activeArena = GetArenas(i).m_size != 0;
+            bool hasArena = GetArenas(sport).m_size != 0;
 
             // If there's no arena, do not even compete
-            if (!activeArena)
+            if (!hasArena)
             {
                 continue;
             }
@@ -2435,11 +2435,11 @@ public struct DistrictPark
             // Save match result
             if (win)
             {
-                m_ledger.WriteMatchWon(parkID, i);
+                m_ledger.WriteMatchWon(parkID, sport);
             }
             else
             {
-                m_ledger.WriteMatchLost(parkID, i);
+                m_ledger.WriteMatchLost(parkID, sport);
             }
         }
     }
@@ -2474,9 +2474,9 @@ public struct DistrictPark
         probability += coachBonus;
 
         // Calculate cheerleader bonus
-        float b1 = 0.014f;
+        float bonusPerBudgetUnit = 0.014f;
         // For example, a budget of 100 adds 1.4 points.
-        probability += m_cheerleadingBudget * b1;
+        probability += m_cheerleadingBudget * bonusPerBudgetUnit;
 
         // Apply policy bonuses
         if ((m_parkPolicies & DistrictPolicies.Park.FreeFanMerchandise) != 0)
@@ -2718,16 +2718,16 @@ public struct DistrictPark
     public int CalculateCoachingStaffCost()
     {
         int coachWage = 1000;
-        int cost2 = 0;
+        int cost = 0;
         for (int i = 0; i < m_coachCount; i++)
         {
-            cost2 += coachWage;
+            cost += coachWage;
         }
         // Coaches are paid 1000 each, times 100. For example, 3 coaches give 300000, which callers
         // divide by 100 or 0.16.
-        cost2 *= 100;
+        cost *= 100;
 
-        return cost2;
+        return cost;
     }
 
     /// <summary>
