@@ -8,19 +8,19 @@ public class AcademicYearAI : EventAI
 	public float GetYearProgress(ushort eventID, ref EventData data)
 	{
 		uint currentFrameIndex = Singleton<SimulationManager>.instance.m_currentFrameIndex;
-		uint num2 = (uint)Mathf.RoundToInt(m_eventDuration * ((float)SimulationManager.DAYTIME_HOUR_TO_FRAME));
+		uint durationFrames = (uint)Mathf.RoundToInt(m_eventDuration * SimulationManager.DAYTIME_HOUR_TO_FRAME);
 		// Denominator spans from creation to the end of the event: the preparation gap (start
 		// minus created) plus the event duration in frames. Progress therefore reaches 1 at the
 		// end of the event, not at the start frame.
-		uint num3 = data.m_startFrame - data.m_createdFrame + num2;
+		uint totalFrames = data.m_startFrame - data.m_createdFrame + durationFrames;
 		// Clamping to the created frame keeps the subtraction below from wrapping when the current
 		// frame is earlier than creation; progress is then 0.
-		uint num4 = Math.Max(data.m_createdFrame, currentFrameIndex);
-		uint num5 = num4 - data.m_createdFrame;
+		uint clampedFrame = Math.Max(data.m_createdFrame, currentFrameIndex);
+		uint elapsedFrames = clampedFrame - data.m_createdFrame;
 		// Example: created at 1000, started at 3000, duration 8000 frames gives 10000 frames in
 		// all; at frame 6000 progress is 5000 / 10000 = 0.5. If creation, start and duration are
 		// all zero, this divides 0 by 0.
-		float yearProgress = ((float)num5 / (float)num3);
+		float yearProgress = ((float)elapsedFrames / (float)totalFrames);
 		return yearProgress;
 	}
 
@@ -71,22 +71,22 @@ public class AcademicYearAI : EventAI
 	{
 		base.CreateEvent(eventID, ref data);
 
-		DistrictManager instance = Singleton<DistrictManager>.instance;
+		DistrictManager districtManager = Singleton<DistrictManager>.instance;
 		ushort mainCampusBuildingID = 0;
 		// Campuses other than the main one copy its created, start and expire frames, so every
 		// campus runs the same academic year.
-		if (instance.MainCampusExists(out mainCampusBuildingID))
+		if (districtManager.MainCampusExists(out mainCampusBuildingID))
 		{
 			if (mainCampusBuildingID != data.m_building)
 			{
-				BuildingManager instance2 = Singleton<BuildingManager>.instance;
-				EventManager instance4 = Singleton<EventManager>.instance;
-				ushort eventIndex = instance2.m_buildings.m_buffer[mainCampusBuildingID].m_eventIndex;
+				BuildingManager buildingManager = Singleton<BuildingManager>.instance;
+				EventManager eventManager = Singleton<EventManager>.instance;
+				ushort eventIndex = buildingManager.m_buildings.m_buffer[mainCampusBuildingID].m_eventIndex;
 				if (eventIndex != 0)
 				{
-					data.m_startFrame = instance4.m_events.m_buffer[(int)eventIndex].m_startFrame;
-					data.m_createdFrame = instance4.m_events.m_buffer[(int)eventIndex].m_createdFrame;
-					data.m_expireFrame = instance4.m_events.m_buffer[(int)eventIndex].m_expireFrame;
+					data.m_startFrame = eventManager.m_events.m_buffer[eventIndex].m_startFrame;
+					data.m_createdFrame = eventManager.m_events.m_buffer[eventIndex].m_createdFrame;
+					data.m_expireFrame = eventManager.m_events.m_buffer[eventIndex].m_expireFrame;
 				}
 				else
 				{
@@ -96,23 +96,22 @@ public class AcademicYearAI : EventAI
 		}
 		else
 		{
-			BuildingManager instance5 = Singleton<BuildingManager>.instance;
-			DistrictManager instance6 = Singleton<DistrictManager>.instance;
+			BuildingManager buildingManager = Singleton<BuildingManager>.instance;
 
-			byte park = instance6.GetPark(instance5.m_buildings.m_buffer[data.m_building].m_position);
-			instance6.m_parks.m_buffer[park].m_isMainCampus = true;
+			byte park = districtManager.GetPark(buildingManager.m_buildings.m_buffer[data.m_building].m_position);
+			districtManager.m_parks.m_buffer[park].m_isMainCampus = true;
 		}
 
 		// Each party has an 80% chance of being scheduled. The first falls in progress 0.01..0.5
 		// and the second in 0.51..0.99, so they cannot overlap; 0 means none.
-		int num = Singleton<SimulationManager>.instance.m_randomizer.Int32(0, 100);
-		if (num < 80)
+		int roll = Singleton<SimulationManager>.instance.m_randomizer.Int32(0, 100);
+		if (roll < 80)
 			data.m_togaPartyStartTime1 = (float)Singleton<SimulationManager>.instance.m_randomizer.Int32(10, 500) / 1000f;
 		else
 			data.m_togaPartyStartTime1 = 0f;
 
-		num = Singleton<SimulationManager>.instance.m_randomizer.Int32(0, 100);
-		if (num < 80)
+		roll = Singleton<SimulationManager>.instance.m_randomizer.Int32(0, 100);
+		if (roll < 80)
 			data.m_togaPartyStartTime2 = (float)Singleton<SimulationManager>.instance.m_randomizer.Int32(510, 990) / 1000f;
 		else
 			data.m_togaPartyStartTime2 = 0f;
@@ -123,30 +122,30 @@ public class AcademicYearAI : EventAI
 		ushort result = 0;
 		if (data.m_building != 0)
 		{
-			BuildingManager instance = Singleton<BuildingManager>.instance;
-			EventManager instance2 = Singleton<EventManager>.instance;
-			BuildingInfo info = instance.m_buildings.m_buffer[data.m_building].Info;
-			FastList<ushort> serviceBuildings = instance.GetServiceBuildings(info.m_class.m_service);
-			uint num = 0u;
+			BuildingManager buildingManager = Singleton<BuildingManager>.instance;
+			EventManager eventManager = Singleton<EventManager>.instance;
+			BuildingInfo info = buildingManager.m_buildings.m_buffer[data.m_building].Info;
+			FastList<ushort> serviceBuildings = buildingManager.GetServiceBuildings(info.m_class.m_service);
+			uint latestStartFrame = 0u;
 			for (int i = 0; i < serviceBuildings.m_size; i++)
 			{
-				ushort num2 = serviceBuildings.m_buffer[i];
-				if (num2 == data.m_building)
+				ushort buildingID = serviceBuildings.m_buffer[i];
+				if (buildingID == data.m_building)
 				{
 					continue;
 				}
-				BuildingInfo info2 = instance.m_buildings.m_buffer[num2].Info;
+				BuildingInfo info2 = buildingManager.m_buildings.m_buffer[buildingID].Info;
 				if (!info2.m_buildingAI.SupportEvents(m_info.m_type, (EventManager.EventGroup)(-1)))
 				{
 					continue;
 				}
-				ushort eventIndex = instance.m_buildings.m_buffer[num2].m_eventIndex;
+				ushort eventIndex = buildingManager.m_buildings.m_buffer[buildingID].m_eventIndex;
 				// Keeps the event with the latest start frame; using >= means later buildings in
 				// the list win ties.
-				if (eventIndex != 0 && instance2.m_events.m_buffer[eventIndex].m_startFrame >= num)
+				if (eventIndex != 0 && eventManager.m_events.m_buffer[eventIndex].m_startFrame >= latestStartFrame)
 				{
 					result = eventIndex;
-					num = instance2.m_events.m_buffer[eventIndex].m_startFrame;
+					latestStartFrame = eventManager.m_events.m_buffer[eventIndex].m_startFrame;
 				}
 			}
 		}
@@ -178,10 +177,10 @@ public class AcademicYearAI : EventAI
 			bool isMainCampus = districtManager.m_parks.m_buffer[park].m_isMainCampus;
 			if (isMainCampus && mainGate != 0)
 			{
-				float num = GetYearProgress(eventID, ref data);
+				float yearProgress = GetYearProgress(eventID, ref data);
 				// The midterm hint is shown only for the main campus, and only once more than
 				// about half the year has passed.
-				if (num > 0.495f)
+				if (yearProgress > 0.495f)
 				{
 					GuideController properties = Singleton<GuideManager>.instance.m_properties;
 					if ((object)properties != null)
@@ -194,17 +193,17 @@ public class AcademicYearAI : EventAI
 
 		if (data.m_togaPartyStartTime1 > 0f || data.m_togaPartyStartTime2 > 0f)
 		{
-			float num = GetYearProgress(eventID, ref data);
+			float yearProgress = GetYearProgress(eventID, ref data);
 
 			// Each time is cleared after it fires, so a party starts at most once; a value of 0 is
 			// never reached, so 0 safely marks "none".
-			if (data.m_togaPartyStartTime1 > 0f && data.m_togaPartyStartTime1 <= num)
+			if (data.m_togaPartyStartTime1 > 0f && data.m_togaPartyStartTime1 <= yearProgress)
 			{
 				StartTogaParty(eventID, ref data, DistrictPark.TogaParty.First);
 				data.m_togaPartyStartTime1 = 0f;
 			}
 
-			if (data.m_togaPartyStartTime2 > 0f && data.m_togaPartyStartTime2 <= num)
+			if (data.m_togaPartyStartTime2 > 0f && data.m_togaPartyStartTime2 <= yearProgress)
 			{
 				StartTogaParty(eventID, ref data, DistrictPark.TogaParty.Second);
 				data.m_togaPartyStartTime2 = 0f;
@@ -298,35 +297,35 @@ public class AcademicYearAI : EventAI
 	{
 		// Stores the price as an offset from the base price. This offset lives on the shared
 		// EventInfo, so it applies to every event of this type.
-		int num = newPrice - m_ticketPrice;
-		if (num != m_info.m_ticketPriceOffset)
+		int priceOffset = newPrice - m_ticketPrice;
+		if (priceOffset != m_info.m_ticketPriceOffset)
 		{
-			m_info.m_ticketPriceOffset = num;
+			m_info.m_ticketPriceOffset = priceOffset;
 			Singleton<GuideManager>.instance.m_ticketPricesNotUsed.Disable();
 		}
 	}
 
 	public override uint CalculateStartFrame(uint prevExpireFrame, bool checkCurrentFrame)
 	{
-		SimulationManager instance = Singleton<SimulationManager>.instance;
-		uint num = (uint)Mathf.RoundToInt(m_prepareDuration * ((float)SimulationManager.DAYTIME_HOUR_TO_FRAME));
-		uint num2;
+		SimulationManager simulationManager = Singleton<SimulationManager>.instance;
+		uint prepareFrames = (uint)Mathf.RoundToInt(m_prepareDuration * SimulationManager.DAYTIME_HOUR_TO_FRAME);
+		uint startFrame;
 		if (checkCurrentFrame)
 		{
-			uint currentFrameIndex = instance.m_currentFrameIndex;
-			num2 = currentFrameIndex + num;
+			uint currentFrameIndex = simulationManager.m_currentFrameIndex;
+			startFrame = currentFrameIndex + prepareFrames;
 		}
 		else
 		{
-			num2 = prevExpireFrame + num;
+			startFrame = prevExpireFrame + prepareFrames;
 		}
 		// Pushes the start after the previous expiry whenever the current frame falls inside the
 		// previous event, so preparation never overlaps it.
-		if (prevExpireFrame > num2 - num)
+		if (prevExpireFrame > startFrame - prepareFrames)
 		{
-			num2 = prevExpireFrame + num;
+			startFrame = prevExpireFrame + prepareFrames;
 		}
-		return num2;
+		return startFrame;
 	}
 
 	public override int GetEventPriority(int freeSpace, int maxSpace)
@@ -378,12 +377,12 @@ public class AcademicYearAI : EventAI
 		}
 		else if ((data.m_flags & EventData.Flags.Active) == EventData.Flags.None)
 		{
-			uint num = (uint)Mathf.RoundToInt(m_prepareDuration * ((float)SimulationManager.DAYTIME_HOUR_TO_FRAME));
+			uint prepareFrames = (uint)Mathf.RoundToInt(m_prepareDuration * SimulationManager.DAYTIME_HOUR_TO_FRAME);
 			uint startFrame = data.m_startFrame;
 			uint currentFrameIndex = Singleton<SimulationManager>.instance.m_currentFrameIndex;
 			// Before the preparation window begins, noise is cut to a quarter, as it is when the
 			// event is neither preparing nor active.
-			if (currentFrameIndex + num <= startFrame)
+			if (currentFrameIndex + prepareFrames <= startFrame)
 			{
 				accumulation >>= 2;
 				range *= 0.25f;
@@ -391,30 +390,30 @@ public class AcademicYearAI : EventAI
 			else if (currentFrameIndex < startFrame)
 			{
 				// Scales the noise linearly from 64/256 at the start of preparation to 256/256 at
-				// the start frame. Example: num = 1000, 500 frames left gives 256 - 500*192/1000 =
-				// 256 - 96 = 160, or 62.5%.
-				int num2 = 256 - (int)((startFrame - currentFrameIndex) * 192 / num);
-				accumulation = accumulation * num2 >> 8;
-				range = range * (float)num2 / 256f;
+				// the start frame. Example: prepareFrames = 1000, 500 frames left gives 256 -
+				// 500*192/1000 = 256 - 96 = 160, or 62.5%.
+				int noiseScale = 256 - (int)((startFrame - currentFrameIndex) * 192 / prepareFrames);
+				accumulation = accumulation * noiseScale >> 8;
+				range = range * (float)noiseScale / 256f;
 			}
 		}
 	}
 
 	public override int GetCrimeAccumulation(ushort eventID, ref EventData data, int orig)
 	{
-		int num = orig;
+		int crime = orig;
 		if ((data.m_flags & (EventData.Flags.Preparing | EventData.Flags.Active)) != 0)
 		{
 			// While preparing or active, crime rises by about 5%, rounded up. Example: orig 30
 			// gives 30 + 49/20 = 32.
-			return num + ((num + 19) / 20);
+			return crime + ((crime + 19) / 20);
 		}
 		// Otherwise each full security budget lowers crime by 40 points, with the result clamped
 		// to 0..100. Max(1, ...) guards against a zero configured budget. Example: data budget
 		// equal to m_securityBudget gives 60, so crime is scaled to 60% with rounding.
-		int num2 = Mathf.Clamp(100 - data.m_securityBudget * 40 / Mathf.Max(1, m_securityBudget), 0, 100);
-		num = (num * num2 + 50) / 100;
-		return num;
+		int securityFactor = Mathf.Clamp(100 - data.m_securityBudget * 40 / Mathf.Max(1, m_securityBudget), 0, 100);
+		crime = (crime * securityFactor + 50) / 100;
+		return crime;
 	}
 
 	public override string GetDefaultName(ushort eventID, ref EventData data)
