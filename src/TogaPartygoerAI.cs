@@ -95,11 +95,11 @@ public class TogaPartygoerAI : ServicePersonAI
 		// are not rebuilt from the instance alone.
 		if (data.m_sourceBuilding != 0)
 		{
-			Singleton<BuildingManager>.instance.m_buildings.m_buffer[(int)data.m_sourceBuilding].AddSourceCitizen(instanceID, ref data);
+			Singleton<BuildingManager>.instance.m_buildings.m_buffer[data.m_sourceBuilding].AddSourceCitizen(instanceID, ref data);
 		}
 		if (data.m_targetBuilding != 0)
 		{
-			Singleton<BuildingManager>.instance.m_buildings.m_buffer[(int)data.m_targetBuilding].AddTargetCitizen(instanceID, ref data);
+			Singleton<BuildingManager>.instance.m_buildings.m_buffer[data.m_targetBuilding].AddTargetCitizen(instanceID, ref data);
 		}
 	}
 
@@ -112,11 +112,11 @@ public class TogaPartygoerAI : ServicePersonAI
 	{
 		if (data.m_citizen != 0u)
 		{
-			CitizenManager instance = Singleton<CitizenManager>.instance;
+			CitizenManager citizenManager = Singleton<CitizenManager>.instance;
 			// Clears the citizen's link to this instance before releasing the citizen. m_citizen
 			// is then zeroed so base.ReleaseInstance sees no citizen to handle.
-			instance.m_citizens.m_buffer[data.m_citizen].m_instance = 0;
-			instance.ReleaseCitizen(data.m_citizen);
+			citizenManager.m_citizens.m_buffer[data.m_citizen].m_instance = 0;
+			citizenManager.ReleaseCitizen(data.m_citizen);
 			data.m_citizen = 0u;
 		}
 		base.ReleaseInstance(instanceID, ref data);
@@ -130,23 +130,23 @@ public class TogaPartygoerAI : ServicePersonAI
     /// <param name="physicsLodRefPos">Phys LOD.</param>
     public override void SimulationStep(ushort instanceID, ref CitizenInstance data, Vector3 physicsLodRefPos)
     {
-        CitizenManager instance = Singleton<CitizenManager>.instance;
+        CitizenManager citizenManager = Singleton<CitizenManager>.instance;
         if (data.m_sourceBuilding == 0)
         {
             // A guest with no venue building has nowhere to belong, so it is released at once.
-            instance.ReleaseCitizenInstance(instanceID);
+            citizenManager.ReleaseCitizenInstance(instanceID);
         }
         else
         {
             // Blown or floating guests skip the venue checks and go straight to the base step.
             if ((data.m_flags & (CitizenInstance.Flags.Blown | CitizenInstance.Flags.Floating)) == CitizenInstance.Flags.None)
             {
-                BuildingManager buildingemanager = Singleton<BuildingManager>.instance;
-                if (data.m_targetBuilding != 0 && (buildingemanager.m_buildings.m_buffer[(int)data.m_targetBuilding].m_flags & Building.Flags.Active) == Building.Flags.None)
+                BuildingManager buildingManager = Singleton<BuildingManager>.instance;
+                if (data.m_targetBuilding != 0 && (buildingManager.m_buildings.m_buffer[data.m_targetBuilding].m_flags & Building.Flags.Active) == Building.Flags.None)
                 {
 
                     // NON-STOCK CODE START
-                    byte park = Singleton<DistrictManager>.instance.GetPark(buildingemanager.m_buildings.m_buffer[data.m_targetBuilding].m_position);
+                    byte park = Singleton<DistrictManager>.instance.GetPark(buildingManager.m_buildings.m_buffer[data.m_targetBuilding].m_position);
                     // if the park uses campus buildings, park will not be 0
                     // FindTargetBuilding will return a valid building if another campus building in the same campus is available
                     if (park != 0)
@@ -160,11 +160,11 @@ public class TogaPartygoerAI : ServicePersonAI
                     }
                     // NON-STOCK CODE END
                     // Fallback condition - release citizen if there were no candidates, or if campus buildings deactivate.
-                    if (data.m_targetBuilding != 0 && (buildingemanager.m_buildings.m_buffer[data.m_targetBuilding].m_flags & Building.Flags.Active) == Building.Flags.None)
+                    if (data.m_targetBuilding != 0 && (buildingManager.m_buildings.m_buffer[data.m_targetBuilding].m_flags & Building.Flags.Active) == Building.Flags.None)
                     {
                         // This re-check runs after any retarget. If no other active building was
                         // found, the target is still the inactive one, so the guest leaves.
-                        instance.ReleaseCitizenInstance(instanceID);
+                        citizenManager.ReleaseCitizenInstance(instanceID);
                         return;
                     }
                 }
@@ -182,8 +182,8 @@ public class TogaPartygoerAI : ServicePersonAI
     /// <param name="data">Data.</param>
     private ushort FindNewTarget(ushort instanceID, ref CitizenInstance data)
     {
-        BuildingManager buildingemanager = Singleton<BuildingManager>.instance;
-        byte park = Singleton<DistrictManager>.instance.GetPark(buildingemanager.m_buildings.m_buffer[data.m_targetBuilding].m_position);
+        BuildingManager buildingManager = Singleton<BuildingManager>.instance;
+        byte park = Singleton<DistrictManager>.instance.GetPark(buildingManager.m_buildings.m_buffer[data.m_targetBuilding].m_position);
         ushort newtarget = 0;
         // if the park uses campus buildings, park will not be 0
         // FindTargetBuilding will return a valid building if another campus building in the same campus is available
@@ -208,43 +208,43 @@ public class TogaPartygoerAI : ServicePersonAI
 	    {
 		    if (data.m_sourceBuilding != 0)
 		    {
-			    Singleton<BuildingManager>.instance.m_buildings.m_buffer[(int)data.m_sourceBuilding].RemoveSourceCitizen(instanceID, ref data);
+			    Singleton<BuildingManager>.instance.m_buildings.m_buffer[data.m_sourceBuilding].RemoveSourceCitizen(instanceID, ref data);
 		    }
 		    data.m_sourceBuilding = sourceBuilding;
 		    if (data.m_sourceBuilding != 0)
 		    {
-			    Singleton<BuildingManager>.instance.m_buildings.m_buffer[(int)data.m_sourceBuilding].AddSourceCitizen(instanceID, ref data);
+			    Singleton<BuildingManager>.instance.m_buildings.m_buffer[data.m_sourceBuilding].AddSourceCitizen(instanceID, ref data);
 		    }
 	    }
 	    // The guest is respawned at the source even when the source is unchanged, so a repeated
 	    // call resets its position.
 	    if (sourceBuilding != 0)
 	    {
-		    BuildingManager instance = Singleton<BuildingManager>.instance;
-		    BuildingInfo info = instance.m_buildings.m_buffer[(int)sourceBuilding].Info;
+		    BuildingManager buildingManager = Singleton<BuildingManager>.instance;
+		    BuildingInfo info = buildingManager.m_buildings.m_buffer[sourceBuilding].Info;
 		    data.Unspawn(instanceID);
 		    Randomizer randomizer = new Randomizer((int)instanceID);
-		    Vector3 vector;
-		    Vector3 vector2;
-		    info.m_buildingAI.CalculateSpawnPosition(sourceBuilding, ref instance.m_buildings.m_buffer[(int)sourceBuilding], ref randomizer, this.m_info, out vector, out vector2);
+		    Vector3 spawnPosition;
+		    Vector3 targetPosition;
+		    info.m_buildingAI.CalculateSpawnPosition(sourceBuilding, ref buildingManager.m_buildings.m_buffer[sourceBuilding], ref randomizer, this.m_info, out spawnPosition, out targetPosition);
 		    Quaternion rotation = Quaternion.identity;
-		    Vector3 vector3 = vector2 - vector;
+		    Vector3 direction = targetPosition - spawnPosition;
 		    // LookRotation needs a non-zero direction. A squared length of 0.01 means spawn and
 		    // target points less than 0.1 apart keep the identity rotation.
-		    if (vector3.sqrMagnitude > 0.01f)
+		    if (direction.sqrMagnitude > 0.01f)
 		    {
-			    rotation = Quaternion.LookRotation(vector3);
+			    rotation = Quaternion.LookRotation(direction);
 		    }
 		    data.m_frame0.m_velocity = Vector3.zero;
-		    data.m_frame0.m_position = vector;
+		    data.m_frame0.m_position = spawnPosition;
 		    data.m_frame0.m_rotation = rotation;
 		    // All four frames take the spawn state, so the guest does not interpolate from its
 		    // previous position.
 		    data.m_frame1 = data.m_frame0;
 		    data.m_frame2 = data.m_frame0;
 		    data.m_frame3 = data.m_frame0;
-		    data.m_targetPos = new Vector4(vector2.x, vector2.y, vector2.z, 1f);
-		    Color32 color = Singleton<EventManager>.instance.GetEventCitizenColor(instance.m_buildings.m_buffer[(int)sourceBuilding].m_eventIndex, data.m_citizen);
+		    data.m_targetPos = new Vector4(targetPosition.x, targetPosition.y, targetPosition.z, 1f);
+		    Color32 color = Singleton<EventManager>.instance.GetEventCitizenColor(buildingManager.m_buildings.m_buffer[sourceBuilding].m_eventIndex, data.m_citizen);
 		    // Full alpha marks a colour supplied by the event. Any other alpha leaves the default
 		    // colour and no CustomColor flag.
 		    if (color.a == 255)
@@ -274,12 +274,12 @@ public class TogaPartygoerAI : ServicePersonAI
 	    {
 		    if (data.m_targetBuilding != 0)
 		    {
-			    Singleton<BuildingManager>.instance.m_buildings.m_buffer[(int)data.m_targetBuilding].RemoveTargetCitizen(instanceID, ref data);
+			    Singleton<BuildingManager>.instance.m_buildings.m_buffer[data.m_targetBuilding].RemoveTargetCitizen(instanceID, ref data);
 		    }
 		    data.m_targetBuilding = targetIndex;
 		    if (data.m_targetBuilding != 0)
 		    {
-			    Singleton<BuildingManager>.instance.m_buildings.m_buffer[(int)data.m_targetBuilding].AddTargetCitizen(instanceID, ref data);
+			    Singleton<BuildingManager>.instance.m_buildings.m_buffer[data.m_targetBuilding].AddTargetCitizen(instanceID, ref data);
 			    // A new seed in 0..255 is drawn only when the target actually changes. It picks
 			    // the spot at the new building.
 			    data.m_targetSeed = (byte)Singleton<SimulationManager>.instance.m_randomizer.Int32(256);
@@ -318,13 +318,13 @@ public class TogaPartygoerAI : ServicePersonAI
         // NON-STOCK CODE START
         if (data.m_targetBuilding != 0)
 		{	
-			BuildingManager instance = Singleton<BuildingManager>.instance;
+			BuildingManager buildingManager = Singleton<BuildingManager>.instance;
             // The cast yields null for non-campus buildings, and those never count toward party
             // arrivals.
-            CampusBuildingAI building = instance.m_buildings.m_buffer[(int)data.m_targetBuilding].Info.m_buildingAI as CampusBuildingAI;
-            if (building != null && building.IsHostingParty(data.m_targetBuilding, ref instance.m_buildings.m_buffer[data.m_targetBuilding]))
+            CampusBuildingAI building = buildingManager.m_buildings.m_buffer[data.m_targetBuilding].Info.m_buildingAI as CampusBuildingAI;
+            if (building != null && building.IsHostingParty(data.m_targetBuilding, ref buildingManager.m_buildings.m_buffer[data.m_targetBuilding]))
             {
-                byte area = building.GetArea(data.m_targetBuilding, ref instance.m_buildings.m_buffer[data.m_targetBuilding]);
+                byte area = building.GetArea(data.m_targetBuilding, ref buildingManager.m_buildings.m_buffer[data.m_targetBuilding]);
                 DistrictManager dm = Singleton<DistrictManager>.instance;
                 // Counts one arrival for the building's area while that building is hosting a
                 // party.
@@ -348,11 +348,11 @@ public class TogaPartygoerAI : ServicePersonAI
     {
         if (data.m_path == 0 && data.m_targetBuilding != 0)
         {
-            BuildingManager buildingemanager = Singleton<BuildingManager>.instance;
+            BuildingManager buildingManager = Singleton<BuildingManager>.instance;
             // target another building in same district if available
             if (Singleton<SimulationManager>.instance.m_randomizer.Int32(2u) == 0)
             {
-                byte park = Singleton<DistrictManager>.instance.GetPark(buildingemanager.m_buildings.m_buffer[data.m_targetBuilding].m_position);
+                byte park = Singleton<DistrictManager>.instance.GetPark(buildingManager.m_buildings.m_buffer[data.m_targetBuilding].m_position);
                 // if the park uses campus buildings, park will not be 0
                 // FindTargetBuilding will return a valid building if another campus building in the same campus is available
                 if (park != 0)
@@ -367,25 +367,25 @@ public class TogaPartygoerAI : ServicePersonAI
                     }
                 }
             }
-            BuildingInfo info = buildingemanager.m_buildings.m_buffer[data.m_targetBuilding].Info;
+            BuildingInfo info = buildingManager.m_buildings.m_buffer[data.m_targetBuilding].Info;
             
             // only if there are pedestrian pathways
             if (info.m_hasPedestrianPaths)
             {
                 Vector3 position;
-                Vector3 vector;
-                Vector2 vector2;
+                Vector3 targetPosition;
+                Vector2 direction;
                 // Instance ID and target seed together give a repeatable spot per guest and
                 // target. For example, ID 3 with seed 5 gives 3 << 8 | 5 = 773.
                 Randomizer randomizer = new Randomizer((int)instanceID << 8 | (int)data.m_targetSeed);
                 CitizenInstance.Flags flags;
-                info.m_buildingAI.CalculateUnspawnPosition(data.m_targetBuilding, ref buildingemanager.m_buildings.m_buffer[data.m_targetBuilding], ref randomizer, this.m_info, instanceID, out position, out vector, out vector2, out flags);
-                float num = Vector3.Distance(data.m_targetPos, vector);
+                info.m_buildingAI.CalculateUnspawnPosition(data.m_targetBuilding, ref buildingManager.m_buildings.m_buffer[data.m_targetBuilding], ref randomizer, this.m_info, instanceID, out position, out targetPosition, out direction, out flags);
+                float distance = Vector3.Distance(data.m_targetPos, targetPosition);
                 // A new path is started only when the unspawn spot is more than 10 units from the
                 // current target position, so close spots do not trigger repeated path finding.
-                if (num > 10f)
+                if (distance > 10f)
                 {
-                    StartPathFind(instanceID, ref data, data.m_targetPos, vector, null, false, true);
+                    StartPathFind(instanceID, ref data, data.m_targetPos, targetPosition, null, false, true);
                 }
             }
         }
@@ -398,39 +398,39 @@ public class TogaPartygoerAI : ServicePersonAI
 	/// <param name="park">Park ID.</param>
     public ushort FindTargetBuilding(byte park)
     {
-	    BuildingManager instance = Singleton<BuildingManager>.instance;
+	    BuildingManager buildingManager = Singleton<BuildingManager>.instance;
 	    DistrictManager md = Singleton<DistrictManager>.instance;
-	    ushort num = 0;
-	    uint num2 = 0u;
+	    ushort target = 0;
+	    uint candidateCount = 0u;
 	    // Campus areas search education buildings and other park areas search beautification
 	    // buildings. Either way, a candidate must have a CampusBuildingAI.
 	    ItemClass.Service service = Singleton<DistrictManager>.instance.m_parks.m_buffer[park].IsCampus ? ItemClass.Service.PlayerEducation : ItemClass.Service.Beautification;
-	    FastList<ushort> serviceBuildings = instance.GetServiceBuildings(service);
+	    FastList<ushort> serviceBuildings = buildingManager.GetServiceBuildings(service);
 	    for (int i = 0; i < serviceBuildings.m_size; i++)
 	    {
-		    ushort num3 = serviceBuildings.m_buffer[i];
-		    BuildingInfo info = instance.m_buildings.m_buffer[(int)num3].Info;
+		    ushort buildingID = serviceBuildings.m_buffer[i];
+		    BuildingInfo info = buildingManager.m_buildings.m_buffer[buildingID].Info;
 		    // Only buildings with HangAround doors can host guests.
 		    if (info != null && (info.m_doorMask & PropInfo.DoorType.HangAround) == PropInfo.DoorType.HangAround)
 		    {
-			    if ((instance.m_buildings.m_buffer[(int)num3].m_flags & Building.Flags.Active) != Building.Flags.None)
+			    if ((buildingManager.m_buildings.m_buffer[buildingID].m_flags & Building.Flags.Active) != Building.Flags.None)
 			    {
 					CampusBuildingAI campus = info.m_buildingAI as CampusBuildingAI;
-                    if(campus != null && park == md.GetPark(instance.m_buildings.m_buffer[num3].m_position))
+                    if(campus != null && park == md.GetPark(buildingManager.m_buildings.m_buffer[buildingID].m_position))
                     {
 						// Each qualifying building replaces the pick with chance 1/(count so far).
 						// For example, the third candidate wins with 1/3, so all candidates end
 						// equally likely. With none found, 0 is returned.
-						if (Singleton<SimulationManager>.instance.m_randomizer.Int32(num2 + 1u) == (long)num2)
+						if (Singleton<SimulationManager>.instance.m_randomizer.Int32(candidateCount + 1u) == (long)candidateCount)
 						{
-							num = num3;
+							target = buildingID;
 						}
-						num2 += 1u;
+						candidateCount += 1u;
 					}
 			    }
 		    }
 	    }
-	    return num;
+	    return target;
     }
 
     /// <summary>
@@ -443,17 +443,17 @@ public class TogaPartygoerAI : ServicePersonAI
     {
         if (citizenData.m_targetBuilding != 0)
         {
-            BuildingManager instance = Singleton<BuildingManager>.instance;
-            BuildingInfo info = instance.m_buildings.m_buffer[(int)citizenData.m_targetBuilding].Info;
-            Vector3 vector;
-            Vector3 vector2;
-            Vector2 vector3;
+            BuildingManager buildingManager = Singleton<BuildingManager>.instance;
+            BuildingInfo info = buildingManager.m_buildings.m_buffer[citizenData.m_targetBuilding].Info;
+            Vector3 position;
+            Vector3 targetPosition;
+            Vector2 direction;
             // This uses the same seed formula as SwitchBuildingTargetPos, so both compute the same
             // spot at the target.
             Randomizer randomizer = new Randomizer((int) instanceID << 8 | (int) citizenData.m_targetSeed);
             CitizenInstance.Flags flags;
-            info.m_buildingAI.CalculateUnspawnPosition(citizenData.m_targetBuilding, ref instance.m_buildings.m_buffer[(int) citizenData.m_targetBuilding], ref randomizer, this.m_info, instanceID, out vector, out vector2, out vector3, out flags);
-            return this.StartPathFind(instanceID, ref citizenData, citizenData.m_targetPos, vector2, null, false, true);
+            info.m_buildingAI.CalculateUnspawnPosition(citizenData.m_targetBuilding, ref buildingManager.m_buildings.m_buffer[citizenData.m_targetBuilding], ref randomizer, this.m_info, instanceID, out position, out targetPosition, out direction, out flags);
+            return this.StartPathFind(instanceID, ref citizenData, citizenData.m_targetPos, targetPosition, null, false, true);
         }
         // With no target building there is nothing to path to, so the call fails.
         return false;
