@@ -39,12 +39,12 @@ public class VarsitySportsMatchAI : SportMatchAI
             uint Progress = SimulationManager.instance.m_referenceFrameIndex - data.m_startFrame;
             float ProgressSpan = (float)Progress / (float)Duration;
             Vector3 Where = BuildingManager.instance.m_buildings.m_buffer[data.m_building].m_position;
-            byte district = DistrictManager.instance.GetPark(Where);
+            byte park = DistrictManager.instance.GetPark(Where);
             // Only a specialised campus with a cheerleading budget above zero gets the
             // cheerleading state; generic campuses and non-campus venues go straight to play.
-            if (district != 0 && DistrictManager.instance.m_parks.m_buffer[(int)district].IsCampus && DistrictManager.instance.m_parks.m_buffer[(int)district].m_parkType != DistrictPark.ParkType.GenericCampus)
+            if (park != 0 && DistrictManager.instance.m_parks.m_buffer[park].IsCampus && DistrictManager.instance.m_parks.m_buffer[park].m_parkType != DistrictPark.ParkType.GenericCampus)
             {
-                if (DistrictManager.instance.m_parks.m_buffer[(int)district].m_cheerleadingBudget > 0 && ProgressSpan <= (0.17f))
+                if (DistrictManager.instance.m_parks.m_buffer[park].m_cheerleadingBudget > 0 && ProgressSpan <= (0.17f))
                 {
                     ///State 1 is cheerleading state
                     state = 1;
@@ -87,9 +87,9 @@ public class VarsitySportsMatchAI : SportMatchAI
             {
 
                 Vector3 Where = BuildingManager.instance.m_buildings.m_buffer[data.m_building].m_position;
-                byte district = DistrictManager.instance.GetPark(Where);
-                if (district != 0 && DistrictManager.instance.m_parks.m_buffer[(int)district].IsCampus 
-                && DistrictManager.instance.m_parks.m_buffer[(int)district].m_parkType != DistrictPark.ParkType.GenericCampus && DistrictManager.instance.m_parks.m_buffer[(int)district].m_cheerleadingBudget > 0)
+                byte park = DistrictManager.instance.GetPark(Where);
+                if (park != 0 && DistrictManager.instance.m_parks.m_buffer[park].IsCampus 
+                && DistrictManager.instance.m_parks.m_buffer[park].m_parkType != DistrictPark.ParkType.GenericCampus && DistrictManager.instance.m_parks.m_buffer[park].m_cheerleadingBudget > 0)
                 {
                     cheerleadingArea = true;
                 }
@@ -102,15 +102,15 @@ public class VarsitySportsMatchAI : SportMatchAI
 
     public override int GetTicketPrice(ushort eventID, ref EventData data)
     {
-        byte district;
+        byte park;
         // Campus matches charge the price set on the campus park, not the event's own price.
-        return IsCampusEvent(eventID, ref data, out district) ? DistrictManager.instance.m_parks.m_buffer[(int)district].m_ticketPrice : base.GetTicketPrice(eventID, ref data);
+        return IsCampusEvent(eventID, ref data, out park) ? DistrictManager.instance.m_parks.m_buffer[park].m_ticketPrice : base.GetTicketPrice(eventID, ref data);
     }
 
     protected override float GetWinProbability(ushort eventID, ref EventData data)
     {
-        byte district = 0;
-        if(!IsCampusEvent(eventID, ref data, out district))
+        byte park = 0;
+        if(!IsCampusEvent(eventID, ref data, out park))
         {
             return base.GetWinProbability(eventID, ref data);
         }
@@ -124,13 +124,13 @@ public class VarsitySportsMatchAI : SportMatchAI
         float result = Mathf.Clamp(visitorCount * 117 / Mathf.Max(1, capacity), 30, 70);
         
         BuildingManager buildingManager = ColossalFramework.Singleton<BuildingManager>.instance;
-        if ((int)data.m_building != 0)
+        if (data.m_building != 0)
         {
             DistrictManager districtManager = ColossalFramework.Singleton<DistrictManager>.instance;
-            byte index = districtManager.GetDistrict(buildingManager.m_buildings.m_buffer[(int)data.m_building].m_position);
+            byte district = districtManager.GetDistrict(buildingManager.m_buildings.m_buffer[data.m_building].m_position);
             // The SubsidizedYouth policy is read from the ordinary district that holds the
             // building, not from the campus park.
-            DistrictPolicies.Event eventPolicies = districtManager.m_districts.m_buffer[(int)index].m_eventPolicies;
+            DistrictPolicies.Event eventPolicies = districtManager.m_districts.m_buffer[district].m_eventPolicies;
             if ((ulong)(eventPolicies & DistrictPolicies.Event.SubsidizedYouth) != 0UL)
             {
                 result += 10f;
@@ -163,14 +163,14 @@ public class VarsitySportsMatchAI : SportMatchAI
             result -= 7 + (priceDelta - 20) / 2;
         }
 
-        byte coachCount = DistrictManager.instance.m_parks.m_buffer[district].m_coachCount;
+        byte coachCount = DistrictManager.instance.m_parks.m_buffer[park].m_coachCount;
         float hiringBoost = 0;
         // 1/280 per day, so a coach hired 280 or more days ago adds a full 1.0. Days are clamped,
         // so a future hire time adds nothing.
         float hiringBoostPerDay = 0.0035714286f;
         for (int i = 0; i < coachCount; i++)
         {
-            DateTime sourceTime = DistrictManager.instance.m_parks.m_buffer[district].m_coachHireTimes[i];
+            DateTime sourceTime = DistrictManager.instance.m_parks.m_buffer[park].m_coachHireTimes[i];
             // Empty coach slots hold DateTime.MinValue and are skipped.
             if (sourceTime == DateTime.MinValue)
             {
@@ -186,9 +186,9 @@ public class VarsitySportsMatchAI : SportMatchAI
         // Each unit of cheerleading budget adds 0.014. A budget of 100 adds 1.4.
         float boostPerSpirit = 0.014f;
 
-        result += DistrictManager.instance.m_parks.m_buffer[district].m_cheerleadingBudget * boostPerSpirit;
+        result += DistrictManager.instance.m_parks.m_buffer[park].m_cheerleadingBudget * boostPerSpirit;
 
-        if (DistrictManager.instance.IsParkPolicySet(DistrictPolicies.Policies.FreeFanMerchandise, district))
+        if (DistrictManager.instance.IsParkPolicySet(DistrictPolicies.Policies.FreeFanMerchandise, park))
         {
             result += 7;
         }
@@ -202,13 +202,13 @@ public class VarsitySportsMatchAI : SportMatchAI
     public override void CreateEvent(ushort eventID, ref EventData data)
     {
         base.CreateEvent(eventID, ref data);
-        byte district;
+        byte park;
         Color color;
-        if (this.IsCampusEvent(eventID, ref data, out district))
+        if (this.IsCampusEvent(eventID, ref data, out park))
         {
             // Campus teams always wear the campus varsity colour. Elsewhere the colour is random
             // and opaque.
-            color = (Color)DistrictManager.instance.m_parks.m_buffer[(int)district].m_varsityColor;
+            color = (Color)DistrictManager.instance.m_parks.m_buffer[park].m_varsityColor;
         }
         else
         {
@@ -230,25 +230,25 @@ public class VarsitySportsMatchAI : SportMatchAI
         base.EndEvent(eventID, ref data);
         // Totals shown globally include this event, so they must be recomputed.
         ColossalFramework.Singleton<EventManager>.instance.m_globalEventDataDirty = true;
-        byte district;
-        bool flag = this.IsCampusEvent(eventID, ref data, out district);
-        if (data.m_ticketMoney != 0UL && flag)
+        byte park;
+        bool isCampus = this.IsCampusEvent(eventID, ref data, out park);
+        if (data.m_ticketMoney != 0UL && isCampus)
         {
             // Ticket income is booked to the campus ledger only when there is income and the match
             // is on campus.
-            DistrictManager.instance.m_parks.m_buffer[district].m_ledger.WriteTicketsIncome(m_sport, data.m_ticketMoney);
+            DistrictManager.instance.m_parks.m_buffer[park].m_ledger.WriteTicketsIncome(m_sport, data.m_ticketMoney);
         }
         
         if ((data.m_flags & EventData.Flags.Success) != EventData.Flags.None)
         {
-            if (flag)
+            if (isCampus)
             {
-                DistrictManager.instance.m_parks.m_buffer[district].m_ledger.WriteMatchWon(district, this.m_sport);
+                DistrictManager.instance.m_parks.m_buffer[park].m_ledger.WriteMatchWon(park, this.m_sport);
                 MessageManager.instance.TryCreateMessage("VARSITYSPORTSCHIRP_WIN", (string)null, MessageManager.instance.GetRandomResidentID());
             }
-        } else if ((data.m_flags & EventData.Flags.Failure) != EventData.Flags.None && flag)
+        } else if ((data.m_flags & EventData.Flags.Failure) != EventData.Flags.None && isCampus)
         {
-            DistrictManager.instance.m_parks.m_buffer[district].m_ledger.WriteMatchLost(district, this.m_sport);
+            DistrictManager.instance.m_parks.m_buffer[park].m_ledger.WriteMatchLost(park, this.m_sport);
             MessageManager.instance.TryCreateMessage("VARSITYSPORTSCHIRP_LOSE", (string)null, MessageManager.instance.GetRandomResidentID());
         }
 
@@ -259,23 +259,23 @@ public class VarsitySportsMatchAI : SportMatchAI
     protected override void Cancel(ushort eventID, ref EventData data)
     {
         base.Cancel(eventID, ref data);
-        EventManager instance = ColossalFramework.Singleton<EventManager>.instance;
+        EventManager eventManager = ColossalFramework.Singleton<EventManager>.instance;
         // A cancelled match books no ticket income.
         data.m_ticketMoney = 0UL;
-        instance.m_globalEventDataDirty = true;
-        byte district;
-        bool flag = this.IsCampusEvent(eventID, ref data, out district);
-        if (flag)
-            DistrictManager.instance.m_parks.m_buffer[district].m_ledger.WriteMatchCancelled(this.m_sport);
-        ushort optionalEvent = data.m_nextBuildingEvent;
+        eventManager.m_globalEventDataDirty = true;
+        byte park;
+        bool isCampus = this.IsCampusEvent(eventID, ref data, out park);
+        if (isCampus)
+            DistrictManager.instance.m_parks.m_buffer[park].m_ledger.WriteMatchCancelled(this.m_sport);
+        ushort nextEvent = data.m_nextBuildingEvent;
         // The event is released only when the building's next event is itself cancelled and its
         // scheduled window has not yet ended.
-        if (optionalEvent != (ushort)0 && (instance.m_events.m_buffer[(int)optionalEvent].m_flags & EventData.Flags.Cancelled) != EventData.Flags.None)
+        if (nextEvent != 0 && (eventManager.m_events.m_buffer[nextEvent].m_flags & EventData.Flags.Cancelled) != EventData.Flags.None)
         {
-            EventInfo info = instance.m_events.m_buffer[(int)optionalEvent].Info;
-            uint duration = (uint)Mathf.RoundToInt(info.m_eventAI.m_eventDuration * (float)SimulationManager.DAYTIME_HOUR_TO_FRAME);
+            EventInfo info = eventManager.m_events.m_buffer[nextEvent].Info;
+            uint duration = (uint)Mathf.RoundToInt(info.m_eventAI.m_eventDuration * SimulationManager.DAYTIME_HOUR_TO_FRAME);
             uint currentFrameIndex = SimulationManager.instance.m_currentFrameIndex;
-            uint endFrame = instance.m_events.m_buffer[(int)optionalEvent].m_startFrame + duration;
+            uint endFrame = eventManager.m_events.m_buffer[nextEvent].m_startFrame + duration;
             if (currentFrameIndex < endFrame)
                 ColossalFramework.Singleton<EventManager>.instance.ReleaseEvent(eventID);
         }
@@ -315,17 +315,17 @@ public class VarsitySportsMatchAI : SportMatchAI
         {
             Vector3 position = BuildingManager.instance.m_buildings.m_buffer[data.m_building].m_position;
             byte park = DistrictManager.instance.GetPark(position);
-            bool isCampus = park != 0 && DistrictManager.instance.m_parks.m_buffer[(int)park].IsCampus;
+            bool isCampus = park != 0 && DistrictManager.instance.m_parks.m_buffer[park].IsCampus;
             // Seeded by building ID, so a non-campus venue always keeps the same identity.
             Randomizer randomizer = new Randomizer((int)data.m_building);
             string parkOrCityName = string.Empty;
-            if (isCampus && DistrictManager.instance.m_parks.m_buffer[(int)park].m_parkType != DistrictPark.ParkType.GenericCampus)
+            if (isCampus && DistrictManager.instance.m_parks.m_buffer[park].m_parkType != DistrictPark.ParkType.GenericCampus)
                 parkOrCityName = DistrictManager.instance.GetParkName(park);
             else
                 parkOrCityName = SimulationManager.instance.m_metaData.m_CityName;
             // Non-campus identity is drawn from indices 0..5, while opponents draw from 0..6.
             // VARSITY_IDENTITIES must have at least 7 entries.
-            int identityIndex = isCampus ? (int)DistrictManager.instance.m_parks.m_buffer[(int)park].m_varsityIdentityIndex : randomizer.Int32(0, 6);
+            int identityIndex = isCampus ? DistrictManager.instance.m_parks.m_buffer[park].m_varsityIdentityIndex : randomizer.Int32(0, 6);
             string identity = Locale.Get("CAMPUSPANEL_VARSITYSPORTS_TEAMSUFFIX", DistrictPark.VARSITY_IDENTITIES[identityIndex]);
             return parkOrCityName + " " + identity;
         }
