@@ -313,8 +313,8 @@ public class VarsitySportsArenaAI : MonumentAI
 					// cleared so they do not stay set on a campus with no active arena. The same
 					// check runs after each sport is released, so the bits clear on the first
 					// sport that leaves the count at zero.
-					instance.m_parks.m_buffer[area].m_parkPolicies &= ~(DistrictPolicies.Park)0x20000;
-					instance.m_parks.m_buffer[area].m_parkPolicies &= ~(DistrictPolicies.Park)0x10000;
+					instance.m_parks.m_buffer[area].m_parkPolicies &= ~DistrictPolicies.Park.SponsorshipDeal;
+					instance.m_parks.m_buffer[area].m_parkPolicies &= ~DistrictPolicies.Park.VarsitySportsAds;
 				}
 			}
 		}
@@ -427,7 +427,7 @@ public class VarsitySportsArenaAI : MonumentAI
 	{
 		CitizenManager instance = Singleton<CitizenManager>.instance;
 		byte park = Singleton<DistrictManager>.instance.GetPark(data.m_position);
-		if (park != 0 && Singleton<DistrictManager>.instance.m_parks.m_buffer[park].IsCampus && (int)Singleton<DistrictManager>.instance.m_parks.m_buffer[park].m_sports != 0)
+		if (park != 0 && Singleton<DistrictManager>.instance.m_parks.m_buffer[park].IsCampus && Singleton<DistrictManager>.instance.m_parks.m_buffer[park].m_sports != 0)
 		{
 			Citizen.AgePhase agePhase = DistrictPark.VarsityIdentityToAgePhaseID(Singleton<DistrictManager>.instance.m_parks.m_buffer[park].m_varsityIdentityIndex);
 			CitizenInfo groupCitizenInfo = instance.GetGroupCitizenInfo(ref Singleton<SimulationManager>.instance.m_randomizer, ItemClass.Service.VarsitySports, Citizen.Gender.Male, Citizen.SubCulture.Generic, agePhase);
@@ -493,7 +493,7 @@ public class VarsitySportsArenaAI : MonumentAI
 		if ((m_info.m_doorMask & PropInfo.DoorType.HangAround) == PropInfo.DoorType.HangAround)
 		{
 			byte park = Singleton<DistrictManager>.instance.GetPark(data.m_position);
-			if (park != 0 && Singleton<DistrictManager>.instance.m_parks.m_buffer[park].IsCampus && (int)Singleton<DistrictManager>.instance.m_parks.m_buffer[park].m_sports != 0)
+			if (park != 0 && Singleton<DistrictManager>.instance.m_parks.m_buffer[park].IsCampus && Singleton<DistrictManager>.instance.m_parks.m_buffer[park].m_sports != 0)
 			{
 				// The Randomizer is seeded with the building id, so each arena always gets the
 				// same target, from 2 up to the Int32 upper bound. It is only non-zero when the
@@ -520,30 +520,30 @@ public class VarsitySportsArenaAI : MonumentAI
 
 	public void AreaUpdated(byte park, ushort buildingID, ref Building data)
 	{
-        bool allreadyAdded = false;
-        FastList<ushort> allreadyAddedList;
+        bool alreadyAdded = false;
+        FastList<ushort> listedArenas;
         // The lookup uses SportsToSportsIndex of the whole m_sports mask, while the add and remove
         // loops work one sport at a time. The duplicate check only finds this building under that
         // single index.
-        if (Singleton<DistrictManager>.instance.m_parks.m_buffer[park].m_arenas.TryGetValue(DistrictPark.SportsToSportsIndex(m_sports), out allreadyAddedList))
+        if (Singleton<DistrictManager>.instance.m_parks.m_buffer[park].m_arenas.TryGetValue(DistrictPark.SportsToSportsIndex(m_sports), out listedArenas))
         {
-            for(int i = 0; i < allreadyAddedList.m_size; i++)
+            for(int i = 0; i < listedArenas.m_size; i++)
             {
-                if(allreadyAddedList[i] == buildingID)
+                if(listedArenas[i] == buildingID)
                 { 
-                    allreadyAdded = true; 
+                    alreadyAdded = true; 
                 }
             }
         }
 		// Only an arena not already listed gets added and activated, so repeated area updates do
 		// not add the attractiveness twice. One that is listed in an area that became a generic
 		// campus is taken out again.
-		if (Singleton<DistrictManager>.instance.m_parks.m_buffer[park].IsCampus && Singleton<DistrictManager>.instance.m_parks.m_buffer[park].m_parkType != DistrictPark.ParkType.GenericCampus && !allreadyAdded)
+		if (Singleton<DistrictManager>.instance.m_parks.m_buffer[park].IsCampus && Singleton<DistrictManager>.instance.m_parks.m_buffer[park].m_parkType != DistrictPark.ParkType.GenericCampus && !alreadyAdded)
 		{
 			AddArenaToArea(park, buildingID);
 			ActivateArenaInArea(park, buildingID);
 		}
-		if (Singleton<DistrictManager>.instance.m_parks.m_buffer[park].IsCampus && Singleton<DistrictManager>.instance.m_parks.m_buffer[park].m_parkType == DistrictPark.ParkType.GenericCampus && allreadyAdded)
+		if (Singleton<DistrictManager>.instance.m_parks.m_buffer[park].IsCampus && Singleton<DistrictManager>.instance.m_parks.m_buffer[park].m_parkType == DistrictPark.ParkType.GenericCampus && alreadyAdded)
 		{
 			DeactivateArenaInArea(park, buildingID);
 			RemoveArenaFromArea(park, buildingID);
