@@ -450,16 +450,16 @@ public class CampusBuildingAI : SchoolAI
     protected override int HandleCommonConsumption(ushort buildingID, ref Building data, ref Building.Frame frameData, ref int electricityConsumption, ref int heatingConsumption, ref int waterConsumption, ref int sewageAccumulation, ref int garbageAccumulation, ref int mailAccumulation, int maxMail, DistrictPolicies.Services policies)
     {
         int isActive = 100;
-        DistrictManager instance = Singleton<DistrictManager>.instance;
+        DistrictManager districtManager = Singleton<DistrictManager>.instance;
         BuildingManager buildingManager = Singleton<BuildingManager>.instance;
-        byte area = instance.GetPark(data.m_position);
+        byte area = districtManager.GetPark(data.m_position);
         if (area != 0)
         {
-            if (instance.m_parks.m_buffer[(int)area].IsCampus == false)
+            if (districtManager.m_parks.m_buffer[(int)area].IsCampus == false)
             {
                 area = 0;
             }
-            else if (m_campusType == DistrictPark.ParkType.GenericCampus || m_campusType != instance.m_parks.m_buffer[(int)area].m_parkType)
+            else if (m_campusType == DistrictPark.ParkType.GenericCampus || m_campusType != districtManager.m_parks.m_buffer[(int)area].m_parkType)
             {
                 area = 0;
             }
@@ -467,7 +467,7 @@ public class CampusBuildingAI : SchoolAI
         ushort mainGate = 0;
         if (area != 0)
         {
-            mainGate = instance.m_parks.m_buffer[(int)area].m_mainGate;
+            mainGate = districtManager.m_parks.m_buffer[(int)area].m_mainGate;
         }
         // Only a building that is cut off and has an administration gate handles its own utilities
         // here. Every other building falls back to the school behaviour. The same check is used in
@@ -476,18 +476,18 @@ public class CampusBuildingAI : SchoolAI
         {
             return base.HandleCommonConsumption(buildingID, ref data, ref frameData, ref electricityConsumption, ref heatingConsumption, ref waterConsumption, ref sewageAccumulation, ref garbageAccumulation, ref mailAccumulation, maxMail, policies);
         }
-        bool admineDisabled = (buildingManager.m_buildings.m_buffer[(int)mainGate].m_flags & Building.Flags.Active) == Building.Flags.None;
-        bool admineRate = !((buildingManager.m_buildings.m_buffer[(int)mainGate].m_flags & Building.Flags.RateReduced) == Building.Flags.None);
+        bool gateDisabled = (buildingManager.m_buildings.m_buffer[(int)mainGate].m_flags & Building.Flags.Active) == Building.Flags.None;
+        bool gateRateReduced = !((buildingManager.m_buildings.m_buffer[(int)mainGate].m_flags & Building.Flags.RateReduced) == Building.Flags.None);
         // Utility and flood problems are cleared up front and added back below only if they still
         // apply, so a problem that has gone away disappears this tick.
         Notification.Problem problems = Notification.RemoveProblems(data.m_problems, Notification.Problem.Electricity | Notification.Problem.Water | Notification.Problem.Sewage | Notification.Problem.Flood | Notification.Problem.Heating);
         bool electricityProblemOld = (data.m_electricityProblemTimer != 0);
         bool electricityProblem = false;
         bool heatingProblem = false;
-        int supply = 0;
-        int supply2 = 0;
-        int supply3 = 0;
-        int supply4 = 0;
+        int electricityUsage = 0;
+        int heatingUsage = 0;
+        int sewageUsage = 0;
+        int waterUsage = 0;
         if (electricityConsumption != 0)
         {
             // Heating demand grows as the temperature drops below 20 degrees, at 8 points per
@@ -549,12 +549,12 @@ public class CampusBuildingAI : SchoolAI
                         }
                     }
                 }
-                supply2 = data.m_heatingBuffer;
+                heatingUsage = data.m_heatingBuffer;
                 data.m_heatingBuffer = 0;
             }
             else
             {
-                supply2 = heatingConsumption;
+                heatingUsage = heatingConsumption;
                 data.m_heatingBuffer -= (ushort)heatingConsumption;
             }
 
@@ -617,7 +617,7 @@ public class CampusBuildingAI : SchoolAI
                     problems = Notification.AddProblems(problems, Notification.Problem.Electricity);
                 }
 
-                supply = data.m_electricityBuffer;
+                electricityUsage = data.m_electricityBuffer;
                 data.m_electricityBuffer = 0;
 
                 if (Singleton<UnlockManager>.instance.Unlocked(ItemClass.Service.Electricity))
@@ -627,8 +627,8 @@ public class CampusBuildingAI : SchoolAI
                     if (guides != null)
                     {
                         int publicServiceIndex = ItemClass.GetPublicServiceIndex(ItemClass.Service.Electricity);
-                        int electricityCapacity = instance.m_districts.m_buffer[0].GetElectricityCapacity();
-                        int districtElectricityConsumption = instance.m_districts.m_buffer[0].GetElectricityConsumption();
+                        int electricityCapacity = districtManager.m_districts.m_buffer[0].GetElectricityCapacity();
+                        int districtElectricityConsumption = districtManager.m_districts.m_buffer[0].GetElectricityConsumption();
 
                         if (electricityCapacity >= districtElectricityConsumption)
                         {
@@ -643,7 +643,7 @@ public class CampusBuildingAI : SchoolAI
             }
             else
             {
-                supply = electricityConsumption;
+                electricityUsage = electricityConsumption;
                 data.m_electricityBuffer -= (ushort)electricityConsumption;
             }
         }
@@ -738,7 +738,7 @@ public class CampusBuildingAI : SchoolAI
                 // full buffer the factor is 1; with an empty buffer it is 1/2. For example,
                 // consumption 10, buffer 4, sewage 20 gives 20*14/20 = 14.
                 realSewageConsumption = sewageAccumulation * (waterConsumption + data.m_waterBuffer) / (waterConsumption << 1);
-                supply4 = data.m_waterBuffer;
+                waterUsage = data.m_waterBuffer;
                 data.m_waterBuffer = 0;
 
                 if (Singleton<UnlockManager>.instance.Unlocked(ItemClass.Service.Water))
@@ -747,8 +747,8 @@ public class CampusBuildingAI : SchoolAI
                     if (guides2 != null)
                     {
                         int publicServiceIndex2 = ItemClass.GetPublicServiceIndex(ItemClass.Service.Water);
-                        int waterCapacity = instance.m_districts.m_buffer[0].GetWaterCapacity();
-                        int districtWaterConsumption = instance.m_districts.m_buffer[0].GetWaterConsumption();
+                        int waterCapacity = districtManager.m_districts.m_buffer[0].GetWaterCapacity();
+                        int districtWaterConsumption = districtManager.m_districts.m_buffer[0].GetWaterConsumption();
 
                         if (waterCapacity >= districtWaterConsumption)
                         {
@@ -764,7 +764,7 @@ public class CampusBuildingAI : SchoolAI
             else
             {
                 realSewageConsumption = sewageAccumulation;
-                supply4 = waterConsumption;
+                waterUsage = waterConsumption;
                 data.m_waterBuffer -= (ushort)waterConsumption;
             }
         }
@@ -794,13 +794,13 @@ public class CampusBuildingAI : SchoolAI
                         problems = Notification.AddProblems(problems, Notification.Problem.Sewage);
                     }
                 }
-                supply3 = sewageSpace;
+                sewageUsage = sewageSpace;
 
                 data.m_sewageBuffer = (ushort)(stockpileRate3 + realSewageConsumption * 2);
             }
             else
             {
-                supply3 = realSewageConsumption;
+                sewageUsage = realSewageConsumption;
                 data.m_sewageBuffer += (ushort)realSewageConsumption;
             }
             // In stockpile mode, up to one tick's sewage plus the larger of that tick's sewage and
@@ -842,12 +842,12 @@ public class CampusBuildingAI : SchoolAI
                         problems = Notification.AddProblems(problems, Notification.Problem.Sewage);
                     }
                 }
-                supply3 = sewageSpace;
+                sewageUsage = sewageSpace;
                 data.m_sewageBuffer = (ushort)(realSewageConsumption * 2);
             }
             else
             {
-                supply3 = realSewageConsumption;
+                sewageUsage = realSewageConsumption;
                 data.m_sewageBuffer += (ushort)(realSewageConsumption);
             }
             sewageSpace = Mathf.Min(realSewageConsumption * 2, (int)data.m_sewageBuffer);
@@ -885,11 +885,11 @@ public class CampusBuildingAI : SchoolAI
             // tick's accumulation moves.
             ushort garbageTransfer = (ushort)Mathf.Min((int)data.m_garbageBuffer, 65535 - buildingManager.m_buildings.m_buffer[(int)mainGate].m_garbageBuffer);
 
-            if (admineDisabled)
+            if (gateDisabled)
             {
                 garbageTransfer = 0;
             }
-            else if (admineRate)
+            else if (gateRateReduced)
             {
                 garbageTransfer = (ushort)Mathf.Min((int)garbageTransfer, garbageAccumulation >> 1);
             }
@@ -941,11 +941,11 @@ public class CampusBuildingAI : SchoolAI
             // producing a negative transfer.
             ushort mailTransfer = (ushort)Mathf.Min(mailAccumulation << 1, Mathf.Max(0, Mathf.Min((int)data.m_mailBuffer, 2000 - buildingManager.m_buildings.m_buffer[(int)mainGate].m_mailBuffer)));
 
-            if (admineDisabled)
+            if (gateDisabled)
             {
                 mailTransfer = 0;
             }
-            else if (admineRate)
+            else if (gateRateReduced)
             {
                 mailTransfer = (ushort)Mathf.Min((int)mailTransfer, mailAccumulation >> 1);
             }
@@ -985,7 +985,7 @@ public class CampusBuildingAI : SchoolAI
                     if (disaster != 0)
                     {
 
-                        InstanceID buildingKeyNow = new InstanceID
+                        InstanceID disasterKey = new InstanceID
                         {
                             Disaster = disaster
                         };
@@ -997,7 +997,7 @@ public class CampusBuildingAI : SchoolAI
 
                         // Putting the building in the disaster's instance group lets a later
                         // collapse be credited to that disaster through m_collapsedCount.
-                        Singleton<InstanceManager>.instance.CopyGroup(buildingKeyNow, buildingKey);
+                        Singleton<InstanceManager>.instance.CopyGroup(disasterKey, buildingKey);
 
                         DisasterInfo disasterInfo = disasterManager.m_disasters.m_buffer[(int)disaster].Info;
                         disasterInfo.m_disasterAI.ActivateNow(disaster, ref disasterManager.m_disasters.m_buffer[(int)disaster]);
@@ -1125,10 +1125,10 @@ public class CampusBuildingAI : SchoolAI
                 data.m_flags &= Building.Flags.Created | Building.Flags.Deleted | Building.Flags.Original | Building.Flags.CustomName | Building.Flags.Untouchable | Building.Flags.FixedHeight | Building.Flags.Incoming | Building.Flags.Outgoing | Building.Flags.CapacityStep1 | Building.Flags.CapacityStep2 | Building.Flags.RateReduced | Building.Flags.HighDensity | Building.Flags.LevelUpEducation | Building.Flags.LevelUpLandValue | Building.Flags.RoadAccessFailed | Building.Flags.Evacuating | Building.Flags.Completed | Building.Flags.Active | Building.Flags.Abandoned | Building.Flags.Demolishing | Building.Flags.ZonesUpdated | Building.Flags.Downgrading | Building.Flags.Collapsed | Building.Flags.Upgrading | Building.Flags.Loading1 | Building.Flags.Loading2 | Building.Flags.SecondaryLoading | Building.Flags.Hidden | Building.Flags.EventActive | Building.Flags.Filling | Building.Flags.Historical;
             }
         }
-        byte district = instance.GetDistrict(data.m_position);
+        byte district = districtManager.GetDistrict(data.m_position);
         // The district usage figures record what was actually delivered this tick, not what was
         // requested.
-        instance.m_districts.m_buffer[(int)district].AddUsageData(supply, supply2, supply4, supply3);
+        districtManager.m_districts.m_buffer[(int)district].AddUsageData(electricityUsage, heatingUsage, waterUsage, sewageUsage);
         data.m_problems = problems;
         return isActive;
     }
@@ -1143,10 +1143,10 @@ public class CampusBuildingAI : SchoolAI
         bool deadLeft = false;
         if (behaviour.m_deadCount != 0 && Singleton<UnlockManager>.instance.Unlocked(UnlockManager.Feature.DeathCare))
         {
-            DistrictManager instance = Singleton<DistrictManager>.instance;
+            DistrictManager districtManager = Singleton<DistrictManager>.instance;
             BuildingManager buildingManager = Singleton<BuildingManager>.instance;
             CitizenManager citizenManager = Singleton<CitizenManager>.instance;
-            byte area = instance.GetPark(buildingData.m_position);
+            byte area = districtManager.GetPark(buildingData.m_position);
             // Unlike the other area checks, this one does not reject GenericCampus buildings.
             bool valid = area != 0 && Singleton<DistrictManager>.instance.m_parks.m_buffer[(int)area].IsCampus && this.m_campusType == Singleton<DistrictManager>.instance.m_parks.m_buffer[(int)area].m_parkType;
             if (!valid)
@@ -1156,10 +1156,10 @@ public class CampusBuildingAI : SchoolAI
             ushort entrance = 0;
             if (area != 0)
             {
-                entrance = instance.m_parks.m_buffer[(int)area].m_randomGate;
+                entrance = districtManager.m_parks.m_buffer[(int)area].m_randomGate;
                 if (entrance == 0)
                 {
-                    entrance = instance.m_parks.m_buffer[(int)area].m_mainGate;
+                    entrance = districtManager.m_parks.m_buffer[(int)area].m_mainGate;
                 }
             }
             if (entrance == 0 || base.FindRoadAccess(buildingID, ref buildingData, buildingData.CalculateSidewalkPosition()))
@@ -1286,10 +1286,10 @@ public class CampusBuildingAI : SchoolAI
         bool inProgress = instance.m_parks.m_buffer[(int)area].PartyInProgress();
         if (area != 0 && inProgress && !IsHostingParty(buildingID, ref data))
         {
-            int m_campusBuildingCount = (int)instance.m_parks.m_buffer[(int)area].m_campusBuildingCount;
+            int campusBuildingCount = (int)instance.m_parks.m_buffer[(int)area].m_campusBuildingCount;
 
-            int minGoers = m_campusBuildingCount;
-            int maxGoers = m_campusBuildingCount * 3;
+            int minGoers = campusBuildingCount;
+            int maxGoers = campusBuildingCount * 3;
             // The seed is the campus ID, so every building on the campus draws the same target in
             // each tick. The target lies between the building count and up to three times that
             // count.
@@ -1416,37 +1416,37 @@ public class CampusBuildingAI : SchoolAI
     }
     protected override void HandleCrime(ushort buildingID, ref Building data, int crimeAccumulation, int citizenCount)
     {
-        DistrictManager instance = Singleton<DistrictManager>.instance;
+        DistrictManager districtManager = Singleton<DistrictManager>.instance;
         BuildingManager buildingManager = Singleton<BuildingManager>.instance;
-        byte area = instance.GetPark(data.m_position);
+        byte area = districtManager.GetPark(data.m_position);
         if (area != 0)
         {
-            if (instance.m_parks.m_buffer[(int)area].IsCampus == false)
+            if (districtManager.m_parks.m_buffer[(int)area].IsCampus == false)
             {
                 area = 0;
             }
-            else if (m_campusType == DistrictPark.ParkType.GenericCampus || m_campusType != instance.m_parks.m_buffer[(int)area].m_parkType)
+            else if (m_campusType == DistrictPark.ParkType.GenericCampus || m_campusType != districtManager.m_parks.m_buffer[(int)area].m_parkType)
             {
                 area = 0;
             }
         }
-        ushort mainGate = 0;
+        ushort gate = 0;
         if (area != 0)
         {
-            mainGate = instance.m_parks.m_buffer[(int)area].m_randomGate;
-            if(mainGate == 0)
+            gate = districtManager.m_parks.m_buffer[(int)area].m_randomGate;
+            if(gate == 0)
             {
-                mainGate = instance.m_parks.m_buffer[(int)area].m_mainGate;
+                gate = districtManager.m_parks.m_buffer[(int)area].m_mainGate;
             }
         }
-        if (mainGate == 0 || base.FindRoadAccess(buildingID, ref data, data.CalculateSidewalkPosition()))
+        if (gate == 0 || base.FindRoadAccess(buildingID, ref data, data.CalculateSidewalkPosition()))
         {
             base.HandleCrime(buildingID, ref data, crimeAccumulation, citizenCount);
         }
         else
         {
-            bool admineDisabled = (buildingManager.m_buildings.m_buffer[(int)mainGate].m_flags & Building.Flags.Active) == Building.Flags.None;
-            bool adminRate = !((buildingManager.m_buildings.m_buffer[(int)mainGate].m_flags & Building.Flags.RateReduced) == Building.Flags.None);
+            bool gateDisabled = (buildingManager.m_buildings.m_buffer[(int)gate].m_flags & Building.Flags.Active) == Building.Flags.None;
+            bool gateRateReduced = !((buildingManager.m_buildings.m_buffer[(int)gate].m_flags & Building.Flags.RateReduced) == Building.Flags.None);
             if (crimeAccumulation != 0)
             {
                 if (Singleton<SimulationManager>.instance.m_isNightTime)
@@ -1471,18 +1471,18 @@ public class CampusBuildingAI : SchoolAI
             // Crime is capped at 100 per citizen. Icons appear above 60 per citizen, and above 90
             // per citizen for the major one.
             data.m_crimeBuffer = (ushort)Mathf.Min(citizenCount * 100, (int)(data.m_crimeBuffer + crimeAccumulation));
-            ushort crimeBuffer = (ushort)Mathf.Min((int)data.m_crimeBuffer, 65535 - buildingManager.m_buildings.m_buffer[(int)mainGate].m_crimeBuffer);
-            if (admineDisabled)
+            ushort crimeBuffer = (ushort)Mathf.Min((int)data.m_crimeBuffer, 65535 - buildingManager.m_buildings.m_buffer[(int)gate].m_crimeBuffer);
+            if (gateDisabled)
             {
                 crimeBuffer = 0;
             }
-            else if (adminRate)
+            else if (gateRateReduced)
             {
                 // This is half of this tick's accumulation, taken after the night scaling, event
                 // scaling, random draw and Law bonus.
                 crimeBuffer = (ushort)Mathf.Min((int)crimeBuffer, crimeAccumulation >> 1);
             }
-            buildingManager.m_buildings.m_buffer[(int)mainGate].m_crimeBuffer += crimeBuffer;
+            buildingManager.m_buildings.m_buffer[(int)gate].m_crimeBuffer += crimeBuffer;
             data.m_crimeBuffer -= crimeBuffer;
             Notification.Problem problems = Notification.RemoveProblems(data.m_problems, Notification.Problem.Crime);
             if (data.m_crimeBuffer > citizenCount * 90)
@@ -1743,18 +1743,18 @@ public class CampusBuildingAI : SchoolAI
         if (this.m_bonusEffect == CampusBuildingAI.BonusEffects.Academics)
         {
             BuildingManager instance = Singleton<BuildingManager>.instance;
-            DistrictManager instance2 = Singleton<DistrictManager>.instance;
-            byte park = instance2.GetPark(data.m_position);
-            if (park != 0 && instance2.m_parks.m_buffer[park].m_parkType == this.m_campusType)
+            DistrictManager districtManager = Singleton<DistrictManager>.instance;
+            byte park = districtManager.GetPark(data.m_position);
+            if (park != 0 && districtManager.m_parks.m_buffer[park].m_parkType == this.m_campusType)
             {
                 int academicWorkBaseChance = Singleton<DistrictManager>.instance.m_properties.m_parkProperties.m_campusProperties.m_academicWorkBaseChance;
                 float addend;
                 float bonus;
-                instance2.m_parks.m_buffer[park].CalculateAcademicWorkChance(out addend, out bonus);
-                string text = Mathf.RoundToInt((float)academicWorkBaseChance + addend + bonus) + "%";
+                districtManager.m_parks.m_buffer[park].CalculateAcademicWorkChance(out addend, out bonus);
+                string chanceText = Mathf.RoundToInt((float)academicWorkBaseChance + addend + bonus) + "%";
                 result = result + Environment.NewLine + LocaleFormatter.FormatGeneric("AIINFO_ACADEMICWORKSCHANCE", new object[]
                 {
-                    text
+                    chanceText
                 });
             }
         }
