@@ -41,7 +41,7 @@ public class CampusBuildingAI : SchoolAI
         if ((m_bonusEffect & BonusEffects.Graduation) != BonusEffects.None)
         {
             BuildingManager instance = Singleton<BuildingManager>.instance;
-            BuildingInfo info = Singleton<BuildingManager>.instance.m_buildings.m_buffer[(int)buildingID].Info;
+            BuildingInfo info = Singleton<BuildingManager>.instance.m_buildings.m_buffer[buildingID].Info;
             CampusBuildingAI buildingAi = info.m_buildingAI as CampusBuildingAI;
 
             if (buildingAi != null)
@@ -50,7 +50,7 @@ public class CampusBuildingAI : SchoolAI
                 byte area = this.GetArea(buildingID, ref data);
                 // When the building is outside its campus, area 0 is read. Park 0 is the no-park
                 // entry.
-                bool graduating = Singleton<DistrictManager>.instance.m_parks.m_buffer[(int)area].GraduationInProgress();
+                bool graduating = Singleton<DistrictManager>.instance.m_parks.m_buffer[area].GraduationInProgress();
                 int specialIndex = graduating ? 1 : 0;
                 bool specialBool = graduating;
                 Color emissive = color;
@@ -116,26 +116,26 @@ public class CampusBuildingAI : SchoolAI
         byte area = GetArea(buildingID, ref data);
 
         // Only the campus's single party venue counts as hosting.
-        return area != 0 && instance.m_parks.m_buffer[area].m_partyVenue == buildingID && instance.m_parks.m_buffer[(int)area].PartyInProgress();
+        return area != 0 && instance.m_parks.m_buffer[area].m_partyVenue == buildingID && instance.m_parks.m_buffer[area].PartyInProgress();
     }
     public bool IsHostingGraduation(ushort buildingID, ref Building data)
     {
         DistrictManager instance = Singleton<DistrictManager>.instance;
         byte area = this.GetArea(buildingID, ref data);
-        return area != 0 && (this.m_bonusEffect & CampusBuildingAI.BonusEffects.Graduation) != CampusBuildingAI.BonusEffects.None && instance.m_parks.m_buffer[(int)area].GraduationInProgress();
+        return area != 0 && (this.m_bonusEffect & CampusBuildingAI.BonusEffects.Graduation) != CampusBuildingAI.BonusEffects.None && instance.m_parks.m_buffer[area].GraduationInProgress();
     }
 
     public override void InitializePrefab()
     {
         base.InitializePrefab();
         // The count for this campus type is raised when the prefab is loaded.
-        Singleton<DistrictManager>.instance.m_parkBuildingTypeCount[(int)((byte)this.m_campusType)] += 1;
+        Singleton<DistrictManager>.instance.m_parkBuildingTypeCount[(int)this.m_campusType] += 1;
     }
 
     public override void DestroyPrefab()
     {
         // The count for this campus type is lowered when the prefab is unloaded.
-        Singleton<DistrictManager>.instance.m_parkBuildingTypeCount[(int)((byte)this.m_campusType)] -= 1;
+        Singleton<DistrictManager>.instance.m_parkBuildingTypeCount[(int)this.m_campusType] -= 1;
         base.DestroyPrefab();
     }
 
@@ -178,13 +178,13 @@ public class CampusBuildingAI : SchoolAI
         DistrictManager instance = Singleton<DistrictManager>.instance;
 
         byte area = instance.GetPark(data.m_position);
-        if (area != (ushort)0)
+        if (area != 0)
         {
-            if (!instance.m_parks.m_buffer[(int)area].IsCampus)
+            if (!instance.m_parks.m_buffer[area].IsCampus)
             {
                 area = 0;
             }
-            else if (this.m_campusType == DistrictPark.ParkType.GenericCampus || this.m_campusType != instance.m_parks.m_buffer[(int)area].m_parkType)
+            else if (this.m_campusType == DistrictPark.ParkType.GenericCampus || this.m_campusType != instance.m_parks.m_buffer[area].m_parkType)
             {
                 area = 0;
             }
@@ -192,7 +192,7 @@ public class CampusBuildingAI : SchoolAI
         instance.AddParkBuilding(area, this.m_info, this.m_campusType);
         if (this.m_campusType != DistrictPark.ParkType.GenericCampus)
         {
-            if (area == (ushort)0)
+            if (area == 0)
             {
                 data.m_problems = Notification.AddProblems(data.m_problems, Notification.Problem.NotInCampusArea);
             }
@@ -285,11 +285,11 @@ public class CampusBuildingAI : SchoolAI
         byte area = instance.GetPark(data.m_position);
         if (area != 0)
         {
-            if (!instance.m_parks.m_buffer[(int)area].IsCampus)
+            if (!instance.m_parks.m_buffer[area].IsCampus)
             {
                 area = 0;
             }
-            else if (this.m_campusType == DistrictPark.ParkType.GenericCampus || this.m_campusType != instance.m_parks.m_buffer[(int)area].m_parkType)
+            else if (this.m_campusType == DistrictPark.ParkType.GenericCampus || this.m_campusType != instance.m_parks.m_buffer[area].m_parkType)
             {
                 area = 0;
             }
@@ -311,7 +311,7 @@ public class CampusBuildingAI : SchoolAI
             {
                 area = 0;
             }
-            else if (this.m_campusType == DistrictPark.ParkType.GenericCampus || this.m_campusType != instance.m_parks.m_buffer[(int)area].m_parkType)
+            else if (this.m_campusType == DistrictPark.ParkType.GenericCampus || this.m_campusType != instance.m_parks.m_buffer[area].m_parkType)
             {
                 area = 0;
             }
@@ -328,11 +328,11 @@ public class CampusBuildingAI : SchoolAI
         byte area = instance.GetPark(data.m_position);
         if (area != 0)
         {
-            if (instance.m_parks.m_buffer[(int)area].IsCampus == false)
+            if (instance.m_parks.m_buffer[area].IsCampus == false)
             {
                 area = 0;
             }
-            else if (this.m_campusType == DistrictPark.ParkType.GenericCampus || this.m_campusType != instance.m_parks.m_buffer[(int)area].m_parkType)
+            else if (this.m_campusType == DistrictPark.ParkType.GenericCampus || this.m_campusType != instance.m_parks.m_buffer[area].m_parkType)
             {
                 area = 0;
             }
@@ -384,7 +384,7 @@ public class CampusBuildingAI : SchoolAI
             byte area = instance.GetPark(position);
             // Any campus passes the first check. A campus of the wrong type is reported only after
             // the administration building check.
-            if (area != 0 && !instance.m_parks.m_buffer[(int)area].IsCampus)
+            if (area != 0 && !instance.m_parks.m_buffer[area].IsCampus)
             {
                 area = 0;
             }
@@ -394,12 +394,12 @@ public class CampusBuildingAI : SchoolAI
             }
             else
             {
-                ushort mainGate = instance.m_parks.m_buffer[(int)area].m_mainGate;
+                ushort mainGate = instance.m_parks.m_buffer[area].m_mainGate;
                 if (mainGate == 0)
                 {
                     toolErrors |= ToolBase.ToolErrors.AdministrationBuildingRequired;
                 }
-                else if (instance.m_parks.m_buffer[(int)area].m_parkType != this.m_campusType)
+                else if (instance.m_parks.m_buffer[area].m_parkType != this.m_campusType)
                 {
                     toolErrors |= ToolBase.ToolErrors.WrongCampusAreaType;
                 }
@@ -455,11 +455,11 @@ public class CampusBuildingAI : SchoolAI
         byte area = districtManager.GetPark(data.m_position);
         if (area != 0)
         {
-            if (districtManager.m_parks.m_buffer[(int)area].IsCampus == false)
+            if (districtManager.m_parks.m_buffer[area].IsCampus == false)
             {
                 area = 0;
             }
-            else if (m_campusType == DistrictPark.ParkType.GenericCampus || m_campusType != districtManager.m_parks.m_buffer[(int)area].m_parkType)
+            else if (m_campusType == DistrictPark.ParkType.GenericCampus || m_campusType != districtManager.m_parks.m_buffer[area].m_parkType)
             {
                 area = 0;
             }
@@ -467,7 +467,7 @@ public class CampusBuildingAI : SchoolAI
         ushort mainGate = 0;
         if (area != 0)
         {
-            mainGate = districtManager.m_parks.m_buffer[(int)area].m_mainGate;
+            mainGate = districtManager.m_parks.m_buffer[area].m_mainGate;
         }
         // Only a building that is cut off and has an administration gate handles its own utilities
         // here. Every other building falls back to the school behaviour. The same check is used in
@@ -476,8 +476,8 @@ public class CampusBuildingAI : SchoolAI
         {
             return base.HandleCommonConsumption(buildingID, ref data, ref frameData, ref electricityConsumption, ref heatingConsumption, ref waterConsumption, ref sewageAccumulation, ref garbageAccumulation, ref mailAccumulation, maxMail, policies);
         }
-        bool gateDisabled = (buildingManager.m_buildings.m_buffer[(int)mainGate].m_flags & Building.Flags.Active) == Building.Flags.None;
-        bool gateRateReduced = !((buildingManager.m_buildings.m_buffer[(int)mainGate].m_flags & Building.Flags.RateReduced) == Building.Flags.None);
+        bool gateDisabled = (buildingManager.m_buildings.m_buffer[mainGate].m_flags & Building.Flags.Active) == Building.Flags.None;
+        bool gateRateReduced = !((buildingManager.m_buildings.m_buffer[mainGate].m_flags & Building.Flags.RateReduced) == Building.Flags.None);
         // Utility and flood problems are cleared up front and added back below only if they still
         // apply, so a problem that has gone away disappears this tick.
         Notification.Problem problems = Notification.RemoveProblems(data.m_problems, Notification.Problem.Electricity | Notification.Problem.Water | Notification.Problem.Sewage | Notification.Problem.Flood | Notification.Problem.Heating);
@@ -883,7 +883,7 @@ public class CampusBuildingAI : SchoolAI
             // Garbage moves to the gate only as far as the gate's own 65535 limit allows. When the
             // gate is inactive nothing moves. When its rate is reduced, at most half of this
             // tick's accumulation moves.
-            ushort garbageTransfer = (ushort)Mathf.Min((int)data.m_garbageBuffer, 65535 - buildingManager.m_buildings.m_buffer[(int)mainGate].m_garbageBuffer);
+            ushort garbageTransfer = (ushort)Mathf.Min((int)data.m_garbageBuffer, 65535 - buildingManager.m_buildings.m_buffer[mainGate].m_garbageBuffer);
 
             if (gateDisabled)
             {
@@ -894,7 +894,7 @@ public class CampusBuildingAI : SchoolAI
                 garbageTransfer = (ushort)Mathf.Min((int)garbageTransfer, garbageAccumulation >> 1);
             }
 
-            buildingManager.m_buildings.m_buffer[(int)mainGate].m_garbageBuffer += garbageTransfer;
+            buildingManager.m_buildings.m_buffer[mainGate].m_garbageBuffer += garbageTransfer;
             data.m_garbageBuffer -= garbageTransfer;
         }
         if (mailAccumulation != 0)
@@ -939,7 +939,7 @@ public class CampusBuildingAI : SchoolAI
             // Mail sent to the gate is limited to twice this tick's mail and to the room left
             // below 2000 in the gate's buffer. The Max(0, ...) keeps an overfull gate from
             // producing a negative transfer.
-            ushort mailTransfer = (ushort)Mathf.Min(mailAccumulation << 1, Mathf.Max(0, Mathf.Min((int)data.m_mailBuffer, 2000 - buildingManager.m_buildings.m_buffer[(int)mainGate].m_mailBuffer)));
+            ushort mailTransfer = (ushort)Mathf.Min(mailAccumulation << 1, Mathf.Max(0, Mathf.Min((int)data.m_mailBuffer, 2000 - buildingManager.m_buildings.m_buffer[mainGate].m_mailBuffer)));
 
             if (gateDisabled)
             {
@@ -950,7 +950,7 @@ public class CampusBuildingAI : SchoolAI
                 mailTransfer = (ushort)Mathf.Min((int)mailTransfer, mailAccumulation >> 1);
             }
 
-            buildingManager.m_buildings.m_buffer[(int)mainGate].m_mailBuffer += mailTransfer;
+            buildingManager.m_buildings.m_buffer[mainGate].m_mailBuffer += mailTransfer;
             data.m_mailBuffer -= mailTransfer;
         }
 
@@ -977,9 +977,9 @@ public class CampusBuildingAI : SchoolAI
                         DisasterInfo floodInfo = DisasterManager.FindDisasterInfo<GenericFloodAI>();
                         if (floodInfo != null && disasterManager.CreateDisaster(out disaster, floodInfo))
                         {
-                            disasterManager.m_disasters.m_buffer[(int)disaster].m_intensity = 10;
-                            disasterManager.m_disasters.m_buffer[(int)disaster].m_targetPosition = data.m_position;
-                            floodInfo.m_disasterAI.StartNow(disaster, ref disasterManager.m_disasters.m_buffer[(int)disaster]);
+                            disasterManager.m_disasters.m_buffer[disaster].m_intensity = 10;
+                            disasterManager.m_disasters.m_buffer[disaster].m_targetPosition = data.m_position;
+                            floodInfo.m_disasterAI.StartNow(disaster, ref disasterManager.m_disasters.m_buffer[disaster]);
                         }
                     }
                     if (disaster != 0)
@@ -999,9 +999,9 @@ public class CampusBuildingAI : SchoolAI
                         // collapse be credited to that disaster through m_collapsedCount.
                         Singleton<InstanceManager>.instance.CopyGroup(disasterKey, buildingKey);
 
-                        DisasterInfo disasterInfo = disasterManager.m_disasters.m_buffer[(int)disaster].Info;
-                        disasterInfo.m_disasterAI.ActivateNow(disaster, ref disasterManager.m_disasters.m_buffer[(int)disaster]);
-                        if ((disasterManager.m_disasters.m_buffer[(int)disaster].m_flags & DisasterData.Flags.Significant) != DisasterData.Flags.None)
+                        DisasterInfo disasterInfo = disasterManager.m_disasters.m_buffer[disaster].Info;
+                        disasterInfo.m_disasterAI.ActivateNow(disaster, ref disasterManager.m_disasters.m_buffer[disaster]);
+                        if ((disasterManager.m_disasters.m_buffer[disaster].m_flags & DisasterData.Flags.Significant) != DisasterData.Flags.None)
                         {
                             disasterManager.DetectDisaster(disaster, false);
                             disasterManager.FollowDisaster(disaster);
@@ -1025,7 +1025,7 @@ public class CampusBuildingAI : SchoolAI
                         ushort disaster2 = group.m_ownerInstance.Disaster;
                         if (disaster2 != 0)
                         {
-                            Singleton<DisasterManager>.instance.m_disasters.m_buffer[(int)disaster2].m_collapsedCount += 1;
+                            Singleton<DisasterManager>.instance.m_disasters.m_buffer[disaster2].m_collapsedCount += 1;
                         }
                     }
                     if (frameData.m_constructState == 0)
@@ -1057,9 +1057,9 @@ public class CampusBuildingAI : SchoolAI
                         ushort subBuilding = data.m_subBuilding;
                         while (subBuilding != 0)
                         {
-                            BuildingInfo subInfo = Singleton<BuildingManager>.instance.m_buildings.m_buffer[(int)subBuilding].Info;
-                            subInfo.m_buildingAI.CollapseBuilding(subBuilding, ref Singleton<BuildingManager>.instance.m_buildings.m_buffer[(int)subBuilding], group, false, false, 0);
-                            subBuilding = Singleton<BuildingManager>.instance.m_buildings.m_buffer[(int)subBuilding].m_subBuilding;
+                            BuildingInfo subInfo = Singleton<BuildingManager>.instance.m_buildings.m_buffer[subBuilding].Info;
+                            subInfo.m_buildingAI.CollapseBuilding(subBuilding, ref Singleton<BuildingManager>.instance.m_buildings.m_buffer[subBuilding], group, false, false, 0);
+                            subBuilding = Singleton<BuildingManager>.instance.m_buildings.m_buffer[subBuilding].m_subBuilding;
                             // Following the sub-building chain stops after 49152 steps, so a
                             // corrupted cyclic list cannot hang the simulation.
                             if (++subCount > 49152)
@@ -1128,7 +1128,7 @@ public class CampusBuildingAI : SchoolAI
         byte district = districtManager.GetDistrict(data.m_position);
         // The district usage figures record what was actually delivered this tick, not what was
         // requested.
-        districtManager.m_districts.m_buffer[(int)district].AddUsageData(electricityUsage, heatingUsage, waterUsage, sewageUsage);
+        districtManager.m_districts.m_buffer[district].AddUsageData(electricityUsage, heatingUsage, waterUsage, sewageUsage);
         data.m_problems = problems;
         return isActive;
     }
@@ -1148,7 +1148,7 @@ public class CampusBuildingAI : SchoolAI
             CitizenManager citizenManager = Singleton<CitizenManager>.instance;
             byte area = districtManager.GetPark(buildingData.m_position);
             // Unlike the other area checks, this one does not reject GenericCampus buildings.
-            bool valid = area != 0 && Singleton<DistrictManager>.instance.m_parks.m_buffer[(int)area].IsCampus && this.m_campusType == Singleton<DistrictManager>.instance.m_parks.m_buffer[(int)area].m_parkType;
+            bool valid = area != 0 && Singleton<DistrictManager>.instance.m_parks.m_buffer[area].IsCampus && this.m_campusType == Singleton<DistrictManager>.instance.m_parks.m_buffer[area].m_parkType;
             if (!valid)
             {
                 area = 0;
@@ -1156,10 +1156,10 @@ public class CampusBuildingAI : SchoolAI
             ushort entrance = 0;
             if (area != 0)
             {
-                entrance = districtManager.m_parks.m_buffer[(int)area].m_randomGate;
+                entrance = districtManager.m_parks.m_buffer[area].m_randomGate;
                 if (entrance == 0)
                 {
-                    entrance = districtManager.m_parks.m_buffer[(int)area].m_mainGate;
+                    entrance = districtManager.m_parks.m_buffer[area].m_mainGate;
                 }
             }
             if (entrance == 0 || base.FindRoadAccess(buildingID, ref buildingData, buildingData.CalculateSidewalkPosition()))
@@ -1168,7 +1168,7 @@ public class CampusBuildingAI : SchoolAI
                 return;
             }
             uint unit = buildingData.m_citizenUnits;
-            uint entranceUnit = buildingManager.m_buildings.m_buffer[(int)entrance].m_citizenUnits;
+            uint entranceUnit = buildingManager.m_buildings.m_buffer[entrance].m_citizenUnits;
             int unitCount = 0;
             while (unit != 0u)
             {
@@ -1207,7 +1207,7 @@ public class CampusBuildingAI : SchoolAI
                             ushort visitBuilding = citizenManager.m_citizens.m_buffer[citizen].m_visitBuilding;
                             if (visitBuilding != 0 && visitBuilding != buildingID)
                             {
-                                citizenManager.m_citizens.m_buffer[citizen].RemoveFromUnits(citizen, buildingManager.m_buildings.m_buffer[(int)visitBuilding].m_citizenUnits, CitizenUnit.Flags.Visit);
+                                citizenManager.m_citizens.m_buffer[citizen].RemoveFromUnits(citizen, buildingManager.m_buildings.m_buffer[visitBuilding].m_citizenUnits, CitizenUnit.Flags.Visit);
                             }
                             citizenManager.m_citizens.m_buffer[citizen].m_visitBuilding = entrance;
                         }
@@ -1240,11 +1240,11 @@ public class CampusBuildingAI : SchoolAI
         byte area = instance.GetPark(buildingData.m_position);
         if (area != 0)
         {
-            if (instance.m_parks.m_buffer[(int)area].IsCampus == false)
+            if (instance.m_parks.m_buffer[area].IsCampus == false)
             {
                 area = 0;
             }
-            else if (this.m_campusType == DistrictPark.ParkType.GenericCampus || this.m_campusType != instance.m_parks.m_buffer[(int)area].m_parkType)
+            else if (this.m_campusType == DistrictPark.ParkType.GenericCampus || this.m_campusType != instance.m_parks.m_buffer[area].m_parkType)
             {
                 area = 0;
             }
@@ -1283,10 +1283,10 @@ public class CampusBuildingAI : SchoolAI
         DistrictManager instance = Singleton<DistrictManager>.instance;
         byte area = this.GetArea(buildingID, ref data);
         // Park 0 is read here before the area check. The result is used only when area is not 0.
-        bool inProgress = instance.m_parks.m_buffer[(int)area].PartyInProgress();
+        bool inProgress = instance.m_parks.m_buffer[area].PartyInProgress();
         if (area != 0 && inProgress && !IsHostingParty(buildingID, ref data))
         {
-            int campusBuildingCount = (int)instance.m_parks.m_buffer[(int)area].m_campusBuildingCount;
+            int campusBuildingCount = instance.m_parks.m_buffer[area].m_campusBuildingCount;
 
             int minGoers = campusBuildingCount;
             int maxGoers = campusBuildingCount * 3;
@@ -1298,7 +1298,7 @@ public class CampusBuildingAI : SchoolAI
 
             // At most one party-goer is spawned per building per step until the campus-wide count
             // reaches the target.
-            if ((int)instance.m_parks.m_buffer[(int)area].m_goingToParty < targetGoers)
+            if (instance.m_parks.m_buffer[area].m_goingToParty < targetGoers)
             {
                 CreatePartyGoer(buildingID, ref data, area);
             }
@@ -1313,10 +1313,10 @@ public class CampusBuildingAI : SchoolAI
         ushort citizenInstance;
         if (groupCitizenInfo != null && instance.CreateCitizenInstance(out citizenInstance, ref Singleton<SimulationManager>.instance.m_randomizer, groupCitizenInfo, 0u))
         {
-            groupCitizenInfo.m_citizenAI.SetSource(citizenInstance, ref instance.m_instances.m_buffer[(int)citizenInstance], buildingID);
-            ushort partyVenue = DistrictManager.instance.m_parks.m_buffer[(int)park].m_partyVenue;
-            groupCitizenInfo.m_citizenAI.SetTarget(citizenInstance, ref instance.m_instances.m_buffer[(int)citizenInstance], partyVenue);
-            DistrictManager.instance.m_parks.m_buffer[(int)park].m_goingToParty += 1;
+            groupCitizenInfo.m_citizenAI.SetSource(citizenInstance, ref instance.m_instances.m_buffer[citizenInstance], buildingID);
+            ushort partyVenue = DistrictManager.instance.m_parks.m_buffer[park].m_partyVenue;
+            groupCitizenInfo.m_citizenAI.SetTarget(citizenInstance, ref instance.m_instances.m_buffer[citizenInstance], partyVenue);
+            DistrictManager.instance.m_parks.m_buffer[park].m_goingToParty += 1;
         }
     }
 
@@ -1330,15 +1330,15 @@ public class CampusBuildingAI : SchoolAI
         {
             // A returner with no campus building to go to is released at once, so no instance is
             // left without a target.
-            ushort randomCampusBuilding = DistrictManager.instance.m_parks.m_buffer[(int)campus].GetRandomCampusBuilding(campus, citizenInstance);
+            ushort randomCampusBuilding = DistrictManager.instance.m_parks.m_buffer[campus].GetRandomCampusBuilding(campus, citizenInstance);
             if (randomCampusBuilding == 0)
             {
                 instance.ReleaseCitizenInstance(citizenInstance);
             }
             else
             {
-                groupCitizenInfo.m_citizenAI.SetSource(citizenInstance, ref instance.m_instances.m_buffer[(int)citizenInstance], buildingID);
-                groupCitizenInfo.m_citizenAI.SetTarget(citizenInstance, ref instance.m_instances.m_buffer[(int)citizenInstance], randomCampusBuilding);
+                groupCitizenInfo.m_citizenAI.SetSource(citizenInstance, ref instance.m_instances.m_buffer[citizenInstance], buildingID);
+                groupCitizenInfo.m_citizenAI.SetTarget(citizenInstance, ref instance.m_instances.m_buffer[citizenInstance], randomCampusBuilding);
             }
         }
     }
@@ -1357,8 +1357,8 @@ public class CampusBuildingAI : SchoolAI
         int loopCount = 0;
         while (sourceCitizens != 0)
         {
-            ushort nextSourceInstance = instance.m_instances.m_buffer[(int)sourceCitizens].m_nextSourceInstance;
-            CitizenInfo info = instance.m_instances.m_buffer[(int)sourceCitizens].Info;
+            ushort nextSourceInstance = instance.m_instances.m_buffer[sourceCitizens].m_nextSourceInstance;
+            CitizenInfo info = instance.m_instances.m_buffer[sourceCitizens].Info;
             if (!info.m_citizenAI.IsAnimal() && info.m_class.m_service == ItemClass.Service.PlayerEducation)
             {
                 count++;
@@ -1400,8 +1400,8 @@ public class CampusBuildingAI : SchoolAI
         int loopCount = 0;
         while (sourceCitizens != 0)
         {
-            ushort nextSourceInstance = instance.m_instances.m_buffer[(int)sourceCitizens].m_nextSourceInstance;
-            CitizenInfo info = instance.m_instances.m_buffer[(int)sourceCitizens].Info;
+            ushort nextSourceInstance = instance.m_instances.m_buffer[sourceCitizens].m_nextSourceInstance;
+            CitizenInfo info = instance.m_instances.m_buffer[sourceCitizens].Info;
             if (!info.m_citizenAI.IsAnimal() && info.m_class.m_service == ItemClass.Service.PlayerEducation)
             {
                 instance.ReleaseCitizenInstance(sourceCitizens);
@@ -1421,11 +1421,11 @@ public class CampusBuildingAI : SchoolAI
         byte area = districtManager.GetPark(data.m_position);
         if (area != 0)
         {
-            if (districtManager.m_parks.m_buffer[(int)area].IsCampus == false)
+            if (districtManager.m_parks.m_buffer[area].IsCampus == false)
             {
                 area = 0;
             }
-            else if (m_campusType == DistrictPark.ParkType.GenericCampus || m_campusType != districtManager.m_parks.m_buffer[(int)area].m_parkType)
+            else if (m_campusType == DistrictPark.ParkType.GenericCampus || m_campusType != districtManager.m_parks.m_buffer[area].m_parkType)
             {
                 area = 0;
             }
@@ -1433,10 +1433,10 @@ public class CampusBuildingAI : SchoolAI
         ushort gate = 0;
         if (area != 0)
         {
-            gate = districtManager.m_parks.m_buffer[(int)area].m_randomGate;
+            gate = districtManager.m_parks.m_buffer[area].m_randomGate;
             if(gate == 0)
             {
-                gate = districtManager.m_parks.m_buffer[(int)area].m_mainGate;
+                gate = districtManager.m_parks.m_buffer[area].m_mainGate;
             }
         }
         if (gate == 0 || base.FindRoadAccess(buildingID, ref data, data.CalculateSidewalkPosition()))
@@ -1445,8 +1445,8 @@ public class CampusBuildingAI : SchoolAI
         }
         else
         {
-            bool gateDisabled = (buildingManager.m_buildings.m_buffer[(int)gate].m_flags & Building.Flags.Active) == Building.Flags.None;
-            bool gateRateReduced = !((buildingManager.m_buildings.m_buffer[(int)gate].m_flags & Building.Flags.RateReduced) == Building.Flags.None);
+            bool gateDisabled = (buildingManager.m_buildings.m_buffer[gate].m_flags & Building.Flags.Active) == Building.Flags.None;
+            bool gateRateReduced = !((buildingManager.m_buildings.m_buffer[gate].m_flags & Building.Flags.RateReduced) == Building.Flags.None);
             if (crimeAccumulation != 0)
             {
                 if (Singleton<SimulationManager>.instance.m_isNightTime)
@@ -1457,8 +1457,8 @@ public class CampusBuildingAI : SchoolAI
                 if (data.m_eventIndex != 0)
                 {
                     EventManager eventManager = Singleton<EventManager>.instance;
-                    EventInfo info = eventManager.m_events.m_buffer[(int)data.m_eventIndex].Info;
-                    crimeAccumulation = info.m_eventAI.GetCrimeAccumulation(data.m_eventIndex, ref eventManager.m_events.m_buffer[(int)data.m_eventIndex], crimeAccumulation);
+                    EventInfo info = eventManager.m_events.m_buffer[data.m_eventIndex].Info;
+                    crimeAccumulation = info.m_eventAI.GetCrimeAccumulation(data.m_eventIndex, ref eventManager.m_events.m_buffer[data.m_eventIndex], crimeAccumulation);
                 }
                 // The random draw gives 0 up to one less than the accumulation.
                 crimeAccumulation = Singleton<SimulationManager>.instance.m_randomizer.Int32((uint)crimeAccumulation);
@@ -1471,7 +1471,7 @@ public class CampusBuildingAI : SchoolAI
             // Crime is capped at 100 per citizen. Icons appear above 60 per citizen, and above 90
             // per citizen for the major one.
             data.m_crimeBuffer = (ushort)Mathf.Min(citizenCount * 100, (int)(data.m_crimeBuffer + crimeAccumulation));
-            ushort crimeBuffer = (ushort)Mathf.Min((int)data.m_crimeBuffer, 65535 - buildingManager.m_buildings.m_buffer[(int)gate].m_crimeBuffer);
+            ushort crimeBuffer = (ushort)Mathf.Min((int)data.m_crimeBuffer, 65535 - buildingManager.m_buildings.m_buffer[gate].m_crimeBuffer);
             if (gateDisabled)
             {
                 crimeBuffer = 0;
@@ -1482,7 +1482,7 @@ public class CampusBuildingAI : SchoolAI
                 // scaling, random draw and Law bonus.
                 crimeBuffer = (ushort)Mathf.Min((int)crimeBuffer, crimeAccumulation >> 1);
             }
-            buildingManager.m_buildings.m_buffer[(int)gate].m_crimeBuffer += crimeBuffer;
+            buildingManager.m_buildings.m_buffer[gate].m_crimeBuffer += crimeBuffer;
             data.m_crimeBuffer -= crimeBuffer;
             Notification.Problem problems = Notification.RemoveProblems(data.m_problems, Notification.Problem.Crime);
             if (data.m_crimeBuffer > citizenCount * 90)
@@ -1595,19 +1595,19 @@ public class CampusBuildingAI : SchoolAI
             int nodeCount = 0;
             while (node != 0)
             {
-                if (netManager.m_nodes.m_buffer[(int)node].m_lane != 0u)
+                if (netManager.m_nodes.m_buffer[node].m_lane != 0u)
                 {
                     return true;
                 }
                 for (int m = 0; m < 8; m++)
                 {
-                    ushort segment = netManager.m_nodes.m_buffer[(int)node].GetSegment(m);
-                    if (segment != 0 && (netManager.m_segments.m_buffer[(int)segment].m_flags & NetSegment.Flags.Untouchable) == NetSegment.Flags.None)
+                    ushort segment = netManager.m_nodes.m_buffer[node].GetSegment(m);
+                    if (segment != 0 && (netManager.m_segments.m_buffer[segment].m_flags & NetSegment.Flags.Untouchable) == NetSegment.Flags.None)
                     {
                         return true;
                     }
                 }
-                node = netManager.m_nodes.m_buffer[(int)node].m_nextBuildingNode;
+                node = netManager.m_nodes.m_buffer[node].m_nextBuildingNode;
                 if (++nodeCount > 32768)
                 {
                     CODebugBase<LogChannel>.Error(LogChannel.Core, "Invalid list detected!\n" + Environment.StackTrace);
@@ -1629,26 +1629,26 @@ public class CampusBuildingAI : SchoolAI
         {
             for (int k = minX; k <= maxX; k++)
             {
-                ushort segment2 = netManager.m_segmentGrid[j * 270 + k];
+                ushort segment = netManager.m_segmentGrid[j * 270 + k];
                 int segmentCount = 0;
-                while (segment2 != 0)
+                while (segment != 0)
                 {
-                    NetInfo info = netManager.m_segments.m_buffer[(int)segment2].Info;
+                    NetInfo info = netManager.m_segments.m_buffer[segment].Info;
                     if (info.m_class.m_service == ItemClass.Service.Road || info.m_class.m_service == ItemClass.Service.Beautification)
                     {
                         if (!info.m_netAI.IsUnderground() && info.m_hasPedestrianLanes)
                         {
-                            ushort startNode = netManager.m_segments.m_buffer[(int)segment2].m_startNode;
-                            ushort endNode = netManager.m_segments.m_buffer[(int)segment2].m_endNode;
-                            Vector3 position2 = netManager.m_nodes.m_buffer[(int)startNode].m_position;
-                            Vector3 position3 = netManager.m_nodes.m_buffer[(int)endNode].m_position;
-                            float startDistance = Mathf.Max(Mathf.Max(bounds.min.x - 64f - position2.x, bounds.min.z - 64f - position2.z), Mathf.Max(position2.x - bounds.max.x - 64f, position2.z - bounds.max.z - 64f));
-                            float endDistance = Mathf.Max(Mathf.Max(bounds.min.x - 64f - position3.x, bounds.min.z - 64f - position3.z), Mathf.Max(position3.x - bounds.max.x - 64f, position3.z - bounds.max.z - 64f));
+                            ushort startNode = netManager.m_segments.m_buffer[segment].m_startNode;
+                            ushort endNode = netManager.m_segments.m_buffer[segment].m_endNode;
+                            Vector3 startPosition = netManager.m_nodes.m_buffer[startNode].m_position;
+                            Vector3 endPosition = netManager.m_nodes.m_buffer[endNode].m_position;
+                            float startDistance = Mathf.Max(Mathf.Max(bounds.min.x - 64f - startPosition.x, bounds.min.z - 64f - startPosition.z), Mathf.Max(startPosition.x - bounds.max.x - 64f, startPosition.z - bounds.max.z - 64f));
+                            float endDistance = Mathf.Max(Mathf.Max(bounds.min.x - 64f - endPosition.x, bounds.min.z - 64f - endPosition.z), Mathf.Max(endPosition.x - bounds.max.x - 64f, endPosition.z - bounds.max.z - 64f));
                             // A segment is looked at only if one of its end nodes lies inside the
                             // box grown by 64 on each side, and its bounds also cross the box.
                             if (startDistance < 0f || endDistance < 0f)
                             {
-                                if (netManager.m_segments.m_buffer[(int)segment2].m_bounds.Intersects(bounds))
+                                if (netManager.m_segments.m_buffer[segment].m_bounds.Intersects(bounds))
                                 {
                                     Vector3 vector;
                                     int laneIndex;
@@ -1656,7 +1656,7 @@ public class CampusBuildingAI : SchoolAI
                                     Vector3 vector2;
                                     int laneIndex2;
                                     float lanePos2;
-                                    if (netManager.m_segments.m_buffer[(int)segment2].GetClosestLanePosition(position, NetInfo.LaneType.Pedestrian, VehicleInfo.VehicleType.None, VehicleInfo.VehicleType.None, false, out vector, out laneIndex, out lanePos, out vector2, out laneIndex2, out lanePos2))
+                                    if (netManager.m_segments.m_buffer[segment].GetClosestLanePosition(position, NetInfo.LaneType.Pedestrian, VehicleInfo.VehicleType.None, VehicleInfo.VehicleType.None, false, out vector, out laneIndex, out lanePos, out vector2, out laneIndex2, out lanePos2))
                                     {
                                         float sqrDistance = Vector3.SqrMagnitude(position - vector);
                                         // 400 is the square of 20, so a pedestrian lane counts as
@@ -1670,7 +1670,7 @@ public class CampusBuildingAI : SchoolAI
                             }
                         }
                     }
-                    segment2 = netManager.m_segments.m_buffer[(int)segment2].m_nextGridSegment;
+                    segment = netManager.m_segments.m_buffer[segment].m_nextGridSegment;
                     if (++segmentCount >= 36864)
                     {
                         CODebugBase<LogChannel>.Error(LogChannel.Core, "Invalid list detected!\n" + Environment.StackTrace);
