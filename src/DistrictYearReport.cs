@@ -213,11 +213,11 @@ public struct DistrictYearReportData {
 	}
 
 	public int ReadTrophyCount() {
-		int trophieCount = 0;
-		for (int iSport = 0; iSport < 5; iSport++) {
-			trophieCount += CheckIfTrophyWasWon((DistrictPark.SportIndex)iSport) ? 1 : 0;
+		int trophyCount = 0;
+		for (int iSport = 0; iSport < (int)DistrictPark.SportIndex.Count; iSport++) {
+			trophyCount += CheckIfTrophyWasWon((DistrictPark.SportIndex)iSport) ? 1 : 0;
 		}
-		return trophieCount;
+		return trophyCount;
 	}
 
 	public bool CheckIfTrophyWasWon(DistrictPark.SportIndex sport) {
@@ -230,7 +230,7 @@ public struct DistrictYearReportData {
 	/// never cleared here.
 	/// </summary>
 	public void CalculateTrophies() {
-		for (int iSport = 0; iSport < 5; iSport++) {
+		for (int iSport = 0; iSport < (int)DistrictPark.SportIndex.Count; iSport++) {
 			int won = this.matchesWon[iSport];
 			int lost = this.matchesLost[iSport];
 			int campaignFinished = won + lost;
@@ -246,7 +246,7 @@ public struct DistrictYearReportData {
 
 	public int ReadTrophyAttractivenessBonus() {
 		int report_attractivenessBonus = 0;
-		for (int i = 0; i < 5; i++) {
+		for (int i = 0; i < (int)DistrictPark.SportIndex.Count; i++) {
 			if (this.trophies[i]) {
 				report_attractivenessBonus += Singleton<DistrictManager>.instance.m_properties.m_parkProperties.m_campusProperties.m_attractivenessBonusPerTrophy;
 			}
@@ -321,7 +321,7 @@ public struct DistrictYearReportData {
 			m_campusAttractiveness = s.ReadInt32();
 			m_reputationLevel = (byte)s.ReadInt8();
 			m_grantType = (byte)s.ReadInt8();
-			m_grantWorkIndex = (int)s.ReadInt16();
+			m_grantWorkIndex = s.ReadInt16();
 
 			m_academicWorksData.Deserialize(s);
 			m_totalPrizeMoney = s.ReadULong64();
@@ -439,8 +439,8 @@ public class DistrictYearReportLedger {
 		this.m_reports[INDEX_OF_LAST_REPORT].WriteCurrentTogaPartySeed(seed);
 	}
 
-	public void WriteGrant(byte m_grantType, int academicWorkIndex) {
-		this.m_reports[INDEX_OF_LAST_REPORT].WriteGrant(m_grantType, academicWorkIndex);
+	public void WriteGrant(byte grantType, int academicWorkIndex) {
+		this.m_reports[INDEX_OF_LAST_REPORT].WriteGrant(grantType, academicWorkIndex);
 	}
 
 	public void WriteUnlockedMilestone(string unlockedMilestone) {
