@@ -692,7 +692,7 @@ public struct DistrictPark
         // cap.
         if (districtManager.m_properties != null)
         {
-            float sizeInCells = (float)m_totalAlpha * 0.022588236f;
+            float sizeInCells = this.sizeInCells;
             m_finalEntertainmentAccumulation = (ushort)Mathf.RoundToInt(districtManager.m_properties.m_parkProperties.m_parkAreaEntertainmentFactor.Evaluate(sizeInCells) * m_tempEntertainmentAccumulation);
             // The level info table holds 6 entries per park type, for None and Level1 to Level5,
             // so the index is type × 6 + level.
@@ -1879,7 +1879,7 @@ public struct DistrictPark
 
         if (instance.m_properties != null)
         {
-            float sizeInCells = (float)m_totalAlpha * 0.022588236f;
+            float sizeInCells = this.sizeInCells;
             max = Mathf.RoundToInt(instance.m_properties.m_parkProperties.m_parkAreaMaxMaintenanceLevel[(int)m_parkLevel].Evaluate(sizeInCells));
         }
         else
