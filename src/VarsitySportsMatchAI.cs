@@ -131,7 +131,7 @@ public class VarsitySportsMatchAI : SportMatchAI
             // The SubsidizedYouth policy is read from the ordinary district that holds the
             // building, not from the campus park.
             DistrictPolicies.Event eventPolicies = districtManager.m_districts.m_buffer[district].m_eventPolicies;
-            if ((ulong)(eventPolicies & DistrictPolicies.Event.SubsidizedYouth) != 0UL)
+            if ((eventPolicies & DistrictPolicies.Event.SubsidizedYouth) != 0)
             {
                 result += 10f;
             }
@@ -208,7 +208,7 @@ public class VarsitySportsMatchAI : SportMatchAI
         {
             // Campus teams always wear the campus varsity colour. Elsewhere the colour is random
             // and opaque.
-            color = (Color)DistrictManager.instance.m_parks.m_buffer[park].m_varsityColor;
+            color = DistrictManager.instance.m_parks.m_buffer[park].m_varsityColor;
         }
         else
         {
@@ -216,12 +216,12 @@ public class VarsitySportsMatchAI : SportMatchAI
             color = (Color)new Color32((byte)randomizer.Int32(255u), (byte)randomizer.Int32(255u), (byte)randomizer.Int32(255u), byte.MaxValue);
         }
         // Called after base.CreateEvent so this colour replaces whatever the base sets.
-        this.SetColor(eventID, ref data, (Color32)color);
+        this.SetColor(eventID, ref data, color);
     }
 
     protected override void BeginEvent(ushort eventID, ref EventData data)
     {
-        MessageManager.instance.TryCreateMessage("VARSITYSPORTSCHIRP_GENERIC", (string)null, MessageManager.instance.GetRandomResidentID());
+        MessageManager.instance.TryCreateMessage("VARSITYSPORTSCHIRP_GENERIC", null, MessageManager.instance.GetRandomResidentID());
         base.BeginEvent(eventID, ref data);
     }
 
@@ -244,12 +244,12 @@ public class VarsitySportsMatchAI : SportMatchAI
             if (isCampus)
             {
                 DistrictManager.instance.m_parks.m_buffer[park].m_ledger.WriteMatchWon(park, this.m_sport);
-                MessageManager.instance.TryCreateMessage("VARSITYSPORTSCHIRP_WIN", (string)null, MessageManager.instance.GetRandomResidentID());
+                MessageManager.instance.TryCreateMessage("VARSITYSPORTSCHIRP_WIN", null, MessageManager.instance.GetRandomResidentID());
             }
         } else if ((data.m_flags & EventData.Flags.Failure) != EventData.Flags.None && isCampus)
         {
             DistrictManager.instance.m_parks.m_buffer[park].m_ledger.WriteMatchLost(park, this.m_sport);
-            MessageManager.instance.TryCreateMessage("VARSITYSPORTSCHIRP_LOSE", (string)null, MessageManager.instance.GetRandomResidentID());
+            MessageManager.instance.TryCreateMessage("VARSITYSPORTSCHIRP_LOSE", null, MessageManager.instance.GetRandomResidentID());
         }
 
         // A new seed is drawn after the match, so the next match gets a different opponent name.
@@ -285,7 +285,7 @@ public class VarsitySportsMatchAI : SportMatchAI
     {
         // Money is only taken for visitors entering the event's own building while it is preparing
         // or active.
-        if ((int)buildingID == (int)data.m_building && (data.m_flags & (EventData.Flags.Preparing | EventData.Flags.Active)) != EventData.Flags.None)
+        if (buildingID == data.m_building && (data.m_flags & (EventData.Flags.Preparing | EventData.Flags.Active)) != EventData.Flags.None)
             data.m_ticketMoney += (ulong)this.GetTicketPrice(eventID, ref data);
     }
 
@@ -294,7 +294,7 @@ public class VarsitySportsMatchAI : SportMatchAI
         // Transparent colour is returned only outside the match and for citizen 0. Otherwise the
         // team colour is used.
         if ((data.m_flags & (EventData.Flags.Preparing | EventData.Flags.Active)) == EventData.Flags.None && citizen == 0U)
-            return new Color32((byte)0, (byte)0, (byte)0, (byte)0);
+            return new Color32(0, 0, 0, 0);
         return data.m_color;
     }
 
@@ -305,7 +305,7 @@ public class VarsitySportsMatchAI : SportMatchAI
 
     public override string GetDefaultName(ushort eventID, ref EventData data)
     {
-        return string.Format("{0} vs {1}", (object)this.GetTeamName(eventID, ref data), (object)this.GetOpponentName(eventID, ref data));
+        return string.Format("{0} vs {1}", this.GetTeamName(eventID, ref data), this.GetOpponentName(eventID, ref data));
     }
 
     public override string GetTeamName(ushort eventID, ref EventData data)
@@ -343,11 +343,11 @@ public class VarsitySportsMatchAI : SportMatchAI
             randomizer.seed = data.m_customSeed;
             string cityName = string.Empty;
             cityName = GenerateOpponentCityName(ref randomizer);
-            int identityIndex = (int)randomizer.Int32(7u);
+            int identityIndex = randomizer.Int32(7u);
             string identity = Locale.Get("CAMPUSPANEL_VARSITYSPORTS_TEAMSUFFIX", DistrictPark.VARSITY_IDENTITIES[identityIndex]);
             return cityName + " " + identity;
         }
-        return (string)null;
+        return null;
     }
 
     public override Color GetOpponentColor(ushort eventID, ref EventData data)
@@ -356,14 +356,14 @@ public class VarsitySportsMatchAI : SportMatchAI
         // not flicker between frames.
         Randomizer randomizer = new Randomizer(data.m_startFrame ^ data.m_building ^ eventID);
         int index = randomizer.Int32((uint)m_opponentColors.Length);
-        Color ownColor = (Color)data.m_color;
+        Color ownColor = data.m_color;
         Color candidate = m_opponentColors[index];
         // The colour half-way around the palette is also tried, and whichever differs more from
         // the home colour (sum of RGB differences) is kept.
         Color oppositeCandidate = m_opponentColors[(index + m_opponentColors.Length / 2) % m_opponentColors.Length];
         float distance = Mathf.Abs(candidate.r - ownColor.r) + Mathf.Abs(candidate.g - ownColor.g) + Mathf.Abs(candidate.b - ownColor.b);
         float oppositeDistance = Mathf.Abs(oppositeCandidate.r - ownColor.r) + Mathf.Abs(oppositeCandidate.g - ownColor.g) + Mathf.Abs(oppositeCandidate.b - ownColor.b);
-        if ((double)oppositeDistance > (double)distance)
+        if (oppositeDistance > distance)
             candidate = oppositeCandidate;
         return candidate;
     }
