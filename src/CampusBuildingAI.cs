@@ -1255,18 +1255,18 @@ public class CampusBuildingAI : SchoolAI
             {
                 // Bonuses scale with the production rate and are rounded up. For example, a bonus
                 // of 50 at rate 33 gives (1650+99)/100 = 17.
-                int value = (this.m_healthBonus * productionRate + 99) / 100;
-                Singleton<ImmaterialResourceManager>.instance.AddResource(ImmaterialResourceManager.Resource.HealthCare, value, buildingData.m_position, this.m_bonusEffectRadius);
+                int healthBonus = (this.m_healthBonus * productionRate + 99) / 100;
+                Singleton<ImmaterialResourceManager>.instance.AddResource(ImmaterialResourceManager.Resource.HealthCare, healthBonus, buildingData.m_position, this.m_bonusEffectRadius);
             }
             if ((this.m_bonusEffect & CampusBuildingAI.BonusEffects.LandValue) != CampusBuildingAI.BonusEffects.None)
             {
-                int value2 = (this.m_landValueBonus * productionRate + 99) / 100;
-                Singleton<ImmaterialResourceManager>.instance.AddResource(ImmaterialResourceManager.Resource.LandValue, value2, buildingData.m_position, this.m_bonusEffectRadius);
+                int landValueBonus = (this.m_landValueBonus * productionRate + 99) / 100;
+                Singleton<ImmaterialResourceManager>.instance.AddResource(ImmaterialResourceManager.Resource.LandValue, landValueBonus, buildingData.m_position, this.m_bonusEffectRadius);
             }
             if ((this.m_bonusEffect & CampusBuildingAI.BonusEffects.Tourism) != CampusBuildingAI.BonusEffects.None)
             {
-                int value3 = (this.m_tourismBonus * productionRate + 99) / 100;
-                Singleton<ImmaterialResourceManager>.instance.AddResource(ImmaterialResourceManager.Resource.Attractiveness, value3, buildingData.m_position, this.m_bonusEffectRadius);
+                int tourismBonus = (this.m_tourismBonus * productionRate + 99) / 100;
+                Singleton<ImmaterialResourceManager>.instance.AddResource(ImmaterialResourceManager.Resource.Attractiveness, tourismBonus, buildingData.m_position, this.m_bonusEffectRadius);
             }
         }
         else
@@ -1517,20 +1517,20 @@ public class CampusBuildingAI : SchoolAI
         bool checkRoadAccessFailed = true;
         if ((data.m_flags & Building.Flags.Collapsed) == Building.Flags.None && RequireRoadAccess())
         {
-            Vector3 pos2;
+            Vector3 sidewalkPosition;
             if (this.m_info.m_zoningMode == BuildingInfo.ZoningMode.CornerLeft)
             {
-                pos2 = data.CalculateSidewalkPosition(data.Width * 4f, 4f);
+                sidewalkPosition = data.CalculateSidewalkPosition(data.Width * 4f, 4f);
             }
             else if (this.m_info.m_zoningMode == BuildingInfo.ZoningMode.CornerRight)
             {
-                pos2 = data.CalculateSidewalkPosition(-data.Width * 4f, 4f);
+                sidewalkPosition = data.CalculateSidewalkPosition(-data.Width * 4f, 4f);
             }
             else
             {
-                pos2 = data.CalculateSidewalkPosition(0f, 4f);
+                sidewalkPosition = data.CalculateSidewalkPosition(0f, 4f);
             }
-            if (FindRoadAccess(buildingID, ref data, pos2))
+            if (FindRoadAccess(buildingID, ref data, sidewalkPosition))
             {
                 checkRoadAccessFailed = false;
             }
@@ -1708,11 +1708,11 @@ public class CampusBuildingAI : SchoolAI
                 }
                 if (IsHostingParty(buildingID, ref data))
                 {
-                    float maxDistance3 = 50f + Mathf.Min((data.Width + data.Length) * 8f, 100f);
-                    AudioInfo selected3 = Singleton<DistrictManager>.instance.m_properties.m_togaPartyClip;
-                    if (selected3 != null)
+                    float maxDistance = 50f + Mathf.Min((data.Width + data.Length) * 8f, 100f);
+                    AudioInfo selected = Singleton<DistrictManager>.instance.m_properties.m_togaPartyClip;
+                    if (selected != null)
                     {
-                        PlayAudio(listenerInfo, buildingID, ref data, 1f, selected3, maxDistance3);
+                        PlayAudio(listenerInfo, buildingID, ref data, 1f, selected, maxDistance);
                     }
                 }
             }
