@@ -50,8 +50,8 @@ public class ServicePersonAI : HumanAI
         // null instead of a localized title.
         if (m_info.m_prefabDataIndex != -1)
         {
-            string text = PrefabCollection<CitizenInfo>.PrefabName((uint)m_info.m_prefabDataIndex);
-            return Locale.Get("SERVICEPERSON_TITLE", text);
+            string prefabName = PrefabCollection<CitizenInfo>.PrefabName((uint)m_info.m_prefabDataIndex);
+            return Locale.Get("SERVICEPERSON_TITLE", prefabName);
         }
         return null;
     }
