@@ -32,19 +32,19 @@ public class VarsitySportsMatchAI : SportMatchAI
         } 
         else if ((data.m_flags & (EventData.Flags.Active)) != EventData.Flags.None)
         {
-            // The match runs m_eventDuration hours, so ProgressSpan is 0 at kickoff and 1 at the
+            // The match runs m_eventDuration hours, so matchProgress is 0 at kickoff and 1 at the
             // end. With a 2 hour match, cheerleading lasts about the first 17%, roughly 20 minutes
             // of game time.
-            uint Duration = (uint)Mathf.RoundToInt(m_eventDuration * SimulationManager.DAYTIME_HOUR_TO_FRAME);
-            uint Progress = SimulationManager.instance.m_referenceFrameIndex - data.m_startFrame;
-            float ProgressSpan = (float)Progress / (float)Duration;
-            Vector3 Where = BuildingManager.instance.m_buildings.m_buffer[data.m_building].m_position;
-            byte park = DistrictManager.instance.GetPark(Where);
+            uint durationFrames = (uint)Mathf.RoundToInt(m_eventDuration * SimulationManager.DAYTIME_HOUR_TO_FRAME);
+            uint elapsedFrames = SimulationManager.instance.m_referenceFrameIndex - data.m_startFrame;
+            float matchProgress = (float)elapsedFrames / (float)durationFrames;
+            Vector3 position = BuildingManager.instance.m_buildings.m_buffer[data.m_building].m_position;
+            byte park = DistrictManager.instance.GetPark(position);
             // Only a specialised campus with a cheerleading budget above zero gets the
             // cheerleading state; generic campuses and non-campus venues go straight to play.
             if (park != 0 && DistrictManager.instance.m_parks.m_buffer[park].IsCampus && DistrictManager.instance.m_parks.m_buffer[park].m_parkType != DistrictPark.ParkType.GenericCampus)
             {
-                if (DistrictManager.instance.m_parks.m_buffer[park].m_cheerleadingBudget > 0 && ProgressSpan <= (0.17f))
+                if (DistrictManager.instance.m_parks.m_buffer[park].m_cheerleadingBudget > 0 && matchProgress <= (0.17f))
                 {
                     ///State 1 is cheerleading state
                     state = 1;
@@ -78,16 +78,16 @@ public class VarsitySportsMatchAI : SportMatchAI
         bool cheerleadingArea = false;
         if ((data.m_flags & (EventData.Flags.Active)) != EventData.Flags.None)
         {
-            uint Duration = (uint)Mathf.RoundToInt(m_eventDuration * SimulationManager.DAYTIME_HOUR_TO_FRAME);
-            uint Progress = SimulationManager.instance.m_referenceFrameIndex - data.m_startFrame;
-            float ProgressSpan = (float)Progress / (float)Duration;
+            uint durationFrames = (uint)Mathf.RoundToInt(m_eventDuration * SimulationManager.DAYTIME_HOUR_TO_FRAME);
+            uint elapsedFrames = SimulationManager.instance.m_referenceFrameIndex - data.m_startFrame;
+            float matchProgress = (float)elapsedFrames / (float)durationFrames;
             // The audio window (0.2) is a little longer than the animation window (0.17), so
             // cheering briefly outlasts the cheerleading animation.
-            if (ProgressSpan <= (0.2f))
+            if (matchProgress <= (0.2f))
             {
 
-                Vector3 Where = BuildingManager.instance.m_buildings.m_buffer[data.m_building].m_position;
-                byte park = DistrictManager.instance.GetPark(Where);
+                Vector3 position = BuildingManager.instance.m_buildings.m_buffer[data.m_building].m_position;
+                byte park = DistrictManager.instance.GetPark(position);
                 if (park != 0 && DistrictManager.instance.m_parks.m_buffer[park].IsCampus 
                 && DistrictManager.instance.m_parks.m_buffer[park].m_parkType != DistrictPark.ParkType.GenericCampus && DistrictManager.instance.m_parks.m_buffer[park].m_cheerleadingBudget > 0)
                 {
