@@ -241,7 +241,7 @@ public partial class BuildingManager : SimulationManagerBase<BuildingManager, Bu
 		for (int i = 0; i < buildings.m_size; i++)
 		{
 			ushort building = buildings.m_buffer[i];
-			BuildingInfo info = this.m_buildings.m_buffer[(int)building].Info;
+			BuildingInfo info = this.m_buildings.m_buffer[building].Info;
 			// With a named sub-service, or when specificSubService asks for an exact match even on
 			// None, buildings of any other sub-service are skipped.
 			if ((subService != ItemClass.SubService.None || specificSubService) && info.m_class.m_subService != subService)
@@ -262,93 +262,93 @@ public partial class BuildingManager : SimulationManagerBase<BuildingManager, Bu
 			}
 			// The colour comes from the building's AI for the current view and is set on the
 			// shared material before each draw, so every building can have its own colour.
-			this.m_highlightMaterial.color = info.m_buildingAI.GetColor(building, ref this.m_buildings.m_buffer[(int)building], infoMode);
-			int width = this.m_buildings.m_buffer[(int)building].Width;
-			int length = this.m_buildings.m_buffer[(int)building].Length;
-			Vector3 importMesh;
-			Quaternion rot;
-			this.m_buildings.m_buffer[(int)building].CalculateMeshPosition(out importMesh, out rot);
-			Vector3 vertexBufferMaxY = info.m_generatedInfo.m_max;
-			Vector3 vertexBufferMinY = info.m_generatedInfo.m_min;
+			this.m_highlightMaterial.color = info.m_buildingAI.GetColor(building, ref this.m_buildings.m_buffer[building], infoMode);
+			int width = this.m_buildings.m_buffer[building].Width;
+			int length = this.m_buildings.m_buffer[building].Length;
+			Vector3 position;
+			Quaternion rotation;
+			this.m_buildings.m_buffer[building].CalculateMeshPosition(out position, out rotation);
+			Vector3 max = info.m_generatedInfo.m_max;
+			Vector3 min = info.m_generatedInfo.m_min;
 			// Half extents of the lot: each cell is 8 units, so half a cell is 4. The generated
 			// mesh bounds are clamped to this box and forced to y = 0, keeping only the horizontal
 			// footprint.
-			float m_sizeX = (float)width * 4f;
-			float m_sizeZ = (float)length * 4f;
-			vertexBufferMinY = Vector3.Max(vertexBufferMinY, new Vector3(-m_sizeX, 0f, -m_sizeZ));
-			vertexBufferMaxY = Vector3.Min(vertexBufferMaxY, new Vector3(m_sizeX, 0f, m_sizeZ));
-			ushort subBuilding = this.m_buildings.m_buffer[(int)building].m_subBuilding;
+			float halfWidth = width * 4f;
+			float halfLength = length * 4f;
+			min = Vector3.Max(min, new Vector3(-halfWidth, 0f, -halfLength));
+			max = Vector3.Min(max, new Vector3(halfWidth, 0f, halfLength));
+			ushort subBuilding = this.m_buildings.m_buffer[building].m_subBuilding;
 			if (subBuilding != 0)
 			{
-				Quaternion rotation = Quaternion.Inverse(rot);
+				Quaternion inverseRotation = Quaternion.Inverse(rotation);
 				int itemCount = 0;
 				while (subBuilding != 0)
 				{
-					BuildingInfo info2 = this.m_buildings.m_buffer[(int)subBuilding].Info;
-					int width2 = this.m_buildings.m_buffer[(int)subBuilding].Width;
-					int length2 = this.m_buildings.m_buffer[(int)subBuilding].Length;
-					Vector3 importMesh2;
-					Quaternion rot2;
-					this.m_buildings.m_buffer[(int)subBuilding].CalculateMeshPosition(out importMesh2, out rot2);
-					Vector3 vertexBufferMaxY2 = info2.m_generatedInfo.m_max;
-					Vector3 vertexBufferMinY2 = info2.m_generatedInfo.m_min;
-					float m_sizeX2 = (float)width2 * 4f;
-					float m_sizeZ2 = (float)length2 * 4f;
-					vertexBufferMinY2 = Vector3.Max(vertexBufferMinY2, new Vector3(-m_sizeX2, 0f, -m_sizeZ2));
-					vertexBufferMaxY2 = Vector3.Min(vertexBufferMaxY2, new Vector3(m_sizeX2, 0f, m_sizeZ2));
+					BuildingInfo subInfo = this.m_buildings.m_buffer[subBuilding].Info;
+					int subWidth = this.m_buildings.m_buffer[subBuilding].Width;
+					int subLength = this.m_buildings.m_buffer[subBuilding].Length;
+					Vector3 subPosition;
+					Quaternion subRotation;
+					this.m_buildings.m_buffer[subBuilding].CalculateMeshPosition(out subPosition, out subRotation);
+					Vector3 subMax = subInfo.m_generatedInfo.m_max;
+					Vector3 subMin = subInfo.m_generatedInfo.m_min;
+					float subHalfWidth = subWidth * 4f;
+					float subHalfLength = subLength * 4f;
+					subMin = Vector3.Max(subMin, new Vector3(-subHalfWidth, 0f, -subHalfLength));
+					subMax = Vector3.Min(subMax, new Vector3(subHalfWidth, 0f, subHalfLength));
 					// Each corner of the sub-building's clamped footprint is moved into world
 					// space, then into the parent's local frame by subtracting the parent position
 					// and applying the inverse parent rotation, so it can be merged into the
 					// parent's local bounds.
-					Vector3 vector = rotation * (importMesh2 + rot2 * new Vector3(vertexBufferMinY2.x, 0f, vertexBufferMinY2.z) - importMesh);
-					Vector3 vector2 = rotation * (importMesh2 + rot2 * new Vector3(vertexBufferMinY2.x, 0f, vertexBufferMaxY2.z) - importMesh);
-					Vector3 vector3 = rotation * (importMesh2 + rot2 * new Vector3(vertexBufferMaxY2.x, 0f, vertexBufferMinY2.z) - importMesh);
-					Vector3 vector4 = rotation * (importMesh2 + rot2 * new Vector3(vertexBufferMaxY2.x, 0f, vertexBufferMaxY2.z) - importMesh);
-					vertexBufferMinY = Vector3.Min(vertexBufferMinY, vector);
-					vertexBufferMinY = Vector3.Min(vertexBufferMinY, vector2);
-					vertexBufferMinY = Vector3.Min(vertexBufferMinY, vector3);
-					vertexBufferMinY = Vector3.Min(vertexBufferMinY, vector4);
-					vertexBufferMaxY = Vector3.Max(vertexBufferMaxY, vector);
-					vertexBufferMaxY = Vector3.Max(vertexBufferMaxY, vector2);
-					vertexBufferMaxY = Vector3.Max(vertexBufferMaxY, vector3);
-					vertexBufferMaxY = Vector3.Max(vertexBufferMaxY, vector4);
-					subBuilding = this.m_buildings.m_buffer[(int)subBuilding].m_subBuilding;
+					Vector3 corner1 = inverseRotation * (subPosition + subRotation * new Vector3(subMin.x, 0f, subMin.z) - position);
+					Vector3 corner2 = inverseRotation * (subPosition + subRotation * new Vector3(subMin.x, 0f, subMax.z) - position);
+					Vector3 corner3 = inverseRotation * (subPosition + subRotation * new Vector3(subMax.x, 0f, subMin.z) - position);
+					Vector3 corner4 = inverseRotation * (subPosition + subRotation * new Vector3(subMax.x, 0f, subMax.z) - position);
+					min = Vector3.Min(min, corner1);
+					min = Vector3.Min(min, corner2);
+					min = Vector3.Min(min, corner3);
+					min = Vector3.Min(min, corner4);
+					max = Vector3.Max(max, corner1);
+					max = Vector3.Max(max, corner2);
+					max = Vector3.Max(max, corner3);
+					max = Vector3.Max(max, corner4);
+					subBuilding = this.m_buildings.m_buffer[subBuilding].m_subBuilding;
 					// Caps the sub-building walk so a cyclic or corrupted chain logs an error and
 					// stops instead of looping forever.
-					if (++itemCount > 49152)
+					if (++itemCount > MAX_BUILDING_COUNT)
 					{
 						CODebugBase<LogChannel>.Error(LogChannel.Core, "Invalid list detected!\n" + Environment.StackTrace);
 						break;
 					}
 				}
 			}
-			Vector4 m_PointLightColor = (Vector4)(vertexBufferMaxY - vertexBufferMinY);
+			Vector4 size = max - min;
 			// Circular buildings get a square box using the larger horizontal side, so the round
 			// mesh stays round.
 			if (info.m_circular)
 			{
-				m_PointLightColor.x = Mathf.Max(m_PointLightColor.x, m_PointLightColor.z);
-				m_PointLightColor.z = m_PointLightColor.x;
+				size.x = Mathf.Max(size.x, size.z);
+				size.z = size.x;
 			}
 			// The box centre, rotated into world space, shifts the draw position. Height is
 			// dropped so the outline stays at the building's base.
-			Vector3 lhs = (vertexBufferMaxY + vertexBufferMinY) * 0.5f;
-			lhs = rot * lhs;
-			lhs.y = 0f;
-			importMesh += lhs;
+			Vector3 center = (max + min) * 0.5f;
+			center = rotation * center;
+			center.y = 0f;
+			position += center;
 			// If the combined footprint covers less than width*length*6 square units, the mesh
 			// bounds are taken as unreliable and the outline falls back to the lot itself: 8 units
 			// per cell, centred on the building position. Example: a 2x3 lot needs at least 36,
 			// else it draws 16 by 24.
-			if (m_PointLightColor.x * m_PointLightColor.z < (float)(width * length) * 6f)
+			if (size.x * size.z < width * length * 6f)
 			{
-				importMesh = this.m_buildings.m_buffer[(int)building].m_position;
-				m_PointLightColor = new Vector4((float)width * 8f, info.m_size.y, (float)length * 8f);
+				position = this.m_buildings.m_buffer[building].m_position;
+				size = new Vector4(width * 8f, info.m_size.y, length * 8f);
 			}
 			// The w component tells the shader whether the outline is circular, 1, or rectangular,
 			// 0.
-			m_PointLightColor.w = (float)((!info.m_circular) ? 0 : 1);
-			this.m_highlightMaterial.SetVector(this.ID_BuildingSize, m_PointLightColor);
+			size.w = (float)((!info.m_circular) ? 0 : 1);
+			this.m_highlightMaterial.SetVector(this.ID_BuildingSize, size);
 			// Draws only when the pass is set up; each drawn outline adds one to the overlay call
 			// count.
 			if (this.m_highlightMaterial.SetPass(0))
@@ -356,11 +356,11 @@ public partial class BuildingManager : SimulationManagerBase<BuildingManager, Bu
 				Singleton<BuildingManager>.instance.m_drawCallData.m_overlayCalls++;
 				if (info.m_circular)
 				{
-					Graphics.DrawMeshNow(this.m_highlightMesh2, importMesh, rot);
+					Graphics.DrawMeshNow(this.m_highlightMesh2, position, rotation);
 				}
 				else
 				{
-					Graphics.DrawMeshNow(this.m_highlightMesh, importMesh, rot);
+					Graphics.DrawMeshNow(this.m_highlightMesh, position, rotation);
 				}
 			}
 		}
@@ -375,8 +375,8 @@ public partial class BuildingManager : SimulationManagerBase<BuildingManager, Bu
 	private IEnumerator CheckReferencesImpl()
 	{
 		Singleton<LoadingManager>.instance.m_loadingProfilerMain.BeginLoading("BuildingManager.CheckReferences");
-		int num = PrefabCollection<BuildingInfo>.LoadedCount();
-		for (int i = 0; i < num; i++)
+		int loadedCount = PrefabCollection<BuildingInfo>.LoadedCount();
+		for (int i = 0; i < loadedCount; i++)
 		{
 			BuildingInfo loaded = PrefabCollection<BuildingInfo>.GetLoaded((uint)i);
 			// Prefab slots may be empty. The object cast makes this a plain reference test rather
@@ -390,8 +390,7 @@ public partial class BuildingManager : SimulationManagerBase<BuildingManager, Bu
 				catch (PrefabException ex)
 				{
 					CODebugBase<LogChannel>.Error(LogChannel.Core, ex.m_prefabInfo.gameObject.name + ": " + ex.Message + "\n" + ex.StackTrace, ex.m_prefabInfo.gameObject);
-					LoadingManager instance = Singleton<LoadingManager>.instance;
-					instance.m_brokenAssets += "\n" + ex.m_prefabInfo.gameObject.name + ": " + ex.Message;
+					Singleton<LoadingManager>.instance.m_brokenAssets += "\n" + ex.m_prefabInfo.gameObject.name + ": " + ex.Message;
 				}
 			}
 		}
