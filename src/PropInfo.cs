@@ -251,8 +251,7 @@ public class PropInfo : PrefabInfo
 		m_hasRenderer = (GetComponent<Renderer>() != null);
 		if (m_mesh == null && m_hasRenderer)
 		{
-			MeshFilter component = GetComponent<MeshFilter>();
-			m_mesh = component.sharedMesh;
+			m_mesh = GetComponent<MeshFilter>().sharedMesh;
 			m_material = GetComponent<Renderer>().sharedMaterial;
 
 			if (m_mesh == null)
@@ -328,13 +327,12 @@ public class PropInfo : PrefabInfo
 
 		if (m_lodObject != null)
 		{
-			MeshFilter component2 = m_lodObject.GetComponent<MeshFilter>();
-			m_lodMesh = component2.sharedMesh;
+			m_lodMesh = m_lodObject.GetComponent<MeshFilter>().sharedMesh;
 			m_lodMaterial = m_lodObject.GetComponent<Renderer>().sharedMaterial;
 
 			// Warns when the shaders differ without m_lodHasDifferentShader set, and also when
 			// they match while it is set.
-			if (((m_lodMaterial.shader != m_material.shader) ^ m_lodHasDifferentShader) == true)
+			if ((m_lodMaterial.shader != m_material.shader) ^ m_lodHasDifferentShader)
 			{
 				CODebugBase<LogChannel>.Warn(LogChannel.Core, "LOD shader mismatch: " + base.gameObject.name, base.gameObject);
 			}
@@ -356,10 +354,10 @@ public class PropInfo : PrefabInfo
 				if (m_effects[i].m_effect != null)
 				{
 					m_effects[i].m_effect.InitializeEffect();
-					int num = m_effects[i].m_effect.GroupLayer();
-					if (num != -1)
+					int groupLayer = m_effects[i].m_effect.GroupLayer();
+					if (groupLayer != -1)
 					{
-						m_effectLayer = num;
+						m_effectLayer = groupLayer;
 					}
 				}
 			}
@@ -437,7 +435,7 @@ public class PropInfo : PrefabInfo
 
 	public override void RefreshLevelOfDetail()
 	{
-		float num = RenderManager.LevelOfDetailFactor * 100f;
+		float lodFactor = RenderManager.LevelOfDetailFactor * 100f;
 
 		if (m_generatedInfo.m_triangleArea == 0f)
 		{
@@ -447,7 +445,7 @@ public class PropInfo : PrefabInfo
 		{
 			// Distance grows with the square root of the surface area and is capped at 1000.
 			// Example: an area of 4 with a factor of 1 gives 2 * 100 + 100 = 300.
-			m_maxRenderDistance = Mathf.Sqrt(m_generatedInfo.m_triangleArea) * num + 100f;
+			m_maxRenderDistance = Mathf.Sqrt(m_generatedInfo.m_triangleArea) * lodFactor + 100f;
 			m_maxRenderDistance = Mathf.Min(1000f, m_maxRenderDistance);
 		}
 
@@ -527,36 +525,36 @@ public class PropInfo : PrefabInfo
 	{
 		if (m_variations != null && m_variations.Length > 0)
 		{
-			int num = r.Int32(100u);
+			int roll = r.Int32(100u);
 			DistrictPolicies.Event eventPolicies = Singleton<DistrictManager>.instance.m_parks.m_buffer[park].m_eventPolicies;
 			DistrictPark.ParkType parkType = Singleton<DistrictManager>.instance.m_parks.m_buffer[park].m_parkType;
 			// Only non-generic campus parks use the park's event policies; everywhere else the
 			// district's are used.
-			bool flag = park != 0 && Singleton<DistrictManager>.instance.m_parks.m_buffer[park].IsCampus && parkType != DistrictPark.ParkType.GenericCampus;
+			bool useParkPolicies = park != 0 && Singleton<DistrictManager>.instance.m_parks.m_buffer[park].IsCampus && parkType != DistrictPark.ParkType.GenericCampus;
 			for (int i = 0; i < m_variations.Length; i++)
 			{
-				int num2 = m_variations[i].m_probability;
+				int probability = m_variations[i].m_probability;
 				if (m_variations[i].m_requirePolicy && m_variations[i].m_eventPolicy != DistrictPolicies.Event.None)
 				{
-					if (flag && eventPolicies != DistrictPolicies.Event.None)
+					if (useParkPolicies && eventPolicies != DistrictPolicies.Event.None)
 					{
 						// In a campus park with SponsorAd active, team ad variants are turned off.
 						if ((m_variations[i].m_eventPolicy & (DistrictPolicies.Event.Team01Ad | DistrictPolicies.Event.Team02Ad | DistrictPolicies.Event.Team03Ad | DistrictPolicies.Event.Team04Ad | DistrictPolicies.Event.Team05Ad | DistrictPolicies.Event.Team06Ad | DistrictPolicies.Event.Team07Ad)) != DistrictPolicies.Event.None && (eventPolicies & DistrictPolicies.Event.SponsorAd) != DistrictPolicies.Event.None)
 						{
-							num2 = 0;
+							probability = 0;
 						}
 						if ((eventPolicies & m_variations[i].m_eventPolicy) == DistrictPolicies.Event.None)
 						{
-							num2 = 0;
+							probability = 0;
 						}
 					}
 					else if ((district.m_eventPolicies & m_variations[i].m_eventPolicy) == DistrictPolicies.Event.None)
 					{
-						num2 = 0;
+						probability = 0;
 					}
 				}
-				num -= num2;
-				if (num < 0)
+				roll -= probability;
+				if (roll < 0)
 				{
 					PropInfo propInfo = m_variations[i].m_finalProp;
 					if (propInfo != null)
@@ -595,11 +593,11 @@ public class PropInfo : PrefabInfo
 	{
 		if (m_variations != null && m_variations.Length > 0)
 		{
-			int num = r.Int32(100u);
+			int roll = r.Int32(100u);
 			for (int i = 0; i < m_variations.Length; i++)
 			{
-				num -= m_variations[i].m_probability;
-				if (num < 0)
+				roll -= m_variations[i].m_probability;
+				if (roll < 0)
 				{
 					PropInfo propInfo = m_variations[i].m_finalProp;
 					if (propInfo != null)
@@ -631,21 +629,21 @@ public class PropInfo : PrefabInfo
 
 	public Color GetColor(ref Randomizer r, byte park, DistrictPolicies.Event policy)
 	{
-		DistrictManager instance = Singleton<DistrictManager>.instance;
+		DistrictManager districtManager = Singleton<DistrictManager>.instance;
 		// A campus with sports uses its own varsity colour. Otherwise, when the city-wide policy
 		// (district 0) has this ad, the first campus that runs it with VarsitySportsAds sets the
 		// colour.
-		if (park != 0 && instance.m_parks.m_buffer[park].IsCampus && instance.m_parks.m_buffer[park].m_sports != 0)
+		if (park != 0 && districtManager.m_parks.m_buffer[park].IsCampus && districtManager.m_parks.m_buffer[park].m_sports != 0)
 		{
-			return instance.m_parks.m_buffer[park].m_varsityColor;
+			return districtManager.m_parks.m_buffer[park].m_varsityColor;
 		}
-		if ((instance.m_districts.m_buffer[0].m_eventPolicies & policy) != DistrictPolicies.Event.None)
+		if ((districtManager.m_districts.m_buffer[0].m_eventPolicies & policy) != DistrictPolicies.Event.None)
 		{
-			for (int i = 0; i < instance.m_parks.m_buffer.Length; i++)
+			for (int i = 0; i < districtManager.m_parks.m_buffer.Length; i++)
 			{
-				if (instance.m_parks.m_buffer[i].IsCampus && (instance.m_parks.m_buffer[i].m_eventPolicies & policy) != DistrictPolicies.Event.None && (instance.m_parks.m_buffer[i].m_parkPolicies & DistrictPolicies.Park.VarsitySportsAds) != 0)
+				if (districtManager.m_parks.m_buffer[i].IsCampus && (districtManager.m_parks.m_buffer[i].m_eventPolicies & policy) != DistrictPolicies.Event.None && (districtManager.m_parks.m_buffer[i].m_parkPolicies & DistrictPolicies.Park.VarsitySportsAds) != 0)
 				{
-					return instance.m_parks.m_buffer[i].m_varsityColor;
+					return districtManager.m_parks.m_buffer[i].m_varsityColor;
 				}
 			}
 		}
@@ -654,54 +652,53 @@ public class PropInfo : PrefabInfo
 
 	public void CalculateGeneratedInfo()
 	{
-		MeshFilter[] componentsInChildren = GetComponentsInChildren<MeshFilter>(true);
-		CalculateGeneratedInfo(componentsInChildren);
+		CalculateGeneratedInfo(GetComponentsInChildren<MeshFilter>(true));
 	}
 
 	public void CalculateGeneratedInfo(MeshFilter[] filters)
 	{
-		float num = 0f;
-		float num2 = 0f;
-		float num3 = 0f;
-		float num4 = 0f;
-		float num5 = 0f;
+		float minX = 0f;
+		float maxX = 0f;
+		float maxY = 0f;
+		float minZ = 0f;
+		float maxZ = 0f;
 		for (int i = 0; i < filters.Length; i++)
 		{
 			Vector3[] vertices = filters[i].sharedMesh.vertices;
 			for (int j = 0; j < vertices.Length; j++)
 			{
-				num = Mathf.Min(num, vertices[j].x);
-				num2 = Mathf.Max(num2, vertices[j].x);
-				num3 = Mathf.Max(num3, vertices[j].y);
-				num4 = Mathf.Min(num4, vertices[j].z);
-				num5 = Mathf.Max(num5, vertices[j].z);
+				minX = Mathf.Min(minX, vertices[j].x);
+				maxX = Mathf.Max(maxX, vertices[j].x);
+				maxY = Mathf.Max(maxY, vertices[j].y);
+				minZ = Mathf.Min(minZ, vertices[j].z);
+				maxZ = Mathf.Max(maxZ, vertices[j].z);
 			}
 		}
 		// The centre is set at half the height on the pivot axis. Only the top is tracked, so y
 		// below zero plays no part.
-		m_generatedInfo.m_center = new Vector3(0f, num3 * 0.5f, 0f);
+		m_generatedInfo.m_center = new Vector3(0f, maxY * 0.5f, 0f);
 		// The size is kept symmetric about the pivot: width is twice the larger of |min x| and max
 		// x. Example: x running from -1 to 3 gives a width of 6, not 4. Because the bounds start
 		// at 0, the origin is always inside them.
-		m_generatedInfo.m_size = new Vector3(Mathf.Max(-num, num2) * 2f, num3, Mathf.Max(-num4, num5) * 2f);
+		m_generatedInfo.m_size = new Vector3(Mathf.Max(-minX, maxX) * 2f, maxY, Mathf.Max(-minZ, maxZ) * 2f);
 		m_generatedInfo.m_triangleArea = 0f;
 		m_generatedInfo.m_uvmapArea = 0f;
-		Vector4[] array = new Vector4[4];
+		Vector4[] pivots = new Vector4[4];
 		for (int k = 0; k < filters.Length; k++)
 		{
-			Vector3[] vertices2 = filters[k].sharedMesh.vertices;
+			Vector3[] vertices = filters[k].sharedMesh.vertices;
 			Vector2[] uv = filters[k].sharedMesh.uv;
 			Color32[] colors = filters[k].sharedMesh.colors32;
 			int[] triangles = filters[k].sharedMesh.triangles;
 			for (int l = 0; l < triangles.Length; l += 3)
 			{
-				int num6 = triangles[l];
-				int num7 = triangles[l + 1];
-				int num8 = triangles[l + 2];
-				m_generatedInfo.m_triangleArea += Triangle3.Area(vertices2[num6], vertices2[num7], vertices2[num8]);
+				int index0 = triangles[l];
+				int index1 = triangles[l + 1];
+				int index2 = triangles[l + 2];
+				m_generatedInfo.m_triangleArea += Triangle3.Area(vertices[index0], vertices[index1], vertices[index2]);
 				// This indexes uv by the same triangle indices, so every mesh needs a uv entry for
 				// each vertex.
-				m_generatedInfo.m_uvmapArea += Triangle2.Area(uv[num6], uv[num7], uv[num8]);
+				m_generatedInfo.m_uvmapArea += Triangle2.Area(uv[index0], uv[index1], uv[index2]);
 			}
 			for (int m = 0; m < colors.Length; m++)
 			{
@@ -709,14 +706,14 @@ public class PropInfo : PrefabInfo
 				// vertex is left out.
 				if (colors[m].b == 0)
 				{
-					Vector4 vector = vertices2[m];
+					Vector4 vertex = vertices[m];
 					// w is set to 1 so that summing these vectors also counts the vertices in each
 					// bucket; dividing by w further down turns each sum into a mean position.
-					vector.w = 1f;
+					vertex.w = 1f;
 					// The green channel is rounded into one of four buckets, capped at 3. Example:
 					// g = 100 gives (100 + 32) >> 6 = 2, and g = 255 gives 4, which the cap brings
 					// down to 3.
-					array[Mathf.Min(3, colors[m].g + 32 >> 6)] += vector;
+					pivots[Mathf.Min(3, colors[m].g + 32 >> 6)] += vertex;
 				}
 			}
 		}
@@ -724,15 +721,15 @@ public class PropInfo : PrefabInfo
 		{
 			// A bucket that got no vertices keeps w = 0, so it is left as a zero vector rather
 			// than divided by zero.
-			if (array[n].w != 0f)
+			if (pivots[n].w != 0f)
 			{
-				array[n] /= array[n].w;
+				pivots[n] /= pivots[n].w;
 			}
 		}
-		MeshRenderer[] componentsInChildren = GetComponentsInChildren<MeshRenderer>(true);
-		for (int num9 = 0; num9 < componentsInChildren.Length; num9++)
+		MeshRenderer[] renderers = GetComponentsInChildren<MeshRenderer>(true);
+		for (int i = 0; i < renderers.Length; i++)
 		{
-			Material[] sharedMaterials = componentsInChildren[num9].sharedMaterials;
+			Material[] sharedMaterials = renderers[i].sharedMaterials;
 			foreach (Material material in sharedMaterials)
 			{
 				if (!material.shader.name.StartsWith("Custom/Props/Prop"))
@@ -740,23 +737,23 @@ public class PropInfo : PrefabInfo
 					continue;
 				}
 				string[] shaderKeywords = material.shaderKeywords;
-				bool flag = false;
-				foreach (string text in shaderKeywords)
+				bool overridePivots = false;
+				foreach (string keyword in shaderKeywords)
 				{
-					if (text == "OVERRIDE_PIVOTS_ON")
+					if (keyword == "OVERRIDE_PIVOTS_ON")
 					{
-						flag = true;
+						overridePivots = true;
 					}
 				}
 				// Materials with the OVERRIDE_PIVOTS_ON keyword keep their own _RollLocation
 				// values; only the other prop materials get the computed averages.
-				if (flag)
+				if (overridePivots)
 				{
 					continue;
 				}
-				for (int num10 = 0; num10 < 4; num10++)
+				for (int j = 0; j < 4; j++)
 				{
-					material.SetVector("_RollLocation" + num10, array[num10]);
+					material.SetVector("_RollLocation" + j, pivots[j]);
 				}
 			}
 		}
