@@ -784,28 +784,28 @@ public class PropInfo : PrefabInfo
 		}
 		Vector3[] vertices = m_mesh.vertices;
 		int[] triangles = m_mesh.triangles;
-		int num = vertices.Length;
-		int num2 = triangles.Length;
+		int vertexCount = vertices.Length;
+		int triangleCount = triangles.Length;
 		// Sixteen copies of the mesh go into one combined mesh, and the total has to stay within
-		// the 16-bit index range. Example: a mesh with 4063 vertices passes (65008 fails only from
-		// 4063.x upward, so 4062 is the largest that passes: 64992).
-		if (num * 16 > 65000)
+		// the 16-bit index range. Example: a mesh with 4062 vertices passes (16 * 4062 = 64992), one
+		// with 4063 fails (65008).
+		if (vertexCount * 16 > 65000)
 		{
 			throw new PrefabException(this, "LOD has too many vertices");
 		}
-		RenderGroup.MeshData data = new RenderGroup.MeshData(RenderGroup.VertexArrays.Vertices | RenderGroup.VertexArrays.Uvs | RenderGroup.VertexArrays.Colors, num, num2);
-		RenderGroup.MeshData data2 = new RenderGroup.MeshData(RenderGroup.VertexArrays.Vertices | RenderGroup.VertexArrays.Uvs | RenderGroup.VertexArrays.Colors, num * 4, num2 * 4);
-		RenderGroup.MeshData data3 = new RenderGroup.MeshData(RenderGroup.VertexArrays.Vertices | RenderGroup.VertexArrays.Uvs | RenderGroup.VertexArrays.Colors, num * 8, num2 * 8);
-		RenderGroup.MeshData data4 = new RenderGroup.MeshData(RenderGroup.VertexArrays.Vertices | RenderGroup.VertexArrays.Uvs | RenderGroup.VertexArrays.Colors, num * 16, num2 * 16);
-		int num3 = 0;
-		int num4 = 0;
+		RenderGroup.MeshData data1 = new RenderGroup.MeshData(RenderGroup.VertexArrays.Vertices | RenderGroup.VertexArrays.Uvs | RenderGroup.VertexArrays.Colors, vertexCount, triangleCount);
+		RenderGroup.MeshData data4 = new RenderGroup.MeshData(RenderGroup.VertexArrays.Vertices | RenderGroup.VertexArrays.Uvs | RenderGroup.VertexArrays.Colors, vertexCount * 4, triangleCount * 4);
+		RenderGroup.MeshData data8 = new RenderGroup.MeshData(RenderGroup.VertexArrays.Vertices | RenderGroup.VertexArrays.Uvs | RenderGroup.VertexArrays.Colors, vertexCount * 8, triangleCount * 8);
+		RenderGroup.MeshData data16 = new RenderGroup.MeshData(RenderGroup.VertexArrays.Vertices | RenderGroup.VertexArrays.Uvs | RenderGroup.VertexArrays.Colors, vertexCount * 16, triangleCount * 16);
+		int vertexIndex = 0;
+		int triangleIndex = 0;
 		for (int i = 0; i < 16; i++)
 		{
 			// Each copy's alpha holds its instance slot, i * 16, so slots 0 to 15 map to 0 to 240.
 			// The MULTI_INSTANCE shader presumably reads this to choose per-instance data from the
 			// m_lod arrays.
 			Color32 color = new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, (byte)(i * 16));
-			for (int j = 0; j < num2; j++)
+			for (int j = 0; j < triangleCount; j++)
 			{
 				// A single pass fills all four meshes. Mesh N gets just the first N copies, so
 				// index offsets line up across the 1, 4, 8 and 16 variants.
@@ -813,57 +813,57 @@ public class PropInfo : PrefabInfo
 				{
 					// The triangle indices are shifted by the running vertex offset so that each
 					// copy points at its own vertices.
-					data.m_triangles[num4] = triangles[j] + num3;
+					data1.m_triangles[triangleIndex] = triangles[j] + vertexIndex;
 				}
 				if (i < 4)
 				{
-					data2.m_triangles[num4] = triangles[j] + num3;
+					data4.m_triangles[triangleIndex] = triangles[j] + vertexIndex;
 				}
 				if (i < 8)
 				{
-					data3.m_triangles[num4] = triangles[j] + num3;
+					data8.m_triangles[triangleIndex] = triangles[j] + vertexIndex;
 				}
 				if (i < 16)
 				{
-					data4.m_triangles[num4] = triangles[j] + num3;
+					data16.m_triangles[triangleIndex] = triangles[j] + vertexIndex;
 				}
-				num4++;
+				triangleIndex++;
 			}
-			for (int k = 0; k < num; k++)
+			for (int k = 0; k < vertexCount; k++)
 			{
 				if (i < 1)
 				{
-					data.m_vertices[num3] = vertices[k];
+					data1.m_vertices[vertexIndex] = vertices[k];
 					// Decal copies have no uv data; every vertex gets zero uvs and white colour,
 					// with alpha left as the slot.
-					data.m_uvs[num3] = Vector2.zero;
-					data.m_colors[num3] = color;
+					data1.m_uvs[vertexIndex] = Vector2.zero;
+					data1.m_colors[vertexIndex] = color;
 				}
 				if (i < 4)
 				{
-					data2.m_vertices[num3] = vertices[k];
-					data2.m_uvs[num3] = Vector2.zero;
-					data2.m_colors[num3] = color;
+					data4.m_vertices[vertexIndex] = vertices[k];
+					data4.m_uvs[vertexIndex] = Vector2.zero;
+					data4.m_colors[vertexIndex] = color;
 				}
 				if (i < 8)
 				{
-					data3.m_vertices[num3] = vertices[k];
-					data3.m_uvs[num3] = Vector2.zero;
-					data3.m_colors[num3] = color;
+					data8.m_vertices[vertexIndex] = vertices[k];
+					data8.m_uvs[vertexIndex] = Vector2.zero;
+					data8.m_colors[vertexIndex] = color;
 				}
 				if (i < 16)
 				{
-					data4.m_vertices[num3] = vertices[k];
-					data4.m_uvs[num3] = Vector2.zero;
-					data4.m_colors[num3] = color;
+					data16.m_vertices[vertexIndex] = vertices[k];
+					data16.m_uvs[vertexIndex] = Vector2.zero;
+					data16.m_colors[vertexIndex] = color;
 				}
-				num3++;
+				vertexIndex++;
 			}
 		}
-		data.PopulateMesh(m_lodMeshCombined1);
-		data2.PopulateMesh(m_lodMeshCombined4);
-		data3.PopulateMesh(m_lodMeshCombined8);
-		data4.PopulateMesh(m_lodMeshCombined16);
+		data1.PopulateMesh(m_lodMeshCombined1);
+		data4.PopulateMesh(m_lodMeshCombined4);
+		data8.PopulateMesh(m_lodMeshCombined8);
+		data16.PopulateMesh(m_lodMeshCombined16);
 	}
 
 	public void InitMeshData(Rect atlasRect, Texture2D rgbAtlas, Texture2D xysAtlas, Texture2D aciAtlas)
@@ -896,20 +896,20 @@ public class PropInfo : PrefabInfo
 		}
 		if (m_lodMaterialCombined == null)
 		{
-			string[] array = null;
+			string[] keywords = null;
 			if (m_lodMaterial != null)
 			{
 				m_lodMaterialCombined = new Material(m_lodMaterial);
-				array = m_lodMaterial.shaderKeywords;
+				keywords = m_lodMaterial.shaderKeywords;
 			}
 			else
 			{
 				m_lodMaterialCombined = new Material(m_material);
-				array = m_material.shaderKeywords;
+				keywords = m_material.shaderKeywords;
 			}
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < keywords.Length; i++)
 			{
-				m_lodMaterialCombined.EnableKeyword(array[i]);
+				m_lodMaterialCombined.EnableKeyword(keywords[i]);
 			}
 			m_lodMaterialCombined.EnableKeyword("MULTI_INSTANCE");
 		}
@@ -935,17 +935,17 @@ public class PropInfo : PrefabInfo
 		Vector2[] uv = m_lodMesh.uv;
 		Color32[] colors = m_lodMesh.colors32;
 		int[] triangles = m_lodMesh.triangles;
-		int num = vertices.Length;
-		int num2 = triangles.Length;
-		if (num * 16 > 65000)
+		int vertexCount = vertices.Length;
+		int triangleCount = triangles.Length;
+		if (vertexCount * 16 > 65000)
 		{
 			throw new PrefabException(this, "LOD has too many vertices");
 		}
 		// A LOD mesh without matching vertex colours is given opaque white, so the copy loop below
 		// can index colors for every vertex.
-		if (colors.Length != num)
+		if (colors.Length != vertexCount)
 		{
-			colors = new Color32[num];
+			colors = new Color32[vertexCount];
 			for (int j = 0; j < colors.Length; j++)
 			{
 				colors[j] = new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue);
@@ -954,87 +954,87 @@ public class PropInfo : PrefabInfo
 		// The LOD uvs are remapped into this prop's rectangle of the shared atlas. Example: with a
 		// rect of (0.5, 0, 0.25, 0.25), u = 1 becomes 0.75. This changes only the local array
 		// returned by the mesh, not the mesh itself.
-		for (int k = 0; k < num; k++)
+		for (int k = 0; k < vertexCount; k++)
 		{
 			Vector2 vector = uv[k];
 			vector.x = atlasRect.x + atlasRect.width * vector.x;
 			vector.y = atlasRect.y + atlasRect.height * vector.y;
 			uv[k] = vector;
 		}
-		RenderGroup.MeshData data = new RenderGroup.MeshData(RenderGroup.VertexArrays.Vertices | RenderGroup.VertexArrays.Normals | RenderGroup.VertexArrays.Tangents | RenderGroup.VertexArrays.Uvs | RenderGroup.VertexArrays.Colors, num, num2);
-		RenderGroup.MeshData data2 = new RenderGroup.MeshData(RenderGroup.VertexArrays.Vertices | RenderGroup.VertexArrays.Normals | RenderGroup.VertexArrays.Tangents | RenderGroup.VertexArrays.Uvs | RenderGroup.VertexArrays.Colors, num * 4, num2 * 4);
-		RenderGroup.MeshData data3 = new RenderGroup.MeshData(RenderGroup.VertexArrays.Vertices | RenderGroup.VertexArrays.Normals | RenderGroup.VertexArrays.Tangents | RenderGroup.VertexArrays.Uvs | RenderGroup.VertexArrays.Colors, num * 8, num2 * 8);
-		RenderGroup.MeshData data4 = new RenderGroup.MeshData(RenderGroup.VertexArrays.Vertices | RenderGroup.VertexArrays.Normals | RenderGroup.VertexArrays.Tangents | RenderGroup.VertexArrays.Uvs | RenderGroup.VertexArrays.Colors, num * 16, num2 * 16);
-		int num3 = 0;
-		int num4 = 0;
+		RenderGroup.MeshData data1 = new RenderGroup.MeshData(RenderGroup.VertexArrays.Vertices | RenderGroup.VertexArrays.Normals | RenderGroup.VertexArrays.Tangents | RenderGroup.VertexArrays.Uvs | RenderGroup.VertexArrays.Colors, vertexCount, triangleCount);
+		RenderGroup.MeshData data4 = new RenderGroup.MeshData(RenderGroup.VertexArrays.Vertices | RenderGroup.VertexArrays.Normals | RenderGroup.VertexArrays.Tangents | RenderGroup.VertexArrays.Uvs | RenderGroup.VertexArrays.Colors, vertexCount * 4, triangleCount * 4);
+		RenderGroup.MeshData data8 = new RenderGroup.MeshData(RenderGroup.VertexArrays.Vertices | RenderGroup.VertexArrays.Normals | RenderGroup.VertexArrays.Tangents | RenderGroup.VertexArrays.Uvs | RenderGroup.VertexArrays.Colors, vertexCount * 8, triangleCount * 8);
+		RenderGroup.MeshData data16 = new RenderGroup.MeshData(RenderGroup.VertexArrays.Vertices | RenderGroup.VertexArrays.Normals | RenderGroup.VertexArrays.Tangents | RenderGroup.VertexArrays.Uvs | RenderGroup.VertexArrays.Colors, vertexCount * 16, triangleCount * 16);
+		int vertexIndex = 0;
+		int triangleIndex = 0;
 		for (int l = 0; l < 16; l++)
 		{
-			byte a = (byte)(l * 16);
-			for (int m = 0; m < num2; m++)
+			byte alpha = (byte)(l * 16);
+			for (int m = 0; m < triangleCount; m++)
 			{
 				if (l < 1)
 				{
-					data.m_triangles[num4] = triangles[m] + num3;
+					data1.m_triangles[triangleIndex] = triangles[m] + vertexIndex;
 				}
 				if (l < 4)
 				{
-					data2.m_triangles[num4] = triangles[m] + num3;
+					data4.m_triangles[triangleIndex] = triangles[m] + vertexIndex;
 				}
 				if (l < 8)
 				{
-					data3.m_triangles[num4] = triangles[m] + num3;
+					data8.m_triangles[triangleIndex] = triangles[m] + vertexIndex;
 				}
 				if (l < 16)
 				{
-					data4.m_triangles[num4] = triangles[m] + num3;
+					data16.m_triangles[triangleIndex] = triangles[m] + vertexIndex;
 				}
-				num4++;
+				triangleIndex++;
 			}
-			for (int n = 0; n < num; n++)
+			for (int n = 0; n < vertexCount; n++)
 			{
 				Color32 color = colors[n];
 				// Only alpha is replaced with the instance slot; RGB keeps the source vertex
 				// colour.
-				color.a = a;
+				color.a = alpha;
 				if (l < 1)
 				{
-					data.m_vertices[num3] = vertices[n];
-					data.m_normals[num3] = normals[n];
-					data.m_tangents[num3] = tangents[n];
-					data.m_uvs[num3] = uv[n];
-					data.m_colors[num3] = color;
+					data1.m_vertices[vertexIndex] = vertices[n];
+					data1.m_normals[vertexIndex] = normals[n];
+					data1.m_tangents[vertexIndex] = tangents[n];
+					data1.m_uvs[vertexIndex] = uv[n];
+					data1.m_colors[vertexIndex] = color;
 				}
 				if (l < 4)
 				{
-					data2.m_vertices[num3] = vertices[n];
-					data2.m_normals[num3] = normals[n];
-					data2.m_tangents[num3] = tangents[n];
-					data2.m_uvs[num3] = uv[n];
-					data2.m_colors[num3] = color;
+					data4.m_vertices[vertexIndex] = vertices[n];
+					data4.m_normals[vertexIndex] = normals[n];
+					data4.m_tangents[vertexIndex] = tangents[n];
+					data4.m_uvs[vertexIndex] = uv[n];
+					data4.m_colors[vertexIndex] = color;
 				}
 				if (l < 8)
 				{
-					data3.m_vertices[num3] = vertices[n];
-					data3.m_normals[num3] = normals[n];
-					data3.m_tangents[num3] = tangents[n];
-					data3.m_uvs[num3] = uv[n];
-					data3.m_colors[num3] = color;
+					data8.m_vertices[vertexIndex] = vertices[n];
+					data8.m_normals[vertexIndex] = normals[n];
+					data8.m_tangents[vertexIndex] = tangents[n];
+					data8.m_uvs[vertexIndex] = uv[n];
+					data8.m_colors[vertexIndex] = color;
 				}
 				if (l < 16)
 				{
-					data4.m_vertices[num3] = vertices[n];
-					data4.m_normals[num3] = normals[n];
-					data4.m_tangents[num3] = tangents[n];
-					data4.m_uvs[num3] = uv[n];
-					data4.m_colors[num3] = color;
+					data16.m_vertices[vertexIndex] = vertices[n];
+					data16.m_normals[vertexIndex] = normals[n];
+					data16.m_tangents[vertexIndex] = tangents[n];
+					data16.m_uvs[vertexIndex] = uv[n];
+					data16.m_colors[vertexIndex] = color;
 				}
-				num3++;
+				vertexIndex++;
 			}
 		}
-		data.PopulateMesh(m_lodMeshCombined1);
-		data2.PopulateMesh(m_lodMeshCombined4);
-		data3.PopulateMesh(m_lodMeshCombined8);
-		data4.PopulateMesh(m_lodMeshCombined16);
+		data1.PopulateMesh(m_lodMeshCombined1);
+		data4.PopulateMesh(m_lodMeshCombined4);
+		data8.PopulateMesh(m_lodMeshCombined8);
+		data16.PopulateMesh(m_lodMeshCombined16);
 	}
 
 	public override void RenderMesh(RenderManager.CameraInfo cameraInfo)
