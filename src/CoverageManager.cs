@@ -29,8 +29,8 @@ public class CoverageManager : SimulationManagerBase<CoverageManager, CoveragePr
 	{
 		base.Awake();
 		m_lockObject = new object();
-		m_nodes = new ushort[32768];
-		m_distances = new float[32768];
+		m_nodes = new ushort[NetManager.MAX_NODE_COUNT];
+		m_distances = new float[NetManager.MAX_NODE_COUNT];
 		m_service = ItemClass.Service.None;
 		m_subService = ItemClass.SubService.None;
 		m_level = ItemClass.Level.None;
@@ -61,10 +61,10 @@ public class CoverageManager : SimulationManagerBase<CoverageManager, CoveragePr
 		// stale while WaitingForIt reports true.
 		if (m_service != service || m_subService != subService || m_level != level)
 		{
-			NetManager instance = Singleton<NetManager>.instance;
-			for (int i = 0; i < 32768; i++)
+			NetManager netManager = Singleton<NetManager>.instance;
+			for (int i = 0; i < NetManager.MAX_NODE_COUNT; i++)
 			{
-				instance.m_nodes.m_buffer[i].m_coverage = (byte)255;
+				netManager.m_nodes.m_buffer[i].m_coverage = 255;
 			}
 			// Spins until the simulation thread releases the lock. The timeout only bounds each
 			// attempt.
@@ -116,7 +116,7 @@ public class CoverageManager : SimulationManagerBase<CoverageManager, CoveragePr
 	/// </summary>
 	public byte FindFireCoverage(Vector3 position)
 	{
-		NetManager instance = Singleton<NetManager>.instance;
+		NetManager netManager = Singleton<NetManager>.instance;
 		// The segment grid is 270 by 270 cells of 64 units, centred on the origin by the +135
 		// offset. The ±64 margin widens the search to every cell a 64-unit radius can touch,
 		// clamped to 0..269.
@@ -131,29 +131,29 @@ public class CoverageManager : SimulationManagerBase<CoverageManager, CoveragePr
 		{
 			for (int j = minX; j <= maxX; j++)
 			{
-				ushort segment = instance.m_segmentGrid[i * 270 + j];
+				ushort segment = netManager.m_segmentGrid[i * NetManager.NODEGRID_RESOLUTION + j];
 				int counter = 0;
 				while (segment != 0)
 				{
-					NetInfo info = instance.m_segments.m_buffer[segment].Info;
+					NetInfo info = netManager.m_segments.m_buffer[segment].Info;
 					if (info.m_class.m_service == ItemClass.Service.Road)
 					{
-						ushort startNode = instance.m_segments.m_buffer[segment].m_startNode;
-						ushort endNode = instance.m_segments.m_buffer[segment].m_endNode;
-						Vector3 startPosition = instance.m_nodes.m_buffer[startNode].m_position;
-						Vector3 endPosition = instance.m_nodes.m_buffer[endNode].m_position;
+						ushort startNode = netManager.m_segments.m_buffer[segment].m_startNode;
+						ushort endNode = netManager.m_segments.m_buffer[segment].m_endNode;
+						Vector3 startPosition = netManager.m_nodes.m_buffer[startNode].m_position;
+						Vector3 endPosition = netManager.m_nodes.m_buffer[endNode].m_position;
 						Vector3 middle = (startPosition + endPosition) * 0.5f;
 						float distanceSqr = Vector3.SqrMagnitude(position - middle);
 						if (distanceSqr < minDistanceSqr)
 						{
 							minDistanceSqr = distanceSqr;
-							result = instance.m_segments.m_buffer[segment].m_fireCoverage;
+							result = netManager.m_segments.m_buffer[segment].m_fireCoverage;
 						}
 					}
-					segment = instance.m_segments.m_buffer[segment].m_nextGridSegment;
+					segment = netManager.m_segments.m_buffer[segment].m_nextGridSegment;
 					// Guards against a corrupted grid chain; no chain can be longer than the 36864
 					// segment slots.
-					if (++counter >= 36864)
+					if (++counter >= NetManager.MAX_SEGMENT_COUNT)
 					{
 						CODebugBase<LogChannel>.Error(LogChannel.Core, "Invalid list detected!\n" + Environment.StackTrace);
 						break;
@@ -208,19 +208,19 @@ public class CoverageManager : SimulationManagerBase<CoverageManager, CoveragePr
 		{
 			Monitor.Exit(m_lockObject);
 		}
-		BuildingManager instance = Singleton<BuildingManager>.instance;
-		NetManager instance2 = Singleton<NetManager>.instance;
-		for (int i = 0; i < 32768; i++)
+		BuildingManager buildingManager = Singleton<BuildingManager>.instance;
+		NetManager netManager = Singleton<NetManager>.instance;
+		for (int i = 0; i < NetManager.MAX_NODE_COUNT; i++)
 		{
 			m_distances[i] = 1000000f;
 		}
 		m_firstNode = 0;
 		m_lastNode = 0;
-		FastList<ushort> serviceBuildings = instance.GetServiceBuildings(service);
+		FastList<ushort> serviceBuildings = buildingManager.GetServiceBuildings(service);
 		// Level 3 education also counts player-education buildings.
 		if (service == ItemClass.Service.Education && level == ItemClass.Level.Level3)
 		{
-			FastList<ushort> educationBuildings = instance.GetServiceBuildings(ItemClass.Service.PlayerEducation);
+			FastList<ushort> educationBuildings = buildingManager.GetServiceBuildings(ItemClass.Service.PlayerEducation);
 			if (educationBuildings != null)
 			{
 				AddBuildingNodes(subService, level, fadeLength, invertDirection, ignoreBuilding, educationBuildings);
@@ -244,13 +244,13 @@ public class CoverageManager : SimulationManagerBase<CoverageManager, CoveragePr
 				PathUnit.Position pathPos;
 				if (PathManager.FindPathPosition(position, ItemClass.Service.Road, NetInfo.LaneType.Vehicle, VehicleInfo.VehicleType.Car, false, false, 32f, out pathPos))
 				{
-					NetInfo info = instance2.m_segments.m_buffer[(int)pathPos.m_segment].Info;
+					NetInfo info = netManager.m_segments.m_buffer[pathPos.m_segment].Info;
 					bool forward;
 					bool backward;
 					// The segment's Invert flag XOR invertDirection decides which lane set counts
 					// as forward. invertDirection measures travel toward the building instead of
 					// away from it.
-					if (((instance2.m_segments.m_buffer[(int)pathPos.m_segment].m_flags & NetSegment.Flags.Invert) == NetSegment.Flags.None) != invertDirection)
+					if (((netManager.m_segments.m_buffer[pathPos.m_segment].m_flags & NetSegment.Flags.Invert) == NetSegment.Flags.None) != invertDirection)
 					{
 						forward = info.m_hasForwardVehicleLanes;
 						backward = info.m_hasBackwardVehicleLanes;
@@ -262,10 +262,10 @@ public class CoverageManager : SimulationManagerBase<CoverageManager, CoveragePr
 					}
 					// The floor avoids dividing by zero on roads without vehicle lane speed.
 					float speed = Mathf.Max(0.001f, info.m_averageVehicleLaneSpeed);
-					ushort startNode = instance2.m_segments.m_buffer[(int)pathPos.m_segment].m_startNode;
-					ushort endNode = instance2.m_segments.m_buffer[(int)pathPos.m_segment].m_endNode;
-					Vector3 startPosition = instance2.m_nodes.m_buffer[(int)startNode].m_position;
-					Vector3 endPosition = instance2.m_nodes.m_buffer[(int)endNode].m_position;
+					ushort startNode = netManager.m_segments.m_buffer[pathPos.m_segment].m_startNode;
+					ushort endNode = netManager.m_segments.m_buffer[pathPos.m_segment].m_endNode;
+					Vector3 startPosition = netManager.m_nodes.m_buffer[startNode].m_position;
+					Vector3 endPosition = netManager.m_nodes.m_buffer[endNode].m_position;
 					float startDistance = Vector3.Distance(startPosition, position) / speed - currentRange + fadeLength * 0.5f;
 					float endDistance = Vector3.Distance(endPosition, position) / speed - currentRange + fadeLength * 0.5f;
 					// Seed distance is travel time from the sidewalk point minus the building
@@ -278,9 +278,9 @@ public class CoverageManager : SimulationManagerBase<CoverageManager, CoveragePr
 						{
 							AddNode(startNode, startDistance);
 						}
-						else if (m_distances[(int)startNode] == 1000000f)
+						else if (m_distances[startNode] == 1000000f)
 						{
-							m_distances[(int)startNode] = 999999f;
+							m_distances[startNode] = 999999f;
 						}
 					}
 					if (endDistance < fadeLength)
@@ -289,9 +289,9 @@ public class CoverageManager : SimulationManagerBase<CoverageManager, CoveragePr
 						{
 							AddNode(endNode, endDistance);
 						}
-						else if (m_distances[(int)endNode] == 1000000f)
+						else if (m_distances[endNode] == 1000000f)
 						{
-							m_distances[(int)endNode] = 999999f;
+							m_distances[endNode] = 999999f;
 						}
 					}
 					previewConnected = true;
@@ -304,19 +304,19 @@ public class CoverageManager : SimulationManagerBase<CoverageManager, CoveragePr
 		while (m_firstNode < m_lastNode)
 		{
 			ushort nodeID = m_nodes[m_firstNode++];
-			Vector3 nodePosition = instance2.m_nodes.m_buffer[(int)nodeID].m_position;
-			float nodeDistance = m_distances[(int)nodeID];
+			Vector3 nodePosition = netManager.m_nodes.m_buffer[nodeID].m_position;
+			float nodeDistance = m_distances[nodeID];
 			for (int j = 0; j < 8; j++)
 			{
-				ushort segment = instance2.m_nodes.m_buffer[(int)nodeID].GetSegment(j);
+				ushort segment = netManager.m_nodes.m_buffer[nodeID].GetSegment(j);
 				if (segment != 0)
 				{
-					NetInfo segmentInfo = instance2.m_segments.m_buffer[(int)segment].Info;
+					NetInfo segmentInfo = netManager.m_segments.m_buffer[segment].Info;
 					if (segmentInfo.m_class.m_service == ItemClass.Service.Road && (segmentInfo.m_vehicleTypes & VehicleInfo.VehicleType.Car) != VehicleInfo.VehicleType.None)
 					{
 						bool segmentForward;
 						bool segmentBackward;
-						if (((instance2.m_segments.m_buffer[(int)segment].m_flags & NetSegment.Flags.Invert) == NetSegment.Flags.None) != invertDirection)
+						if (((netManager.m_segments.m_buffer[segment].m_flags & NetSegment.Flags.Invert) == NetSegment.Flags.None) != invertDirection)
 						{
 							segmentForward = segmentInfo.m_hasForwardVehicleLanes;
 							segmentBackward = segmentInfo.m_hasBackwardVehicleLanes;
@@ -327,11 +327,11 @@ public class CoverageManager : SimulationManagerBase<CoverageManager, CoveragePr
 							segmentBackward = segmentInfo.m_hasForwardVehicleLanes;
 						}
 						float segmentSpeed = Mathf.Max(0.001f, segmentInfo.m_averageVehicleLaneSpeed);
-						ushort segmentStartNode = instance2.m_segments.m_buffer[(int)segment].m_startNode;
-						ushort segmentEndNode = instance2.m_segments.m_buffer[(int)segment].m_endNode;
+						ushort segmentStartNode = netManager.m_segments.m_buffer[segment].m_startNode;
+						ushort segmentEndNode = netManager.m_segments.m_buffer[segment].m_endNode;
 						if (segmentStartNode == nodeID)
 						{
-							Vector3 otherPosition = instance2.m_nodes.m_buffer[(int)segmentEndNode].m_position;
+							Vector3 otherPosition = netManager.m_nodes.m_buffer[segmentEndNode].m_position;
 							float endNodeDistance = nodeDistance + Vector3.Distance(nodePosition, otherPosition) / segmentSpeed;
 							if (segmentForward && endNodeDistance < fadeLength)
 							{
@@ -340,7 +340,7 @@ public class CoverageManager : SimulationManagerBase<CoverageManager, CoveragePr
 						}
 						else
 						{
-							Vector3 otherPosition = instance2.m_nodes.m_buffer[(int)segmentStartNode].m_position;
+							Vector3 otherPosition = netManager.m_nodes.m_buffer[segmentStartNode].m_position;
 							float startNodeDistance = nodeDistance + Vector3.Distance(nodePosition, otherPosition) / segmentSpeed;
 							if (segmentBackward && startNodeDistance < fadeLength)
 							{
@@ -354,31 +354,31 @@ public class CoverageManager : SimulationManagerBase<CoverageManager, CoveragePr
 		// Maps distance to 0..254, where lower is better. With fadeLength 100, distance 50 gives
 		// 127. Negative distances clamp to 0. 255 is kept for unreached nodes.
 		float scale = 254f / fadeLength;
-		for (int k = 0; k < 32768; k++)
+		for (int k = 0; k < NetManager.MAX_NODE_COUNT; k++)
 		{
 			float distance = m_distances[k];
 			if (distance != 1000000f)
 			{
-				instance2.m_nodes.m_buffer[k].m_coverage = (byte)Mathf.Clamp(Mathf.RoundToInt(distance * scale), 0, 254);
+				netManager.m_nodes.m_buffer[k].m_coverage = (byte)Mathf.Clamp(Mathf.RoundToInt(distance * scale), 0, 254);
 			}
 			else
 			{
-				instance2.m_nodes.m_buffer[k].m_coverage = (byte)255;
+				netManager.m_nodes.m_buffer[k].m_coverage = 255;
 			}
 		}
 		// Per-road fire ratings are rewritten only when no preview building took part, so placing
 		// a preview never changes the stored ratings used by FindFireCoverage.
 		if (service == ItemClass.Service.FireDepartment && !previewConnected)
 		{
-			for (int l = 0; l < 36864; l++)
+			for (int l = 0; l < NetManager.MAX_SEGMENT_COUNT; l++)
 			{
-				ushort segmentStart = instance2.m_segments.m_buffer[l].m_startNode;
-				ushort segmentEnd = instance2.m_segments.m_buffer[l].m_endNode;
-				float startNodeDist = m_distances[(int)segmentStart];
-				float endNodeDist = m_distances[(int)segmentEnd];
+				ushort segmentStart = netManager.m_segments.m_buffer[l].m_startNode;
+				ushort segmentEnd = netManager.m_segments.m_buffer[l].m_endNode;
+				float startNodeDist = m_distances[segmentStart];
+				float endNodeDist = m_distances[segmentEnd];
 				if (startNodeDist == 1000000f || endNodeDist == 1000000f)
 				{
-					instance2.m_segments.m_buffer[l].m_fireCoverage = (byte)0;
+					netManager.m_segments.m_buffer[l].m_fireCoverage = 0;
 				}
 				else
 				{
@@ -387,7 +387,7 @@ public class CoverageManager : SimulationManagerBase<CoverageManager, CoveragePr
 					// road with either end unreached gets 0.
 					float coverage = (startNodeDist + endNodeDist) * 0.5f + fadeLength;
 					coverage = coverage * 255f / (2f * fadeLength);
-					instance2.m_segments.m_buffer[l].m_fireCoverage = (byte)Mathf.Clamp(255 - Mathf.RoundToInt(coverage), 0, 255);
+					netManager.m_segments.m_buffer[l].m_fireCoverage = (byte)Mathf.Clamp(255 - Mathf.RoundToInt(coverage), 0, 255);
 				}
 			}
 		}
@@ -399,45 +399,45 @@ public class CoverageManager : SimulationManagerBase<CoverageManager, CoveragePr
 
 	private void AddBuildingNodes(ItemClass.SubService subService, ItemClass.Level level, float fadeLength, bool invertDirection, ushort ignoreBuilding, FastList<ushort> serviceBuildings)
 	{
-		BuildingManager instance = Singleton<BuildingManager>.instance;
-		NetManager instance2 = Singleton<NetManager>.instance;
+		BuildingManager buildingManager = Singleton<BuildingManager>.instance;
+		NetManager netManager = Singleton<NetManager>.instance;
 		for (int i = 0; i < serviceBuildings.m_size; i++)
 		{
 			ushort buildingID = serviceBuildings.m_buffer[i];
 			if (buildingID != ignoreBuilding)
 			{
-				BuildingInfo info = instance.m_buildings.m_buffer[(int)buildingID].Info;
+				BuildingInfo info = buildingManager.m_buildings.m_buffer[buildingID].Info;
 				// SubService None or Level None in the mode matches every building.
 				if (info.m_class.m_subService == subService || subService == ItemClass.SubService.None)
 				{
 					if (info.m_class.m_level == level || level == ItemClass.Level.None)
 					{
 						// Buildings with a range under 10 are left out entirely.
-						float currentRange = info.m_buildingAI.GetCurrentRange(buildingID, ref instance.m_buildings.m_buffer[(int)buildingID]);
+						float currentRange = info.m_buildingAI.GetCurrentRange(buildingID, ref buildingManager.m_buildings.m_buffer[buildingID]);
 						if (currentRange >= 10f)
 						{
-							Vector3 position = instance.m_buildings.m_buffer[(int)buildingID].CalculateSidewalkPosition();
+							Vector3 position = buildingManager.m_buildings.m_buffer[buildingID].CalculateSidewalkPosition();
 							PathUnit.Position pathPos;
 							if (PathManager.FindPathPosition(position, ItemClass.Service.Road, NetInfo.LaneType.Vehicle, VehicleInfo.VehicleType.Car, false, false, 32f, out pathPos))
 							{
-								NetInfo info2 = instance2.m_segments.m_buffer[(int)pathPos.m_segment].Info;
+								NetInfo segmentInfo = netManager.m_segments.m_buffer[pathPos.m_segment].Info;
 								bool forward;
 								bool backward;
-								if (((instance2.m_segments.m_buffer[(int)pathPos.m_segment].m_flags & NetSegment.Flags.Invert) == NetSegment.Flags.None) != invertDirection)
+								if (((netManager.m_segments.m_buffer[pathPos.m_segment].m_flags & NetSegment.Flags.Invert) == NetSegment.Flags.None) != invertDirection)
 								{
-									forward = info2.m_hasForwardVehicleLanes;
-									backward = info2.m_hasBackwardVehicleLanes;
+									forward = segmentInfo.m_hasForwardVehicleLanes;
+									backward = segmentInfo.m_hasBackwardVehicleLanes;
 								}
 								else
 								{
-									forward = info2.m_hasBackwardVehicleLanes;
-									backward = info2.m_hasForwardVehicleLanes;
+									forward = segmentInfo.m_hasBackwardVehicleLanes;
+									backward = segmentInfo.m_hasForwardVehicleLanes;
 								}
-								float speed = Mathf.Max(0.001f, info2.m_averageVehicleLaneSpeed);
-								ushort startNode = instance2.m_segments.m_buffer[(int)pathPos.m_segment].m_startNode;
-								ushort endNode = instance2.m_segments.m_buffer[(int)pathPos.m_segment].m_endNode;
-								Vector3 startPosition = instance2.m_nodes.m_buffer[(int)startNode].m_position;
-								Vector3 endPosition = instance2.m_nodes.m_buffer[(int)endNode].m_position;
+								float speed = Mathf.Max(0.001f, segmentInfo.m_averageVehicleLaneSpeed);
+								ushort startNode = netManager.m_segments.m_buffer[pathPos.m_segment].m_startNode;
+								ushort endNode = netManager.m_segments.m_buffer[pathPos.m_segment].m_endNode;
+								Vector3 startPosition = netManager.m_nodes.m_buffer[startNode].m_position;
+								Vector3 endPosition = netManager.m_nodes.m_buffer[endNode].m_position;
 								float startDistance = Vector3.Distance(startPosition, position) / speed - currentRange + fadeLength * 0.5f;
 								float endDistance = Vector3.Distance(endPosition, position) / speed - currentRange + fadeLength * 0.5f;
 								if (startDistance < fadeLength)
@@ -446,9 +446,9 @@ public class CoverageManager : SimulationManagerBase<CoverageManager, CoveragePr
 									{
 										AddNode(startNode, startDistance);
 									}
-									else if (m_distances[(int)startNode] == 1000000f)
+									else if (m_distances[startNode] == 1000000f)
 									{
-										m_distances[(int)startNode] = 999999f;
+										m_distances[startNode] = 999999f;
 									}
 								}
 								if (endDistance < fadeLength)
@@ -457,9 +457,9 @@ public class CoverageManager : SimulationManagerBase<CoverageManager, CoveragePr
 									{
 										AddNode(endNode, endDistance);
 									}
-									else if (m_distances[(int)endNode] == 1000000f)
+									else if (m_distances[endNode] == 1000000f)
 									{
-										m_distances[(int)endNode] = 999999f;
+										m_distances[endNode] = 999999f;
 									}
 								}
 							}
@@ -479,16 +479,16 @@ public class CoverageManager : SimulationManagerBase<CoverageManager, CoveragePr
 	/// </summary>
 	private void AddNode(ushort nodeID, float distance)
 	{
-		float oldDistance = m_distances[(int)nodeID];
+		float oldDistance = m_distances[nodeID];
 		if (oldDistance >= 999999f)
 		{
-			m_distances[(int)nodeID] = distance;
+			m_distances[nodeID] = distance;
 			int index = m_lastNode++;
 			// Insertion sort step: shift farther entries up one slot until the new distance fits.
 			while (index > m_firstNode)
 			{
 				ushort prevNode = m_nodes[index - 1];
-				if (m_distances[(int)prevNode] > distance)
+				if (m_distances[prevNode] > distance)
 				{
 					m_nodes[index--] = prevNode;
 					continue;
@@ -502,7 +502,7 @@ public class CoverageManager : SimulationManagerBase<CoverageManager, CoveragePr
 		}
 		else if (distance < oldDistance)
 		{
-			m_distances[(int)nodeID] = distance;
+			m_distances[nodeID] = distance;
 			int index = m_lastNode - 1;
 			// Finds the node's existing slot. If it has already been popped, index ends below
 			// m_firstNode and nothing moves.
@@ -516,7 +516,7 @@ public class CoverageManager : SimulationManagerBase<CoverageManager, CoveragePr
 			while (index > m_firstNode)
 			{
 				ushort prevNode = m_nodes[index - 1];
-				if (m_distances[(int)prevNode] > distance)
+				if (m_distances[prevNode] > distance)
 				{
 					m_nodes[index--] = prevNode;
 					continue;
