@@ -61,14 +61,14 @@ public struct NotificationEvent {
 				case Type.NotificationRemoval: {
 					// Alpha falls from 1 to 0 over the 0.5 s lifetime, while the size grows to
 					// twice the base scale and the icon rises 2.5 units.
-					Single single = 1f - this.m_timer * 2f;
-					Single single2 = this.m_scale * (1f + this.m_timer * 2f);
-					Vector3 vector = this.m_position;
-					vector.y += this.m_timer * 5f;
+					Single alpha = 1f - this.m_timer * 2f;
+					Single scale = this.m_scale * (1f + this.m_timer * 2f);
+					Vector3 position = this.m_position;
+					position.y += this.m_timer * 5f;
 					NotificationManager.BufferedItem bufferedItem = default(NotificationManager.BufferedItem);
-					bufferedItem.m_position = new Vector4(vector.x, vector.y, vector.z, single2);
-					bufferedItem.m_params = new Vector4(0f, single, 0f, 0f);
-					bufferedItem.m_distanceSqr = Vector3.SqrMagnitude(vector - cameraInfo.m_position);
+					bufferedItem.m_position = new Vector4(position.x, position.y, position.z, scale);
+					bufferedItem.m_params = new Vector4(0f, alpha, 0f, 0f);
+					bufferedItem.m_distanceSqr = Vector3.SqrMagnitude(position - cameraInfo.m_position);
 					bufferedItem.m_regionIndex = 0;
 					// Regions 0, 51 and 102 start the normal, major and fatal problem icon groups.
 					// Event icons start at 153, so each group holds 51 entries.
@@ -77,13 +77,13 @@ public struct NotificationEvent {
 					} else if ((this.m_problems & Notification.Problem.MajorProblem) != Notification.Problem.None) {
 						bufferedItem.m_regionIndex = 51;
 					}
-					NotificationManager instance = Singleton<NotificationManager>.instance;
+					NotificationManager notificationManager = Singleton<NotificationManager>.instance;
 					Int32 regionBase = bufferedItem.m_regionIndex;
 					// Queues one item for each set bit among the low 51 problem flags.
 					for (Int32 i = 0; i < 51; i++) {
 						if ((this.m_problems & (Notification.Problem)(1L << i)) != Notification.Problem.None) {
 							bufferedItem.m_regionIndex = regionBase + i;
-							instance.m_bufferedItems.Add(bufferedItem);
+							notificationManager.m_bufferedItems.Add(bufferedItem);
 						}
 					}
 				}
@@ -93,22 +93,22 @@ public struct NotificationEvent {
 				case Type.LevelUp: {
 					// Alpha follows 1 - (t - 1)², which is 0 at t = 0 and t = 2 and peaks at 1
 					// when t = 1. For example, t = 0.5 gives 0.75.
-					Single single2 = Mathf.Abs(this.m_timer - 1f);
-					single2 = 1f - single2 * single2;
-					Vector3 vector = this.m_position;
+					Single alpha = Mathf.Abs(this.m_timer - 1f);
+					alpha = 1f - alpha * alpha;
+					Vector3 position = this.m_position;
 					// The icon rises from 5 units below the anchor to 15 units above it over 2 s.
-					vector.y += this.m_timer * 10f - 5f;
-					NotificationEvent.RenderInstance(cameraInfo, this.m_type, vector, this.m_scale, single2);
+					position.y += this.m_timer * 10f - 5f;
+					NotificationEvent.RenderInstance(cameraInfo, this.m_type, position, this.m_scale, alpha);
 					}
 				break;
 				default: {
-					Single single2 = Mathf.Abs(this.m_timer - 1f);
-					single2 = 1f - single2 * single2;
+					Single alpha = Mathf.Abs(this.m_timer - 1f);
+					alpha = 1f - alpha * alpha;
 					// Scale grows from 0.75 to 1.25 times the base scale over the 2 s lifetime.
-					Single single3 = this.m_scale * (0.75f + this.m_timer * 0.25f);
-					Vector3 vector = this.m_position;
-					vector.y += this.m_timer * 1.5f;
-					NotificationEvent.RenderInstance(cameraInfo, this.m_type, vector, single3, single2);
+					Single scale = this.m_scale * (0.75f + this.m_timer * 0.25f);
+					Vector3 position = this.m_position;
+					position.y += this.m_timer * 1.5f;
+					NotificationEvent.RenderInstance(cameraInfo, this.m_type, position, scale, alpha);
 					}
 				break;
 			}
@@ -116,7 +116,7 @@ public struct NotificationEvent {
 	}
 
 	public static void RenderInstance(RenderManager.CameraInfo cameraInfo, NotificationEvent.Type type, Vector3 position, Single scale, Single alpha) {
-		NotificationManager instance = Singleton<NotificationManager>.instance;
+		NotificationManager notificationManager = Singleton<NotificationManager>.instance;
 		NotificationManager.BufferedItem bufferedItem = default(NotificationManager.BufferedItem);
 		bufferedItem.m_position = new Vector4(position.x, position.y, position.z, scale);
 		bufferedItem.m_params = new Vector4(0.0f, alpha, 0.0f, 0.0f);
@@ -124,7 +124,7 @@ public struct NotificationEvent {
 		// Event icons come after the three problem groups of 51 regions, so their index is 153
 		// plus the type value.
 		bufferedItem.m_regionIndex = 153 + (Int32)type;
-		instance.m_bufferedItems.Add(bufferedItem);
+		notificationManager.m_bufferedItems.Add(bufferedItem);
 	}
 
 	public enum Type {
