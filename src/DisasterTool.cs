@@ -102,8 +102,8 @@ public class DisasterTool : ToolBase
             if ((m_toolController.m_mode & ItemClass.Availability.Game) != ItemClass.Availability.None) {
                 // Alpha pulses between 0 and 0.5 while the one-second accept timer counts down,
                 // cycling three times; at timer 0 it is 0.5.
-                var v = Mathf.Cos(m_targetAcceptTimer * (Mathf.PI * 6f)) * 0.25f + 0.25f;
-                color = new Color(1f, 1f, 1f, v);
+                var alpha = Mathf.Cos(m_targetAcceptTimer * (Mathf.PI * 6f)) * 0.25f + 0.25f;
+                color = new Color(1f, 1f, 1f, alpha);
             }
 
             RenderOverlay(cameraInfo, info, m_cachedPosition, m_cachedAngle, color);
@@ -161,7 +161,7 @@ public class DisasterTool : ToolBase
 
         // The angle is in radians and is rotated about Vector3.down, which makes a positive angle
         // turn the opposite way from Vector3.up.
-        var q = Quaternion.AngleAxis(angle * Mathf.Rad2Deg, Vector3.down);
+        var rotation = Quaternion.AngleAxis(angle * Mathf.Rad2Deg, Vector3.down);
 
         Mesh markerMesh = info.m_markerMesh;
 
@@ -169,7 +169,7 @@ public class DisasterTool : ToolBase
 
         Graphics.DrawMesh(markerMesh,
                           pos,
-                          q,
+                          rotation,
                           disasterManager.m_properties.m_markerMaterial,
                           0,
                           null,
@@ -276,8 +276,8 @@ public class DisasterTool : ToolBase
         // spawning several disasters during the confirmation pulse.
         if ((object)info != null && m_placementErrors == ToolErrors.None && m_targetAcceptTimer == 0f) {
             ushort disaster;
-            DisasterManager instance = Singleton<DisasterManager>.instance;
-            if (instance.CreateDisaster(out disaster, info)) {
+            DisasterManager disasterManager = Singleton<DisasterManager>.instance;
+            if (disasterManager.CreateDisaster(out disaster, info)) {
                 Vector3 position = m_mousePosition;
                 // Only game mode clamps the target through the disaster AI. Editor placements keep
                 // the raw hit position.
@@ -285,10 +285,10 @@ public class DisasterTool : ToolBase
                     info.m_disasterAI.ClampDisasterTarget(ref position);
                 }
 
-                instance.m_disasters.m_buffer[(int)disaster].m_targetPosition = position;
-                instance.m_disasters.m_buffer[(int)disaster].m_angle = m_mouseAngle;
-                instance.m_disasters.m_buffer[(int)disaster].m_flags |= DisasterData.Flags.SelfTrigger;
-                instance.m_disasters.m_buffer[(int)disaster].m_intensity = (byte)m_mouseIntensity;
+                disasterManager.m_disasters.m_buffer[disaster].m_targetPosition = position;
+                disasterManager.m_disasters.m_buffer[disaster].m_angle = m_mouseAngle;
+                disasterManager.m_disasters.m_buffer[disaster].m_flags |= DisasterData.Flags.SelfTrigger;
+                disasterManager.m_disasters.m_buffer[disaster].m_intensity = (byte)m_mouseIntensity;
 
                 if ((m_toolController.m_mode & ItemClass.Availability.ScenarioEditor) != ItemClass.Availability.None) {
                     DispatchPlacementEffect(m_mousePosition, false);
@@ -303,7 +303,7 @@ public class DisasterTool : ToolBase
                     }
                 }
                 else if ((m_toolController.m_mode & ItemClass.Availability.Game) != ItemClass.Availability.None) {
-                    info.m_disasterAI.StartNow(disaster, ref instance.m_disasters.m_buffer[(int)disaster]);
+                    info.m_disasterAI.StartNow(disaster, ref disasterManager.m_disasters.m_buffer[disaster]);
                     // Recording the spawn frame starts the cooldown that SimulationStep checks. A
                     // value of 0 means no cooldown is active.
                     info.m_lastSpawnFrame = SimulationManager.instance.m_currentFrameIndex;
