@@ -32,7 +32,7 @@ public class EventCollection : MonoBehaviour
         PrefabCollection<EventInfo>.InitializePrefabs(name, prefabs, replaces);
         LoadingManager.instance.m_loadingProfilerMain.EndLoading();
         // A single yield lets this run as one loading step.
-        yield return (object)0;
+        yield return 0;
     }
 
 }

@@ -42,12 +42,12 @@ public struct EventData
     {
         get
         {
-            return PrefabCollection<EventInfo>.GetPrefab((uint)this.m_infoIndex);
+            return PrefabCollection<EventInfo>.GetPrefab(this.m_infoIndex);
         }
         set
         {
             // Stores the prefab index clamped to the ushort range. A negative index becomes 0.
-            this.m_infoIndex = (ushort)Mathf.Clamp(value.m_prefabDataIndex, 0, (int)ushort.MaxValue);
+            this.m_infoIndex = (ushort)Mathf.Clamp(value.m_prefabDataIndex, 0, ushort.MaxValue);
         }
     }
 
@@ -55,7 +55,7 @@ public struct EventData
     {
         get
         {
-            return ColossalFramework.Singleton<SimulationManager>.instance.FrameToTime(this.m_startFrame);
+            return Singleton<SimulationManager>.instance.FrameToTime(this.m_startFrame);
         }
     }
 

@@ -20,7 +20,7 @@ public class EventInfo : PrefabInfo
     public override void InitializePrefab()
     {
         base.InitializePrefab();
-        if (!((UnityEngine.Object)this.m_eventAI == (UnityEngine.Object)null))
+        if (this.m_eventAI != null)
             return;
         this.m_eventAI = this.GetComponent<EventAI>();
         // The AI needs its info set before InitializeAI runs.
@@ -32,10 +32,10 @@ public class EventInfo : PrefabInfo
     {
         // Releases and unlinks the AI before the base teardown, so a later InitializePrefab binds
         // it again.
-        if ((UnityEngine.Object)this.m_eventAI != (UnityEngine.Object)null)
+        if (this.m_eventAI != null)
         {
             this.m_eventAI.ReleaseAI();
-            this.m_eventAI = (EventAI)null;
+            this.m_eventAI = null;
         }
         base.DestroyPrefab();
     }
@@ -48,9 +48,9 @@ public class EventInfo : PrefabInfo
         Singleton<UnlockManager>.instance.CheckMilestone(unlockMilestone, false, false);
     }
 
-    public override global::PrefabAI GetAI()
+    public override PrefabAI GetAI()
     {
-        return (global::PrefabAI)this.m_eventAI;
+        return this.m_eventAI;
     }
 
     /// <summary>
