@@ -97,8 +97,8 @@ public partial class BuildingManager
 		int studentCount;
 		info.m_buildingAI.GetUnitCounts(out workCount, out visitCount, out studentCount);
 		data.m_citizenUnits = this.CreateUnits(building, workCount, visitCount, studentCount);
-		this.m_buildings.m_buffer[(int)building] = data;
-		info.m_buildingAI.CreateBuilding(building, ref this.m_buildings.m_buffer[(int)building]);
+		this.m_buildings.m_buffer[building] = data;
+		info.m_buildingAI.CreateBuilding(building, ref this.m_buildings.m_buffer[building]);
 		this.GetServiceBuildings(info.m_class.m_service).Add(building);
 		this.RoadCheckNeeded(building);
 		return true;
@@ -110,34 +110,34 @@ public partial class BuildingManager
 	/// </summary>
 	public void ReleaseBuilding(ushort building)
 	{
-		if ((this.m_buildings.m_buffer[(int)building].m_flags & (Building.Flags.Created | Building.Flags.Deleted)) != Building.Flags.Created)
+		if ((this.m_buildings.m_buffer[building].m_flags & (Building.Flags.Created | Building.Flags.Deleted)) != Building.Flags.Created)
 		{
 			return;
 		}
-		this.m_buildings.m_buffer[(int)building].m_flags |= Building.Flags.Deleted;
+		this.m_buildings.m_buffer[building].m_flags |= Building.Flags.Deleted;
 		EventManager eventManager = Singleton<EventManager>.instance;
-		for (ushort eventIndex = this.m_buildings.m_buffer[(int)building].m_eventIndex; eventIndex != 0; eventIndex = this.m_buildings.m_buffer[(int)building].m_eventIndex)
+		for (ushort eventIndex = this.m_buildings.m_buffer[building].m_eventIndex; eventIndex != 0; eventIndex = this.m_buildings.m_buffer[building].m_eventIndex)
 		{
 			eventManager.m_events.m_buffer[eventIndex].Info.m_eventAI.SimulationStep(eventIndex, ref eventManager.m_events.m_buffer[eventIndex]);
-			if (this.m_buildings.m_buffer[(int)building].m_eventIndex == eventIndex)
+			if (this.m_buildings.m_buffer[building].m_eventIndex == eventIndex)
 			{
 				break;
 			}
 		}
-		BuildingInfo info = this.m_buildings.m_buffer[(int)building].Info;
-		info.m_buildingAI.ReleaseBuilding(building, ref this.m_buildings.m_buffer[(int)building]);
+		BuildingInfo info = this.m_buildings.m_buffer[building].Info;
+		info.m_buildingAI.ReleaseBuilding(building, ref this.m_buildings.m_buffer[building]);
 		this.GetServiceBuildings(info.m_class.m_service).Remove(building);
 		this.m_roadCheckNeeded.Remove(building);
-		ushort subBuilding = this.m_buildings.m_buffer[(int)building].m_subBuilding;
-		if (subBuilding != 0 && this.m_buildings.m_buffer[(int)subBuilding].m_parentBuilding == building)
+		ushort subBuilding = this.m_buildings.m_buffer[building].m_subBuilding;
+		if (subBuilding != 0 && this.m_buildings.m_buffer[subBuilding].m_parentBuilding == building)
 		{
 			this.ReleaseBuilding(subBuilding);
 		}
-		this.ReleaseUnits(building, this.m_buildings.m_buffer[(int)building].m_citizenUnits);
+		this.ReleaseUnits(building, this.m_buildings.m_buffer[building].m_citizenUnits);
 		InstanceID id = default(InstanceID);
 		id.Building = building;
 		Singleton<InstanceManager>.instance.ReleaseInstance(id);
-		this.m_buildings.m_buffer[(int)building] = default(Building);
+		this.m_buildings.m_buffer[building] = default(Building);
 		this.m_buildings.ReleaseItem(building);
 		this.m_buildingCount = (int)this.m_buildings.ItemCount() - 1;
 	}
@@ -147,19 +147,19 @@ public partial class BuildingManager
 	/// </summary>
 	public void RelocateBuilding(ushort building, Vector3 position, float angle)
 	{
-		BuildingInfo info = this.m_buildings.m_buffer[(int)building].Info;
-		info.m_buildingAI.BeginRelocating(building, ref this.m_buildings.m_buffer[(int)building]);
-		this.m_buildings.m_buffer[(int)building].m_position = position;
-		this.m_buildings.m_buffer[(int)building].m_angle = angle;
-		if ((this.m_buildings.m_buffer[(int)building].m_flags & Building.Flags.Collapsed) != Building.Flags.None)
+		BuildingInfo info = this.m_buildings.m_buffer[building].Info;
+		info.m_buildingAI.BeginRelocating(building, ref this.m_buildings.m_buffer[building]);
+		this.m_buildings.m_buffer[building].m_position = position;
+		this.m_buildings.m_buffer[building].m_angle = angle;
+		if ((this.m_buildings.m_buffer[building].m_flags & Building.Flags.Collapsed) != Building.Flags.None)
 		{
-			this.m_buildings.m_buffer[(int)building].m_flags &= ~Building.Flags.Collapsed;
-			this.m_buildings.m_buffer[(int)building].m_levelUpProgress = 0;
+			this.m_buildings.m_buffer[building].m_flags &= ~Building.Flags.Collapsed;
+			this.m_buildings.m_buffer[building].m_levelUpProgress = 0;
 			Building.Frame frame = default(Building.Frame);
 			frame.m_constructState = byte.MaxValue;
-			this.m_buildings.m_buffer[(int)building].SetFrameData(Singleton<SimulationManager>.instance.m_currentFrameIndex, frame);
+			this.m_buildings.m_buffer[building].SetFrameData(Singleton<SimulationManager>.instance.m_currentFrameIndex, frame);
 		}
-		info.m_buildingAI.EndRelocating(building, ref this.m_buildings.m_buffer[(int)building]);
+		info.m_buildingAI.EndRelocating(building, ref this.m_buildings.m_buffer[building]);
 		this.RoadCheckNeeded(building);
 		this.UpdateBuildingRenderer(building, true);
 	}
@@ -170,18 +170,18 @@ public partial class BuildingManager
 	/// </summary>
 	public bool UpgradeBuilding(ushort building, bool fullUpgrade)
 	{
-		BuildingInfo info = this.m_buildings.m_buffer[(int)building].Info;
-		BuildingInfo upgrade = info.m_buildingAI.GetUpgradeInfo(building, ref this.m_buildings.m_buffer[(int)building]);
+		BuildingInfo info = this.m_buildings.m_buffer[building].Info;
+		BuildingInfo upgrade = info.m_buildingAI.GetUpgradeInfo(building, ref this.m_buildings.m_buffer[building]);
 		if (upgrade == null || upgrade == info)
 		{
 			return false;
 		}
 		this.GetServiceBuildings(info.m_class.m_service).Remove(building);
-		this.m_buildings.m_buffer[(int)building].Info = upgrade;
+		this.m_buildings.m_buffer[building].Info = upgrade;
 		if (fullUpgrade)
 		{
-			this.m_buildings.m_buffer[(int)building].m_width = (byte)upgrade.m_cellWidth;
-			this.m_buildings.m_buffer[(int)building].m_length = (byte)upgrade.m_cellLength;
+			this.m_buildings.m_buffer[building].m_width = (byte)upgrade.m_cellWidth;
+			this.m_buildings.m_buffer[building].m_length = (byte)upgrade.m_cellLength;
 		}
 		this.GetServiceBuildings(upgrade.m_class.m_service).Add(building);
 		this.UpdateBuildingRenderer(building, true);
@@ -193,7 +193,7 @@ public partial class BuildingManager
 	/// </summary>
 	public string GetBuildingName(ushort building, InstanceID caller)
 	{
-		if ((this.m_buildings.m_buffer[(int)building].m_flags & Building.Flags.CustomName) != Building.Flags.None)
+		if ((this.m_buildings.m_buffer[building].m_flags & Building.Flags.CustomName) != Building.Flags.None)
 		{
 			InstanceID id = default(InstanceID);
 			id.Building = building;
@@ -203,7 +203,7 @@ public partial class BuildingManager
 				return name;
 			}
 		}
-		BuildingInfo info = this.m_buildings.m_buffer[(int)building].Info;
+		BuildingInfo info = this.m_buildings.m_buffer[building].Info;
 		return (info == null) ? null : info.m_buildingAI.GenerateName(building, caller);
 	}
 
@@ -226,8 +226,8 @@ public partial class BuildingManager
 		Notification.Problem removed = Notification.RemoveProblems(oldProblems, newProblems);
 		if (removed != Notification.Problem.None)
 		{
-			Vector3 position = this.m_buildings.m_buffer[(int)building].m_position;
-			position.y += this.m_buildings.m_buffer[(int)building].Info.m_size.y;
+			Vector3 position = this.m_buildings.m_buffer[building].m_position;
+			position.y += this.m_buildings.m_buffer[building].Info.m_size.y;
 			Singleton<NotificationManager>.instance.AddEvent(NotificationEvent.Type.NotificationRemoval, removed, position, 1f);
 		}
 	}
@@ -269,9 +269,9 @@ public partial class BuildingManager
 			for (int j = 0; j < buildings.Length; j++)
 			{
 				ushort building = buildings[j];
-				if ((this.m_buildings.m_buffer[(int)building].m_flags & (Building.Flags.Created | Building.Flags.Deleted)) == Building.Flags.Created)
+				if ((this.m_buildings.m_buffer[building].m_flags & (Building.Flags.Created | Building.Flags.Deleted)) == Building.Flags.Created)
 				{
-					this.m_buildings.m_buffer[(int)building].Info.m_buildingAI.CheckRoadAccess(building, ref this.m_buildings.m_buffer[(int)building]);
+					this.m_buildings.m_buffer[building].Info.m_buildingAI.CheckRoadAccess(building, ref this.m_buildings.m_buffer[building]);
 				}
 			}
 		}
