@@ -956,10 +956,10 @@ public class PropInfo : PrefabInfo
 		// returned by the mesh, not the mesh itself.
 		for (int k = 0; k < vertexCount; k++)
 		{
-			Vector2 vector = uv[k];
-			vector.x = atlasRect.x + atlasRect.width * vector.x;
-			vector.y = atlasRect.y + atlasRect.height * vector.y;
-			uv[k] = vector;
+			Vector2 texCoord = uv[k];
+			texCoord.x = atlasRect.x + atlasRect.width * texCoord.x;
+			texCoord.y = atlasRect.y + atlasRect.height * texCoord.y;
+			uv[k] = texCoord;
 		}
 		RenderGroup.MeshData data1 = new RenderGroup.MeshData(RenderGroup.VertexArrays.Vertices | RenderGroup.VertexArrays.Normals | RenderGroup.VertexArrays.Tangents | RenderGroup.VertexArrays.Uvs | RenderGroup.VertexArrays.Colors, vertexCount, triangleCount);
 		RenderGroup.MeshData data4 = new RenderGroup.MeshData(RenderGroup.VertexArrays.Vertices | RenderGroup.VertexArrays.Normals | RenderGroup.VertexArrays.Tangents | RenderGroup.VertexArrays.Uvs | RenderGroup.VertexArrays.Colors, vertexCount * 4, triangleCount * 4);
