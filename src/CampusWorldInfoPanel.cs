@@ -455,12 +455,12 @@ public class CampusWorldInfoPanel : WorldInfoPanel
             this.RefreshResearchGrantPanel();
             // Slider bounds must be set before its value, or the stored staff count could be
             // clamped to the slider's old range.
-            this.m_sliderAcademicStaff.minValue = (float)districtManager.m_properties.m_parkProperties.m_campusProperties.m_academicStaffCountMin;
-            this.m_sliderAcademicStaff.maxValue = (float)districtManager.m_properties.m_parkProperties.m_campusProperties.m_academicStaffCountMax;
+            this.m_sliderAcademicStaff.minValue = districtManager.m_properties.m_parkProperties.m_campusProperties.m_academicStaffCountMin;
+            this.m_sliderAcademicStaff.maxValue = districtManager.m_properties.m_parkProperties.m_campusProperties.m_academicStaffCountMax;
 
             // Setting slider values here raises their change events. Those handlers then write the
             // same values back through the simulation.
-            this.m_sliderAcademicStaff.value = (float)districtManager.m_parks.m_buffer[m_InstanceID.Park].m_academicStaffCount;
+            this.m_sliderAcademicStaff.value = districtManager.m_parks.m_buffer[m_InstanceID.Park].m_academicStaffCount;
             this.m_labelAcademicStaff.text = LocaleFormatter.FormatGeneric("CAMPUSPANEL_ACADEMICSTAFF_COUNT", new object[] { this.m_sliderAcademicStaff.value.ToString() });
 
             m_sliderVarsityCoaches.value = districtManager.m_parks.m_buffer[m_InstanceID.Park].m_coachCount;
@@ -584,7 +584,7 @@ public class CampusWorldInfoPanel : WorldInfoPanel
 
             // Wages are divided by 100 for display. The same figure is used in the upkeep total
             // below.
-            int iWagesAcademicStaff = (int)districtManager.m_parks.m_buffer[m_InstanceID.Park].CalculateAcademicStaffWages() / 100;
+            int iWagesAcademicStaff = districtManager.m_parks.m_buffer[m_InstanceID.Park].CalculateAcademicStaffWages() / 100;
             string iWagesAcademicStaffString = FormatMoney(iWagesAcademicStaff);
 
             this.m_upkeepAcademicStaff.text = iWagesAcademicStaffString;
@@ -625,7 +625,7 @@ public class CampusWorldInfoPanel : WorldInfoPanel
             long expensesVarsityLiabilitiesTotal = (long)expensesTotalVarsity;
             this.m_expensesVS.text = expensesVarsityLiabilitiesTotal.ToString(Settings.moneyFormatNoCents, LocaleManager.cultureInfo);
 
-            int iExpensesAcademicStaff = (int) districtManager.m_parks.m_buffer[m_InstanceID.Park].CalculateAcademicStaffWages() / 100;            
+            int iExpensesAcademicStaff = districtManager.m_parks.m_buffer[m_InstanceID.Park].CalculateAcademicStaffWages() / 100;            
             this.m_expensesAcademicStaff.text = iExpensesAcademicStaff.ToString(Settings.moneyFormatNoCents, LocaleManager.cultureInfo);
             
             int iExpensesPolicies = (int) districtManager.m_parks.m_buffer[m_InstanceID.Park].CalculatePolicyExpenses();
@@ -662,11 +662,11 @@ public class CampusWorldInfoPanel : WorldInfoPanel
             {
                 label.textColor = this.m_progressColorNormal;
                 progressBar.progressColor = this.m_progressColorNormal;
-                int num = value - min;
-                int num2 = max - min;
+                int progress = value - min;
+                int range = max - min;
                 // Fraction of the distance from min to max. Example: min 100, max 300, value 200
                 // gives 0.5. max equal to min would divide by zero.
-                progressBar.value = (float)num / (float)num2;
+                progressBar.value = (float)progress / (float)range;
             }
             else
             {
@@ -768,7 +768,7 @@ public class CampusWorldInfoPanel : WorldInfoPanel
         UpdateVarsityName(Singleton<DistrictManager>.instance.m_parks.m_buffer[m_InstanceID.Park].m_varsityIdentityIndex);
         this.m_labelAcademicStaff.text = LocaleFormatter.FormatGeneric("CAMPUSPANEL_ACADEMICSTAFF_COUNT", new object[] { this.m_sliderAcademicStaff.value.ToString() });
 
-        int iWagesAcademicStaff = (int)Singleton<DistrictManager>.instance.m_parks.m_buffer[m_InstanceID.Park].CalculateAcademicStaffWages() / 100;
+        int iWagesAcademicStaff = Singleton<DistrictManager>.instance.m_parks.m_buffer[m_InstanceID.Park].CalculateAcademicStaffWages() / 100;
         string iWagesAcademicStaffString = FormatMoney(iWagesAcademicStaff);
         this.m_upkeepAcademicStaff.tooltip = LocaleFormatter.FormatGeneric("CAMPUSPANEL_ACADEMICSTAFF_COST", new object[] { iWagesAcademicStaffString });
         this.m_academicworksTooltip.arbitraryPivotOffset = new Vector2(0, -m_academicworksTooltip.height - 25);
@@ -1131,7 +1131,7 @@ public class CampusWorldInfoPanel : WorldInfoPanel
         this.m_labelAcademicStaff.text = LocaleFormatter.FormatGeneric("CAMPUSPANEL_ACADEMICSTAFF_COUNT", new object[] { this.m_sliderAcademicStaff.value.ToString() });
         // Wages are read before the queued count change runs, so they may reflect the previous
         // staff count.
-        int iWagesAcademicStaff = (int)Singleton<DistrictManager>.instance.m_parks.m_buffer[m_InstanceID.Park].CalculateAcademicStaffWages() / 100;
+        int iWagesAcademicStaff = Singleton<DistrictManager>.instance.m_parks.m_buffer[m_InstanceID.Park].CalculateAcademicStaffWages() / 100;
         string iWagesAcademicStaffString = FormatMoney(iWagesAcademicStaff);
         this.m_upkeepAcademicStaff.text = iWagesAcademicStaffString;
         this.m_upkeepAcademicStaff.tooltip = LocaleFormatter.FormatGeneric("CAMPUSPANEL_ACADEMICSTAFF_COST", new object[] { iWagesAcademicStaffString });
@@ -1400,30 +1400,30 @@ public class CampusWorldInfoPanel : WorldInfoPanel
         {
             Singleton<DistrictManager>.instance.m_parks.m_buffer[m_InstanceID.Park].m_coachHireTimes = new DateTime[25];
         }
-        int num = (int)value;
-        int iCurrentCoachCount = (int)Singleton<DistrictManager>.instance.m_parks.m_buffer[m_InstanceID.Park].m_coachCount;
+        int newCoachCount = (int)value;
+        int iCurrentCoachCount = Singleton<DistrictManager>.instance.m_parks.m_buffer[m_InstanceID.Park].m_coachCount;
         DateTime[] coachHireTimes = Singleton<DistrictManager>.instance.m_parks.m_buffer[m_InstanceID.Park].m_coachHireTimes;
         // Raising the count stamps hire times for the new slots. Lowering it resets the removed
         // slots to MinValue.
-        if (num > iCurrentCoachCount)
+        if (newCoachCount > iCurrentCoachCount)
         {
-            for (int i = iCurrentCoachCount; i < num; i++)
+            for (int i = iCurrentCoachCount; i < newCoachCount; i++)
             {
                 coachHireTimes[i] = Singleton<SimulationManager>.instance.m_currentGameTime;
             }
         }
-        else if (num < iCurrentCoachCount)
+        else if (newCoachCount < iCurrentCoachCount)
         {
-            for (int j = num; j < iCurrentCoachCount; j++)
+            for (int j = newCoachCount; j < iCurrentCoachCount; j++)
             {
                 coachHireTimes[j] = DateTime.MinValue;
             }
         }
         Singleton<SimulationManager>.instance.AddAction(delegate
         {
-            Singleton<DistrictManager>.instance.m_parks.m_buffer[m_InstanceID.Park].m_coachCount = (byte)num;
+            Singleton<DistrictManager>.instance.m_parks.m_buffer[m_InstanceID.Park].m_coachCount = (byte)newCoachCount;
         });
-        this.m_labelVarsityCoachesCost.text = num.ToString("F0");
+        this.m_labelVarsityCoachesCost.text = newCoachCount.ToString("F0");
         this.m_labelVarsityCoachesCost.tooltip = LocaleFormatter.FormatGeneric("CAMPUSPANEL_VARSITYSPORTS_COACHCOSTTOOLTIP", new object[] { FormatMoney(1000) });
         RefreshVarsityExpensesInfo();
     }
