@@ -476,41 +476,41 @@ public class AcademicYearReportPanel : ToolsModifierControl
 	private void RefreshUnlockedItems(string milestoneName)
 	{
 		List<PrefabInfo> unlockedItems = new List<PrefabInfo>();
-		int num = PrefabCollection<BuildingInfo>.LoadedCount();
-		for (uint i = 0u; i < num; i++)
+		int buildingCount = PrefabCollection<BuildingInfo>.LoadedCount();
+		for (uint i = 0u; i < buildingCount; i++)
 		{
-			BuildingInfo loaded = PrefabCollection<BuildingInfo>.GetLoaded(i);
-			if(loaded != null && loaded.m_placementStyle == ItemClass.Placement.Manual && loaded.GetUnlockMilestone() != null)
+			BuildingInfo building = PrefabCollection<BuildingInfo>.GetLoaded(i);
+			if(building != null && building.m_placementStyle == ItemClass.Placement.Manual && building.GetUnlockMilestone() != null)
 			{
-				CombinedMilestone combinedMilestone = loaded.GetUnlockMilestone() as CombinedMilestone;
+				CombinedMilestone combinedMilestone = building.GetUnlockMilestone() as CombinedMilestone;
 				if(combinedMilestone != null && combinedMilestone.m_requirePassed.Length > 0 && combinedMilestone.m_requirePassed[0].m_name == milestoneName)
 				{
-					unlockedItems.Add(loaded);
+					unlockedItems.Add(building);
 				}
 			}
 		}
 		
-		int num2 = PrefabCollection<PropInfo>.LoadedCount();
-		for (uint j = 0u; j < num2; j++)
+		int propCount = PrefabCollection<PropInfo>.LoadedCount();
+		for (uint j = 0u; j < propCount; j++)
 		{
-			PropInfo loaded2 = PrefabCollection<PropInfo>.GetLoaded(j);
-			if (loaded2 != null && loaded2.GetUnlockMilestone() != null)
+			PropInfo prop = PrefabCollection<PropInfo>.GetLoaded(j);
+			if (prop != null && prop.GetUnlockMilestone() != null)
 			{
-				CombinedMilestone combinedMilestone2 = loaded2.GetUnlockMilestone() as CombinedMilestone;
+				CombinedMilestone combinedMilestone2 = prop.GetUnlockMilestone() as CombinedMilestone;
 				if(combinedMilestone2 != null && combinedMilestone2.m_requirePassed.Length > 0 && combinedMilestone2.m_requirePassed[0].m_name == milestoneName)
 				{
-					unlockedItems.Add(loaded2);
+					unlockedItems.Add(prop);
 				}
 			}
 		}
 
 		m_UnlockedItems.SetItemCount(unlockedItems.Count);
-		int num3 = 0;
+		int itemIndex = 0;
 		foreach (PrefabInfo current in unlockedItems)
 		{
 			string thumbnail = current.m_Thumbnail;
 			UITextureAtlas atlas = current.m_Atlas;
-			UISprite sprite = m_UnlockedItems.items[num3].Find<UISprite>("Thumbnail");
+			UISprite sprite = m_UnlockedItems.items[itemIndex].Find<UISprite>("Thumbnail");
 			// The prefab's atlas is used only when it holds the thumbnail. Otherwise the
 			// template's atlas is kept, and the default thumbnail is used if that atlas lacks the
 			// sprite too.
@@ -523,8 +523,8 @@ public class AcademicYearReportPanel : ToolsModifierControl
 				thumbnail = "ThumbnailBuildingDefault";
 			}
 			sprite.spriteName = thumbnail;
-			m_UnlockedItems.items[num3].Find<UILabel>("Name").text = current.GetLocalizedTitle();
-			num3++;
+			m_UnlockedItems.items[itemIndex].Find<UILabel>("Name").text = current.GetLocalizedTitle();
+			itemIndex++;
 		}
 	}
 
