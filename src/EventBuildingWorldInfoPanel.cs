@@ -28,7 +28,7 @@ public abstract class EventBuildingWorldInfoPanel : BuildingWorldInfoPanel
     {
         get
         {
-            if ((UnityEngine.Object)m_movingPanel == (UnityEngine.Object)null)
+            if (m_movingPanel == null)
             {
                 m_movingPanel = UIView.Find("MovingPanel");
                 m_movingPanel.Find<UIButton>("Close").eventClick += new MouseEventHandler(OnMovingPanelCloseClicked);
@@ -45,7 +45,7 @@ public abstract class EventBuildingWorldInfoPanel : BuildingWorldInfoPanel
     {
         get
         {
-            if ((UnityEngine.Object)m_policiesTooltip == (UnityEngine.Object)null)
+            if (m_policiesTooltip == null)
             {
                 m_policiesTooltip = UIView.Find("FootballPoliciesTooltip");
             }
@@ -70,7 +70,7 @@ public abstract class EventBuildingWorldInfoPanel : BuildingWorldInfoPanel
                 ushort building = m_InstanceID.Building;
                 if (building != 0)
                 {
-                    return Singleton<BuildingManager>.instance.m_buildings.m_buffer[(int)building].m_productionRate != 0;
+                    return Singleton<BuildingManager>.instance.m_buildings.m_buffer[building].m_productionRate != 0;
                 }
             }
 
@@ -131,9 +131,9 @@ public abstract class EventBuildingWorldInfoPanel : BuildingWorldInfoPanel
                 ushort building = m_InstanceID.Building;
                 if (building != 0)
                 {
-                    BuildingManager instance = Singleton<BuildingManager>.instance;
-                    Building buildingData = instance.m_buildings.m_buffer[(int)building];
-                    BuildingInfo info = instance.m_buildings.m_buffer[(int)building].Info;
+                    BuildingManager buildingManager = Singleton<BuildingManager>.instance;
+                    Building buildingData = buildingManager.m_buildings.m_buffer[building];
+                    BuildingInfo info = buildingManager.m_buildings.m_buffer[building].Info;
                     BuildingAI buildingAI = info.m_buildingAI;
 
                     // A collapsed building offers rebuild instead of relocate. The tooltip shows
@@ -154,7 +154,7 @@ public abstract class EventBuildingWorldInfoPanel : BuildingWorldInfoPanel
                         m_relocateButton.isVisible = true;
                     }
 
-                    m_upkeep.text = LocaleFormatter.FormatUpkeep(buildingAI.GetResourceRate(building, ref instance.m_buildings.m_buffer[(int)building], EconomyManager.Resource.Maintenance), false);
+                    m_upkeep.text = LocaleFormatter.FormatUpkeep(buildingAI.GetResourceRate(building, ref buildingManager.m_buildings.m_buffer[building], EconomyManager.Resource.Maintenance), false);
                 }
             }
         }
@@ -165,8 +165,8 @@ public abstract class EventBuildingWorldInfoPanel : BuildingWorldInfoPanel
         base.OnSetTarget();
 
         ushort building = m_InstanceID.Building;
-        BuildingManager instance = Singleton<BuildingManager>.instance;
-        BuildingInfo info = instance.m_buildings.m_buffer[(int)building].Info;
+        BuildingManager buildingManager = Singleton<BuildingManager>.instance;
+        BuildingInfo info = buildingManager.m_buildings.m_buffer[building].Info;
 
         m_thumbnail.atlas = info.m_InfoTooltipAtlas;
         m_thumbnail.spriteName = info.m_InfoTooltipThumbnail;
@@ -180,11 +180,11 @@ public abstract class EventBuildingWorldInfoPanel : BuildingWorldInfoPanel
             // The moving panel is shown again while the relocate tool is still active on this
             // building. Once the target is gone, or the tool has dropped its relocate id,
             // relocation is treated as ended and the toolbar and flag are reset.
-            if ((UnityEngine.Object)tool != (UnityEngine.Object)null && this.IsValidTarget() && tool.m_relocate != 0 && !movingPanel.isVisible)
+            if (tool != null && this.IsValidTarget() && tool.m_relocate != 0 && !movingPanel.isVisible)
             {
                 movingPanel.Show();
             }
-            else if (!this.IsValidTarget() || (UnityEngine.Object)tool != (UnityEngine.Object)null && tool.m_relocate == 0)
+            else if (!this.IsValidTarget() || tool != null && tool.m_relocate == 0)
             {
                 ToolsModifierControl.mainToolbar.ResetLastTool();
                 movingPanel.Hide();
@@ -238,11 +238,11 @@ public abstract class EventBuildingWorldInfoPanel : BuildingWorldInfoPanel
         {
             // A level-up progress of 255 is treated here as cleared by disaster services.
             // IsDisasterServiceRequired is the exact negation of this test.
-            if (Singleton<BuildingManager>.instance.m_buildings.m_buffer[(int)building].m_levelUpProgress == (byte)255)
+            if (Singleton<BuildingManager>.instance.m_buildings.m_buffer[building].m_levelUpProgress == 255)
             {
                 
-                BuildingInfo info = Singleton<BuildingManager>.instance.m_buildings.m_buffer[(int)building].Info;
-                if ((UnityEngine.Object)info != (UnityEngine.Object)null)
+                BuildingInfo info = Singleton<BuildingManager>.instance.m_buildings.m_buffer[building].Info;
+                if (info != null)
                 {
                     int relocationCost = info.m_buildingAI.GetRelocationCost();
                     // PeekResource reports how much could be taken without spending it. Rebuilding
@@ -266,18 +266,18 @@ public abstract class EventBuildingWorldInfoPanel : BuildingWorldInfoPanel
             // because the state may have changed since the click.
             Singleton<SimulationManager>.instance.AddAction(() =>
             {
-                BuildingManager instance = Singleton<BuildingManager>.instance;
-                BuildingInfo info = instance.m_buildings.m_buffer[buildingID].Info;
+                BuildingManager buildingManager = Singleton<BuildingManager>.instance;
+                BuildingInfo info = buildingManager.m_buildings.m_buffer[buildingID].Info;
 
-                if (info != null && (instance.m_buildings.m_buffer[(int)buildingID].m_flags & Building.Flags.Collapsed) != Building.Flags.None)
+                if (info != null && (buildingManager.m_buildings.m_buffer[buildingID].m_flags & Building.Flags.Collapsed) != Building.Flags.None)
                 {
                     // Pay construction cost.
                     int relocationCost = info.m_buildingAI.GetRelocationCost();
                     Singleton<EconomyManager>.instance.FetchResource(EconomyManager.Resource.Construction, relocationCost, info.m_class);
 
                     // Rebuild building.
-                    Vector3 position = instance.m_buildings.m_buffer[(int)buildingID].m_position;
-                    float angle = instance.m_buildings.m_buffer[(int)buildingID].m_angle;
+                    Vector3 position = buildingManager.m_buildings.m_buffer[buildingID].m_position;
+                    float angle = buildingManager.m_buildings.m_buffer[buildingID].m_angle;
                     this.RebuildBuilding(info, position, angle, buildingID, info.m_fixedHeight);
 
                     // Sub buildings.
@@ -291,23 +291,23 @@ public abstract class EventBuildingWorldInfoPanel : BuildingWorldInfoPanel
 
                         for (int i = 0; i < info.m_subBuildings.Length; i++)
                         {
-                            BuildingInfo info2 = info.m_subBuildings[i].m_buildingInfo;
-                            Vector3 vector2 = matrix.MultiplyPoint(info.m_subBuildings[i].m_position);
+                            BuildingInfo subInfo = info.m_subBuildings[i].m_buildingInfo;
+                            Vector3 subPosition = matrix.MultiplyPoint(info.m_subBuildings[i].m_position);
                             // Sub-building angles are stored in degrees: 90 × 0.017453292 gives
                             // about 1.5708 rad, which is then added to the parent angle.
-                            float num = info.m_subBuildings[i].m_angle * 0.017453292f + angle;
+                            float subAngle = info.m_subBuildings[i].m_angle * 0.017453292f + angle;
                             bool fixedHeight = info.m_subBuildings[i].m_fixedHeight;
                             // Passing id 0 makes RebuildBuilding create a new building rather than
                             // relocate one.
-                            ushort num2 = this.RebuildBuilding(info2, vector2, num, 0, fixedHeight);
-                            if (buildingID != 0 && num2 != 0)
+                            ushort subBuildingID = this.RebuildBuilding(subInfo, subPosition, subAngle, 0, fixedHeight);
+                            if (buildingID != 0 && subBuildingID != 0)
                             {
-                                instance.m_buildings.m_buffer[(int)buildingID].m_subBuilding = num2;
-                                instance.m_buildings.m_buffer[(int)num2].m_parentBuilding = buildingID;
-                                instance.m_buildings.m_buffer[(int)num2].m_flags |= Building.Flags.Untouchable;
+                                buildingManager.m_buildings.m_buffer[buildingID].m_subBuilding = subBuildingID;
+                                buildingManager.m_buildings.m_buffer[subBuildingID].m_parentBuilding = buildingID;
+                                buildingManager.m_buildings.m_buffer[subBuildingID].m_flags |= Building.Flags.Untouchable;
                                 // Sub-buildings form a chain: each new one becomes the child of
                                 // the previous link, not of the main building.
-                                buildingID = num2;
+                                buildingID = subBuildingID;
                             }
                         }
                     }
@@ -323,19 +323,19 @@ public abstract class EventBuildingWorldInfoPanel : BuildingWorldInfoPanel
     /// </summary>
     private ushort RebuildBuilding(BuildingInfo info, Vector3 position, float angle, ushort buildingID, bool fixedHeight)
     {
-        ushort income = 0;
+        ushort rebuiltID = 0;
         bool success = false;
         if (buildingID != 0)
         {
             Singleton<BuildingManager>.instance.RelocateBuilding(buildingID, position, angle);
-            income = buildingID;
+            rebuiltID = buildingID;
             success = true;
         }
-        else if (Singleton<BuildingManager>.instance.CreateBuilding(out income, ref Singleton<SimulationManager>.instance.m_randomizer, info, position, angle, 0, Singleton<SimulationManager>.instance.m_currentBuildIndex))
+        else if (Singleton<BuildingManager>.instance.CreateBuilding(out rebuiltID, ref Singleton<SimulationManager>.instance.m_randomizer, info, position, angle, 0, Singleton<SimulationManager>.instance.m_currentBuildIndex))
         {
             if (fixedHeight)
             {
-                Singleton<BuildingManager>.instance.m_buildings.m_buffer[(int)income].m_flags |= Building.Flags.FixedHeight;
+                Singleton<BuildingManager>.instance.m_buildings.m_buffer[rebuiltID].m_flags |= Building.Flags.FixedHeight;
             }
             // The build index only advances for newly created buildings, not relocated ones.
             Singleton<SimulationManager>.instance.m_currentBuildIndex += 1u;
@@ -346,19 +346,19 @@ public abstract class EventBuildingWorldInfoPanel : BuildingWorldInfoPanel
         {
             // GetPublicServiceIndex gives -1 for non-public services, which have no guide or
             // coverage entry to refresh.
-            int num = ItemClass.GetPublicServiceIndex(info.m_class.m_service);
-            if (num != -1)
+            int serviceIndex = ItemClass.GetPublicServiceIndex(info.m_class.m_service);
+            if (serviceIndex != -1)
             {
                 // Re-evaluate guide.
-                Singleton<GuideManager>.instance.m_serviceNotUsed[num].Disable();
-                Singleton<GuideManager>.instance.m_serviceNeeded[num].Deactivate();
+                Singleton<GuideManager>.instance.m_serviceNotUsed[serviceIndex].Disable();
+                Singleton<GuideManager>.instance.m_serviceNeeded[serviceIndex].Deactivate();
 
                 Singleton<CoverageManager>.instance.CoverageUpdated(info.m_class.m_service, info.m_class.m_subService, info.m_class.m_level);
             }
             BuildingTool.DispatchPlacementEffect(info, 0, position, angle, info.m_cellWidth, info.m_cellLength, false, false);
         }
 
-        return income;
+        return rebuiltID;
     }
 
     private bool IsDisasterServiceRequired()
@@ -366,7 +366,7 @@ public abstract class EventBuildingWorldInfoPanel : BuildingWorldInfoPanel
         ushort building = m_InstanceID.Building;
         if (building != 0)
         {
-            return Singleton<BuildingManager>.instance.m_buildings.m_buffer[(int)building].m_levelUpProgress != (byte)255;
+            return Singleton<BuildingManager>.instance.m_buildings.m_buffer[building].m_levelUpProgress != 255;
         }
         return false;
     }
@@ -380,7 +380,7 @@ public abstract class EventBuildingWorldInfoPanel : BuildingWorldInfoPanel
 
     public void OnRelocateBuilding()
     {
-        if ((UnityEngine.Object)ToolsModifierControl.GetTool<BuildingTool>() != (UnityEngine.Object)null)
+        if (ToolsModifierControl.GetTool<BuildingTool>() != null)
         {
             ToolsModifierControl.GetTool<BuildingTool>().m_relocateCompleted += new BuildingTool.RelocateCompleted(this.RelocateCompleted);
         }
@@ -414,7 +414,7 @@ public abstract class EventBuildingWorldInfoPanel : BuildingWorldInfoPanel
     /// </summary>
     protected void RelocateCompleted(InstanceID newID)
     {
-        if ((UnityEngine.Object)ToolsModifierControl.GetTool<BuildingTool>() != (UnityEngine.Object)null)
+        if (ToolsModifierControl.GetTool<BuildingTool>() != null)
         {
             ToolsModifierControl.GetTool<BuildingTool>().m_relocateCompleted -= new BuildingTool.RelocateCompleted(this.RelocateCompleted);
         }
@@ -450,7 +450,7 @@ public abstract class EventBuildingWorldInfoPanel : BuildingWorldInfoPanel
         {
             movingPanel.Hide();
             var tool = ToolsModifierControl.GetTool<BuildingTool>();
-            if ((UnityEngine.Object)tool == (UnityEngine.Object)ToolsModifierControl.GetCurrentTool<BuildingTool>())
+            if (tool == ToolsModifierControl.GetCurrentTool<BuildingTool>())
             {
                 ToolsModifierControl.SetTool<DefaultTool>();
             }
@@ -464,7 +464,7 @@ public abstract class EventBuildingWorldInfoPanel : BuildingWorldInfoPanel
     /// </summary>
     protected override void OnHide()
     {
-        if (m_isRelocating && (UnityEngine.Object)ToolsModifierControl.GetTool<BuildingTool>() != (UnityEngine.Object)null)
+        if (m_isRelocating && ToolsModifierControl.GetTool<BuildingTool>() != null)
         {
             ToolsModifierControl.GetTool<BuildingTool>().m_relocateCompleted -= new BuildingTool.RelocateCompleted(this.RelocateCompleted);
         }
