@@ -59,22 +59,22 @@ public abstract class HumanWorldInfoPanel : LivingCreatureWorldInfoPanel
 
         if (Singleton<CitizenManager>.exists)
         {
-            CitizenManager instance = Singleton<CitizenManager>.instance;
+            CitizenManager citizenManager = Singleton<CitizenManager>.instance;
             if (this.m_InstanceID.Type == InstanceType.Citizen && this.m_InstanceID.Citizen != 0u)
             {
                 uint citizen = this.m_InstanceID.Citizen;
 
-                CitizenInfo citizenInfo = instance.m_citizens.m_buffer[(int)((uint)citizen)].GetCitizenInfo(citizen);
+                CitizenInfo citizenInfo = citizenManager.m_citizens.m_buffer[citizen].GetCitizenInfo(citizen);
 
-                int num = Citizen.GetHappiness(instance.m_citizens.m_buffer[(int)((uint)citizen)].m_health, instance.m_citizens.m_buffer[(int)((uint)citizen)].m_wellbeing);
-                ItemClass.Level schoolLevel = instance.m_citizens.m_buffer[(int)((uint)citizen)].GetCurrentSchoolLevel(citizen);
-                ushort workBuilding = instance.m_citizens.m_buffer[(int)((uint)citizen)].m_workBuilding;
+                int happiness = Citizen.GetHappiness(citizenManager.m_citizens.m_buffer[citizen].m_health, citizenManager.m_citizens.m_buffer[citizen].m_wellbeing);
+                ItemClass.Level schoolLevel = citizenManager.m_citizens.m_buffer[citizen].GetCurrentSchoolLevel(citizen);
+                ushort workBuilding = citizenManager.m_citizens.m_buffer[citizen].m_workBuilding;
 
                 string occupation = string.Empty;
                 // Tourists show a tourist or exchange-student label. The school label takes
                 // priority over the job label, and a job title is shown only when there is a
                 // workplace.
-                if ((int)(instance.m_citizens.m_buffer[(int)((uint)citizen)].m_flags & Citizen.Flags.Tourist) != 0)
+                if ((citizenManager.m_citizens.m_buffer[citizen].m_flags & Citizen.Flags.Tourist) != Citizen.Flags.None)
                 {
                     if (SteamHelper.IsDLCOwned(SteamHelper.DLC.CampusDLC))
                     {
@@ -115,7 +115,7 @@ public abstract class HumanWorldInfoPanel : LivingCreatureWorldInfoPanel
                     }
                 }
 
-                this.m_Happiness.spriteName = ToolsModifierControl.GetHappinessString(Citizen.GetHappinessLevel(num));
+                this.m_Happiness.spriteName = ToolsModifierControl.GetHappinessString(Citizen.GetHappinessLevel(happiness));
                 this.m_Occupation.text = occupation;
                 // The workplace id is stored on the button so the click handler knows which
                 // building to select.
@@ -133,25 +133,25 @@ public abstract class HumanWorldInfoPanel : LivingCreatureWorldInfoPanel
                     this.m_Workplace.isVisible = false;
                 }
                 this.ShortenTextToFitParent(this.m_Workplace);
-                InstanceID empty = InstanceID.Empty;
+                InstanceID target = InstanceID.Empty;
                 // The AI reports the status's target through the out parameter. A building target
                 // is preferred; a net node counts only when it belongs to a transport line.
-                this.m_Status.text = citizenInfo.m_citizenAI.GetLocalizedStatus(citizen, ref instance.m_citizens.m_buffer[(int)((uint)citizen)], out empty);
-                if (empty.Building != 0)
+                this.m_Status.text = citizenInfo.m_citizenAI.GetLocalizedStatus(citizen, ref citizenManager.m_citizens.m_buffer[citizen], out target);
+                if (target.Building != 0)
                 {
-                    this.m_Target.objectUserData = empty;
-                    this.m_Target.text = Singleton<BuildingManager>.instance.GetBuildingName(empty.Building, this.m_InstanceID);
+                    this.m_Target.objectUserData = target;
+                    this.m_Target.text = Singleton<BuildingManager>.instance.GetBuildingName(target.Building, this.m_InstanceID);
                     this.ShortenTextToFitParent(this.m_Target);
                     this.m_Target.isVisible = true;
                 }
                 else
                 {
-                    if (empty.NetNode != 0)
+                    if (target.NetNode != 0)
                     {
-                        ushort transportLine = Singleton<NetManager>.instance.m_nodes.m_buffer[(int)empty.NetNode].m_transportLine;
+                        ushort transportLine = Singleton<NetManager>.instance.m_nodes.m_buffer[target.NetNode].m_transportLine;
                         if (transportLine != 0)
                         {
-                            this.m_Target.objectUserData = empty;
+                            this.m_Target.objectUserData = target;
                             this.m_Target.text = Singleton<TransportManager>.instance.GetLineName(transportLine);
                             this.ShortenTextToFitParent(this.m_Target);
                             this.m_Target.isVisible = true;
@@ -173,9 +173,9 @@ public abstract class HumanWorldInfoPanel : LivingCreatureWorldInfoPanel
 
     private string GetJobTitle(uint citizenID, ushort workplaceID)
     {
-        CitizenManager instance = Singleton<CitizenManager>.instance;
-        Citizen.Education educationLevel = instance.m_citizens.m_buffer[citizenID].EducationLevel;
-        Citizen.Gender gender = instance.m_citizens.m_buffer[(int)citizenID].GetCitizenInfo(citizenID).m_gender;
+        CitizenManager citizenManager = Singleton<CitizenManager>.instance;
+        Citizen.Education educationLevel = citizenManager.m_citizens.m_buffer[citizenID].EducationLevel;
+        Citizen.Gender gender = citizenManager.m_citizens.m_buffer[citizenID].GetCitizenInfo(citizenID).m_gender;
 
         CommonBuildingAI buildingAI = Singleton<BuildingManager>.instance.m_buildings.m_buffer[workplaceID].Info.m_buildingAI as CommonBuildingAI;
         string result = string.Empty;
