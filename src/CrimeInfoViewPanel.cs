@@ -37,10 +37,10 @@ public class CrimeInfoViewPanel : InfoViewPanel
 				UITextureSprite safetyGradient = base.Find<UITextureSprite>("SafetyGradient");
 				if (Singleton<InfoManager>.exists)
 				{
-					colorActive.color = Singleton<InfoManager>.instance.m_properties.m_modeProperties[3].m_activeColor;
-					colorInactive.color = Singleton<InfoManager>.instance.m_properties.m_modeProperties[3].m_inactiveColor;
-					rateGradient.renderMaterial.SetColor("_ColorA", Singleton<InfoManager>.instance.m_properties.m_modeProperties[3].m_targetColor);
-					rateGradient.renderMaterial.SetColor("_ColorB", Singleton<InfoManager>.instance.m_properties.m_modeProperties[3].m_negativeColor);
+					colorActive.color = Singleton<InfoManager>.instance.m_properties.m_modeProperties[(int)InfoManager.InfoMode.CrimeRate].m_activeColor;
+					colorInactive.color = Singleton<InfoManager>.instance.m_properties.m_modeProperties[(int)InfoManager.InfoMode.CrimeRate].m_inactiveColor;
+					rateGradient.renderMaterial.SetColor("_ColorA", Singleton<InfoManager>.instance.m_properties.m_modeProperties[(int)InfoManager.InfoMode.CrimeRate].m_targetColor);
+					rateGradient.renderMaterial.SetColor("_ColorB", Singleton<InfoManager>.instance.m_properties.m_modeProperties[(int)InfoManager.InfoMode.CrimeRate].m_negativeColor);
 					// The safety gradient reuses the rate gradient's colours, so this copy must
 					// come after both SetColor calls above.
 					safetyGradient.renderMaterial.CopyPropertiesFromMaterial(rateGradient.renderMaterial);

@@ -50,10 +50,10 @@ public class DestructionInfoViewPanel : InfoViewPanel
 				UISprite colorInactive = base.Find<UISprite>("ColorInactive");
 				if (Singleton<InfoManager>.exists)
 				{
-					colorActive.color = Singleton<InfoManager>.instance.m_properties.m_modeProperties[27].m_activeColor;
-					colorInactive.color = Singleton<InfoManager>.instance.m_properties.m_modeProperties[27].m_inactiveColor;
-					this.m_CoverageGradient.renderMaterial.SetColor("_ColorB", Singleton<InfoManager>.instance.m_properties.m_modeProperties[27].m_negativeColor);
-					this.m_CoverageGradient.renderMaterial.SetColor("_ColorA", Singleton<InfoManager>.instance.m_properties.m_modeProperties[27].m_targetColor);
+					colorActive.color = Singleton<InfoManager>.instance.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Destruction].m_activeColor;
+					colorInactive.color = Singleton<InfoManager>.instance.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Destruction].m_inactiveColor;
+					this.m_CoverageGradient.renderMaterial.SetColor("_ColorB", Singleton<InfoManager>.instance.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Destruction].m_negativeColor);
+					this.m_CoverageGradient.renderMaterial.SetColor("_ColorA", Singleton<InfoManager>.instance.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Destruction].m_targetColor);
 				}
 				else
 				{

@@ -39,11 +39,11 @@ public class DisasterDetectionInfoViewPanel : InfoViewPanel
 				UISprite colorInactive = base.Find<UISprite>("ColorInactive");
 				if (Singleton<InfoManager>.exists)
 				{
-					colorActive.color = Singleton<InfoManager>.instance.m_properties.m_modeProperties[28].m_activeColor;
-					colorInactive.color = Singleton<InfoManager>.instance.m_properties.m_modeProperties[28].m_inactiveColor;
+					colorActive.color = Singleton<InfoManager>.instance.m_properties.m_modeProperties[(int)InfoManager.InfoMode.DisasterDetection].m_activeColor;
+					colorInactive.color = Singleton<InfoManager>.instance.m_properties.m_modeProperties[(int)InfoManager.InfoMode.DisasterDetection].m_inactiveColor;
 					this.m_CoverageGradient.renderMaterial.SetColor("_ColorA", Singleton<InfoManager>.instance.m_properties.m_neutralColor);
-					this.m_CoverageGradient.renderMaterial.SetColor("_ColorB", Singleton<InfoManager>.instance.m_properties.m_modeProperties[28].m_activeColorB);
-					this.m_CoverageGradient.renderMaterial.SetColor("_ColorC", Singleton<InfoManager>.instance.m_properties.m_modeProperties[28].m_targetColor);
+					this.m_CoverageGradient.renderMaterial.SetColor("_ColorB", Singleton<InfoManager>.instance.m_properties.m_modeProperties[(int)InfoManager.InfoMode.DisasterDetection].m_activeColorB);
+					this.m_CoverageGradient.renderMaterial.SetColor("_ColorC", Singleton<InfoManager>.instance.m_properties.m_modeProperties[(int)InfoManager.InfoMode.DisasterDetection].m_targetColor);
 					// The step, scalar and offset shape the banding of the shader's gradient;
 					// 1/4.5 gives about 0.222 per step.
 					this.m_CoverageGradient.renderMaterial.SetFloat("_Step", 1f / 4.5f);

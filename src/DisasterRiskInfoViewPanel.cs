@@ -28,10 +28,10 @@ public class DisasterRiskInfoViewPanel : InfoViewPanel
 				UISprite colorEvacuated = base.Find<UISprite>("ColorEvacuated");
 				if (Singleton<InfoManager>.exists)
 				{
-					colorActive.color = Singleton<InfoManager>.instance.m_properties.m_modeProperties[29].m_activeColor;
-					colorInactive.color = Singleton<InfoManager>.instance.m_properties.m_modeProperties[29].m_inactiveColor;
-					colorEvacuated.color = Singleton<InfoManager>.instance.m_properties.m_modeProperties[29].m_negativeColor;
-					this.m_Gradient.renderMaterial.SetColor("_ColorB", Singleton<InfoManager>.instance.m_properties.m_modeProperties[29].m_targetColor);
+					colorActive.color = Singleton<InfoManager>.instance.m_properties.m_modeProperties[(int)InfoManager.InfoMode.DisasterHazard].m_activeColor;
+					colorInactive.color = Singleton<InfoManager>.instance.m_properties.m_modeProperties[(int)InfoManager.InfoMode.DisasterHazard].m_inactiveColor;
+					colorEvacuated.color = Singleton<InfoManager>.instance.m_properties.m_modeProperties[(int)InfoManager.InfoMode.DisasterHazard].m_negativeColor;
+					this.m_Gradient.renderMaterial.SetColor("_ColorB", Singleton<InfoManager>.instance.m_properties.m_modeProperties[(int)InfoManager.InfoMode.DisasterHazard].m_targetColor);
 					this.m_Gradient.renderMaterial.SetColor("_ColorA", Singleton<InfoManager>.instance.m_properties.m_neutralColor);
 					// A step of 1/6 is about 0.167 per band, finer than the detection panel's.
 					this.m_Gradient.renderMaterial.SetFloat("_Step", 1f / 6f);

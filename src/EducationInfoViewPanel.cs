@@ -109,10 +109,10 @@ public class EducationInfoViewPanel : InfoViewPanel
 				UITextureSprite coverageGradient = base.Find<UITextureSprite>("CoverageGradient");
 				if (Singleton<InfoManager>.exists)
 				{
-					colorActive.color = Singleton<InfoManager>.instance.m_properties.m_modeProperties[19].m_activeColor;
-					colorInactive.color = Singleton<InfoManager>.instance.m_properties.m_modeProperties[19].m_inactiveColor;
-					rateGradient.renderMaterial.SetColor("_ColorA", Singleton<InfoManager>.instance.m_properties.m_modeProperties[19].m_negativeColor);
-					rateGradient.renderMaterial.SetColor("_ColorB", Singleton<InfoManager>.instance.m_properties.m_modeProperties[19].m_targetColor);
+					colorActive.color = Singleton<InfoManager>.instance.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Education].m_activeColor;
+					colorInactive.color = Singleton<InfoManager>.instance.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Education].m_inactiveColor;
+					rateGradient.renderMaterial.SetColor("_ColorA", Singleton<InfoManager>.instance.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Education].m_negativeColor);
+					rateGradient.renderMaterial.SetColor("_ColorB", Singleton<InfoManager>.instance.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Education].m_targetColor);
 				}
 				if (Singleton<CoverageManager>.exists)
 				{

@@ -42,10 +42,10 @@ public class ElectricityInfoViewPanel : InfoViewPanel
                     if (Singleton<InfoManager>.exists)
                     {
                         var infoManager = Singleton<InfoManager>.instance;
-                        uISprite.color = infoManager.m_properties.m_modeProperties[1].m_activeColor;
-                        uISprite2.color = infoManager.m_properties.m_modeProperties[1].m_inactiveColor;
-                        uISprite3.color = infoManager.m_properties.m_modeProperties[1].m_targetColor;
-                        uISprite4.color = infoManager.m_properties.m_modeProperties[1].m_negativeColor;
+                        uISprite.color = infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Electricity].m_activeColor;
+                        uISprite2.color = infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Electricity].m_inactiveColor;
+                        uISprite3.color = infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Electricity].m_targetColor;
+                        uISprite4.color = infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Electricity].m_negativeColor;
                     }
                 }
                 else return;

@@ -114,11 +114,11 @@ public class EntertainmentInfoViewPanel : InfoViewPanel
                         var uISprite = this.Find<UISprite>("ColorActive");
                         var uISprite2 = this.Find<UISprite>("ColorInactive");
                         var infoManager = Singleton<InfoManager>.instance;
-                        uISprite.color = infoManager.m_properties.m_modeProperties[20].m_activeColor;
-                        uISprite2.color = infoManager.m_properties.m_modeProperties[20].m_inactiveColor;
+                        uISprite.color = infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Entertainment].m_activeColor;
+                        uISprite2.color = infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Entertainment].m_inactiveColor;
                         var spr = this.Find<UITextureSprite>("RateGradient");
-                        spr.renderMaterial.SetColor("_ColorA", infoManager.m_properties.m_modeProperties[20].m_negativeColor);
-                        spr.renderMaterial.SetColor("_ColorB", infoManager.m_properties.m_modeProperties[20].m_targetColor);
+                        spr.renderMaterial.SetColor("_ColorA", infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Entertainment].m_negativeColor);
+                        spr.renderMaterial.SetColor("_ColorB", infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Entertainment].m_targetColor);
                     }
                 }
                 else return;

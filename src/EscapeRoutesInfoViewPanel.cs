@@ -61,9 +61,9 @@ public class EscapeRoutesInfoViewPanel : InfoViewPanel
                     if (InfoManager.exists)
                     {
                         var infoManager = Singleton<InfoManager>.instance;
-                        activeColourSprite.color = infoManager.m_properties.m_modeProperties[25].m_activeColor;
-                        inActiveColourSprite.color = infoManager.m_properties.m_modeProperties[25].m_inactiveColor;
-                        evacuatedColour.color = infoManager.m_properties.m_modeProperties[25].m_negativeColor;
+                        activeColourSprite.color = infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.EscapeRoutes].m_activeColor;
+                        inActiveColourSprite.color = infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.EscapeRoutes].m_inactiveColor;
+                        evacuatedColour.color = infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.EscapeRoutes].m_negativeColor;
                     }
                     // Both gradient ends come from the coverage manager, poor coverage to good,
                     // and stay unset if it does not exist.
