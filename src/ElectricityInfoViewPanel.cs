@@ -35,17 +35,17 @@ public class ElectricityInfoViewPanel : InfoViewPanel
             {
                 if (Singleton<LoadingManager>.instance.m_loadingComplete)
                 {
-                    var uISprite = Find<UISprite>("ColorActive");
-                    var uISprite2 = Find<UISprite>("ColorInactive");
-                    var uISprite3 = Find<UISprite>("ColorConnected");
-                    var uISprite4 = Find<UISprite>("ColorDisconnected");
+                    var colorActive = Find<UISprite>("ColorActive");
+                    var colorInactive = Find<UISprite>("ColorInactive");
+                    var colorConnected = Find<UISprite>("ColorConnected");
+                    var colorDisconnected = Find<UISprite>("ColorDisconnected");
                     if (Singleton<InfoManager>.exists)
                     {
                         var infoManager = Singleton<InfoManager>.instance;
-                        uISprite.color = infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Electricity].m_activeColor;
-                        uISprite2.color = infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Electricity].m_inactiveColor;
-                        uISprite3.color = infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Electricity].m_targetColor;
-                        uISprite4.color = infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Electricity].m_negativeColor;
+                        colorActive.color = infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Electricity].m_activeColor;
+                        colorInactive.color = infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Electricity].m_inactiveColor;
+                        colorConnected.color = infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Electricity].m_targetColor;
+                        colorDisconnected.color = infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Electricity].m_negativeColor;
                     }
                 }
                 else return;
@@ -53,20 +53,20 @@ public class ElectricityInfoViewPanel : InfoViewPanel
             m_initialized = true;
         }
 
-        var num = 0;
-        var num2 = 0;
+        var capacity = 0;
+        var consumption = 0;
         if (Singleton<DistrictManager>.exists)
         {
             // District 0 in the buffer is the one read for city-wide totals here.
-            num = Singleton<DistrictManager>.instance.m_districts.m_buffer[0].GetElectricityCapacity();
-            num2 = Singleton<DistrictManager>.instance.m_districts.m_buffer[0].GetElectricityConsumption();
+            capacity = Singleton<DistrictManager>.instance.m_districts.m_buffer[0].GetElectricityCapacity();
+            consumption = Singleton<DistrictManager>.instance.m_districts.m_buffer[0].GetElectricityConsumption();
         }
         // GetPercentage gets capacity first and consumption second; swapping them changes what the
         // meter shows.
-        m_ElectricityMeter.value = GetPercentage(num, num2);
+        m_ElectricityMeter.value = GetPercentage(capacity, consumption);
         // Integer division drops the remainder, so 12,999 shows as 12 and anything under 1000
         // shows as 0.
-        m_Consumption.text = StringUtils.SafeFormat(Locale.Get("INFO_ELECTRICITY_CONSUMPTION"), num2 / 1000);
-        m_Production.text = StringUtils.SafeFormat(Locale.Get("INFO_ELECTRICITY_PRODUCTION"), num / 1000);
+        m_Consumption.text = StringUtils.SafeFormat(Locale.Get("INFO_ELECTRICITY_CONSUMPTION"), consumption / 1000);
+        m_Production.text = StringUtils.SafeFormat(Locale.Get("INFO_ELECTRICITY_PRODUCTION"), capacity / 1000);
     }
 }

@@ -111,14 +111,14 @@ public class EntertainmentInfoViewPanel : InfoViewPanel
                 {
                     if (InfoManager.exists)
                     {
-                        var uISprite = this.Find<UISprite>("ColorActive");
-                        var uISprite2 = this.Find<UISprite>("ColorInactive");
+                        var colorActive = this.Find<UISprite>("ColorActive");
+                        var colorInactive = this.Find<UISprite>("ColorInactive");
                         var infoManager = Singleton<InfoManager>.instance;
-                        uISprite.color = infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Entertainment].m_activeColor;
-                        uISprite2.color = infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Entertainment].m_inactiveColor;
-                        var spr = this.Find<UITextureSprite>("RateGradient");
-                        spr.renderMaterial.SetColor("_ColorA", infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Entertainment].m_negativeColor);
-                        spr.renderMaterial.SetColor("_ColorB", infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Entertainment].m_targetColor);
+                        colorActive.color = infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Entertainment].m_activeColor;
+                        colorInactive.color = infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Entertainment].m_inactiveColor;
+                        var rateGradient = this.Find<UITextureSprite>("RateGradient");
+                        rateGradient.renderMaterial.SetColor("_ColorA", infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Entertainment].m_negativeColor);
+                        rateGradient.renderMaterial.SetColor("_ColorB", infoManager.m_properties.m_modeProperties[(int)InfoManager.InfoMode.Entertainment].m_targetColor);
                     }
                 }
                 else return;
