@@ -68,7 +68,7 @@ public class CrimeInfoViewPanel : InfoViewPanel
 		}
 		// Extra criminals count toward jail occupancy on the meter but are left out of the
 		// prisoner label below.
-		this.m_JailMeter.value = (float)CrimeInfoViewPanel.GetPercentage(crimeCapacity, criminalAmount + extraCriminals);
+		this.m_JailMeter.value = CrimeInfoViewPanel.GetPercentage(crimeCapacity, criminalAmount + extraCriminals);
 		this.m_Prisoners.text = StringUtils.SafeFormat(Locale.Get("INFO_CRIME_PRISONERS"), new object[]
 		{
 			criminalAmount
@@ -85,7 +85,7 @@ public class CrimeInfoViewPanel : InfoViewPanel
 		this.m_SafetyLabel.text = Locale.Get("INFO_CRIMERATE_METER") + " - " + crimeRate + "%";
 		// The meter takes the rate as a raw number, so its range must match the scale the label
 		// shows as a percentage.
-		this.m_SafetyMeter.value = (float)crimeRate;
+		this.m_SafetyMeter.value = crimeRate;
 	}
 
 	private UISlider m_SafetyMeter;

@@ -34,7 +34,7 @@ public class EducationInfoViewPanel : InfoViewPanel
 				Singleton<InfoManager>.instance.SetCurrentMode(Singleton<InfoManager>.instance.NextMode, (InfoManager.SubInfoMode)index);
 			}
 			// The library tab shows availability instead of graduation in the heading label.
-			this.m_grad.text = ((index != 4) ? Locale.Get("INFO_EDUCATION_GRADUATED") : (this.m_grad.text = Locale.Get("INFO_EDUCATION_LIBRARYAVAILABILITY")));
+			this.m_grad.text = (index != (int)InfoManager.SubInfoMode.LibraryEducation) ? Locale.Get("INFO_EDUCATION_GRADUATED") : Locale.Get("INFO_EDUCATION_LIBRARYAVAILABILITY");
 			this.m_building.text = Locale.Get("INFO_EDUCATION_BUILDING", index);
 		};
 		this.m_ElementaryGraduated = base.Find<UILabel>("ElementaryGraduated");
@@ -60,7 +60,7 @@ public class EducationInfoViewPanel : InfoViewPanel
 		// With the campus tab hidden, the four remaining tabs are given equal widths of 162.5
 		// each.
 		this.m_campus.isVisible = false;
-		this.m_library.width = (this.m_university.width = (this.m_high.width = (this.m_elementary.width = 162.5f)));
+		this.m_library.width = this.m_university.width = this.m_high.width = this.m_elementary.width = 162.5f;
 	}
 
 	/// <summary>
@@ -83,7 +83,7 @@ public class EducationInfoViewPanel : InfoViewPanel
 
 	private void OnLocaleChanged()
 	{
-		if (this.m_Tabstrip.selectedIndex == 4)
+		if (this.m_Tabstrip.selectedIndex == (int)InfoManager.SubInfoMode.LibraryEducation)
 		{
 			this.m_grad.text = Locale.Get("INFO_EDUCATION_LIBRARYAVAILABILITY");
 		}
@@ -120,22 +120,22 @@ public class EducationInfoViewPanel : InfoViewPanel
 					coverageGradient.renderMaterial.SetColor("_ColorB", Singleton<CoverageManager>.instance.m_properties.m_goodCoverage);
 				}
 				this.m_EducationChart = base.Find<UIRadialChart>("EducationChart");
-				UIRadialChart.SliceSettings slice = this.m_EducationChart.GetSlice(0);
+				UIRadialChart.SliceSettings uneducatedSlice = this.m_EducationChart.GetSlice(0);
 				Color32 outterColor = this.m_UneducatedColor;
 				this.m_EducationChart.GetSlice(0).outterColor = outterColor;
-				slice.innerColor = outterColor;
-				UIRadialChart.SliceSettings slice2 = this.m_EducationChart.GetSlice(1);
+				uneducatedSlice.innerColor = outterColor;
+				UIRadialChart.SliceSettings educatedSlice = this.m_EducationChart.GetSlice(1);
 				outterColor = this.m_EducatedColor;
 				this.m_EducationChart.GetSlice(1).outterColor = outterColor;
-				slice2.innerColor = outterColor;
-				UIRadialChart.SliceSettings slice3 = this.m_EducationChart.GetSlice(2);
+				educatedSlice.innerColor = outterColor;
+				UIRadialChart.SliceSettings wellEducatedSlice = this.m_EducationChart.GetSlice(2);
 				outterColor = this.m_WellEducatedColor;
 				this.m_EducationChart.GetSlice(2).outterColor = outterColor;
-				slice3.innerColor = outterColor;
-				UIRadialChart.SliceSettings slice4 = this.m_EducationChart.GetSlice(3);
+				wellEducatedSlice.innerColor = outterColor;
+				UIRadialChart.SliceSettings highlyEducatedSlice = this.m_EducationChart.GetSlice(3);
 				outterColor = this.m_HighlyEducatedColor;
 				this.m_EducationChart.GetSlice(3).outterColor = outterColor;
-				slice4.innerColor = outterColor;
+				highlyEducatedSlice.innerColor = outterColor;
 				this.m_UneducatedLegend = base.Find<UILabel>("UneducatedAmount");
 				this.m_EducatedLegend = base.Find<UILabel>("EducatedAmount");
 				this.m_WellEducatedLegend = base.Find<UILabel>("WellEducatedAmount");
@@ -206,9 +206,9 @@ public class EducationInfoViewPanel : InfoViewPanel
 				highCapacity = district.GetEducation2Capacity();
 				highNeed = district.GetEducation2Need();
 				// Campus and university share the same level-3 rate, capacity and need figures.
-				campusRate = (univRate = district.GetEducation3Rate());
-				univCapacity = (campusCapacity = district.GetEducation3Capacity());
-				campusNeed = (univNeed = district.GetEducation3Need());
+				campusRate = univRate = district.GetEducation3Rate();
+				univCapacity = campusCapacity = district.GetEducation3Capacity();
+				campusNeed = univNeed = district.GetEducation3Need();
 				libraryCapacity = district.GetLibraryCapacity();
 				libraryVisitors = district.GetLibraryVisitorCount();
 			}
@@ -224,7 +224,7 @@ public class EducationInfoViewPanel : InfoViewPanel
 			{
 				elementaryCapacity
 			});
-			this.m_ElementaryMeter.value = (float)InfoViewPanel.GetPercentage(elementaryCapacity, elementaryNeed);
+			this.m_ElementaryMeter.value = InfoViewPanel.GetPercentage(elementaryCapacity, elementaryNeed);
 			this.m_HighGraduated.text = StringUtils.SafeFormat(Locale.Get("INFO_EDUCATION_GRADUATEPERCENT"), new object[]
 			{
 				highRate
@@ -237,7 +237,7 @@ public class EducationInfoViewPanel : InfoViewPanel
 			{
 				highCapacity
 			});
-			this.m_HighMeter.value = (float)InfoViewPanel.GetPercentage(highCapacity, highNeed);
+			this.m_HighMeter.value = InfoViewPanel.GetPercentage(highCapacity, highNeed);
 			this.m_UnivGraduated.text = StringUtils.SafeFormat(Locale.Get("INFO_EDUCATION_GRADUATEPERCENT"), new object[]
 			{
 				univRate
@@ -250,7 +250,7 @@ public class EducationInfoViewPanel : InfoViewPanel
 			{
 				univCapacity
 			});
-			this.m_UnivMeter.value = (float)InfoViewPanel.GetPercentage(univCapacity, univNeed);
+			this.m_UnivMeter.value = InfoViewPanel.GetPercentage(univCapacity, univNeed);
 			this.m_CampusGraduated.text = StringUtils.SafeFormat(Locale.Get("INFO_EDUCATION_GRADUATEPERCENT"), new object[]
 			{
 				campusRate
@@ -263,7 +263,7 @@ public class EducationInfoViewPanel : InfoViewPanel
 			{
 				campusCapacity
 			});
-			this.m_CampusMeter.value = (float)InfoViewPanel.GetPercentage(campusCapacity, campusNeed);
+			this.m_CampusMeter.value = InfoViewPanel.GetPercentage(campusCapacity, campusNeed);
 			this.m_LibraryCapacity.text = StringUtils.SafeFormat(Locale.Get("INFO_EDUCATION_LIBRARYCAPACITY"), new object[]
 			{
 				libraryCapacity
@@ -274,7 +274,7 @@ public class EducationInfoViewPanel : InfoViewPanel
 			});
 			// Unlike the school meters, the library meter is visitors as a clamped percentage of
 			// capacity.
-			this.m_LibraryMeter.value = (float)EducationInfoViewPanel.GetValue(libraryVisitors, libraryCapacity);
+			this.m_LibraryMeter.value = EducationInfoViewPanel.GetValue(libraryVisitors, libraryCapacity);
 		}
 		// Tab lock states are refreshed on every update, even when InfoManager is absent.
 		base.SetTabUnlockedState(this.m_library, ItemClass.Service.Beautification);
