@@ -332,18 +332,18 @@ public class OptionsGameplayPanel : UICustomControl
 
     public void OnApplyAutoSaveInterval(UIComponent comp, string text)
     {
-        int val;
+        int interval;
         // Text that does not parse leaves the saved interval unchanged and writes it back into the
         // field, so the field never shows a value that was not stored.
-        if (int.TryParse(text, out val))
+        if (int.TryParse(text, out interval))
         {
             // Zero and negative intervals are clamped to 1; for example entering "-5" stores 1 and
             // the field then reads "1".
-            if (val <= 0)
+            if (interval <= 0)
             {
-                val = 1;
+                interval = 1;
             }
-            m_AutoSaveInterval.value = val;
+            m_AutoSaveInterval.value = interval;
             m_AutoSaveIntervalTextField.text = m_AutoSaveInterval.value.ToString();
             if (Singleton<LoadingManager>.exists && Singleton<ToolManager>.instance.m_properties != null &&
                 Singleton<ToolManager>.instance.m_properties.m_mode == ItemClass.Availability.Game)
@@ -391,14 +391,14 @@ public class OptionsGameplayPanel : UICustomControl
     /// </summary>
     public void OnApplyEditorAutoSaveInterval(UIComponent comp, string text)
     {
-        int val;
-        if (int.TryParse(text, out val))
+        int interval;
+        if (int.TryParse(text, out interval))
         {
-            if (val <= 0)
+            if (interval <= 0)
             {
-                val = 1;
+                interval = 1;
             }
-            m_EditorAutoSaveInterval.value = val;
+            m_EditorAutoSaveInterval.value = interval;
             m_EditorAutoSaveIntervalTextField.text = m_EditorAutoSaveInterval.value.ToString();
             if (Singleton<LoadingManager>.exists && Singleton<ToolManager>.instance.m_properties != null &&
                 (Singleton<ToolManager>.instance.m_properties.m_mode & ItemClass.Availability.Editors) != ItemClass.Availability.None)
