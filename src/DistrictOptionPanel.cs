@@ -16,10 +16,10 @@ public class DistrictOptionPanel : OptionPanelBase
         DistrictTool disTool = ToolsModifierControl.GetTool<DistrictTool>();
         if (disTool != null)
         {
-            UITabstrip uITabstrip = component as UITabstrip;
-            if (uITabstrip != null)
+            UITabstrip tabstrip = component as UITabstrip;
+            if (tabstrip != null)
             {
-                uITabstrip.eventSelectedIndexChanged += delegate (UIComponent sender, int index)
+                tabstrip.eventSelectedIndexChanged += delegate (UIComponent sender, int index)
                 {
                     switch (index)
                     {
@@ -38,7 +38,7 @@ public class DistrictOptionPanel : OptionPanelBase
                 {
                     if (visible)
                     {
-                        switch (uITabstrip.selectedIndex)
+                        switch (tabstrip.selectedIndex)
                         {
                             case 0: disTool.m_brushSize = m_SmallBrushSize; break;
                             case 1: disTool.m_brushSize = m_MediumBrushSize; break;
@@ -53,10 +53,10 @@ public class DistrictOptionPanel : OptionPanelBase
 
     void Start()
     {
-        UITabstrip uITabstrip = component as UITabstrip;
+        UITabstrip tabstrip = component as UITabstrip;
         // Selecting index 1 here raises eventSelectedIndexChanged, so medium (200) is set when the
         // game starts. If the component is not a UITabstrip, the cast yields null and this line
         // throws.
-        uITabstrip.selectedIndex = 1;
+        tabstrip.selectedIndex = 1;
     }
 }
