@@ -60,7 +60,7 @@ public sealed class LandscapingPanel : GeneratedScrollPanel
 		// spawned in kTools order with nothing else in between.
 		int zOrder = comp.zOrder;
 		TerrainTool terrainTool = ToolsModifierControl.SetTool<TerrainTool>();
-		if ((UnityEngine.Object)terrainTool != (UnityEngine.Object)null)
+		if (terrainTool != null)
 		{
 			terrainTool.m_mode = kTools[zOrder].enumValue;
 			ShowLandscapingOptionPanel();
@@ -73,8 +73,8 @@ public sealed class LandscapingPanel : GeneratedScrollPanel
 		// Every entry writes the same current dirt price into the shared info object.
 		landscapingInfo.m_DirtPrice = ColossalFramework.Singleton<TerrainManager>.instance.m_properties.m_dirtPrice;
 		// The factors reduce to price × 1.28, so a dirt price of 100 shows a cost of 128.
-		float num = (float)landscapingInfo.m_DirtPrice * 65536f / 262144f * 512f / 100f;
-		string text = TooltipHelper.Format(LocaleFormatter.Title, Locale.Get("LANDSCAPING_TITLE", name), LocaleFormatter.Sprite, name, LocaleFormatter.Text, Locale.Get("LANDSCAPING_DESC", name), LocaleFormatter.Locked, (!enabled).ToString(), LocaleFormatter.Cost, LocaleFormatter.FormatCubicCost(num));
+		float cost = (float)landscapingInfo.m_DirtPrice * 65536f / 262144f * 512f / 100f;
+		string text = TooltipHelper.Format(LocaleFormatter.Title, Locale.Get("LANDSCAPING_TITLE", name), LocaleFormatter.Sprite, name, LocaleFormatter.Text, Locale.Get("LANDSCAPING_DESC", name), LocaleFormatter.Locked, (!enabled).ToString(), LocaleFormatter.Cost, LocaleFormatter.FormatCubicCost(cost));
 		// Unlock details are appended only when an UnlockManager exists.
 		if (Singleton<UnlockManager>.exists)
 		{
@@ -82,8 +82,8 @@ public sealed class LandscapingPanel : GeneratedScrollPanel
 			string addText = TooltipHelper.Format(LocaleFormatter.LockedInfo, lockedInfo, LocaleFormatter.UnlockDesc, unlockDesc, LocaleFormatter.UnlockPopulationProgressText, progress, LocaleFormatter.UnlockPopulationTarget, targetValue, LocaleFormatter.UnlockPopulationCurrent, currentValue);
 			text = TooltipHelper.Append(text, addText);
 		}
-		UIButton uIButton = SpawnEntry(name, text, "Landscaping" + name, null, GeneratedPanel.landscapingTooltipBox, enabled);
-		uIButton.objectUserData = landscapingInfo;
+		UIButton button = SpawnEntry(name, text, "Landscaping" + name, null, GeneratedPanel.landscapingTooltipBox, enabled);
+		button.objectUserData = landscapingInfo;
 	}
 
 	static LandscapingPanel()
