@@ -19,12 +19,11 @@ public sealed class HealthcarePanel : GeneratedScrollPanel
 	/// </summary>
 	protected override void OnButtonClicked(UIComponent comp)
 	{
-		object objectUserData = comp.objectUserData;
-		BuildingInfo buildingInfo = objectUserData as BuildingInfo;
-		if ((Object)buildingInfo != (Object)null)
+		BuildingInfo buildingInfo = comp.objectUserData as BuildingInfo;
+		if (buildingInfo != null)
 		{
 			BuildingTool buildingTool = ToolsModifierControl.SetTool<BuildingTool>();
-			if ((Object)buildingTool != (Object)null)
+			if (buildingTool != null)
 			{
 				buildingTool.m_prefab = buildingInfo;
 				buildingTool.m_relocate = 0;

@@ -25,12 +25,11 @@ public sealed class MonumentsPanel : GeneratedScrollPanel
 	/// </summary>
 	protected override void OnButtonClicked(UIComponent comp)
 	{
-		object objectUserData = comp.objectUserData;
-		BuildingInfo buildingInfo = objectUserData as BuildingInfo;
-		if ((UnityEngine.Object)buildingInfo != (UnityEngine.Object)null)
+		BuildingInfo buildingInfo = comp.objectUserData as BuildingInfo;
+		if (buildingInfo != null)
 		{
 			BuildingTool buildingTool = ToolsModifierControl.SetTool<BuildingTool>();
-			if ((UnityEngine.Object)buildingTool != (UnityEngine.Object)null)
+			if (buildingTool != null)
 			{
 				buildingTool.m_prefab = buildingInfo;
 				buildingTool.m_relocate = 0;
