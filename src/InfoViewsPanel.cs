@@ -157,8 +157,7 @@ public abstract class InfoViewsPanel : ToolsModifierControl
 
     protected void OnEnable()
     {
-        LoadingManager instance = Singleton<LoadingManager>.instance;
-        instance.m_levelLoaded += this.OnLevelLoaded;
+        Singleton<LoadingManager>.instance.m_levelLoaded += this.OnLevelLoaded;
 
         if (Singleton<UnlockManager>.exists)
         {
@@ -170,8 +169,7 @@ public abstract class InfoViewsPanel : ToolsModifierControl
 
     protected void OnDisable()
     {
-        LoadingManager instance = Singleton<LoadingManager>.instance;
-        instance.m_levelLoaded -= this.OnLevelLoaded;
+        Singleton<LoadingManager>.instance.m_levelLoaded -= this.OnLevelLoaded;
 
         if (Singleton<UnlockManager>.exists)
         {
