@@ -24,13 +24,13 @@ public class ParadoxAccountThankYouPanelBase : ParadoxAccountModalPanelBase
 		this.m_ReferenceSprite = UIView.Find<UITextureSprite>("ModalEffect");
 		if (this.m_Fireworks != null)
 		{
-			Renderer[] componentsInChildren = this.m_Fireworks.GetComponentsInChildren<Renderer>();
-			this.m_FireworkMaterials = new Material[componentsInChildren.Length];
-			for (int i = 0; i < (int)componentsInChildren.Length; i++)
+			Renderer[] renderers = this.m_Fireworks.GetComponentsInChildren<Renderer>();
+			this.m_FireworkMaterials = new Material[renderers.Length];
+			for (int i = 0; i < renderers.Length; i++)
 			{
 				// Reading material gives each renderer its own instance, so render queue edits
 				// stay local to this effect.
-				this.m_FireworkMaterials[i] = componentsInChildren[i].material;
+				this.m_FireworkMaterials[i] = renderers[i].material;
 			}
 		}
 	}
@@ -45,11 +45,11 @@ public class ParadoxAccountThankYouPanelBase : ParadoxAccountModalPanelBase
 		}
 	}
 
-	private void SetFireWorksRenderQueue(int rdrq)
+	private void SetFireWorksRenderQueue(int renderQueue)
 	{
-		for (int i = 0; i < (int)this.m_FireworkMaterials.Length; i++)
+		for (int i = 0; i < this.m_FireworkMaterials.Length; i++)
 		{
-			this.m_FireworkMaterials[i].renderQueue = rdrq;
+			this.m_FireworkMaterials[i].renderQueue = renderQueue;
 		}
 	}
 
