@@ -13,7 +13,7 @@ public class DestructionInfoViewPanel : InfoViewPanel
 		base.Start();
 		this.m_CoverageGradient = base.Find<UITextureSprite>("CoverageGradient");
 		this.m_label = base.Find<UILabel>("Label");
-		this.m_label2 = base.Find<UILabel>("DestructionLabel");
+		this.m_destructionLabel = base.Find<UILabel>("DestructionLabel");
 		this.m_labelBuilding = base.Find<UILabel>("Building");
 	}
 
@@ -34,7 +34,7 @@ public class DestructionInfoViewPanel : InfoViewPanel
 	private void OnLocaleChanged()
 	{
 		this.m_label.text = Locale.Get("INFOVIEWS", "Destruction");
-		this.m_label2.text = Locale.Get("INFOVIEWS", "Destruction");
+		this.m_destructionLabel.text = Locale.Get("INFOVIEWS", "Destruction");
 		this.m_labelBuilding.text = Locale.Get("BUILDING_TITLE", "Disaster Response Unit");
 	}
 
@@ -75,7 +75,7 @@ public class DestructionInfoViewPanel : InfoViewPanel
 
 	private UILabel m_label;
 
-	private UILabel m_label2;
+	private UILabel m_destructionLabel;
 
 	private UILabel m_labelBuilding;
 
