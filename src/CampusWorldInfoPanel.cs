@@ -1037,7 +1037,7 @@ public class CampusWorldInfoPanel : WorldInfoPanel
     private void OnPolicyClicked(UIComponent comp, string policyIndetifier)
     {
         // objectUserData holds the boxed enum set in SetTemplateListValues.
-        DistrictPolicies.Policies policy = (DistrictPolicies.Policies)(object)comp.objectUserData;
+        DistrictPolicies.Policies policy = (DistrictPolicies.Policies)comp.objectUserData;
         TogglePolicy(policy);
     }
     #endregion
